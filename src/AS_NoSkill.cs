@@ -1,0 +1,8 @@
+using FSTower;
+
+public class AS_NoSkill : BaseActiveSkill
+{
+    public AS_NoSkill()
+    {
+    }
+}

@@ -1,0 +1,193 @@
+public class AddressProtected6 : AddressProtected
+{
+    const int ADDRESS_INDEX_CURRENT_DRAG_TIME = 19;
+    const int ADDRESS_INDEX_CURRENT_MERGE_TIME = 1;
+    const int ADDRESS_INDEX_CURRENT_SKILL_TIME = 9;
+    const int ADDRESS_INDEX_CURRENT_FEVER_TIME = 36;
+    const int ADDRESS_INDEX_CURRENT_SKILL_DURATION = 20;
+    const int ADDRESS_INDEX_BASIC_DRAG_TIME = 3;
+    const int ADDRESS_INDEX_MAX_MERGE_TIME = 41;
+    const int ADDRESS_INDEX_MAX_SKILL_TIME = 57;
+    const int ADDRESS_INDEX_MAX_DIAMOND_TIME = 17;
+    const int ADDRESS_INDEX_DIAMOND_EXTEND_DURATION = 28;
+    const int ADDRESS_INDEX_COMBO_COUNT = 23;
+    const int ADDRESS_INDEX_MAX_COMBO_CHAIN_COUNT = 4;
+    const int ADDRESS_INDEX_CURRENT_COMBO_CHAIN = 7;
+    const int ADDRESS_INDEX_COMBO_CHAIN_COUNT = 16;
+    const int ADDRESS_INDEX_CURRENT_DIAMOND_TIME = 14;
+    const int ADDRESS_INDEX_CURRENT_HP = 11;
+    const int ADDRESS_INDEX_CURRENT_DRAG_TIME_SECOND = 49;
+    const int ADDRESS_INDEX_BASIC_DRAG_TIME_SECOND = 32;
+    const int ADDRESS_INDEX_MAX_MERGE_TIME_SECOND = 44;
+    const int ADDRESS_INDEX_MAX_SKILL_TIME_SECOND = 6;
+    const int ADDRESS_INDEX_PRECENTILE_COMBO_REFEEL_TIME = 40;
+    const int ADDRESS_INDEX_PRECENTILE_COMBO_ADD_COUNT = 54;
+    const int ADDRESS_INDEX_RESERVED_1 = 27;
+    const int ADDRESS_INDEX_RESERVED_2 = 43;
+
+    #region override
+    protected override float GetCurrentDragTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_DRAG_TIME].getFloat();
+    }
+
+    protected override void SetCurrentDragTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_DRAG_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_CURRENT_DRAG_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetCurrentMergeTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_MERGE_TIME].getFloat();
+    }
+
+    protected override void SetCurrentMergeTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_MERGE_TIME].setFloat(val);
+    }
+
+    protected override float GetCurrentSkillTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_SKILL_TIME].getFloat();
+    }
+
+    protected override void SetCurrentSkillTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_SKILL_TIME].setFloat(val);
+    }
+
+    protected override float GetCurrentFeverTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_FEVER_TIME].getFloat();
+    }
+
+    protected override void SetCurrentFeverTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_FEVER_TIME].setFloat(val);
+    }
+
+    protected override float GetCurrentSkillDuration()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_SKILL_DURATION].getFloat();
+    }
+
+    protected override void SetCurrentSkillDuration(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_SKILL_DURATION].setFloat(val);
+    }
+
+    protected override float GetBasicDragTime()
+    {
+        return mxByte4[ADDRESS_INDEX_BASIC_DRAG_TIME].getFloat();
+    }
+
+    protected override void SetBasicDragTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_BASIC_DRAG_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_BASIC_DRAG_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetMaxMergeTime()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_MERGE_TIME].getFloat();
+    }
+
+    protected override void SetMaxMergeTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_MERGE_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_MAX_MERGE_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetMaxSkillTime()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_SKILL_TIME].getFloat();
+    }
+
+    protected override void SetMaxSkillTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_SKILL_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_MAX_SKILL_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetMaxDiamondTime()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_DIAMOND_TIME].getFloat();
+    }
+
+    protected override void SetMaxDiamondTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_DIAMOND_TIME].setFloat(val);
+    }
+
+    protected override float GetDiamondExtendDuration()
+    {
+        return mxByte4[ADDRESS_INDEX_DIAMOND_EXTEND_DURATION].getFloat();
+    }
+
+    protected override void SetDiamondExtendDuration(float val)
+    {
+        mxByte4[ADDRESS_INDEX_DIAMOND_EXTEND_DURATION].setFloat(val);
+    }
+
+    protected override int GetComboCount()
+    {
+        return mxByte4[ADDRESS_INDEX_COMBO_COUNT].getInt();
+    }
+
+    protected override int GetCurrentComboChain()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_COMBO_CHAIN].getInt();
+    }
+
+    protected override void SetCurrentComboChain(int val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_COMBO_CHAIN].setInt(val);
+    }
+
+    protected override int GetComboChainCount()
+    {
+        return mxByte4[ADDRESS_INDEX_COMBO_CHAIN_COUNT].getInt();
+    }
+
+    protected override void SetComboChainCount(int val)
+    {
+        mxByte4[ADDRESS_INDEX_COMBO_CHAIN_COUNT].setInt(val);
+    }
+
+    protected override int GetMaxComboChainCount()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_COMBO_CHAIN_COUNT].getInt();
+    }
+
+    protected override void SetMaxComboChainCount(int val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_COMBO_CHAIN_COUNT].setInt(val);
+    }
+
+    protected override int GetCurrentHp()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_HP].getInt();
+    }
+
+    protected override void SetCurrentHp(int val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_HP].setInt(val);
+    }
+
+    protected override void SetComboCount(int val)
+    {
+        mxByte4[ADDRESS_INDEX_COMBO_COUNT].setInt(val);
+    }
+
+    protected override float GetCurrentDiamondTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_DIAMOND_TIME].getFloat();
+    }
+
+    protected override void SetCurrentDiamondTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_DIAMOND_TIME].setFloat(val);
+    }
+    #endregion
+}

@@ -1,0 +1,193 @@
+public class AddressProtected8 : AddressProtected
+{
+    const int ADDRESS_INDEX_CURRENT_DRAG_TIME = 16;
+    const int ADDRESS_INDEX_CURRENT_MERGE_TIME = 30;
+    const int ADDRESS_INDEX_CURRENT_SKILL_TIME = 28;
+    const int ADDRESS_INDEX_CURRENT_FEVER_TIME = 22;
+    const int ADDRESS_INDEX_CURRENT_SKILL_DURATION = 25;
+    const int ADDRESS_INDEX_BASIC_DRAG_TIME = 47;
+    const int ADDRESS_INDEX_MAX_MERGE_TIME = 1;
+    const int ADDRESS_INDEX_MAX_SKILL_TIME = 27;
+    const int ADDRESS_INDEX_MAX_DIAMOND_TIME = 43;
+    const int ADDRESS_INDEX_DIAMOND_EXTEND_DURATION = 20;
+    const int ADDRESS_INDEX_COMBO_COUNT = 39;
+    const int ADDRESS_INDEX_MAX_COMBO_CHAIN_COUNT = 24;
+    const int ADDRESS_INDEX_CURRENT_COMBO_CHAIN = 55;
+    const int ADDRESS_INDEX_COMBO_CHAIN_COUNT = 2;
+    const int ADDRESS_INDEX_CURRENT_DIAMOND_TIME = 29;
+    const int ADDRESS_INDEX_CURRENT_HP = 0;
+    const int ADDRESS_INDEX_RESERVED_1 = 46;
+    const int ADDRESS_INDEX_RESERVED_2 = 32;
+    const int ADDRESS_INDEX_RESERVED_3 = 37;
+    const int ADDRESS_INDEX_CURRENT_DRAG_TIME_SECOND = 6;
+    const int ADDRESS_INDEX_BASIC_DRAG_TIME_SECOND = 33;
+    const int ADDRESS_INDEX_MAX_MERGE_TIME_SECOND = 3;
+    const int ADDRESS_INDEX_MAX_SKILL_TIME_SECOND = 53;
+    const int ADDRESS_INDEX_PERCENTILE_MERGE_BONUS_COUNT = 50;
+
+    #region override
+    protected override float GetCurrentDragTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_DRAG_TIME].getFloat();
+    }
+
+    protected override void SetCurrentDragTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_DRAG_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_CURRENT_DRAG_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetCurrentMergeTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_MERGE_TIME].getFloat();
+    }
+
+    protected override void SetCurrentMergeTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_MERGE_TIME].setFloat(val);
+    }
+
+    protected override float GetCurrentSkillTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_SKILL_TIME].getFloat();
+    }
+
+    protected override void SetCurrentSkillTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_SKILL_TIME].setFloat(val);
+    }
+
+    protected override float GetCurrentFeverTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_FEVER_TIME].getFloat();
+    }
+
+    protected override void SetCurrentFeverTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_FEVER_TIME].setFloat(val);
+    }
+
+    protected override float GetCurrentSkillDuration()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_SKILL_DURATION].getFloat();
+    }
+
+    protected override void SetCurrentSkillDuration(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_SKILL_DURATION].setFloat(val);
+    }
+
+    protected override float GetBasicDragTime()
+    {
+        return mxByte4[ADDRESS_INDEX_BASIC_DRAG_TIME].getFloat();
+    }
+
+    protected override void SetBasicDragTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_BASIC_DRAG_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_BASIC_DRAG_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetMaxMergeTime()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_MERGE_TIME].getFloat();
+    }
+
+    protected override void SetMaxMergeTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_MERGE_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_MAX_MERGE_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetMaxSkillTime()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_SKILL_TIME].getFloat();
+    }
+
+    protected override void SetMaxSkillTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_SKILL_TIME].setFloat(val);
+        mxByte4[ADDRESS_INDEX_MAX_SKILL_TIME_SECOND].setFloat(val);
+    }
+
+    protected override float GetMaxDiamondTime()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_DIAMOND_TIME].getFloat();
+    }
+
+    protected override void SetMaxDiamondTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_DIAMOND_TIME].setFloat(val);
+    }
+
+    protected override float GetDiamondExtendDuration()
+    {
+        return mxByte4[ADDRESS_INDEX_DIAMOND_EXTEND_DURATION].getFloat();
+    }
+
+    protected override void SetDiamondExtendDuration(float val)
+    {
+        mxByte4[ADDRESS_INDEX_DIAMOND_EXTEND_DURATION].setFloat(val);
+    }
+
+    protected override int GetComboCount()
+    {
+        return mxByte4[ADDRESS_INDEX_COMBO_COUNT].getInt();
+    }
+
+    protected override int GetCurrentComboChain()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_COMBO_CHAIN].getInt();
+    }
+
+    protected override void SetCurrentComboChain(int val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_COMBO_CHAIN].setInt(val);
+    }
+
+    protected override int GetComboChainCount()
+    {
+        return mxByte4[ADDRESS_INDEX_COMBO_CHAIN_COUNT].getInt();
+    }
+
+    protected override void SetComboChainCount(int val)
+    {
+        mxByte4[ADDRESS_INDEX_COMBO_CHAIN_COUNT].setInt(val);
+    }
+
+    protected override int GetMaxComboChainCount()
+    {
+        return mxByte4[ADDRESS_INDEX_MAX_COMBO_CHAIN_COUNT].getInt();
+    }
+
+    protected override void SetMaxComboChainCount(int val)
+    {
+        mxByte4[ADDRESS_INDEX_MAX_COMBO_CHAIN_COUNT].setInt(val);
+    }
+
+    protected override int GetCurrentHp()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_HP].getInt();
+    }
+
+    protected override void SetCurrentHp(int val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_HP].setInt(val);
+    }
+
+    protected override void SetComboCount(int val)
+    {
+        mxByte4[ADDRESS_INDEX_COMBO_COUNT].setInt(val);
+    }
+
+    protected override float GetCurrentDiamondTime()
+    {
+        return mxByte4[ADDRESS_INDEX_CURRENT_DIAMOND_TIME].getFloat();
+    }
+
+    protected override void SetCurrentDiamondTime(float val)
+    {
+        mxByte4[ADDRESS_INDEX_CURRENT_DIAMOND_TIME].setFloat(val);
+    }
+    #endregion
+}

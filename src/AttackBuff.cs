@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+public class AttackBuff
+{
+	public List<AttributeType> attribute;
+
+	public List<RacialType> race;
+
+	public int buff;
+}

@@ -1,0 +1,6 @@
+public class BaseDialogData
+{
+	public DialogType type;
+
+	public DialogTypeDetail typeDetail;
+}

@@ -1,0 +1,6 @@
+public class ELS_NoSkill : BaseEliminateSkill
+{
+    public ELS_NoSkill()
+    {
+    }
+}

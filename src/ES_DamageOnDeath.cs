@@ -1,0 +1,5 @@
+public class ES_DamageOnDeath : BaseEnemySkill
+{
+    public ES_DamageOnDeath() { }
+
+}

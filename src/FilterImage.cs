@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class FilterImage : MonoBehaviour
+{
+	private static FilterImage _instance;
+
+	private Material mat;
+
+	public GameObject goMainCam;
+
+	private Camera mainCam;
+
+	private RenderTexture overlayTexture;
+
+	public float percent;
+
+	private bool isFiltering;
+
+	public static FilterImage GetInstance()
+	{
+		return _instance;
+	}
+
+	private void Awake()
+	{
+		_instance = this;
+	}
+
+	private void Start()
+	{
+		this.overlayTexture = new RenderTexture(Screen.height, Screen.height, 16, RenderTextureFormat.Default);
+		this.overlayTexture.generateMips = false;
+		this.mainCam = this.goMainCam.GetComponent<Camera>();
+		this.SetComponentActive(false);
+	}
+
+	public void OnDestroy()
+	{
+		this.overlayTexture = null;
+	}
+
+	public void UpdateFilter(float per)
+	{
+		this.percent = per;
+		if (this.percent <= 0f)
+		{
+			this.CloseFilter();
+		}
+		else
+		{
+			this.OpenFilter();
+		}
+	}
+
+	public void OpenFilter()
+	{
+		if (this.isFiltering)
+		{
+			return;
+		}
+		this.isFiltering = true;
+		base.StartCoroutine(this.CaptureAFrame(delegate
+		{
+			this.SetComponentActive(true);
+		}));
+	}
+
+	private IEnumerator CaptureAFrame(Action callback)
+	{
+		this.mainCam.targetTexture = this.overlayTexture;
+		yield return CoroutineReturnHelper.shortWaitEF;
+		this.mainCam.targetTexture = null;
+		callback();
+		yield break;
+	}
+
+	public void CloseFilter()
+	{
+		if (!this.isFiltering)
+		{
+			return;
+		}
+		this.isFiltering = false;
+		this.SetComponentActive(false);
+	}
+
+	public void SetComponentActive(bool active)
+	{
+		this.goMainCam.SetActive(!active);
+	}
+
+	public void ToBlackWhite(bool isBW)
+	{
+		base.StartCoroutine(this.GoToBW(isBW));
+	}
+
+	private IEnumerator GoToBW(bool isBW)
+	{
+		float per = (!isBW) ? 1f : 0f;
+		float fadingSpeed = 1f;
+		while ((isBW && per < 1f) || (!isBW && per > 0f))
+		{
+			per += ((!isBW) ? -1 : 1) * fadingSpeed * Time.deltaTime;
+			this.mat.SetFloat("_Dio", per);
+			yield return CoroutineReturnHelper.shortWaitEF;
+		}
+		yield break;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+public class LDTurnTableAudioPlayer : MonoBehaviour
+{
+    public void PlayDropTimeStoneSFX()
+    {
+    }
+
+    public void PlayRotateTurnTableSFX()
+    {
+    }
+
+}

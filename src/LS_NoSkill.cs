@@ -1,0 +1,4 @@
+public class LS_NoSkill : BaseLeaderSkill
+{
+
+}

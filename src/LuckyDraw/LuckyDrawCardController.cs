@@ -1,0 +1,14 @@
+using UnityEngine;
+
+using MH;
+
+namespace LuckyDraw
+{
+	public class LuckyDrawCardController : MonoBehaviour
+	{
+		void Awake()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,86 @@
+using Piece;
+using UnityEngine;
+
+public class RewardGoldDialogData : BaseDialogData
+{
+    public SimpleCallback confirmCallback = null;
+
+    public string title = string.Empty;
+    public string message = string.Empty;
+    public string confirmText = string.Empty;
+
+    public RewardGoldDialogData()
+    {
+        type = DialogType.RewardGoldDialog;
+    }
+}
+
+public class RewardGoldDialog : BaseDialog
+{
+    public UILabel titleLabel = null;
+    public UILabel messageLabel = null;
+
+    public UIButton confirmButton = null;
+
+    private RewardGoldDialogData _data = null;
+
+    public RewardGoldDialog()
+    {
+
+    }
+
+    public override void Init(BaseDialogData data)
+    {
+        base.Init(data);
+
+        _data = (RewardGoldDialogData)data;
+
+        if (!string.IsNullOrEmpty(_data.title))
+        {
+            titleLabel.text = _data.title;
+            titleLabel.gameObject.SetActive(true);
+        }
+        if (!string.IsNullOrEmpty(_data.message))
+        {
+            messageLabel.text = _data.message;
+            messageLabel.gameObject.SetActive(true);
+        }
+
+        BaseSingleton<AudioManager>.GetInstance().PlaySfx(SFXUI.rewardCoinEffect);
+    }
+
+    public override void Show()
+    {
+        base.Show();
+
+        confirmButton.enabled = false;
+    }
+
+    public override void OnShowCompleted()
+    {
+        base.OnShowCompleted();
+
+        confirmButton.enabled = true;
+    }
+
+    public void OnConfirmButtonClicked()
+    {
+        confirmButton.enabled = false;
+
+        DialogManager.GetInstance().CloseDialog();
+
+        if (Live2DManager.GetInstance() != null)
+        {
+            Live2DManager.GetInstance().PlayL2DExpression("happy", L2DExpressionColor.Pink);
+        }
+
+        if (_data != null)
+        {
+            if (_data.confirmCallback != null)
+            {
+                _data.confirmCallback.SendCallback();
+                _data = null;
+            }
+        }
+    }
+}

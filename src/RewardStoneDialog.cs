@@ -1,0 +1,86 @@
+using Piece;
+using UnityEngine;
+
+public class RewardStoneDialogData : BaseDialogData
+{
+    public SimpleCallback confirmCallback = null;
+
+    public string title = string.Empty;
+    public string message = string.Empty;
+    public string confirmText = string.Empty;
+
+    public RewardStoneDialogData()
+    {
+        type = DialogType.RewardStoneDialog;
+    }
+}
+
+public class RewardStoneDialog : BaseDialog
+{
+    public UILabel titleLabel = null;
+    public UILabel messageLabel = null;
+
+    public UIButton confirmButton = null;
+
+    private RewardStoneDialogData _data = null;
+
+    public RewardStoneDialog()
+    {
+
+    }
+
+    public override void Init(BaseDialogData data)
+    {
+        base.Init(data);
+
+        _data = (RewardStoneDialogData)data;
+
+        if (!string.IsNullOrEmpty(_data.title))
+        {
+            titleLabel.text = _data.title;
+            titleLabel.gameObject.SetActive(true);
+        }
+        if (!string.IsNullOrEmpty(_data.message))
+        {
+            messageLabel.text = _data.message;
+            messageLabel.gameObject.SetActive(true);
+        }
+
+        BaseSingleton<AudioManager>.GetInstance().PlaySfx(SFXUI.rewardStoneEffect);
+    }
+
+    public override void Show()
+    {
+        base.Show();
+
+        confirmButton.enabled = false;
+    }
+
+    public override void OnShowCompleted()
+    {
+        base.OnShowCompleted();
+
+        confirmButton.enabled = true;
+    }
+
+    public void OnConfirmButtonClicked()
+    {
+        confirmButton.enabled = false;
+
+        DialogManager.GetInstance().CloseDialog();
+
+        if (Live2DManager.GetInstance() != null)
+        {
+            Live2DManager.GetInstance().PlayL2DExpression("happy", L2DExpressionColor.Pink);
+        }
+
+        if (_data != null)
+        {
+            if (_data.confirmCallback != null)
+            {
+                _data.confirmCallback.SendCallback();
+                _data = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Piece;
+
+public class SettingsDialog : BaseDialog
+{
+    public SettingsDialog()
+    {
+
+    }
+
+    public void OnCloseButtonClicked()
+    {
+        DialogManager.GetInstance().CloseDialog();
+    }
+    
+}

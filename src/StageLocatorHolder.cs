@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class StageLocatorHolder : MonoBehaviour
+{
+    public List<GameObject> locatorList;
+
+    public List<GameObject> shadowList;
+}
