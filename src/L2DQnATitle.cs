@@ -2,6 +2,7 @@ using UnityEngine;
 
 [RequireComponent (typeof(UILabel))]
 public class L2DQnATitle : MonoBehaviour {
+	public enum categoryType { important = 1 }
 
 	public UILabel label;
 

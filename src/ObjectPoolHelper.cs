@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class ObjectPoolHelper : MenuSceneSingleton<ObjectPoolHelper>
 {
+    public static class PoolType { public const int UIComponent = 1; }
     public GameObject normalOptionBtnPool;
     public GameObject cardBtnPool;
     public GameObject floorOptionBtnPool;

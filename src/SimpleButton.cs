@@ -256,6 +256,7 @@ public class SimpleButton : ButtonBase
 
 public class SimpleCallback 
 {
+	public enum ParamType { None, INT, FLOAT, BOOL, STRING, VECTOR3, GAMEOBJECT, TRANSFORM, SIMPLECALLBACK, OBJECT }
 	public CallbackData<int> CallbackDataInt;
 	public CallbackData<float> CallbackDataFloat;
 	public CallbackData<bool> CallbackDataBool;

@@ -5,6 +5,7 @@ using UnityEngine;
 [Serializable]
 public class TowerBlockProperty
 {
+    public enum BombState { Normal, Exploding }
     ProtectedTypes.intProtected _type;
     ProtectedTypes.intProtected _healLevel = 1;
     bool _isMarked;

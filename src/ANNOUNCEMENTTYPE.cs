@@ -1,0 +1,5 @@
+// Used as a page index.
+public enum ANNOUNCEMENTTYPE
+{
+	SystemAnnouncement, CalculatedAnnouncement,
+}

@@ -1,0 +1,4 @@
+public enum APIErrorDialogFollowUpMode
+{
+	QUIT, RETRY, DEADLOOP, CLOSE, RELOGIN,
+}

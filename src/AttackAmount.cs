@@ -1,0 +1,4 @@
+public enum AttackAmount
+{
+	None, Single, Multitude,
+}

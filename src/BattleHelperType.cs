@@ -1,0 +1,5 @@
+// The server sends the number (friendType).
+public enum BattleHelperType
+{
+	Friend, FacebookAndFriend, Facebook, Adventurer, Player,
+}

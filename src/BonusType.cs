@@ -1,0 +1,5 @@
+// Stored in Restore data as a number.
+public enum BonusType
+{
+	None,
+}

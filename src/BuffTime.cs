@@ -1,0 +1,5 @@
+// Round is 0 (PlayerBuffUiManager); skill params from the server carry the number.
+public enum BuffTime
+{
+	Round, Time, Permanent,
+}

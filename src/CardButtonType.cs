@@ -1,0 +1,4 @@
+public enum CardButtonType
+{
+	Monster, Empty, Remove, ListView, HelperMonster, SelectMonster, Add, Unknown,
+}

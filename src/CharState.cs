@@ -1,0 +1,4 @@
+public enum CharState
+{
+	Bind, BindActiveSkill, SkillBind, NoAttack,
+}

@@ -1,0 +1,4 @@
+public enum ContactUsType
+{
+	OtherQuery, AccountQuery, StoneQuery, RewardQuery, BanACQuery,
+}

@@ -1,0 +1,4 @@
+// Only cast from the server's number; no value is named in the code.
+public enum DrawGroupType
+{
+}

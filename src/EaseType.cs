@@ -1,0 +1,4 @@
+public enum EaseType
+{
+	Default, linear,
+}

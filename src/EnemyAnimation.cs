@@ -1,0 +1,5 @@
+// Names are the Spine animation names.
+public enum EnemyAnimation
+{
+	idle, idle_A, idle_B, attack,
+}

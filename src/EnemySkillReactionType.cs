@@ -1,0 +1,4 @@
+public enum EnemySkillReactionType
+{
+	None, FixedDamage, HpRatio, MultiHit,
+}

@@ -1,0 +1,4 @@
+public enum EnemyType
+{
+	Normal, Parent, Child,
+}

@@ -1,0 +1,7 @@
+namespace FSTower
+{
+    public enum MergableType
+    {
+        Normal, Mergable, Unconnectable,
+    }
+}

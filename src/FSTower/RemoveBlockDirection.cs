@@ -1,0 +1,7 @@
+namespace FSTower
+{
+    public enum RemoveBlockDirection
+    {
+        None, Left, Right,
+    }
+}

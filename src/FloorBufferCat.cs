@@ -1,0 +1,5 @@
+// Parsed by name from floor data.
+public enum FloorBufferCat
+{
+	Attribute, Race, LimitComboAttackRatio,
+}

@@ -1,0 +1,4 @@
+public enum GameState
+{
+	Battling, WinBattle, LoseBattle, QuitBattle, Started, Live2DView, SplashScreen,
+}

@@ -1,0 +1,5 @@
+// The server sends the number.
+public enum GrowthType
+{
+	Early, Linear, Late,
+}

@@ -1,0 +1,4 @@
+public enum ItemCategory
+{
+	FRAGMENT, CONSUME, PROPS,
+}

@@ -1,0 +1,6 @@
+// The server sends the number.
+public enum ItemType
+{
+	FRAGMENT_CORE, GUIDANCE_GIFT, FRAGMENT_COMPONENT, C_COIN, STAMINA_POTION_LIMITED, DRAW_COIN,
+	STAMINA_POTION,
+}

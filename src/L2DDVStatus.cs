@@ -1,0 +1,4 @@
+public enum L2DDVStatus
+{
+	HasData, NoAction, NoData, Calling,
+}

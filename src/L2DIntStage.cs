@@ -1,0 +1,4 @@
+public enum L2DIntStage
+{
+	QnA, ItemSystem, RegularReward, Tutorial, Closing, DailyVoice,
+}

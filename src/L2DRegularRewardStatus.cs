@@ -1,0 +1,4 @@
+public enum L2DRegularRewardStatus
+{
+	TimeToGet, Hours, Minutes, Seconds, Incomplete,
+}

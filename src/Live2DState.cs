@@ -1,0 +1,4 @@
+public enum Live2DState
+{
+	CommonPage,
+}

@@ -1,0 +1,7 @@
+namespace LuckyDraw
+{
+    public enum LDBrickControllerState
+    {
+        Disable, InitDrop, WaitTouch, MergeBlocks, ShowSelectedBrick, ShowAllBrick, ShowCard,
+    }
+}

@@ -1,0 +1,7 @@
+namespace LuckyDraw
+{
+    public enum LDBrickState
+    {
+        WaitTouch, ShowSelectedBrick, Merging, ScaleAndFadeOut, IdleForFinish, Freeze,
+    }
+}

@@ -1,0 +1,7 @@
+namespace LuckyDraw
+{
+    public enum LDCameraState
+    {
+        Idle, StartUpAnimation, WaitSelection, DiamondAnimation,
+    }
+}

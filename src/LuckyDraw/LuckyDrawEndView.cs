@@ -1,0 +1,7 @@
+namespace LuckyDraw
+{
+    public enum LuckyDrawEndView
+    {
+        OneBrick, ManyBricks, CardView, MultiCardIconView,
+    }
+}

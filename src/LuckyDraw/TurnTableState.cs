@@ -1,0 +1,7 @@
+namespace LuckyDraw
+{
+    public enum TurnTableState
+    {
+        Idle, StartUpAnimation, WaitSelection,
+    }
+}

@@ -1,0 +1,4 @@
+public enum MenuButtonType
+{
+	Card, HelperOption, Normal, FloorOption,
+}

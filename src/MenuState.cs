@@ -1,0 +1,4 @@
+public enum MenuState
+{
+	Animation,
+}

@@ -1,0 +1,4 @@
+public enum OptionDataType
+{
+	Special, Reward, IAPProduct, NULL,
+}

@@ -1,0 +1,4 @@
+public enum RareType
+{
+	NORMAL,
+}

@@ -1,0 +1,4 @@
+public enum RewardType
+{
+	Stamina, Card, Summon, Series, MultipleType, Gold, MagicStone,
+}

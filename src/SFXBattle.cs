@@ -1,0 +1,20 @@
+public enum SFXBattle
+{
+	ChargeAttackRatio, ChargeAttackDamage, BossDead, EnemyDead, AddBuff, ES_BindActiveSkill,
+	BrickOnGround1, BrickOnGround2, EliminateSkill1, EliminateSkill2, EliminateSkill3, EliminateSkill4,
+	EliminateSkill5, EliminateSkill6, EliminateSkill7, BlockMergeStart, FeverModeStart, MergeDiamond,
+	SpawnCatBlock, UpgradeMergeEndNormal, BlockMergeEndMore, BlockMergeEndNormal, FeverModeEnd,
+	ConvertBlockSkill, BombExplosion, TowerGroundInGame, Combo1, Combo2, Combo3, Combo4, Combo5,
+	Combo6, Combo7, Combo8, Combo9, Combo10, ItemIcon, CoinIcon, Restore, SpawnEnemy, BossWave,
+	Gameover, EnemyWaterDamageWeak, EnemyFireDamageWeak, EnemyWindDamageWeak, EnemyThunderDamageWeak,
+	EnemyNihilityDamageWeak, EnemyWaterDamageNormal, EnemyFireDamageNormal, EnemyWindDamageNormal,
+	EnemyThunderDamageNormal, EnemyNihilityDamageNormal, EnemyWaterDamageHeavy, EnemyFireDamageHeavy,
+	EnemyWindDamageHeavy, EnemyThunderDamageHeavy, EnemyNihilityDamageHeavy, WaterAttackWeak,
+	FireAttackWeak, WindAttackWeak, ThunderAttackWeak, NihilityAttackWeak, WaterAttackNormal,
+	FireAttackNormal, WindAttackNormal, ThunderAttackNormal, NihilityAttackNormal, WaterAttackHeavy,
+	FireAttackHeavy, WindAttackHeavy, ThunderAttackHeavy, NihilityAttackHeavy, Walk, Warning,
+	EnemySkillSubtitle, DropCard, DropBronze, DropSilver, DropGold, DropDiamond, DropCoin, DropItem,
+	CharAttackHit, HpFull, HealBrick, AS_KamikazeAttack, MultitudeCharge, SpawnBoss, ES_IncreaseCD,
+	ES_ResetCd, Heal, Revive, AS_Delay, AS_ReduceCd, ES_ExplodeBrick, AS_GuardBreak,
+	ActivateActiveSkill,
+}

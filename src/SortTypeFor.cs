@@ -1,0 +1,4 @@
+public enum SortTypeFor
+{
+	Inventory, Mail, TeamEdit, InventoryUpgrade, ChooseHelper,
+}

@@ -1,0 +1,4 @@
+public enum SpecialAttackType
+{
+	NormalAttack, ActiveSkillAttack, FeverSkillAttack,
+}

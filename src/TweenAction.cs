@@ -1,0 +1,4 @@
+public enum TweenAction
+{
+	MoveTo, ScaleTo,
+}

@@ -1,0 +1,4 @@
+public enum UpgradeResultType
+{
+	Normal, OneHaft, Double,
+}

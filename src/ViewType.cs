@@ -1,0 +1,4 @@
+public enum ViewType
+{
+	CardGrid, Grid, WorldMap,
+}
