@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.AudioSource: plays nothing; a clip counts as playing for its length of game time.
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        private float _playingUntil = -1f;
+
+        public AudioClip clip { get; set; }
+        public bool isPlaying { get { return Time.time < _playingUntil; } }
+
+        public void Play()
+        {
+            _playingUntil = Time.time + (clip != null ? clip.length : 0f);
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            if (clip != null) _playingUntil = Mathf.Max(_playingUntil, Time.time + clip.length);
+        }
+
+        // Nothing is mixed: the output is silence.
+        public void GetOutputData(float[] samples, int channel)
+        {
+            System.Array.Clear(samples, 0, samples.Length);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+// Stand-in for UnityEngine.SystemInfo: facts about this machine (no graphics device).
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class SystemInfo
+	{
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+				return Convert.ToHexString(hash).ToLowerInvariant();
+			}
+		}
+		public static string deviceModel { get { return "PC"; } }
+		public static string deviceName { get { return Environment.MachineName; } }
+		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+		public static string processorType { get { return System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString(); } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+		public static int graphicsDeviceID { get { return 0; } }
+		public static string graphicsDeviceName { get { return "Null Device"; } }
+		public static string graphicsDeviceType { get { return "Null"; } }
+		public static string graphicsDeviceVendor { get { return ""; } }
+		public static int graphicsDeviceVendorID { get { return 0; } }
+		public static string graphicsDeviceVersion { get { return "NULL 1.0 [1.0]"; } }
+		public static int graphicsMemorySize { get { return 0; } }
+		public static bool graphicsMultiThreaded { get { return false; } }
+		public static int graphicsShaderLevel { get { return 0; } }
+		public static int maxTextureSize { get { return 4096; } }
+		public static string npotSupport { get { return "Full"; } }
+		public static int supportedRenderTargetCount { get { return 1; } }
+		public static bool supports3DTextures { get { return false; } }
+		public static bool supportsAccelerometer { get { return false; } }
+		public static bool supportsComputeShaders { get { return false; } }
+		public static bool supportsGyroscope { get { return false; } }
+		public static bool supportsImageEffects { get { return false; } }
+		public static bool supportsInstancing { get { return false; } }
+		public static bool supportsLocationService { get { return false; } }
+		public static bool supportsRenderTextures { get { return false; } }
+		public static bool supportsRenderToCubemap { get { return false; } }
+		public static bool supportsShadows { get { return false; } }
+		public static bool supportsSparseTextures { get { return false; } }
+		public static bool supportsStencil { get { return false; } }
+		public static bool supportsVibration { get { return false; } }
+	}
+}

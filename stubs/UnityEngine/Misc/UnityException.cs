@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.UnityException.
+namespace UnityEngine
+{
+    public class UnityException : System.Exception
+    {
+        public UnityException() { }
+        public UnityException(string message) : base(message) { }
+    }
+}
