@@ -11,8 +11,6 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
-		static string _persistentDataPath;
-
 		public static RuntimePlatform platform
 		{
 			get
@@ -40,15 +38,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_persistentDataPath == null)
-				{
-					string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA");
-					if (string.IsNullOrEmpty(path))
-						path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity3d", companyName, productName);
-					Directory.CreateDirectory(path);
-					_persistentDataPath = path;
-				}
-				return _persistentDataPath;
+				string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA");
+				if (string.IsNullOrEmpty(path))
+					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity3d", companyName, productName);
+				Directory.CreateDirectory(path);
+				return path;
 			}
 		}
 
@@ -71,7 +65,5 @@ namespace UnityEngine
 			LogCallback handler = logMessageReceived;
 			if (handler != null) handler(condition, stackTrace, type);
 		}
-
-		internal static void ResetPaths() { _persistentDataPath = null; }
 	}
 }

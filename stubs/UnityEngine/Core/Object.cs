@@ -22,10 +22,11 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		internal static bool IsNull(Object o) { return (object)o == null || o._destroyed; }
+		// A destroyed object equals null, but two destroyed objects are still different objects.
 		public static bool operator ==(Object x, Object y)
 		{
-			bool xNull = IsNull(x), yNull = IsNull(y);
-			if (xNull || yNull) return xNull && yNull;
+			if ((object)x == null) return IsNull(y);
+			if ((object)y == null) return x._destroyed;
 			return ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
@@ -59,7 +60,7 @@ namespace UnityEngine
 				if (go._destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go._components)
-					if (!c._destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) found.Add(c);
+					if (!c._destroyed && type.IsInstanceOfType(c)) found.Add(c);
 			}
 			return found.ToArray();
 		}

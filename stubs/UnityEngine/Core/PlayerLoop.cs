@@ -77,6 +77,10 @@ namespace UnityEngine
 			SceneManagement.SceneManager.Reset();
 		}
 
+		// For the host: the application went to the background (or came back), or lost (or got) focus.
+		public static void SetPaused(bool paused) { SendToAll(m => m.OnApplicationPause, new object[] { paused }); }
+		public static void SetFocus(bool focused) { SendToAll(m => m.OnApplicationFocus, new object[] { focused }); }
+
 		internal static void RunAtEndOfFrame(Action task) { _endOfFrameTasks.Add(task); }
 
 		static bool IsRunning(MonoBehaviour mb)
@@ -106,7 +110,11 @@ namespace UnityEngine
 			if (_tables.TryGetValue(type, out table)) return table;
 			table = new MessageTable();
 			foreach (FieldInfo f in typeof(MessageTable).GetFields())
-				f.SetValue(table, FindMethod(type, f.Name, f.Name == "OnApplicationPause" || f.Name == "OnApplicationFocus"));
+			{
+				int count = f.Name == "OnApplicationPause" || f.Name == "OnApplicationFocus" ? 1 : 0;
+				MethodInfo m = FindMethod(type, f.Name, count == 1);
+				f.SetValue(table, m != null && m.GetParameters().Length == count ? m : null);
+			}
 			_tables[type] = table;
 			return table;
 		}
@@ -138,7 +146,7 @@ namespace UnityEngine
 				IEnumerator routine = method.Invoke(mb, args) as IEnumerator;
 				if (routine != null) mb.StartCoroutine(routine);
 			}
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+			catch (Exception e) { Debug.LogException(e is TargetInvocationException ? e.InnerException : e); }
 		}
 
 		// --- scene membership and activation ---
