@@ -8,7 +8,6 @@ using MH;
 using LitJson;
 using System.Runtime.InteropServices;
 using System.IO;
-using JSONHelper = MH.JSONHelper;
 
 
 public partial class API : MonoBehaviour
@@ -317,14 +316,14 @@ public partial class API : MonoBehaviour
     static int _retryDelay = 0;
     static int _retryCnt = 0;
 
-    private void commonFunction<T> (string response, API.APICall<T> apiCall)
+    private void commonFunction<T> (string response, APICall<T> apiCall)
         where T : ReturnJSONData.BaseData
     {
         try
         {
             JsonData jsonData = (JsonData)JsonMapper.ToObject(response.ToString());
             ReturnJSONData.BaseData retData = null;
-            ReturnJSONData.BaseData result = ObjectParser.Parse<T>(jsonData, out retData);
+            ReturnJSONData.BaseData result = ObjectParser.Parse<T>(jsonData, ref retData);
 
             Watchdog.Log("<color=#ffff00ff>v(" + apiCall.apiPath.link.Substring(dispOffset) + ")------- End JSONParse: " + Watchdog.ReadTimer("APITimer", true).ToString() + "ms -------</color>");
 
@@ -597,7 +596,7 @@ public partial class API : MonoBehaviour
                 && MenuController.GetInstance().currentView == MenuContent.Inventory3
                 && InventoryController.GetInstance().upgradeAnimation.gameObject.activeSelf)
             {
-                InventoryController.GetInstance().upgradeAnimation.MoveOutQuick();
+                InventoryController.GetInstance().upgradeAnimation.MoveOutQuick(true);
             }
             InventoryController.GetInstance().blockerForSellCard.SetActive(false);
         }

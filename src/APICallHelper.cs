@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JSONData;
+using static JSONData;
 using LitJson;
 using UnityEngine;
 
@@ -8,7 +8,7 @@ public class APICallHelper
 {
 	public static void Register(string name, int monsterSelected, API.Mode m, Action<ReturnJSONData.LoginData> callback, Func<ReturnJSONData.BaseData, bool> failCallback = null)
 	{
-		OBDEZA.MPlayerPrefs.DeleteAllPref();
+		MH.MPlayerPrefs.DeleteAllPref();
 		Restore.GetInstance().DeleteData();
 		YPData.ClearDataHash();
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
@@ -26,7 +26,7 @@ public class APICallHelper
 			}
 			APIReturnProcessHelper.LoginRegisterCallback(loginData, callback);
 			AnalyticsManager.LoginRegisterLog(loginData);
-			OBDEZA.MPlayerPrefs.SavePref("languageInUse", GameUtils.curLangSetting);
+			MH.MPlayerPrefs.SavePref("languageInUse", GameUtils.curLangSetting);
 		}, failCallback, true, true, true);
 	}
 
@@ -51,7 +51,7 @@ public class APICallHelper
 			YPData.userData.SaveLastphash();
 			ResourcesManager.GetInstance().ClearAllTextureFromDic();
 			APIReturnProcessHelper.LoginRegisterCallback(loginData, callback);
-			string text = OBDEZA.MPlayerPrefs.LoadPref<string>("UserData-newCardList");
+			string text = MH.MPlayerPrefs.LoadPref<string>("UserData-newCardList");
 			if (!string.IsNullOrEmpty(text))
 			{
 				string[] array = text.Split(new char[]
@@ -874,8 +874,8 @@ public class APICallHelper
 		{
 			YPData.userData.defaultLanguage = language;
 			YPData.userData.languageInUse = language;
-			OBDEZA.MPlayerPrefs.SavePref("languageInUse", language);
-			OBDEZA.MPlayerPrefs.SavePref("defaultLanguage", language);
+			MH.MPlayerPrefs.SavePref("languageInUse", language);
+			MH.MPlayerPrefs.SavePref("defaultLanguage", language);
 			APIReturnProcessHelper.UserExtendData(rtnData.user);
 			callback(rtnData);
 		}, failCallback);

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using AntiCheatTools;
-using OBDEZA;
+using MH;
 using UnityEngine;
-using JSONData;
-using ReturnJSONData;
+using static JSONData;
+using static ReturnJSONData;
 
 public class APIReturnProcessHelper
 {

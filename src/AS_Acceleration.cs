@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 public class AS_Acceleration : AS_SelfBoost
 {

@@ -1,4 +1,5 @@
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 using System.Collections.Generic;
 
 public class AS_AttackAll : BaseActiveSkill

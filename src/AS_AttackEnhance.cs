@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 /// <summary>
 /// 일정 턴 간, 일정 속성/종족 몬스터에 대한 공격력 N배 증폭

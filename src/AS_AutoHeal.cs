@@ -1,4 +1,5 @@
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 /// <summary>
 /// 일정 팀 HP에 대한 수치 값, 자동 회복(HP)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 /// <summary>
 /// 몬스터 X, Y를 몬스터 Z로 치환

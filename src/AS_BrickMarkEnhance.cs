@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 using FSTower;
 
 /// <summary>

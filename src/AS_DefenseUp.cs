@@ -1,4 +1,5 @@
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 /// <summary>
 /// 일정 팀 공격에 대한 고정 수치

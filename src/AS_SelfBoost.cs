@@ -41,7 +41,7 @@ public class AS_SelfBoost : BaseActiveSkill
                 {
                     BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(owner.TeamIndex, iconId, BuffState.HpEnhance, BuffType.SelfHpEnhance, (float)_boostRatio, (int)_duration, BuffTime.Round, description);
                 }                
-                BaseSingleton<TeamController>.GetInstance().UpdatePlayerHpUi(updateMaxHp: true);
+                BaseSingleton<TeamController>.GetInstance().UpdateMaxHp();
             }
             else if (_boostType == 3)
             {
@@ -64,7 +64,7 @@ public class AS_SelfBoost : BaseActiveSkill
                 {
                     BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(owner.TeamIndex, iconId, BuffState.ParameterEnhance, BuffType.SelfFixedParameterEnhance, (float)_boostRatio, (int)_duration, BuffTime.Round, description);
                 }                
-                BaseSingleton<TeamController>.GetInstance().UpdatePlayerHpUi(updateMaxHp: true);
+                BaseSingleton<TeamController>.GetInstance().UpdateMaxHp();
             }
         }
         base.OnSuccess();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Parse5;
 using UnityEngine;
 
 public class AS_StoreComboChain : BaseActiveSkill

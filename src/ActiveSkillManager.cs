@@ -1,4 +1,5 @@
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 public class ActiveSkillManager : BaseSkillManager<ActiveSkillManager>
 {

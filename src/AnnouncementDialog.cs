@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using GameStruct;
 
 public partial class AnnouncementDialog : MonoBehaviour
 {
@@ -359,7 +358,7 @@ public partial class AnnouncementDialog : MonoBehaviour
 
             if (YPData.notifications.dailyMessage != string.Empty)
             {
-                var loginAdsType = ReturnJSONData.LoginData.LoginAdsType.Daily;
+                var loginAdsType = ReturnJSONData.LoginData.LoginAdsType.Info;
                 var content = YPData.notifications.dailyMessage;
                 var timeSource = ServerTime.getCurrentDateTime();
 
@@ -375,7 +374,7 @@ public partial class AnnouncementDialog : MonoBehaviour
             }
             if (YPData.notifications.rewardMessage != string.Empty)
             {
-                var loginAdsType = ReturnJSONData.LoginData.LoginAdsType.ReceiveGift;
+                var loginAdsType = ReturnJSONData.LoginData.LoginAdsType.Reward;
                 var content = YPData.notifications.rewardMessage;
                 var timeSource = ServerTime.getCurrentDateTime();
 
@@ -391,7 +390,7 @@ public partial class AnnouncementDialog : MonoBehaviour
             }
             if (YPData.notifications.friendRequestMessage != string.Empty)
             {
-                var loginAdsType = ReturnJSONData.LoginData.LoginAdsType.FriendRequest;
+                var loginAdsType = ReturnJSONData.LoginData.LoginAdsType.Friend;
                 var content = YPData.notifications.friendRequestMessage;
                 var timeSource = ServerTime.getCurrentDateTime();
 

@@ -1,7 +1,5 @@
 using System;
 using LitJson;
-using UIStructs;
-using API;
 
 public class SubmitJSONData
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using AntiCheatTools.ProtectedTypes;
-using CS.Model;
 using FSTower;
 
 public class AttackController : BaseStageController<AttackController>
@@ -211,7 +210,7 @@ public class AttackController : BaseStageController<AttackController>
 			System.String str = Restore.GetInstance().LoadData<System.String>("Parse5", "cae#", null);
 			if(str != null)
 			{
-				_activeSkillDataList = CS.Core.ObjectSerializer.DeserializeObject<List<ActiveSkillData>>(str);
+				_activeSkillDataList = ObjectSerializer.DeserializeObject<List<ActiveSkillData>>(str);
 			}
 		}
 		else

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FSTower;
-using Parse5;
 
 public class BaseActiveSkill : BaseSkill
 {

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using DarkTonic.MasterAudio;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LanmeRa;
 using AntiCheatTools.ProtectedTypes;
-using P31RestKit;
 using System.Linq;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using FSTower;
-using TRS;
 
 public class Battle2DGui : BaseStageController<Battle2DGui>
 {
@@ -98,29 +97,29 @@ public class Battle2DGui : BaseStageController<Battle2DGui>
         _SetFadeOutEnable(true);
 
         // init pool
-        _enemyUiPool = new OBDEZA.MGameObjectPool(4, goEnemyUi, rtEnemyScreen);
-        _enemyDamagePool = new OBDEZA.MGameObjectPool(24, goEnemyDamage, rtScreen);
-        _enemyTargetPool = new OBDEZA.MGameObjectPool(4, goEnemyTargetUi, rtEnemyScreen);
+        _enemyUiPool = new MH.MGameObjectPool(4, goEnemyUi, rtEnemyScreen);
+        _enemyDamagePool = new MH.MGameObjectPool(24, goEnemyDamage, rtScreen);
+        _enemyTargetPool = new MH.MGameObjectPool(4, goEnemyTargetUi, rtEnemyScreen);
         for (int i = 0; i < _chargeEffectPool.Length; i++)
         {
-            _chargeEffectPool[i] = new OBDEZA.MGameObjectPool(3, goChargeEffect[i], tChargeEffectHolder);
+            _chargeEffectPool[i] = new MH.MGameObjectPool(3, goChargeEffect[i], tChargeEffectHolder);
         }
         for (int i = 0; i < _multitudeAttackChargeEffectPool.Length; i++)
         {
-            _multitudeAttackChargeEffectPool[i] = new OBDEZA.MGameObjectPool(1, goFullAttackChargeEffect[i], tChargeEffectHolder);
+            _multitudeAttackChargeEffectPool[i] = new MH.MGameObjectPool(1, goFullAttackChargeEffect[i], tChargeEffectHolder);
         }
-        _comboWordingUiPool = new OBDEZA.MGameObjectPool(3, goComboWordingUi, rtScreen);
-        _healUpgradeUiPool = new OBDEZA.MGameObjectPool(2, goHealUpgradeUi, rtScreen);
-        _timeBonusUiPool = new OBDEZA.MGameObjectPool(3, goTimeBonusUi, rtScreen);
-        _bombBlockTimerUiPool = new OBDEZA.MGameObjectPool(13, goBombBlockTimerUi, rtScreen);
-        _eliminateSkillUiPool = new OBDEZA.MGameObjectPool(2, goEliminateSkillUi, rtScreen);
-        _dropCardPool = new OBDEZA.MGameObjectPool[goDropCard.Length];
+        _comboWordingUiPool = new MH.MGameObjectPool(3, goComboWordingUi, rtScreen);
+        _healUpgradeUiPool = new MH.MGameObjectPool(2, goHealUpgradeUi, rtScreen);
+        _timeBonusUiPool = new MH.MGameObjectPool(3, goTimeBonusUi, rtScreen);
+        _bombBlockTimerUiPool = new MH.MGameObjectPool(13, goBombBlockTimerUi, rtScreen);
+        _eliminateSkillUiPool = new MH.MGameObjectPool(2, goEliminateSkillUi, rtScreen);
+        _dropCardPool = new MH.MGameObjectPool[goDropCard.Length];
         for (int i = 0; i < goDropCard.Length; i++)
         {
-            _dropCardPool[i] = new OBDEZA.MGameObjectPool(1, goDropCard[i], rtScreen);
+            _dropCardPool[i] = new MH.MGameObjectPool(1, goDropCard[i], rtScreen);
         }
-        _dropCoinPool = new OBDEZA.MGameObjectPool(1, goDropCoin, rtScreen);
-        _dropItemPool = new OBDEZA.MGameObjectPool(1, goDropItem, rtScreen);
+        _dropCoinPool = new MH.MGameObjectPool(1, goDropCoin, rtScreen);
+        _dropItemPool = new MH.MGameObjectPool(1, goDropItem, rtScreen);
 
         // check healnum
         rtHeal.gameObject.SetActive(false);
@@ -1236,38 +1235,38 @@ public class Battle2DGui : BaseStageController<Battle2DGui>
 
     [Header("Screen")]
     public GameObject goEnemyUi;
-    OBDEZA.MGameObjectPool _enemyUiPool;
+    MH.MGameObjectPool _enemyUiPool;
     Dictionary<int, GameObject> _enemyUiList = new Dictionary<int, GameObject>();
     Dictionary<int, EnemyDamageValue> _enemyDamageValue = new Dictionary<int, EnemyDamageValue>();
     Dictionary<int, int> _randomIdx = new Dictionary<int, int>();
     public Transform rtScreen;
     public Transform rtEnemyScreen;
     public GameObject goEnemyDamage;
-    OBDEZA.MGameObjectPool _enemyDamagePool;
+    MH.MGameObjectPool _enemyDamagePool;
     public GameObject goEnemyTargetUi;
-    OBDEZA.MGameObjectPool _enemyTargetPool;
+    MH.MGameObjectPool _enemyTargetPool;
     Dictionary<int, GameObject> _enemyTargetList = new Dictionary<int, GameObject>();
     public GameObject goComboWordingUi;
-    OBDEZA.MGameObjectPool _comboWordingUiPool;
+    MH.MGameObjectPool _comboWordingUiPool;
     List<GameObject> _comboUiList = new List<GameObject>();
     public GameObject goHealUpgradeUi;
-    OBDEZA.MGameObjectPool _healUpgradeUiPool;
+    MH.MGameObjectPool _healUpgradeUiPool;
     List<GameObject> _healUpgradeUiList = new List<GameObject>();
     public GameObject goTimeBonusUi;
     public GameObject goBombBlockTimerUi;
-    OBDEZA.MGameObjectPool _timeBonusUiPool;
+    MH.MGameObjectPool _timeBonusUiPool;
     List<GameObject> _timeBonusUiList = new List<GameObject>();
     int _numOfTimeBonus = 0;
-    OBDEZA.MGameObjectPool _bombBlockTimerUiPool;
+    MH.MGameObjectPool _bombBlockTimerUiPool;
     public GameObject goEliminateSkillUi;
-    OBDEZA.MGameObjectPool _eliminateSkillUiPool;
+    MH.MGameObjectPool _eliminateSkillUiPool;
     GameObject _goSpecialSkillEffect;
     public GameObject[] goDropCard;
-    OBDEZA.MGameObjectPool[] _dropCardPool;
+    MH.MGameObjectPool[] _dropCardPool;
     public GameObject goDropCoin;
-    OBDEZA.MGameObjectPool _dropCoinPool;
+    MH.MGameObjectPool _dropCoinPool;
     public GameObject goDropItem;
-    OBDEZA.MGameObjectPool _dropItemPool;
+    MH.MGameObjectPool _dropItemPool;
     public int rewardObjectCount;
     public WebViewRoot webViewRoot;
     
@@ -2809,10 +2808,10 @@ public class Battle2DGui : BaseStageController<Battle2DGui>
     #endregion
 
     #region Effect
-    OBDEZA.MGameObjectPool[] _chargeEffectPool = new OBDEZA.MGameObjectPool[7];
+    MH.MGameObjectPool[] _chargeEffectPool = new MH.MGameObjectPool[7];
     List<GameObject> _chargeList = new List<GameObject>();
 
-    OBDEZA.MGameObjectPool[] _multitudeAttackChargeEffectPool = new OBDEZA.MGameObjectPool[10];
+    MH.MGameObjectPool[] _multitudeAttackChargeEffectPool = new MH.MGameObjectPool[10];
     #endregion
 
     #region Event

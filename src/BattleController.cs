@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using AntiCheatTools;
 using AntiCheatTools.ProtectedTypes;
 using AntiCheatTools.CheatDetection;
-using Utils;
 using System.Linq;
 using FSTower;
 using UnityEngine;
-using FellowHomeEmployee;
-using ExtensionMethods;
 
 public class BattleController : BaseStageController<BattleController>
 {

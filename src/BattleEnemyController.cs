@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MH;
 using Spine;
-using Spine.Unity;
 using UnityEngine;
 
 public class BattleEnemyController : BaseStageController<BattleEnemyController> {

@@ -1,9 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameStructure;
-using OBDEZA;
-using ReturnJSONData;
+using MH;
+using static ReturnJSONData;
 using UnityEngine;
 using System;
 

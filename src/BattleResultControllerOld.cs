@@ -121,7 +121,7 @@ public class BattleResultControllerOld : MenuSceneSingleton<BattleResultControll
 		}
 		for (int j = 0; j < resultRewardData.newCardIdList.Count; j++)
 		{
-			GameObject @object = MenuSceneSingleton<ObjectPoolHelper>.GetInstance().GetObject(5, rewardHolder, moveIn: true);
+			GameObject @object = MenuSceneSingleton<ObjectPoolHelper>.GetInstance().GetObject(5, rewardHolder, isZeroPos: true);
 			LightCardButton component = @object.GetComponent<LightCardButton>();
 			lightCardBtnList.Add(component);
 			component.InitMonster(YPData.userData.cardDic[resultRewardData.newCardIdList[j]].monsterId);

@@ -10,11 +10,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.SocialPlatforms;
 
 using MH;
-using Prime31;
 using LitJson;
 
-using ICSharpCode.SharpZipLib.Zip;
-using Debug = UnityEngine.Debug;
 
 public class BootLoader : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using OBDEZA;
+using MH;
 
 [System.Serializable]
 public class Card

@@ -1,4 +1,3 @@
-using OBDEZA;
 using AntiCheatTools.ProtectedTypes;
 
 [System.Serializable]

@@ -1,4 +1,3 @@
-using Neko;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using JSONData;
+using static JSONData;
 
 public class DialogManager : MonoBehaviour
 {

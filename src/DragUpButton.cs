@@ -37,7 +37,7 @@ public class DragUpButton : SimpleButton, UnityEngine.EventSystems.IEventSystemH
 		UnityEngine.Vector2 localPoint = UnityEngine.Vector2.zero;
 		UnityEngine.RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out localPoint);
 		float num = 0f;
-		if (YPData.resolutionSet == ResolutionType.SD)
+		if (YPData.resolutionSet == Resolution.W3H4)
 		{
 			num = localPoint.y;
 			localPoint = new UnityEngine.Vector2(0f, num);
@@ -68,10 +68,10 @@ public class DragUpButton : SimpleButton, UnityEngine.EventSystems.IEventSystemH
 			return;
 		}
 		float num = 0f;
-		num = ((YPData.resolutionSet != ResolutionType.SD) ? 377f : 433f);
+		num = ((YPData.resolutionSet != Resolution.W3H4) ? 377f : 433f);
 		UnityEngine.Vector3 localPos = UnityEngine.Vector3.zero;
 		System.Collections.Hashtable animTable;
-		if (YPData.resolutionSet == ResolutionType.SD)
+		if (YPData.resolutionSet == Resolution.W3H4)
 		{
 			if (localPoint.y > 383f)
 			{
@@ -99,7 +99,7 @@ public class DragUpButton : SimpleButton, UnityEngine.EventSystems.IEventSystemH
 	public void Reposition()
 	{
 		float y = 0f;
-		y = ((YPData.resolutionSet != ResolutionType.SD) ? 327f : 383f);
+		y = ((YPData.resolutionSet != Resolution.W3H4) ? 327f : 383f);
 		UnityEngine.Vector3 localPos = new UnityEngine.Vector3(_rectTransform.anchoredPosition3D.x, y, _rectTransform.anchoredPosition3D.z);
 		System.Collections.Hashtable animTable = MHTween.TableSet5(localPos, 0.05f, true, GoEaseType.easeLinearTween);
 		MHTween.Do(targetGo, TweenAction.MoveTo, animTable, null, GameTools.CreateCallback(delegate
@@ -111,7 +111,7 @@ public class DragUpButton : SimpleButton, UnityEngine.EventSystems.IEventSystemH
 	public void Reposition2()
 	{
 		float y = 0f;
-		y = ((YPData.resolutionSet != ResolutionType.SD) ? 377f : 433f);
+		y = ((YPData.resolutionSet != Resolution.W3H4) ? 377f : 433f);
 		UnityEngine.Vector3 localPos = new UnityEngine.Vector3(_rectTransform.anchoredPosition3D.x, y, _rectTransform.anchoredPosition3D.z);
 		System.Collections.Hashtable animTable = MHTween.TableSet5(localPos, 0.4f, true, GoEaseType.EaseInOutBack);
 		MHTween.Do(targetGo, TweenAction.MoveTo, animTable);
@@ -120,7 +120,7 @@ public class DragUpButton : SimpleButton, UnityEngine.EventSystems.IEventSystemH
 	public void Reset()
 	{
 		UnityEngine.Vector3 localPos = UnityEngine.Vector3.zero;
-		localPos = ((YPData.resolutionSet == ResolutionType.SD) ? _orgPos : new UnityEngine.Vector3(0f, _orgPos.y + 55f, 0f));
+		localPos = ((YPData.resolutionSet == Resolution.W3H4) ? _orgPos : new UnityEngine.Vector3(0f, _orgPos.y + 55f, 0f));
 		System.Collections.Hashtable animTable = MHTween.TableSet5(localPos, 0.4f, true, GoEaseType.EaseOutBack);
 		MHTween.Do(targetGo, TweenAction.MoveTo, animTable, null, GameTools.CreateCallback(delegate
 		{

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using AnimationOrTween;
 using FSTower;
 using UnityEngine;
 

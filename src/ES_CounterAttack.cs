@@ -1,4 +1,3 @@
-using AnimationOrTween;
 using UnityEngine;
 
 public class ES_CounterAttack : BaseEnemySkill

@@ -1,4 +1,5 @@
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 using FSTower;
 
 public class ES_DropAcceleration : BaseEnemySkill

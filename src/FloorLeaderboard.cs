@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using ReturnJSONData;
+using static ReturnJSONData;
 
 public class FloorLeaderboard : MonoBehaviour
 {

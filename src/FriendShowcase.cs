@@ -1,5 +1,5 @@
 using UnityEngine;
-using ReturnJSONData;
+using static ReturnJSONData;
 
 public class FriendShowcase : MonoBehaviour
 {

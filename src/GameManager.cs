@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Com.CyteBex.Common;
 using UnityEngine.SceneManagement;
 
 public class GameManager : MonoBehaviour {

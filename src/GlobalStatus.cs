@@ -1,5 +1,6 @@
 using UnityEngine;
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 public class GlobalStatus
 {
@@ -55,7 +56,7 @@ public class GlobalStatus
 
     public static float GetCharPowerFactorFromLeader(
         int idx, 
-        bool isFever)
+        bool isFever = false)
     {
         float power = (float) GlobalStatus.BaseCharAttackRatioFactorFromLeader[idx];
         return power;

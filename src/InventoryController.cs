@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Parse;
 
 public class InventoryController : MenuSceneSingleton<InventoryController>
 {
@@ -575,7 +574,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
             {
                 var cardData = new CardButtonData();
                 cardData.type = CardButtonType.Empty;
-                updateMaterialBtnList[i].Init(cardData, isBounce:false);
+                updateMaterialBtnList[i].Init(cardData);
             }
 
             updateMaterialBtnList[i].gameObject.transform.localPosition = new Vector3(updateMaterialBtnList[i].gameObject.transform.localPosition.x, 0, 0);
@@ -1221,7 +1220,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
 
             CardButton cardButton = evolMaterialBtnList[hasCount];
             var cardData = new CardButtonData(card, false);
-            cardButton.Init(cardData, isSizeChange: false);
+            cardButton.Init(cardData);
             cardButton.levelLabel.text = LM.Text(LMConst.LABEL_OWN) + " " + materialOwnedCount[card.monsterId] + "/" + materialCount[card.monsterId];
 
             if (!isOwn)
@@ -1766,7 +1765,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
                 }
                 );
 
-                MenuSceneSingleton<CardView>.GetInstance().Init(evolCard, false, cb: cb);
+                MenuSceneSingleton<CardView>.GetInstance().Init(evolCard, false, closeCallback: cb);
 
                 yield return CoroutineReturnHelper.shortWait0050;
                 MenuSceneSingleton<MenuController>.GetInstance().moveViewBlock.gameObject.SetActive(false);
@@ -1785,7 +1784,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         yield return new WaitForSeconds(AnimationTime.MenuTransitionMoveOut);
         MenuSceneSingleton<MenuController>.GetInstance().MaskFade(InOrOut.Out);
 
-        MenuSceneSingleton<CardView>.GetInstance().Init(evolCard, false, cb: GameTools.CreateCallback( ()=> 
+        MenuSceneSingleton<CardView>.GetInstance().Init(evolCard, false, closeCallback: GameTools.CreateCallback( ()=> 
         {
             MenuSceneSingleton<MenuController>.GetInstance().MoveInViewPart2();
         }));

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Prime31;
 using Action = System.Action;
 
 public class L2DQnAQ : MonoBehaviour

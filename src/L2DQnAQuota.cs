@@ -1,4 +1,3 @@
-using Brinomex.Extensions;
 using UnityEngine;
 
 [RequireComponent( typeof( UISprite ))]

@@ -1,5 +1,4 @@
 using AntiCheatTools.ProtectedTypes;
-using MEC;
 
 public class LS_BoostByTimeReduce : BaseLeaderSkill
 {

@@ -1,6 +1,5 @@
 using AntiCheatTools.ProtectedTypes;
 
-using MEC;
 
 public class LS_TimeLimitExtend : BaseLeaderSkill
 {

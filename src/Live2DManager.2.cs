@@ -425,7 +425,6 @@ public partial class Live2DManager : MonoBehaviour
 	
 	//-------------------------------------------------------------------------------------------------------
 	
-	private int soundIconState = 0;
 	
 	private void _InvokeFlashSoundIcon()
 	{
@@ -454,10 +453,6 @@ public partial class Live2DManager : MonoBehaviour
 	
 	//-------------------------------------------------------------------------------------------------------
 	
-	private int _expMotCurrentStep;
-	private int _expMotChangeCount;
-	private float _expMotTime = 0f;
-	private L2DImageJSONData[] _expMotDataList;
 
 	private void _InvokeChatBotControl()
 	{

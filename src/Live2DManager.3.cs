@@ -1,4 +1,3 @@
-using I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -401,7 +400,7 @@ public partial class Live2DManager : MonoBehaviour
     }
 
 
-    void _GoRegularRewardPage(bool firstIn)
+    void _GoRegularRewardPage(bool firstIn = false)
     {
         if (_lastExitStage == L2DIntStage.ItemSystem)
         {

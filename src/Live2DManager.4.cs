@@ -2,12 +2,11 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using ExtensionMethods;
 
 public partial class Live2DManager : MonoBehaviour
 {
     #region QnA
-    void _GoQnAPage(bool firstIn)
+    void _GoQnAPage(bool firstIn = false)
     {
         _lastExitStage = L2DIntStage.QnA;
         
@@ -38,7 +37,7 @@ public partial class Live2DManager : MonoBehaviour
         qnAPage.SetActive(true);
         qaScript = qnAPage.GetComponent<L2DQnARoot>();
 
-        qaScript.SetAnswerImage(null);
+        qaScript.SetAnswerImage((Texture2D)null);
 
         _questionRefId = GetCurrentView().name;
         _questionTopId = _questionRefId;
@@ -655,7 +654,7 @@ public partial class Live2DManager : MonoBehaviour
                     }
                     else
                     {
-                        qaScript.SetAnswerImage(null);
+                        qaScript.SetAnswerImage((Texture2D)null);
                     }
                     qaScript.CurrentQ.isAns = true;
                     qaScript.CurrentQ.Selection(true);
@@ -823,7 +822,7 @@ public partial class Live2DManager : MonoBehaviour
     #endregion Question
 
     #region Inventory
-	void _GoInventoryPage(bool firstIn)
+	void _GoInventoryPage(bool firstIn = false)
     {
         bool backsReward = false;
         if(_lastExitStage == L2DIntStage.RegularReward)

@@ -2,13 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using WELROREN.Names;
-using WELROREN;
-using ParseObjects;
-using MHLab.PATCH.Utilities;
-using P31TextUtility;
-using Generic;
-using Crypto;
 
 public partial class Live2DManager : MonoBehaviour
 {

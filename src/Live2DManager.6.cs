@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ReturnJSONData;
+using static ReturnJSONData;
 
 public partial class Live2DManager : MonoBehaviour {
 

@@ -9,7 +9,7 @@ public partial class Live2DManager : MonoBehaviour {
         invRewardScrollPanel.baseClipRegion = _invRewardScrollPanelClipRegion;
         invRewardItemMonsterWarning.gameObject.SetActive(false);
     }
-    private IEnumerator _ItemCombineEffect(int itemId1, int itemId2, int itemIdF) {
+    private IEnumerator _ItemCombineEffect(int itemId1, int itemId2, int itemIdF = 0) {
         yield return CoroutineReturnHelper.shortWait0040;
         BaseSingleton<AudioManager>.GetInstance().PlaySfx(SFXLive2D.CombineItem);
         var effObj = Instantiate(life2DCombinePrefab) as GameObject;

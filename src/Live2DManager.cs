@@ -754,7 +754,7 @@ public partial class Live2DManager : MonoBehaviour {
 
 
 
-    if (isMainMenu && (string.IsNullOrEmpty(YPData.getLiveZ().LiveMessage) || YPData.getLiveZ().LiveMessage == "Continue" || YPData.getLiveZ().LiveMessage == "Training") && _currentView.name != "Live2DView")
+    if (isMainMenu && (string.IsNullOrEmpty(YPData.getLiveZ().LiveMessage) || YPData.getLiveZ().LiveMessage == "Continue" || YPData.getLiveZ().LiveMessage == "Training") && _currentView.ToString() != "Live2DView")
     {
       if (_hasTodayEvent == false || qaAPIerror)
       {
@@ -771,7 +771,7 @@ public partial class Live2DManager : MonoBehaviour {
         YPData.gameState = GameState.Live2DView;
       }
 
-      if (_currentView.name == "Advertising" && dvStatus == L2DDVStatus.HasData) //For some reason, DV will show up at the bottom for 1~2 frame, so I move all the stupid thing into ExtraMenuHomeView
+      if (_currentView.ToString() == "Advertising" && dvStatus == L2DDVStatus.HasData) //For some reason, DV will show up at the bottom for 1~2 frame, so I move all the stupid thing into ExtraMenuHomeView
       {
       }
       else
@@ -790,7 +790,7 @@ public partial class Live2DManager : MonoBehaviour {
     }
     else
     {
-      if (_currentView.name == "Advertising" && dvStatus == L2DDVStatus.HasData) //For some reason, DV will show up at the bottom for 1~2 frame, so I move all the stupid thing into ExtraMenuHomeView
+      if (_currentView.ToString() == "Advertising" && dvStatus == L2DDVStatus.HasData) //For some reason, DV will show up at the bottom for 1~2 frame, so I move all the stupid thing into ExtraMenuHomeView
       {
       }
       else

@@ -411,7 +411,7 @@ public class MHGridView : MonoBehaviour {
 
 				case MenuButtonType.Card:
 					CardButton cardButton = cardButtonDic[obj];
-					cardButton.DisableCardView();
+					cardButton.DisableCardView(true);
 					if (i + startLine*maxPerLine < gridCardList.Count) {
 						if ((cardButton.buttonData != null && !cardButton.buttonData.Equals(gridCardList[i + startLine * maxPerLine]))
 							|| isForceSetData || (cardButton.buttonData == null)

@@ -2,8 +2,6 @@ using System.Text.RegularExpressions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SYLERA;
-using SYLERA.MainViews;
 using UnityEngine;
 
 public class MailContentDialog : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJSON;
 
 [System.Serializable]
 public class MailData {

@@ -1636,7 +1636,7 @@ public class MenuMainController : MenuSceneSingleton<MenuMainController>
 			Destroy(tt);
 
 		float Ysizei = (300 - GameTools.GetStatusBarHeight());
-		if((int)YPData.resolutionSet == (int)ResolutionSet.L960Camera)
+		if((int)YPData.resolutionSet == (int)Resolution.W2H3)
 		{
 			Ysizei = (300 - GameTools.GetStatusBarHeight());
 		}

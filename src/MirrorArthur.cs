@@ -277,7 +277,7 @@ public class MirrorArthur : MonoBehaviour {
     }
     [ContextMenu("Load Floors")]
     public void LoadFloors() {
-        var data = YPData.floors.GetFloorData(zoneID, stageID);
+        var data = YPData.floors.GetFloorData(zoneID, stageID, 0);
         var monsData = data.zoneLevelData;
         List<FloorData> fs = new List<FloorData>(monsData.floorList);
         fs.Sort(delegate (FloorData x, FloorData y) {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using SYLERA.MainViews;
-using SYLERA;
 
 #region DATA
 

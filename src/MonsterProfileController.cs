@@ -603,7 +603,7 @@ public class MonsterProfileController : MenuSceneSingleton<MonsterProfileControl
 				yield return StartCoroutine(ResourcesManager.GetInstance().MakeSureBattleSceneIsReady(901));
 				yield return StartCoroutine(ResourcesManager.GetInstance().LoadBattleSceneToDic(901));
 			}
-			MenuSceneSingleton<CardView>.GetInstance().Init(card);
+			MenuSceneSingleton<CardView>.GetInstance().Init(card, false);
 			yield return 1;
 		}
 	}

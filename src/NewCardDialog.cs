@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Spine.Unity;
 using Spine;
 
 public class NewCardDialog : BaseDialog {
@@ -65,7 +64,7 @@ public class NewCardDialog : BaseDialog {
 
         switch (YPData.resolutionSet)
         {
-            case ResolutionHandler.Resolution.HD:
+            case Resolution.W9H16:
                 shareDialog.transform.localPosition = GameTools.V3(0f, -340f);
                 break;
             default:

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SYLERA.Sound;
-using SYLERA.MainViews;
-using SYLERA;
 
 #region DATA
 public class NewCardDialogData : BaseDialogData

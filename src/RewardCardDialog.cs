@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Facebook.MiniJSON;
 using UnityEngine;
 using Spine;
 using System.Collections.Generic;

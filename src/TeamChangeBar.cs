@@ -181,7 +181,7 @@ public class TeamChangeBar : MonoBehaviour {
                     elementIcon[i].gameObject.transform.localPosition = new Vector3(pos.x, 0,0);;
                 }
             }
-            if (changeTeamCallback != null && changeTeamCallback.paramType == SimpleCallback.ParamType.IntType){
+            if (changeTeamCallback != null && changeTeamCallback.paramType == SimpleCallback.ParamType.INT){
                 changeTeamCallback.CallbackDataInt.SetParm(step);
 				changeTeamCallback.SendCallback();
             }

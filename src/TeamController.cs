@@ -287,7 +287,7 @@ public class TeamController : BaseStageController<TeamController>
             return null;
     }
 
-    public void UpdatePlayerHpUi(int value, bool isAnimate, bool isShowValue, bool isShowEffect, float proportion = 1)
+    public void UpdatePlayerHpUi(int value, bool isAnimate, bool isShowValue = false, bool isShowEffect = false, float proportion = 1)
     {
         BaseSingleton<Battle2DGui>.GetInstance().UpdatePlayerHp(_oldHp, Hp, TeamMaxHp, value, isAnimate, isShowValue, isShowEffect, proportion);
         BattleStatController.RecordMinPlayerHp(Hp);
@@ -299,7 +299,7 @@ public class TeamController : BaseStageController<TeamController>
         return Hp <= 0;
     }
 
-    public void RestoreHp(int restoreValue, bool showValue, float delay = 0)
+    public void RestoreHp(int restoreValue, bool showValue = true, float delay = 0)
     {
         if (IS_PRELOAD)
             return;

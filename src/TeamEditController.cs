@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using OBDEZA;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -237,7 +236,7 @@ public class TeamEditController : MenuSceneSingleton<TeamEditController>
 		confirmChangeBtn.Init(GameTools.CreateCallback(new Action(ConfirmChange)), LM.Text("LABEL_OK", TranslationTable.MCSV), EventTriggerType.PointerClick);
 		SimpleCallback callback = new SimpleCallback(new CallbackData<int>(SetEditPageContent, 0));
 		changeBar.Init(callback);
-		OBDEZA.MPlayerPrefs.SavePref("userData.currentTeamIndex", YPData.userData.currentTeamIndex);
+		MH.MPlayerPrefs.SavePref("userData.currentTeamIndex", YPData.userData.currentTeamIndex);
 	}
 
 	public void SelectMembers()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AntiCheatTools;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 public class TeammateData
 {

@@ -1,9 +1,8 @@
-using ReturnJSONData;
+using static ReturnJSONData;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using YukiCrawler;
 
 public class UserProfolioController : MenuSceneSingleton<UserProfolioController>
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ReturnJSONData;
+using static ReturnJSONData;
 
 public class UserRankBox : MonoBehaviour
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Mix;
 using UnityEngine;
-using Then;
-using ModestTree;
 
 public class UserRankData
 {

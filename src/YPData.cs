@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Compression;
 using AntiCheatTools;
 using UnityEngine;
-using ICSharpCode;
-using Parse;
 using MH;
 
 public class YPData

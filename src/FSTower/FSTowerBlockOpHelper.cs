@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FSTower.Effect;
-using FSTowerDefine;
 using UnityEngine;
 
 namespace FSTower

@@ -440,7 +440,7 @@ namespace FSTower
                     prop.LoadData("ch#", i);
                     blockDropHandler.tipBlockList.Add(prop);
                 }
-                NextBlockUiManager.GetInstance().UpdateNextBlockIcon(listClean: false, hideLock: (this._restoreBlockCount <= 0));
+                NextBlockUiManager.GetInstance().UpdateNextBlockIcon(isAnimate: false, isEnterBattle: (this._restoreBlockCount <= 0));
             }
             BaseSingleton<Battle2DGui>.GetInstance().UpdateHealIcon();
         }
@@ -449,7 +449,7 @@ namespace FSTower
         {
             if (!haveRestore) return;
             blockDropHandler.canDropBlock = true;
-            blockHandler.HandleDropBlock(restoreBlock: false, restoreX: true);
+            blockHandler.HandleDropBlock(preload: false, restore: true);
             haveRestore = false;
         }
 
@@ -623,7 +623,7 @@ namespace FSTower
             {
                 if (ContainsTowerEvent(TowerEventType.Collapsed))
                 {
-                    blockMergeHandler.ClearAllMergingGroups(needRemove: true, enhancer: null);
+                    blockMergeHandler.ClearAllMergingGroups(includeMerging: true, exceptGroup: null);
                     blockDragHandler.isDragEnable = false;
                     FSTowerBlock.IsMoveToCenter = false;
                     Phy.StopPhysics();
@@ -634,7 +634,7 @@ namespace FSTower
             {
                 if (ContainsTowerEvent(TowerEventType.Collapsed))
                 {
-                    blockMergeHandler.ClearAllMergingGroups(needRemove: true, enhancer: null);
+                    blockMergeHandler.ClearAllMergingGroups(includeMerging: true, exceptGroup: null);
                     blockDragHandler.isDragEnable = false;
                     FSTowerBlock.IsMoveToCenter = false;
                     Phy.StopPhysics();
@@ -646,7 +646,7 @@ namespace FSTower
             {
                 if (ContainsTowerEvent(TowerEventType.Collapsed))
                 {
-                    blockMergeHandler.ClearAllMergingGroups(needRemove: true, enhancer: null);
+                    blockMergeHandler.ClearAllMergingGroups(includeMerging: true, exceptGroup: null);
                     blockDragHandler.isDragEnable = false;
                     FSTowerBlock.IsMoveToCenter = false;
                     Phy.StopPhysics();
@@ -787,7 +787,7 @@ namespace FSTower
                 }
 
                 bool needRemove = mergedBlocks[i].canMergeRemove;
-                mergedBlocks[i].baseBlock.OnMergeEnd(needSwap: needRemove);
+                mergedBlocks[i].baseBlock.OnMergeEnd(isRemove: needRemove);
 
                 if (!needRemove)
                 {
@@ -930,7 +930,7 @@ namespace FSTower
             Phy.StopPhysics();
             blockMergeHandler.StopCheckMerge();
             blockDragHandler.isDragEnable = false;
-            blockMergeHandler.ClearAllMergingGroups(needRemove: true, enhancer: null);
+            blockMergeHandler.ClearAllMergingGroups(includeMerging: true, exceptGroup: null);
             yield return 1;
 
             feverEffectCo_basicList.Clear();
@@ -1131,7 +1131,7 @@ namespace FSTower
         }
 
         float _groundRotateSpeedRatio;
-        public void SetGroundRotate(float ratio, int priority = 0)
+        public void SetGroundRotate(float ratio = 0, int priority = 0)
         {
 	        if( priority == -10 )
 	        {
@@ -1141,7 +1141,7 @@ namespace FSTower
             if (priority >= _groundRotateSpeedPriority)
             {
                 _groundRotateSpeedRatio = ratio;
-                ground.StartRotate(ratio, false, dampening: 0.2f);
+                ground.StartRotate(ratio, false, duration: 0.2f);
                 _groundRotateSpeedPriority = priority;
             }
         }

@@ -1,4 +1,3 @@
-using FSUnity;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using FSTowerDefine;
 using System;
 using UnityEngine;
 using AntiCheatTools.ProtectedTypes;

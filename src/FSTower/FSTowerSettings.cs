@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using FarseerPhysics.Dynamics;
-using Debug = UnityEngine.Debug;
-using StringEx = BrileTor.StringEx;
 
 namespace FSTower
 {

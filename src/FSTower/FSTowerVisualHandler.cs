@@ -222,7 +222,7 @@ namespace FSTower {
             if (_isRenderBackgroundOpenging) { return; }
             CameraTweenAnimation.GetInstance().isTotalPause = true;
             _isRenderBackgroundOpenging = true;
-            _tower.towerWorld.SetRenderBackground(show: true, capture: captueNewBackground);
+            _tower.towerWorld.SetRenderBackground(active: true, isCaptureNewBackground: captueNewBackground);
 
             foreach (BattleEnemy enemy in BaseSingleton<BattleEnemyController>.GetInstance().waveEnemyDic.Values) {
                 enemy.PauseAnimation();
@@ -233,7 +233,7 @@ namespace FSTower {
             CameraTweenAnimation.GetInstance().isTotalPause = false;
             Debug.Log("CameraTweenAnimation.GetInstance().isTotalPause " + CameraTweenAnimation.GetInstance().isTotalPause);
             _isRenderBackgroundOpenging = false;
-            _tower.towerWorld.SetRenderBackground(show: false);
+            _tower.towerWorld.SetRenderBackground(active: false);
 
             foreach (BattleEnemy enemy in BaseSingleton<BattleEnemyController>.GetInstance().waveEnemyDic.Values) {
                 enemy.ResumeAnimation();

@@ -2,7 +2,6 @@ using UnityEngine;
 using FSTower;
 using FSTower.Blocks;
 using FSTower.Effect;
-using PlaySaveData;
 
 namespace FSTower
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MH;
-using Debug = UnityEngine.Debug;
 
 namespace LuckyDraw
 {

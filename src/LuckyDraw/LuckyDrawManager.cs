@@ -110,7 +110,7 @@ namespace LuckyDraw
             Input.multiTouchEnabled = false;
 
             bool is10Diamond = settings.drawCards.Length == 1 ? false : true;
-            resources.LoadResources(_settings.drawType, is10Diamond: is10Diamond);
+            resources.LoadResources(_settings.drawType, is10DiamondDraw: is10Diamond);
             yield return 1;
             if (settings.drawType == LuckyDrawType.FriendPoint ||
                 settings.drawType == LuckyDrawType.Item ||
@@ -409,7 +409,7 @@ namespace LuckyDraw
                     }
                     
                     CleanResources();
-                }), useShort: true);
+                }));
 
                 yield return 1;
             }

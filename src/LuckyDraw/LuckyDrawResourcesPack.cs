@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using OBDEZA;
+using MH;
 
 namespace LuckyDraw
 {

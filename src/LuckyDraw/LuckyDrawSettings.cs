@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ParseDunk.root.meta3.settings.meta2.req.card;
 
 namespace LuckyDraw
 {

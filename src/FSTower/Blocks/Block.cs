@@ -108,7 +108,7 @@ namespace FSTower.Blocks
             });
         }
 
-        public void OnMerge(float ctime, float offset, MergeGroup mergeGroup)
+        public void OnMerge(float ctime = 0, float offset = 0, MergeGroup mergeGroup = null)
         {
             currentModel.OnMerge(ctime);
             if (playingMergeEffect == null && mergeGroup != null && 
