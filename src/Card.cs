@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MH;
+using UnityEngine;
 
 [System.Serializable]
 public class Card
@@ -437,6 +438,8 @@ public class Card
 			
 		}
 	}
+
+	public int currentSkillLevel { get { return activeSkillLevel; } set { activeSkillLevel = value; } }
 
 	// for battle
 	public int activeSkillExp {

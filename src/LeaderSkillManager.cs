@@ -14,7 +14,7 @@ public class LeaderSkillManager : BaseSkillManager<LeaderSkillManager>
     {
         BaseLeaderSkill skill = null;
         CardLeaderSkill leaderSkill = owner.Card.leaderSkill;
-        switch (leaderSkill.category)
+        switch ((LeaderSkillCategory)leaderSkill.category)
         {
             case LeaderSkillCategory.BOOST_BY_RACE:
                 skill = new LS_BoostByRace(

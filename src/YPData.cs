@@ -968,4 +968,9 @@ public class YPData
     private static Action<ZoneLevelData> bgi;
     
     public static RenderTexture bossCaptureScreen;
+
+    // The assistant's top message and page, shared by the Live2D screens.
+    public class LiveZ { public string LiveMessage; public Live2DState LiveState; }
+    private static LiveZ _liveZ = new LiveZ();
+    public static LiveZ getLiveZ() { return _liveZ; }
 }

@@ -1023,7 +1023,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </summary>
 		private static string GetHashedKey (stringProtected key)
 		{
-			string plainKey = key.Value;
+			string plainKey = key;
 			if (sHashTable.ContainsKey(plainKey) == false)
 			{
 				sHashTable.Add(plainKey, Utils.Hash.GetHash(plainKey, sCurrentHashType));

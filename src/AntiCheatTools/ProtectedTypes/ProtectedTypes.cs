@@ -489,7 +489,7 @@ namespace AntiCheatTools.ProtectedTypes
 		float mFake;
 
 		// CTOR Initialize the keys and set this[0] as valueKey
-		floatProtected(float value)
+		public floatProtected(float value)
 		{
 			if (sAllowRuntimeKeysUpdate)
 			{
@@ -921,7 +921,7 @@ namespace AntiCheatTools.ProtectedTypes
 		int mFake;
 
 		// CTOR Initialize the keys and set this[0] as valueKey
-		intProtected(int value)
+		public intProtected(int value)
 		{
 			if (sAllowRuntimeKeysUpdate)
 			{

@@ -202,6 +202,7 @@ namespace AntiCheatTools.ProtectedTypes
         /// <value>The value unprotected.</value>
         private Quaternion Unprotected
         {
+            get { CheckFakeChange(GetKey()); return new Quaternion(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey())); }
             set
             {
                 this.mFake = value;

@@ -183,6 +183,7 @@ namespace AntiCheatTools.ProtectedTypes
         /// <value>The value unprotected.</value>
         private Vector2 Unprotected
         {
+            get { CheckFakeChange(GetKey()); return new Vector2(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey())); }
             set
             {
                 this.mFake = value;

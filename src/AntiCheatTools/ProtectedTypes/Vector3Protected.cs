@@ -133,6 +133,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         private UnityEngine.Vector3 Unprotected
         {
+            get { CheckFakeChange(GetKey()); return new UnityEngine.Vector3(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey())); }
             set
             {
                 // Save the faked value

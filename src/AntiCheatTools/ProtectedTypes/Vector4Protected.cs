@@ -157,6 +157,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         private UnityEngine.Vector4 Unprotected
         {
+            get { CheckFakeChange(GetKey()); return new UnityEngine.Vector4(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey())); }
             set
             {
                 // Save the faked value

@@ -1,0 +1,46 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace AntiCheatTools.Utils
+{
+	public static class Cryptography
+	{
+		const string PASSWORD = "AntiCheatTools.Utils.Cryptography";
+
+		public static string Encrypt(string value, CryptographyType cryptographyType)
+		{
+			using (SymmetricAlgorithm algorithm = Create(cryptographyType))
+			{
+				byte[] bytes = Encoding.UTF8.GetBytes(value);
+				return Convert.ToBase64String(algorithm.CreateEncryptor().TransformFinalBlock(bytes, 0, bytes.Length));
+			}
+		}
+
+		public static string Decrypt(string value, CryptographyType cryptographyType)
+		{
+			using (SymmetricAlgorithm algorithm = Create(cryptographyType))
+			{
+				byte[] bytes = Convert.FromBase64String(value);
+				return Encoding.UTF8.GetString(algorithm.CreateDecryptor().TransformFinalBlock(bytes, 0, bytes.Length));
+			}
+		}
+
+		// key and IV are cut from the SHA512 of the password, as long as the algorithm wants them
+		static SymmetricAlgorithm Create(CryptographyType cryptographyType)
+		{
+			SymmetricAlgorithm algorithm;
+			switch (cryptographyType)
+			{
+			case CryptographyType.DES: algorithm = DES.Create(); break;
+			case CryptographyType.RC2: algorithm = RC2.Create(); break;
+			case CryptographyType.Rijndael: algorithm = Aes.Create(); break;
+			default: algorithm = TripleDES.Create(); break;
+			}
+			byte[] hash = SHA512.HashData(Encoding.UTF8.GetBytes(PASSWORD));
+			algorithm.Key = hash.AsSpan(0, algorithm.KeySize / 8).ToArray();
+			algorithm.IV = hash.AsSpan(hash.Length - algorithm.BlockSize / 8).ToArray();
+			return algorithm;
+		}
+	}
+}

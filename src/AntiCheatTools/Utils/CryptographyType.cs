@@ -1,0 +1,10 @@
+namespace AntiCheatTools.Utils
+{
+	public enum CryptographyType
+	{
+		DES,
+		RC2,
+		Rijndael,
+		TripleDES
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using UnityEngine;
+
+// Fetches asset bundles one after the other from the config's bundle address (each a zip unpacked into the bundles
+// folder); state shows the progress ("2/10") while it works.
+public class AssetsBundleDownloader : MonoBehaviour
+{
+	private static AssetsBundleDownloader _instance;
+
+	public string state = string.Empty;
+
+	public static AssetsBundleDownloader GetInstance()
+	{
+		if (_instance == null)
+		{
+			GameObject go = new GameObject("[AssetsBundleDownloader]");
+			DontDestroyOnLoad(go);
+			_instance = go.AddComponent<AssetsBundleDownloader>();
+		}
+		return _instance;
+	}
+
+	public void Download(List<BundleInfo> bundles, Action onDone)
+	{
+		StartCoroutine(_Download(bundles, onDone));
+	}
+
+	private IEnumerator _Download(List<BundleInfo> bundles, Action onDone)
+	{
+		for (int i = 0; i < bundles.Count; i++)
+		{
+			BundleInfo bundle = bundles[i];
+			state = (i + 1) + "/" + bundles.Count;
+			WWW www = new WWW(YPData.assetsBundleDownloadPath.TrimEnd('/') + "/" + bundle.zipFileName);
+			yield return www;
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": " + www.error);
+				continue;
+			}
+			try
+			{
+				string folder = Path.GetDirectoryName(bundle.fileName);
+				Directory.CreateDirectory(folder);
+				using (ZipArchive zip = new ZipArchive(new MemoryStream(www.bytes)))
+					zip.ExtractToDirectory(folder, true);
+			}
+			catch (InvalidDataException e)
+			{
+				Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": " + e.Message);
+			}
+		}
+		state = string.Empty;
+		onDone();
+	}
+}

@@ -1,0 +1,154 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+public static class GameTools
+{
+	// Runs the coroutines of DoAction: a hidden object that survives scene loads.
+	private class ActionHost : MonoBehaviour
+	{
+	}
+
+	private static ActionHost _host;
+
+	public static SimpleCallback CreateCallback(Action action)
+	{
+		return new SimpleCallback(action);
+	}
+
+	public static Vector3 V3(float x, float y, float z = 0f)
+	{
+		return new Vector3(x, y, z);
+	}
+
+	// One value for all three axes (V3(0), V3(1.4f) scale).
+	public static Vector3 V3(float v)
+	{
+		return new Vector3(v, v, v);
+	}
+
+	public static Vector2 V2(float x, float y)
+	{
+		return new Vector2(x, y);
+	}
+
+	public static void DoAction(Action action, float delay)
+	{
+		if (_host == null)
+		{
+			GameObject go = new GameObject("GameTools");
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			_host = go.AddComponent<ActionHost>();
+		}
+		_host.StartCoroutine(_Delay(action, new WaitForSeconds(delay)));
+	}
+
+	public static void DelayAction(MonoBehaviour host, Action action, float delay)
+	{
+		host.StartCoroutine(_Delay(action, new WaitForSeconds(delay)));
+	}
+
+	public static void DelayAction(MonoBehaviour host, Action action, WaitForSeconds wait)
+	{
+		host.StartCoroutine(_Delay(action, wait));
+	}
+
+	private static IEnumerator _Delay(Action action, WaitForSeconds wait)
+	{
+		yield return wait;
+		action();
+	}
+
+	// Instantiates prefab under parent on the parent's layer; the prefab's local position, rotation and scale are
+	// kept when keepLocalTransform is set, otherwise reset (NGUI's AddChild).
+	public static GameObject AddChild(GameObject parent, GameObject prefab, bool keepLocalTransform = false)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		Transform t = go.transform;
+		t.SetParent(parent.transform, false);
+		if (!keepLocalTransform)
+		{
+			t.localPosition = Vector3.zero;
+			t.localRotation = Quaternion.identity;
+			t.localScale = Vector3.one;
+		}
+		go.layer = parent.layer;
+		return go;
+	}
+
+	// The same for UI objects laid out by a RectTransform.
+	public static GameObject AddChildRect(GameObject parent, GameObject prefab, bool keepLocalTransform = false)
+	{
+		return AddChild(parent, prefab, keepLocalTransform);
+	}
+
+	public static void AddExistingObjChild(Transform parent, GameObject child)
+	{
+		child.transform.SetParent(parent, false);
+		child.layer = parent.gameObject.layer;
+	}
+
+	public static void SetLayerRecursively(Transform t, int layer)
+	{
+		t.gameObject.layer = layer;
+		for (int i = 0; i < t.childCount; i++)
+			SetLayerRecursively(t.GetChild(i), layer);
+	}
+
+	public static void SetSortOrderRecursively(Transform t, int sortingOrder)
+	{
+		foreach (Renderer r in t.GetComponentsInChildren<Renderer>(true))
+			r.sortingOrder = sortingOrder;
+		foreach (UIPanel p in t.GetComponentsInChildren<UIPanel>(true))
+			p.sortingOrder = sortingOrder;
+	}
+
+	// The device status bar is never shown (YPData.Setting.isShowStatusBar always reads false), so it takes no height.
+	public static int GetStatusBarHeight()
+	{
+		return 0;
+	}
+
+	public static string ToMD5(string text)
+	{
+		return text.ToMD5();
+	}
+
+	public static void TweenAlpha(GameObject go, float from, float to, float duration, UITweener.Method method, Action callback)
+	{
+		global::TweenAlpha tween = global::TweenAlpha.Begin(go, duration, to);
+		tween.from = from;
+		tween.method = method;
+		EventDelegate.Set(tween.onFinished, () =>
+		{
+			if (callback != null)
+				callback();
+		});
+	}
+
+	// "#rrggbb" or "#rrggbbaa".
+	public static Color ColorFromHex(string hex)
+	{
+		hex = hex.TrimStart('#');
+		byte a = hex.Length >= 8 ? Convert.ToByte(hex.Substring(6, 2), 16) : (byte)255;
+		return new Color32(Convert.ToByte(hex.Substring(0, 2), 16), Convert.ToByte(hex.Substring(2, 2), 16), Convert.ToByte(hex.Substring(4, 2), 16), a);
+	}
+
+	public static long GetCurrentTimeStamp()
+	{
+		return ServerTime.getCurrentTimeStamp();
+	}
+
+	// start and end are timestamps already moved into the player's time zone, so "now" is moved the same way.
+	public static bool CheckWithInDateTime(long start, long end)
+	{
+		long now = ServerTime.getCurrentTimeStamp(ServerTime.LocalTimezone * 60L * 60L);
+		return now >= start && now < end;
+	}
+
+	// Materials loaded from asset bundles carry a copy of their shader: point them back at the shader of that name.
+	public static void ApplyShader(Material material)
+	{
+		material.shader = Shader.Find(material.shader.name);
+	}
+}

@@ -1,0 +1,4 @@
+public interface IStageController
+{
+	bool IsInited();
+}

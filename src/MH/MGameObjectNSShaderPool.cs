@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace MH
+{
+	// An MGameObjectPool whose copies do not share their materials (and shaders) with the prefab or each other,
+	// so that one copy's fading does not fade the others.
+	public class MGameObjectNSShaderPool : MGameObjectPool
+	{
+		public MGameObjectNSShaderPool(int capacity, GameObject prefab, Transform parent)
+			: base(capacity, prefab, parent)
+		{
+		}
+
+		protected override GameObject _CreateObject()
+		{
+			GameObject go = base._CreateObject();
+			foreach (Renderer r in go.GetComponentsInChildren<Renderer>(true))
+				r.materials = r.materials;	// reading materials gives the renderer its own copies
+			return go;
+		}
+	}
+}

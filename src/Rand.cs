@@ -1,0 +1,74 @@
+using System;
+
+// The battle's random numbers: separate seeded streams (channels), so that one system drawing more numbers does not
+// shift another's. Their state goes into the battle's restore file at each save point (SaveSeeds), and a restored
+// battle reads it back before its first draw, so it draws the same numbers as the interrupted one.
+public static class Rand
+{
+	public const int NORMAL = 0;	// channels 1 and 2 are used by number in the tower code
+	public const int SKILL = 3;
+	private const int CHANNEL_COUNT = 4;
+	private const string RESTORE_FILE = "Parse5";
+	private const string RESTORE_KEY = "rs#[";
+
+	private static readonly uint[] _states = new uint[CHANNEL_COUNT];
+	private static bool _seedsLoaded;
+
+	static Rand()
+	{
+		System.Random seeder = new System.Random();
+		for (int i = 0; i < CHANNEL_COUNT; i++)
+			_states[i] = (uint)seeder.Next(1, int.MaxValue);
+	}
+
+	public static void SaveSeeds()
+	{
+		for (int i = 0; i < CHANNEL_COUNT; i++)
+			Restore.GetInstance().AddData(RESTORE_FILE, RESTORE_KEY + i + "]", _states[i].ToString());
+		_seedsLoaded = true;
+	}
+
+	public static void LoadSeeds()
+	{
+		for (int i = 0; i < CHANNEL_COUNT; i++)
+		{
+			string s = Restore.GetInstance().LoadData<string>(RESTORE_FILE, RESTORE_KEY + i + "]", null);
+			if (!string.IsNullOrEmpty(s))
+				_states[i] = uint.Parse(s);
+		}
+		_seedsLoaded = true;
+	}
+
+	// xorshift32
+	private static uint Next(int channel)
+	{
+		if (!_seedsLoaded && Restore.GetInstance() != null && Restore.GetInstance().isRunRestore)
+			LoadSeeds();
+		uint x = _states[channel];
+		x ^= x << 13;
+		x ^= x >> 17;
+		x ^= x << 5;
+		_states[channel] = x;
+		return x;
+	}
+
+	// [0, 1)
+	public static float Value(int channel = NORMAL)
+	{
+		return (Next(channel) >> 8) * (1f / 16777216f);
+	}
+
+	// [min, max)
+	public static float Range(float min, float max, int channel = NORMAL)
+	{
+		return min + (max - min) * Value(channel);
+	}
+
+	// [min, max), as UnityEngine.Random.Range(int, int)
+	public static int Range(int min, int max, int channel = NORMAL)
+	{
+		if (max <= min)
+			return min;
+		return min + (int)(Next(channel) % (uint)(max - min));
+	}
+}

@@ -1,0 +1,12 @@
+// The social account the player's login is bound to.
+public class UserBindingData
+{
+	public enum Type
+	{
+		Facebook,
+	}
+
+	public Type type;
+	public string email = string.Empty;
+	public string name = string.Empty;
+}

@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+
+// Log gate and named stopwatches. A timer that was never set counts from the first use of Watchdog (the app launch).
+public static class Watchdog
+{
+	private static readonly Stopwatch _clock = Stopwatch.StartNew();
+	private static readonly Dictionary<string, double> _timers = new Dictionary<string, double>();
+
+	public static void Log(object message)
+	{
+		UnityEngine.Debug.Log(message);
+	}
+
+	public static void LogWarning(object message)
+	{
+		UnityEngine.Debug.LogWarning(message);
+	}
+
+	public static void SetTimer(string name)
+	{
+		_timers[name] = _clock.Elapsed.TotalMilliseconds;
+	}
+
+	// Milliseconds since SetTimer(name); keep false restarts the timer after reading it.
+	public static double ReadTimer(string name, bool keep = true)
+	{
+		double start;
+		_timers.TryGetValue(name, out start);
+		double ms = _clock.Elapsed.TotalMilliseconds - start;
+		if (!keep)
+			SetTimer(name);
+		return ms;
+	}
+
+	// Reads the timer, then sets it to read restartAt milliseconds from now on.
+	public static double ReadTimer(string name, int restartAt)
+	{
+		double ms = ReadTimer(name);
+		_timers[name] = _clock.Elapsed.TotalMilliseconds - restartAt;
+		return ms;
+	}
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Reflection;
+using AntiCheatTools.CheatDetection;
+using AntiCheatTools.ProtectedTypes;
+using UnityEngine;
+using Xunit;
+
+[Collection("CheatDetector")]
+public class ProtectedTypesTests
+{
+	public static TheoryData<string, Func<object>, object> RoundTrips => new TheoryData<string, Func<object>, object>
+	{
+		{ "int", () => { intProtected p = intProtected.Parse("41"); p++; p = !p; return (int)p; }, -43 },
+		{ "float", () => { floatProtected p = 1.5f; p++; return (float)p; }, 2.5f },
+		{ "double", () => { doubleProtected p = doubleProtected.Parse("2.25"); p--; return (double)p; }, 1.25 },
+		{ "long", () => { longProtected p = 8888888888888888888L; p++; return (long)p; }, 8888888888888888889L },
+		{ "sbyte", () => { sbyteProtected p = (sbyte)111; p++; p = !p; return (sbyte)p; }, (sbyte)-113 },
+		{ "short", () => { shortProtected p = (short)22222; p--; return (short)p; }, (short)22221 },
+		{ "uint", () => { uintProtected p = 2222222222u; p++; return (uint)p; }, 2222222223u },
+		{ "byte", () => { byteProtected p = byteProtected.Parse("222"); p++; p = !p; return (byte)p; }, (byte)32 },
+		{ "ushort", () => { ushortProtected p = ushortProtected.Parse("44444"); p++; return (ushort)p; }, (ushort)44445 },
+		{ "ulong", () => { ulongProtected p = ulongProtected.Parse("17777777777777777776"); p++; return (ulong)p; }, 17777777777777777777UL },
+		{ "decimal", () => { decimalProtected p = decimalProtected.Parse("222222.555"); p++; return (decimal)p; }, 222223.555m },
+		{ "char", () => { charProtected p = charProtected.Parse("g"); p++; return charProtected.IsLetter(p) ? (char)p : '?'; }, 'h' },
+		{ "bool", () => { boolProtected p = boolProtected.Parse(bool.FalseString); p = !p; return (bool)p; }, true },
+		{ "string", () => { stringProtected s = "Basic"; return (string)stringProtected.Concat(s, (stringProtected)"Tester"); }, "BasicTester" },
+		{ "Vector2", () => { Vector2Protected v = new Vector2(1f, 2f); v += Vector2.up; return (Vector2)v; }, new Vector2(1f, 3f) },
+		{ "Vector3", () => { Vector3Protected v = new Vector3Protected(1f, 2f, 3f); v = v * 2f; return (Vector3)v; }, new Vector3(2f, 4f, 6f) },
+		{ "Vector4", () => { Vector4Protected v = new Vector4(2f, 3f, 4f, 5f); v = v - Vector4.one; return (Vector4)v; }, new Vector4(1f, 2f, 3f, 4f) },
+		{ "Quaternion", () => { QuaternionProtected q = new QuaternionProtected(1f, 2f, 3f, 4f); q[0] = 5f; return (Quaternion)q; }, new Quaternion(5f, 2f, 3f, 4f) },
+	};
+
+	[Theory]
+	[MemberData(nameof(RoundTrips))]
+	public void GivesBackWhatWasWritten(string type, Func<object> writeAndRead, object expected)
+	{
+		CheatDetectorCollection.EnsureDetector();
+		int reports = 0;
+		CheatDetector.CheatDetectedHandler onDetect = o => reports++;
+		CheatDetector.OnDetectMemoryModification += onDetect;
+		try
+		{
+			Assert.Equal(expected, writeAndRead());
+			Assert.True(reports == 0, type + " reported a memory modification");
+		}
+		finally
+		{
+			CheatDetector.OnDetectMemoryModification -= onDetect;
+		}
+	}
+
+	// a's hidden (encrypted) copy is overwritten with b's, as a memory editor would
+	static T Tampered<T>(T a, T b, string field)
+	{
+		object boxed = a;
+		FieldInfo f = typeof(T).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
+		f.SetValue(boxed, f.GetValue(b));
+		return (T)boxed;
+	}
+
+	public static TheoryData<Type, Action> Tamperings => new TheoryData<Type, Action>
+	{
+		{ typeof(intProtected), () => { int v = Tampered<intProtected>(1, 2, "mValue"); } },
+		{ typeof(floatProtected), () => { float v = Tampered<floatProtected>(1f, 2f, "mValue"); } },
+		{ typeof(doubleProtected), () => { double v = Tampered<doubleProtected>(1.0, 2.0, "mValue"); } },
+		{ typeof(longProtected), () => { long v = Tampered<longProtected>(1L, 2L, "mValue"); } },
+		{ typeof(uintProtected), () => { uint v = Tampered<uintProtected>(1u, 2u, "mValue"); } },
+		{ typeof(ulongProtected), () => { ulong v = Tampered<ulongProtected>(1UL, 2UL, "mValue"); } },
+		{ typeof(decimalProtected), () => { decimal v = Tampered<decimalProtected>(1m, 2m, "mValue"); } },
+		{ typeof(stringProtected), () => { string v = Tampered<stringProtected>("gold", "lots of gold", "mValue"); } },
+		{ typeof(Vector3Protected), () => { Vector3 v = Tampered<Vector3Protected>(new Vector3(1f, 1f, 1f), new Vector3(9f, 9f, 9f), "mX"); } },
+		{ typeof(QuaternionProtected), () => { Quaternion v = Tampered<QuaternionProtected>(new QuaternionProtected(0f, 0f, 0f, 1f), new QuaternionProtected(1f, 0f, 0f, 0f), "mX"); } },
+	};
+
+	[Theory]
+	[MemberData(nameof(Tamperings))]
+	public void ChangedHiddenCopyIsReported(Type type, Action tamperAndRead)
+	{
+		CheatDetectorCollection.EnsureDetector();
+		object reported = null;
+		CheatDetector.CheatDetectedHandler onDetect = o => reported = o;
+		CheatDetector.OnDetectMemoryModification += onDetect;
+		try
+		{
+			tamperAndRead();
+			Assert.Equal(type, reported);
+		}
+		finally
+		{
+			CheatDetector.OnDetectMemoryModification -= onDetect;
+		}
+	}
+}
