@@ -1,0 +1,4 @@
+// NGUI replacement: UISlider, a progress bar the user can drag.
+public class UISlider : UIProgressBar
+{
+}
