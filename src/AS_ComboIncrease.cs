@@ -21,7 +21,7 @@ public class AS_ComboIncrease : BaseActiveSkill
 	{
 		BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(-1, this.iconId, BuffState.ComboIncrease, BuffType.ComboIncrease, (int)this._increase, (int)this._duration, this._timeType, this.description, new List<object>
 		{
-			this._chance
+			(float)this._chance
 		}, false);
 		base.OnSuccess();
 	}

@@ -1,0 +1,36 @@
+/// <summary>
+/// 方塊效果分享：parameter 中的方塊也算作 parameter 中的屬性，比例 magnitude。
+/// </summary>
+public class Buff_ShareBrick : BaseBuff
+{
+    public Buff_ShareBrick()
+    { }
+
+    public override void OnEnter()
+    {
+        for (int i = 0; i < parameter.Count; i++)
+        {
+            for (int j = 0; j < parameter.Count; j++)
+            {
+                if (parameter[i] is BlockType && parameter[j] is AttributeType)
+                {
+                    GameUtils.ShareBrick((BlockType)parameter[i], (AttributeType)parameter[j], magnitude);
+                }
+            }
+        }
+    }
+
+    public override void OnExit()
+    {
+        for (int i = 0; i < parameter.Count; i++)
+        {
+            for (int j = 0; j < parameter.Count; j++)
+            {
+                if (parameter[i] is BlockType && parameter[j] is AttributeType)
+                {
+                    GameUtils.UnShareBrick((BlockType)parameter[i], (AttributeType)parameter[j], magnitude);
+                }
+            }
+        }
+    }
+}

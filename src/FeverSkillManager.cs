@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using ProtectedTypes = AntiCheatTools.ProtectedTypes;
+
+public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
+{
+    private const string SAVE_KEY = "qf#";
+
+    /// <summary>
+    /// 狂熱技能資料（伺服器資料，以Id為鍵）
+    /// </summary>
+    public static Dictionary<int, FeverSkillData> skillParams = new Dictionary<int, FeverSkillData>();
+
+    /// <summary>
+    /// 狂熱技能是否會留下Buff（不留Buff的技能在回合開始時清除）
+    /// </summary>
+    public bool containBuff = true;
+
+    public FeverSkillManager() : base() { }
+
+    /// <summary>
+    /// 存下技能資料（與其雜湊同在 Parse4，以明文數值存放），登入未重送時由此讀回。
+    /// </summary>
+    public static void SaveData(string key)
+    {
+        List<JSONData.FeverSkillData> list = new List<JSONData.FeverSkillData>();
+        foreach (FeverSkillData data in skillParams.Values)
+        {
+            list.Add(new JSONData.FeverSkillData() { id = data.id, iconId = data.iconId, typeId = data.typeId, feverSkillCat = (FeverSkillCategory)data.category, param = _ToFloat(data.param) });
+        }
+        Restore.GetInstance().AddData("Parse4", key, ObjectSerializer.SerializeObject(list));
+        Restore.GetInstance().SaveData("Parse4");
+    }
+
+    private static void _LoadData(string key)
+    {
+        List<JSONData.FeverSkillData> list = ObjectSerializer.DeserializeObject<List<JSONData.FeverSkillData>>(Restore.GetInstance().LoadData<string>("Parse4", key, null));
+        if (list != null)
+        {
+            foreach (JSONData.FeverSkillData item in list)
+            {
+                skillParams[item.id] = new FeverSkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = (int)item.feverSkillCat, param = _ToProtected(item.param) };
+            }
+        }
+    }
+
+    private static float[][] _ToFloat(ProtectedTypes.floatProtected[][] param)
+    {
+        float[][] result = new float[param.Length][];
+        for (int i = 0; i < param.Length; i++)
+        {
+            result[i] = param[i] == null ? null : System.Array.ConvertAll(param[i], v => (float)v);
+        }
+        return result;
+    }
+
+    private static ProtectedTypes.floatProtected[][] _ToProtected(float[][] param)
+    {
+        ProtectedTypes.floatProtected[][] result = new ProtectedTypes.floatProtected[param.Length][];
+        for (int i = 0; i < param.Length; i++)
+        {
+            result[i] = param[i] == null ? null : System.Array.ConvertAll(param[i], v => (ProtectedTypes.floatProtected)v);
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// 依樓層的狂熱技能Id建立技能。分類號碼的對照表不在原始碼中，
+    /// 依 Skills.cs 中 FS_* 類別的次序編號（0 或未知為無技能），參數依各建構子的次序。
+    /// </summary>
+    public BaseFeverSkill CreateSkill(int id)
+    {
+        if (skillParams.Count == 0)
+        {
+            _LoadData(SAVE_KEY);
+        }
+        FeverSkillData data;
+        skillParams.TryGetValue(id, out data);
+        ProtectedTypes.floatProtected[][] param = data != null ? data.param : null;
+        BaseFeverSkill skill;
+        switch (data != null ? data.category : 0)
+        {
+            case 1:
+                skill = new FS_AttackAll((AttributeType)(int)param[0][0], (int)param[1][0]);
+                break;
+            case 2:
+                skill = new FS_AttackBoostByAttribute(GetAttributeTypeList(param[0]), param[1][0], param[2][0], (BuffTime)(int)param[3][0]);
+                break;
+            case 3:
+                skill = new FS_AttackBoostByRace(GetRacialTypeList(param[0]), param[1][0], param[2][0], (BuffTime)(int)param[3][0]);
+                break;
+            case 4:
+                skill = new FS_BoostAll(param[0][0], param[1][0], (BuffTime)(int)param[2][0]);
+                break;
+            case 5:
+                skill = new FS_ComboChainDurationIncrease(param[0][0], param[1][0], (BuffTime)(int)param[2][0]);
+                break;
+            case 6:
+                skill = new FS_DefenseUp(param[0][0], param[1][0], param[2][0], param[3][0], (BuffTime)(int)param[4][0]);
+                break;
+            case 7:
+                skill = new FS_Delay();
+                break;
+            case 8:
+                skill = new FS_FixedDamage((int)param[0][0], (int)param[1][0]);
+                break;
+            case 9:
+                skill = new FS_Heal((int)param[0][0], (int)param[1][0]);
+                break;
+            case 10:
+                skill = new FS_RecoveryEnhance(param[0][0], param[1][0], (BuffTime)(int)param[2][0]);
+                break;
+            case 11:
+                skill = new FS_ReduceCd();
+                break;
+            default:
+                skill = new FS_NoSkill();
+                break;
+        }
+        skill.id = id;
+        skill.iconId = data != null ? data.iconId : 0;
+        skill.owner = BaseSingleton<TeamController>.GetInstance().GetTeammate(0);
+        skill.manager = this;
+        AddSkill(skill);
+        return skill;
+    }
+
+    public int GetIconId()
+    {
+        return _currentSkillList.Count > 0 ? ((BaseFeverSkill)_currentSkillList[0]).iconId : 0;
+    }
+
+    /// <summary>
+    /// 狂熱防禦Buff累積的減傷比例
+    /// </summary>
+    public float GetDefenseBuff()
+    {
+        float buff = 0;
+        for (int i = 0; i < _currentSkillList.Count; i++)
+        {
+            buff += ((BaseFeverSkill)_currentSkillList[i]).defenseBuff;
+        }
+        return buff;
+    }
+
+    /// <summary>
+    /// 狂熱Buff結束後，累積的防禦加成歸零。
+    /// </summary>
+    public override void StartRound()
+    {
+        base.StartRound();
+        if (!BaseSingleton<PlayerBuffManager>.GetInstance().ContainFeverBuff())
+        {
+            for (int i = 0; i < _currentSkillList.Count; i++)
+            {
+                ((BaseFeverSkill)_currentSkillList[i]).defenseBuff = 0;
+            }
+        }
+    }
+}
