@@ -1,4 +1,6 @@
 public enum MenuState
 {
 	Animation,
+	MENU,
+	FLOOR_MAP,
 }

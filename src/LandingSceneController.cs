@@ -1,0 +1,130 @@
+using System.Collections;
+using UnityEngine;
+
+// The landing scene after the title's "tap to continue": a player with an account on this device logs in
+// (apiLogin), a new one gives a name and picks a first monster and registers (apiRegister); then the shared
+// asset bundles are brought up to date and the game goes on to the menu (GameManager.StartGame), or for a
+// new player into the tutorial floor.
+public class LandingSceneController : MonoBehaviour
+{
+	private static LandingSceneController _instance;
+
+	public GameObject goRegister;
+	public UIInput nameInput;
+	public SimpleButton[] starterButtons;
+	// Monster ids of the first monsters offered, one for each starter button (set on the scene).
+	public int[] starterMonsterIds;
+
+	private bool _isNewPlayer;
+
+	public static LandingSceneController GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		_instance = this;
+		goRegister.SetActive(false);
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	public void OnEnter()
+	{
+		if (string.IsNullOrEmpty(YPData.userData.loginType))
+		{
+			YPData.userData.loginType = "guest";
+		}
+		if (string.IsNullOrEmpty(YPData.userData.loginToken))
+		{
+			YPData.userData.loginToken = SystemInfo.deviceUniqueIdentifier;
+		}
+		if (!string.IsNullOrEmpty(YPData.userData.uid))
+		{
+			APICallHelper.Login(API.Mode.FORCE_SLIENT, _OnLogin);
+		}
+		else
+		{
+			_ShowRegister();
+		}
+	}
+
+	void _ShowRegister()
+	{
+		goRegister.SetActive(true);
+		for (int i = 0; i < starterButtons.Length; i++)
+		{
+			starterButtons[i].Init(new SimpleCallback(new CallbackData<int>(_SelectStarter, starterMonsterIds[i])));
+		}
+	}
+
+	void _SelectStarter(int monsterId)
+	{
+		string name = nameInput.value.Trim();
+		if (name.Length == 0)
+		{
+			DialogManager.GetInstance().ShowInputDialog(LM.Text("LABEL_REGISTER_DIALOG_TITLE", TranslationTable.MCSV), string.Empty, delegate(string input)
+			{
+				DialogManager.GetInstance().CloseDialog();
+				nameInput.value = input;
+				if (input.Trim().Length > 0)
+				{
+					_SelectStarter(monsterId);
+				}
+			});
+			return;
+		}
+		DialogManager.GetInstance().ShowRegisterDialog(name, monsterId, delegate
+		{
+			DialogManager.GetInstance().CloseDialog();
+			YPData.userData.uid = string.Empty;
+			APICallHelper.Register(name, monsterId, API.Mode.FORCE_SLIENT, delegate(ReturnJSONData.LoginData loginData)
+			{
+				_isNewPlayer = true;
+				_OnLogin(loginData);
+			});
+		});
+	}
+
+	void _OnLogin(ReturnJSONData.LoginData loginData)
+	{
+		goRegister.SetActive(false);
+		StartCoroutine(_DownloadAndStart());
+	}
+
+	IEnumerator _DownloadAndStart()
+	{
+		while (MonsterDB.isLoadingData)
+		{
+			yield return null;
+		}
+		ABLoader loader = ABLoader.GetInstance();
+		loader.UpdateAssetsBundle();
+		while (loader.isLoading || loader.isDownloading)
+		{
+			yield return null;
+		}
+		if (_isNewPlayer)
+		{
+			// a new player's first battle: the tutorial floor with the lent helper (apiFloorEnter for registration)
+			APICallHelper.FloorEnterForReg(delegate(ReturnJSONData.FloorEnterReturnData rtnData)
+			{
+				DialogManager.GetInstance().KillAllDialogs();
+				Restore.GetInstance().EnterFloor();
+				YPData.gameState = GameState.Battling;
+				GameManager.LoadScene("LoadingScene");
+			});
+		}
+		else
+		{
+			GameManager.GetInstance().StartGame();
+		}
+	}
+}

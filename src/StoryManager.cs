@@ -1,0 +1,95 @@
+using System.Collections;
+using UnityEngine;
+
+// A floor's story picture (Resources "Story/<storyId>"), shown before the battle (showOrder 0, then the door
+// to the battle) or after it (showOrder 1, then the result's exit), for showTime seconds or until tapped.
+public class StoryManager : MonoBehaviour
+{
+	private static StoryManager _instance;
+
+	public GameObject storyRoot;
+	public UITexture storyTexture;
+	public UIWidget storyFrame;
+
+	private bool _isTapped;
+
+	public static StoryManager GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		_instance = this;
+		storyRoot.SetActive(false);
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	void Update()
+	{
+		if (storyRoot.activeSelf && (Input.GetMouseButtonDown(0) || Input.touchCount > 0))
+		{
+			_isTapped = true;
+		}
+	}
+
+	// showPosition: 0 centre, 1 top, 2 bottom of the screen. bgm: 0 keeps the music, n > 0 plays BGMusic n.
+	public void InitStory(string storyId, int showOrder, int showPosition, float showTime, int bgm, SimpleCallback callback, SimpleCallback callback2)
+	{
+		StopAllCoroutines();
+		StartCoroutine(_ShowStory(storyId, showOrder, showPosition, showTime, bgm, callback, callback2));
+	}
+
+	IEnumerator _ShowStory(string storyId, int showOrder, int showPosition, float showTime, int bgm, SimpleCallback callback, SimpleCallback callback2)
+	{
+		storyTexture.mainTexture = Resources.Load<Texture2D>("Story/" + storyId);
+		float y = showPosition == 1 ? storyFrame.height / 4f : (showPosition == 2 ? -storyFrame.height / 4f : 0f);
+		storyTexture.transform.localPosition = new Vector3(0f, y, 0f);
+		if (bgm > 0)
+		{
+			BaseSingleton<AudioManager>.GetInstance().PlayBGMusic((BGMusic)bgm, true, 0.5f);
+		}
+		_isTapped = false;
+		storyRoot.SetActive(true);
+		storyFrame.alpha = 0f;
+		TweenAlpha.Begin(storyFrame.gameObject, 0.3f, 1f);
+		float time = 0f;
+		while (time < showTime && !_isTapped)
+		{
+			time += Time.deltaTime;
+			yield return null;
+		}
+		if (showOrder == 0)
+		{
+			// the door closes over the story; it is put away (Pause) once the door is up
+			GameManager.GetInstance().ShowDoor(callback, callback2);
+			yield break;
+		}
+		TweenAlpha.Begin(storyFrame.gameObject, 0.3f, 0f);
+		yield return new WaitForSeconds(0.3f);
+		Pause();
+		if (callback != null)
+		{
+			callback.SendCallback();
+		}
+		if (callback2 != null)
+		{
+			callback2.SendCallback();
+		}
+	}
+
+	// Puts the story away (the door to the battle now covers the screen).
+	public void Pause()
+	{
+		StopAllCoroutines();
+		storyRoot.SetActive(false);
+		storyTexture.mainTexture = null;
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+// The list grid of the middle content (option lists, friends, helpers, mails).
+public class VerticalGridController : GridControllerBase
+{
+	private static VerticalGridController _instance;
+
+	public static VerticalGridController GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		if (_instance == null)
+		{
+			_instance = this;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+}
