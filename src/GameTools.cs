@@ -82,10 +82,9 @@ public static class GameTools
 		return AddChild(parent, prefab, keepLocalTransform);
 	}
 
-	public static void AddExistingObjChild(Transform parent, GameObject child)
+	public static void AddExistingObjChild(GameObject parent, GameObject child)
 	{
-		child.transform.SetParent(parent, false);
-		child.layer = parent.gameObject.layer;
+		child.transform.SetParent(parent.transform, false);
 	}
 
 	public static void SetLayerRecursively(Transform t, int layer)

@@ -116,4 +116,8 @@ public class ObjectPoolHelper : MenuSceneSingleton<ObjectPoolHelper>
             Destroy(obj);
         }
     }
+
+    // ObjectType.dNewCardIcon: the decompose dialog's monster icons are LightCardButtons, from the light card pool (5).
+    public GameObject GetObject(ObjectType type, GameObject parent, bool isZeroPos = true) { return GetObject(5, parent, isZeroPos); }
+    public void ReturnObject(GameObject obj, ObjectType type, bool isZeroPos = true) { ReturnObject(obj, 5, isZeroPos); }
 }

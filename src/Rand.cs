@@ -1,8 +1,8 @@
 using System;
 
 // The battle's random numbers: separate seeded streams (channels), so that one system drawing more numbers does not
-// shift another's. Their state goes into the battle's restore file at each save point (SaveSeeds), and a restored
-// battle reads it back before its first draw, so it draws the same numbers as the interrupted one.
+// shift another's. Their state goes into the battle's restore file at each save point (SaveSeeds); Restore.GoToBattle
+// reads it back (LoadSeeds), so a resumed battle draws the same numbers as the interrupted one.
 public static class Rand
 {
 	public const int NORMAL = 0;	// channels 1 and 2 are used by number in the tower code
@@ -12,7 +12,6 @@ public static class Rand
 	private const string RESTORE_KEY = "rs#[";
 
 	private static readonly uint[] _states = new uint[CHANNEL_COUNT];
-	private static bool _seedsLoaded;
 
 	static Rand()
 	{
@@ -25,7 +24,6 @@ public static class Rand
 	{
 		for (int i = 0; i < CHANNEL_COUNT; i++)
 			Restore.GetInstance().AddData(RESTORE_FILE, RESTORE_KEY + i + "]", _states[i].ToString());
-		_seedsLoaded = true;
 	}
 
 	public static void LoadSeeds()
@@ -36,14 +34,11 @@ public static class Rand
 			if (!string.IsNullOrEmpty(s))
 				_states[i] = uint.Parse(s);
 		}
-		_seedsLoaded = true;
 	}
 
 	// xorshift32
 	private static uint Next(int channel)
 	{
-		if (!_seedsLoaded && Restore.GetInstance() != null && Restore.GetInstance().isRunRestore)
-			LoadSeeds();
 		uint x = _states[channel];
 		x ^= x << 13;
 		x ^= x >> 17;
