@@ -1,0 +1,50 @@
+// Local notifications: there is no notification service on this platform, so the scheduled notifications are kept in a list.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LocalNotificationController
+{
+	public class Notification
+	{
+		public int id;
+		public string text;
+		public DateTime fireDate;
+	}
+
+	private static LocalNotificationController _instance;
+
+	public List<Notification> notifications = new List<Notification>();
+
+	public static LocalNotificationController GetInstance()
+	{
+		if (_instance == null)
+			_instance = new LocalNotificationController();
+		return _instance;
+	}
+
+	// A notification replaces the one scheduled under the same id (1 full stamina, 2 three days away, 3+ urgent floors, server ids).
+	public void RegNotification(int id, string text, DateTime fireDate)
+	{
+		notifications.RemoveAll(n => n.id == id);
+		notifications.Add(new Notification { id = id, text = text, fireDate = fireDate });
+	}
+
+	// The text is the label's translation with the arguments put in its {0}, {1}...
+	public void RegNotificationLabel(int id, string label, DateTime fireDate, params object[] args)
+	{
+		RegNotification(id, string.Format(LM.Text(label, TranslationTable.MCSV), args), fireDate);
+	}
+
+	public void ClearNotifications()
+	{
+		notifications.Clear();
+	}
+
+	// Login has registered its set: they are kept in firing order.
+	public void OnRegNotification()
+	{
+		notifications.Sort((a, b) => a.fireDate.CompareTo(b.fireDate));
+		Debug.Log("LocalNotificationController: " + notifications.Count + " notifications scheduled");
+	}
+}
