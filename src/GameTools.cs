@@ -32,7 +32,7 @@ public static class GameTools
 		return new Vector2(x, y);
 	}
 
-	public static void DoAction(Action action, float delay)
+	public static void DoAction(Action action, float duration)
 	{
 		if (_host == null)
 		{
@@ -40,7 +40,7 @@ public static class GameTools
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			_host = go.AddComponent<ActionHost>();
 		}
-		_host.StartCoroutine(_Delay(action, new WaitForSeconds(delay)));
+		_host.StartCoroutine(_Delay(action, new WaitForSeconds(duration)));
 	}
 
 	public static void DelayAction(MonoBehaviour host, Action action, float delay)

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace FSTower
+{
+    // Something in the tower a finger can find (detech), drag and let go.
+    public interface FSITouch
+    {
+        bool IsDetechable();
+        bool IsDragable();
+        bool IsDragging();
+        void OnTouchDown(Vector2 worldpos);
+        void OnTouchMove(Vector2 worldpos, Vector2 speed);
+        void OnTouchUp(Vector2 worldpos, Vector2 speed, bool isForce = false);
+    }
+}

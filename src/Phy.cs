@@ -1,0 +1,78 @@
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Joints;
+using Microsoft.Xna.Framework;
+using UnityEngine;
+
+// The tower's physics world. GetWorld() makes it on first use, on a hidden object of the scene, so a new battle
+// gets a new world; while started, it is stepped every fixed frame.
+public class Phy : MonoBehaviour
+{
+    const float MAX_STEP = 0.01f;
+
+    static Phy _instance;
+    static bool _isRunning;
+
+    // Set while a bomb pushes the bricks: FSTowerBlock leaves their motion alone.
+    public static bool BombMode;
+
+    public World world;
+
+    public static Phy GetWorld()
+    {
+        if (_instance == null)
+        {
+            _instance = new GameObject("[Phy]").AddComponent<Phy>();
+            _instance.world = new World(PhySettings.Gravity.ToFV2());
+        }
+        return _instance;
+    }
+
+    public static void StartPhysics()
+    {
+        GetWorld();
+        _isRunning = true;
+    }
+
+    public static void StopPhysics()
+    {
+        _isRunning = false;
+    }
+
+    // Steps the world dt seconds, in steps of at most MAX_STEP.
+    public static void RunPhysics(float dt)
+    {
+        World w = GetWorld().world;
+        w.Gravity = PhySettings.Gravity.ToFV2();
+        int count = Mathf.Max(1, Mathf.CeilToInt(dt / MAX_STEP));
+        for (int i = 0; i < count; i++)
+        {
+            w.Step(dt / count, i);
+        }
+    }
+
+    // A spring from the locator's body to the block's body; RebuildLocator shortens it to pull the block home.
+    public static DistanceJoint CreateRebuildJoint(B2Body locator, B2Body block)
+    {
+        DistanceJoint joint = new DistanceJoint(locator.body, block.body, FVector2.Zero, FVector2.Zero);
+        joint.DampingRatio = 1f;
+        GetWorld().world.AddJoint(joint);
+        return joint;
+    }
+
+    void FixedUpdate()
+    {
+        if (_isRunning)
+        {
+            RunPhysics(Time.fixedDeltaTime);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (_instance == this)
+        {
+            _instance = null;
+            _isRunning = false;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.Xna.Framework;
+using UnityEngine;
+
+// Conversions between the engine's vectors and the physics world's vectors.
+public static class PhyExtension
+{
+    public static FVector2 ToFV2(this Vector2 v)
+    {
+        return new FVector2(v.x, v.y);
+    }
+
+    public static Vector2 ToV2(this FVector2 v)
+    {
+        return new Vector2(v.X, v.Y);
+    }
+}
