@@ -6,5 +6,5 @@ public enum DialogType
 	RewardStaminaDialog, RewardFriendDialog, RewardFriendSlotDialog, RewardInventoryDialog,
 	RewardL2DItemDialog, RewardPresentDialog, SkillUpDialog, SkillMaxDialog, CharacterMaxDialog,
 	CharacterLevelUpDialog, StageUnlockDialog, StageCompleteDialog, MissionCompleteDialog,
-	FriendRequestDialog, DecomposeDialog, RegisterDialog,
+	FriendRequestDialog, DecomposeDialog, RegisterDialog, BagFullDialog, BattleRewardDialog, SettingsDialog,
 }

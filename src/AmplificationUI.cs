@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The amplify screen (Prefabs/Amplification/AmplificationUI, opened from a max-level card's profile): up to five material
+// cards give the card amplify points (AP, 5 AP = one AP level of a stat, up to monster.maxAP) for the stat the player picks;
+// confirmed through apiCardAmplify. A material box opens the menu's amplify page (Inventory9) to pick the materials.
+public class AmplificationUI : MonoBehaviour
+{
+	private static AmplificationUI _instance;
+
+	public CardButton targetButton;
+	public CardButton[] materialButtons;
+	// The stats to raise, in the order of the number sent as CardAmplificationType: hp, attack, recover.
+	public UIToggle[] statToggles;
+	public UILabel pointLabel;
+	public UILabel[] statLabels;
+	public SimpleButton confirmButton;
+	public SimpleButton closeButton;
+
+	private Card _card;
+	private List<int> _materialList = new List<int>();
+
+	public static AmplificationUI GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		_instance = this;
+	}
+
+	void Start()
+	{
+		confirmButton.Init(GameTools.CreateCallback(_Confirm), LM.Text("LABEL_AMPLIFY", TranslationTable.MCSV));
+		closeButton.Init(GameTools.CreateCallback(_Close), LM.Text("LABEL_CLOSE", TranslationTable.MCSV));
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	// The card data have no amplify value: a material gives its monster's stars plus the AP it carries itself.
+	public int GetAmplifyPoint(Card card)
+	{
+		return card.monster.star + card.hpAP + card.atkAP + card.recAP + card.unassignAP;
+	}
+
+	// What the materials give, up to the AP the card can still take.
+	public int GetTotalAmplifyPoint(Card card, List<int> materialIdList)
+	{
+		int total = 0;
+		foreach (int id in materialIdList)
+		{
+			if (YPData.userData.cardDic.ContainsKey(id))
+			{
+				total += GetAmplifyPoint(YPData.userData.cardDic[id]);
+			}
+		}
+		int room = card.monster.maxAP - (card.hpAP + card.atkAP + card.recAP + card.unassignAP);
+		return Mathf.Clamp(total, 0, Mathf.Max(0, room));
+	}
+
+	// A material is another card of the same monster series, or a Special-race card.
+	public bool IsAmplifyMaterial(Card card)
+	{
+		return card.cardId != _card.cardId && (card.monster.series == _card.monster.series || card.race == RacialType.Special);
+	}
+
+	public void Setup(Card card)
+	{
+		_card = card;
+		_materialList.Clear();
+		MenuSceneSingleton<InventoryController>.GetInstance().selectedCard = card;
+		targetButton.InitIconOnly(new CardButtonData(card));
+		_Refresh();
+	}
+
+	public void Show()
+	{
+		gameObject.SetActive(true);
+		TweenPosition.Begin(gameObject, AnimationTime.MenuTransitionMoveIn, Vector3.zero);
+	}
+
+	void _Hide()
+	{
+		TweenPosition.Begin(gameObject, AnimationTime.MenuTransitionMoveOut, new Vector3(-3000f, 0f, 0f));
+	}
+
+	public void SetMaterialList(List<int> materialIdList)
+	{
+		_materialList = new List<int>(materialIdList);
+		_Refresh();
+	}
+
+	// To the menu's amplify page to pick the materials (it starts from an empty choice).
+	public void OnMaterialBoxClicked()
+	{
+		_Hide();
+		MenuSceneSingleton<InventoryController>.GetInstance().amplifyCardIdList = new List<int>();
+		MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(MenuContent.Inventory9);
+	}
+
+	public void BackFromMaterialSelection()
+	{
+		MenuSceneSingleton<MenuController>.GetInstance().BackAction(false);
+		Show();
+	}
+
+	void _Refresh()
+	{
+		for (int i = 0; i < materialButtons.Length; i++)
+		{
+			materialButtons[i].isAmplifyBtn = true;
+			if (i < _materialList.Count && YPData.userData.cardDic.ContainsKey(_materialList[i]))
+			{
+				materialButtons[i].InitIconOnly(new CardButtonData(YPData.userData.cardDic[_materialList[i]]));
+			}
+			else
+			{
+				materialButtons[i].InitIconOnly(new CardButtonData(CardButtonType.Empty));
+			}
+		}
+		pointLabel.text = LM.Text("LABEL_AMPLIFYPOINT", TranslationTable.MCSV) + ": " + PublicString.ToCommaString(GetTotalAmplifyPoint(_card, _materialList));
+		statLabels[0].text = "HP +" + _card.apHpLevel;
+		statLabels[1].text = "ATK +" + _card.apAttackLevel;
+		statLabels[2].text = "REC +" + _card.apRecoverLevel;
+		confirmButton.isEnable = _materialList.Count > 0;
+	}
+
+	void _Confirm()
+	{
+		if (_materialList.Count == 0)
+		{
+			return;
+		}
+		int stat = System.Array.FindIndex(statToggles, t => t.value);
+		APICallHelper.CardAmplify(_card.cardId, _materialList.ToArray(), (CardAmplificationType)Mathf.Max(0, stat), delegate(ReturnJSONData.CardMergeData rtnData)
+		{
+			_card = YPData.userData.cardDic.ContainsKey(_card.cardId) ? YPData.userData.cardDic[_card.cardId] : _card;
+			_materialList.Clear();
+			targetButton.InitIconOnly(new CardButtonData(_card));
+			_Refresh();
+			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateUserData();
+		});
+	}
+
+	void _Close()
+	{
+		_Hide();
+		GameTools.DoAction(() => Destroy(gameObject), AnimationTime.MenuTransitionMoveOut);
+	}
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+
+// The credits page (MenuContent.Credits): the credits text (LABEL_CREDITS_CONTENT) rolls up from the bottom and starts over.
+public class CreditsController : MonoBehaviour
+{
+	private static CreditsController _instance;
+
+	public GameObject content;
+	public UILabel creditsLabel;
+	public UIPanel panel;
+	public float speed = 60f;
+
+	public static CreditsController GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		if (_instance == null)
+		{
+			_instance = this;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	public void Init()
+	{
+		creditsLabel.text = LM.Text("LABEL_CREDITS_CONTENT", TranslationTable.MCSV);
+		_Restart();
+	}
+
+	void _Restart()
+	{
+		creditsLabel.transform.localPosition = new Vector3(0f, -panel.height * 0.5f, 0f);
+	}
+
+	// The roll shows while the menu shows its page.
+	void Update()
+	{
+		bool isShow = MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent.Credits;
+		if (content.activeSelf != isShow)
+		{
+			content.SetActive(isShow);
+		}
+		if (!isShow)
+		{
+			return;
+		}
+		creditsLabel.transform.localPosition += new Vector3(0f, speed * Time.deltaTime, 0f);
+		if (creditsLabel.transform.localPosition.y - creditsLabel.height > panel.height * 0.5f)
+		{
+			_Restart();
+		}
+	}
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+// The game guide's article page (MenuContent._subInfoDepth2): SocialController picks an entry ("1.1", "2.3.1"...) and
+// shifts to the page. Title and text are the localisation keys LABEL_GAMEINFO_TITLE_<id> and LABEL_GAMEINFO_CONTENT_<id>.
+public class GameInfoController : MonoBehaviour
+{
+	private static GameInfoController _instance;
+
+	public GameObject content;
+	public UILabel titleLabel;
+	public UILabel contentLabel;
+	public UIScrollView scrollView;
+
+	public static GameInfoController GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		if (_instance == null)
+		{
+			_instance = this;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	public void Init(string id)
+	{
+		titleLabel.text = LM.Text("LABEL_GAMEINFO_TITLE_" + id, TranslationTable.MCSV);
+		contentLabel.text = LM.Text("LABEL_GAMEINFO_CONTENT_" + id, TranslationTable.MCSV);
+		scrollView.ResetPosition();
+	}
+
+	// The article shows while the menu shows its page.
+	void Update()
+	{
+		bool isShow = MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent._subInfoDepth2;
+		if (content.activeSelf != isShow)
+		{
+			content.SetActive(isShow);
+		}
+	}
+}

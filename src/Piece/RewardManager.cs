@@ -1,0 +1,41 @@
+using UnityEngine;
+
+namespace Piece
+{
+	// Tells the reward dialogs which page the player claims from: the reward (bonus) page of the menu
+	// (MenuContent.RewardPage) is RewardView.BonusPage; elsewhere there is none (null).
+	public class RewardManager : MonoBehaviour
+	{
+		private static RewardManager _instance;
+
+		public static RewardManager GetInstance()
+		{
+			return _instance;
+		}
+
+		public RewardView? currentView
+		{
+			get
+			{
+				MenuController menu = MenuSceneSingleton<MenuController>.GetInstance();
+				return menu != null && menu.currentView == MenuContent.RewardPage ? RewardView.BonusPage : (RewardView?)null;
+			}
+		}
+
+		void Awake()
+		{
+			if (_instance == null)
+			{
+				_instance = this;
+			}
+		}
+
+		void OnDestroy()
+		{
+			if (_instance == this)
+			{
+				_instance = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+// Base of the help (Q&A) pop-ups: a body between a top and a bottom frame over a background;
+// the body is clipped to at most maxHeight and scrolls when it is taller.
+public class QADialog : MonoBehaviour
+{
+	[SerializeField] protected UIPanel panel;
+	[SerializeField] protected UIPanel scrollPanel;
+	[SerializeField] protected UIScrollView scrollView;
+	[SerializeField] protected UIScrollBar scrollBar;
+	[SerializeField] protected UIWidget background;
+	[SerializeField] protected UIWidget topFrame;
+	[SerializeField] protected UIWidget bottomFrame;
+	[SerializeField] protected int maxHeight = 700;
+
+	private bool _isShown;
+
+	// Hidden until Show.
+	protected virtual void Start()
+	{
+		if (!_isShown)
+		{
+			panel.alpha = 0f;
+		}
+	}
+
+	public void Show()
+	{
+		_isShown = true;
+		gameObject.SetActive(true);
+		AnimationHelper.FadeUIPanel(panel, 0f, 1f, AnimationTime.MenuTransitionFadeIn);
+	}
+
+	public void Close()
+	{
+		AnimationHelper.FadeUIPanel(panel, panel.alpha, 0f, AnimationTime.MenuTransitionFadeOut, 0f, EaseType.Default, GameTools.CreateCallback(() => Destroy(gameObject)));
+	}
+
+	// The dialog's panels draw from sortingOrder up, in hierarchy order.
+	public void SetupSortingOrder(int sortingOrder)
+	{
+		UIPanel[] panels = GetComponentsInChildren<UIPanel>(true);
+		for (int i = 0; i < panels.Length; i++)
+		{
+			panels[i].sortingOrder = sortingOrder + i;
+		}
+	}
+
+	// fitContent: the body takes the content's height (up to maxHeight) and the background follows;
+	// resetPosition: the body shows its top. The scroll bar shows only when the content is taller than the body.
+	public void CheckNeedScrollBar(bool fitContent, bool resetPosition)
+	{
+		float contentHeight = NGUIMath.CalculateRelativeWidgetBounds(scrollView.transform).size.y;
+		Vector4 clip = scrollPanel.baseClipRegion;
+		if (fitContent)
+		{
+			clip.w = Mathf.Min(contentHeight, maxHeight);
+			scrollPanel.baseClipRegion = clip;
+			background.height = Mathf.RoundToInt(clip.w) + topFrame.height + bottomFrame.height;
+		}
+		bool isScroll = contentHeight > clip.w;
+		scrollView.enabled = isScroll;
+		scrollBar.gameObject.SetActive(isScroll);
+		if (resetPosition)
+		{
+			scrollView.ResetPosition();
+		}
+	}
+}

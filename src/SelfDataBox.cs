@@ -1,0 +1,21 @@
+using System;
+
+// The player's own row under the floor leaderboard; a tap scrolls the board to the player's rank (onClick).
+public class SelfDataBox : UserRankBox
+{
+	public event Action onClick;
+
+	public override void Setup(UserRankData _userRankData)
+	{
+		base.Setup(_userRankData);
+		this.isSelfData = true;
+	}
+
+	public override void OnClick()
+	{
+		if (this.onClick != null)
+		{
+			this.onClick();
+		}
+	}
+}
