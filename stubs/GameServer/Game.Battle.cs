@@ -1,0 +1,189 @@
+// Stand-in for the game server's floors: helpers, floor enter (the battle from gamedata.json), complete, retry, leaderboard.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Game
+	{
+		// Best clear of each player on each ranked floor.
+		private readonly Dictionary<int, Dictionary<string, RankRecord>> _ranks = new Dictionary<int, Dictionary<string, RankRecord>>();
+
+		// The guide from gamedata.json lends its card to anyone (the tutorial floor asks for it as helper uid 1).
+		private CardState NpcCard()
+		{
+			JToken npc = _data["npcHelper"];
+			MonsterRow m = _data.monsters[(int)npc["monsterId"]];
+			return new CardState { cardId = (int)npc["cardId"], monsterId = m.id, exp = m.LevelToExp(m.maxLevel), skillLevel = m.skillCap };
+		}
+
+		// cardId#monsterId#exp#level#skillLevel#awakeLevel#skillExp#atkAP#hpAP#recAP
+		private string HelperCardString(CardState c)
+		{
+			return string.Join("#", c.cardId, c.monsterId, c.exp, CardLevel(c), c.skillLevel, 0, c.skillExp, c.atkAP, c.hpAP, c.recAP);
+		}
+
+		// uid|name|status|lastLogin|level|isBanned|helperCardId|helperCard|friendType|fbUid|created
+		private JArray Helpers(User u)
+		{
+			JArray list = new JArray();
+			foreach (User h in u.friends.Select(FindUser).Concat(_users.Values.Where(o => o != u && !u.friends.Contains(o.uid))).Take(9))
+				list.Add(string.Join("|", h.uid, h.name, h.caption, h.lastLogin, h.level, 0, HelperCard(h).cardId, HelperCardString(HelperCard(h)), u.friends.Contains(h.uid) ? 1 : 0, "", h.created));
+			JToken npc = _data["npcHelper"];
+			list.Add(string.Join("|", (string)npc["uid"], (string)npc["name"], (string)npc["caption"], Now, (int)npc["level"], 0, (int)npc["cardId"], HelperCardString(NpcCard()), 0, "", 0));
+			return list;
+		}
+
+		private JObject ChooseHelper(User u)
+		{
+			return new JObject { ["user"] = UserJson(u), ["data"] = new JObject { ["helpers"] = Helpers(u) } };
+		}
+
+		private JObject FloorEnter(JObject r, User u)
+		{
+			FloorRow f;
+			int floorId = I(r, "floorId");
+			JToken battle = _data["battles"][floorId.ToString()];
+			if (!_data.floors.TryGetValue(floorId, out f) || battle == null)
+				throw Fail(1, "There is no such floor.");
+			int previous = _data.floors.Keys.Where(id => id < floorId).DefaultIfEmpty(0).Max();
+			if (previous != 0 && !u.completedFloors.Contains(previous))
+				throw Fail(2, "Clear the floor before this one first.");
+			Regen(u);
+			if (u.stamina < f.stamina)
+				throw Fail(3, "Not enough stamina.");
+			u.stamina -= f.stamina;
+			string helperUid = S(r, "helperUid");
+			User owner = FindUser(helperUid);
+			CardState helper = helperUid == (string)_data["npcHelper"]["uid"] ? NpcCard() : owner != null ? HelperCard(owner) : null;
+			u.battle = new BattleEntry { floorId = floorId, hash = Guid.NewGuid().ToString("N"), helperUid = helper != null ? helperUid : null, helperIsFriend = u.friends.Contains(helperUid), start = Now };
+			if (!u.playedFloors.Contains(floorId))
+				u.playedFloors.Add(floorId);
+			foreach (JToken e in battle["enemy"])
+				Seen(u, int.Parse(((string)e).Split('|')[2]), false);
+			JObject floor = new JObject
+			{
+				["floorId"] = floorId, ["stageId"] = f.stageId, ["zoneId"] = _data.stageZone[f.stageId], ["title"] = f.title, ["noOfWaves"] = battle["waveList"].Count(),
+				["stamina"] = f.stamina, ["floorExp"] = f.exp, ["floorCoin"] = f.coin, ["isFever"] = f.isFever, ["feverMode"] = f.feverMode, ["feverBonus"] = f.feverBonus, ["isRank"] = 0,
+				["script"] = "", ["wavePositionList"] = battle["wavePositionList"].DeepClone(), ["bgmName"] = "50", ["bossBgmName"] = "51", ["brickType"] = 0, ["floorHash"] = u.battle.hash,
+			};
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject
+			{
+				["floor"] = floor,
+				["helper"] = helper == null ? "" : string.Join("|", helper.cardId, helper.monsterId, helper.exp, CardLevel(helper), helper.skillLevel, helper.created, helper.atkAP, helper.hpAP, helper.recAP),
+				["floorLimit"] = new JArray(f.floorLimit.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Replace('@', '|'))),
+				["enemy"] = battle["enemy"].DeepClone(), ["waveList"] = battle["waveList"].DeepClone(),
+			};
+			return reply;
+		}
+
+		private BattleEntry CheckBattle(JObject r, User u)
+		{
+			if (u.battle == null || u.battle.floorId != I(r, "floorId") || u.battle.hash != S(r, "floorHash"))
+				throw Stop("This floor was not entered.");
+			return u.battle;
+		}
+
+		// A won floor: the floor's exp and coins, every drop of its waves, the first clear's stone, friend points for the helper.
+		private JObject FloorComplete(JObject r, User u)
+		{
+			BattleEntry b = CheckBattle(r, u);
+			FloorRow f = _data.floors[b.floorId];
+			int coin = f.coin, diamonds = 0;
+			JArray cardList = new JArray(), cardIds = new JArray(), items = new JArray();
+			foreach (JToken enemy in _data["battles"][b.floorId.ToString()]["waveList"].SelectMany(w => w))
+			{
+				JToken drop = enemy["drop"];
+				if (drop == null) continue;
+				if ((string)drop["type"] == "money") coin += (int)drop["qty"];
+				else if ((string)drop["type"] == "item")
+				{
+					AddItem(u, (int)drop["id"], (int)drop["qty"]);
+					items.Add(drop["id"] + "|" + drop["qty"]);
+				}
+				else
+				{
+					CardState c = NewCard(u, (int)drop["id"], (int)drop["qty"], false);
+					cardList.Add(CardJson(c));
+					cardIds.Add(c.cardId);
+				}
+			}
+			bool stageClear = false;
+			if (!u.completedFloors.Contains(f.id))
+			{
+				u.completedFloors.Add(f.id);
+				diamonds = (int)_data["firstClearDiamond"];
+				stageClear = _data.StageFloors(f.stageId).All(s => u.completedFloors.Contains(s.id));
+				if (stageClear)
+					u.completedStages.Add(f.stageId);
+			}
+			int friendPoint = b.helperUid == null ? 0 : (int)_data["helperFriendPoint"][b.helperIsFriend ? "friend" : "adventurer"];
+			u.coin += coin;
+			u.diamond += diamonds;
+			u.friendPoint += friendPoint;
+			bool levelUp = AddExp(u, f.exp);
+			if (S(r, "isPrefChanged") == "1")
+				StorePreference(r, u);
+			if (f.showRanking == 1)
+				Rank(u, b, S(r, "team"));
+			u.battle = null;
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject
+			{
+				["isLvUp"] = levelUp, ["isStageClear"] = stageClear, ["cardList"] = cardList, ["cardIds"] = cardIds, ["gainDiamonds"] = diamonds,
+				["gainCoin"] = coin, ["gainExp"] = f.exp, ["gainFdPt"] = friendPoint, ["items"] = items,
+			};
+			return reply;
+		}
+
+		// A clear's score falls with the seconds between floor enter and complete; the best one counts.
+		private void Rank(User u, BattleEntry b, string team)
+		{
+			long time = Now - b.start;
+			CardState helper = b.helperUid == null ? null : FindUser(b.helperUid) != null ? HelperCard(FindUser(b.helperUid)) : NpcCard();
+			IEnumerable<CardState> members = Ids(team).Select(id => u.cards.GetValueOrDefault(id)).Append(helper);
+			RankRecord record = new RankRecord
+			{
+				uid = u.uid, score = (int)Math.Max(1, 3600 - time), timeUsed = time, updated = Now,
+				team = string.Join(",", members.Select(c => c == null ? "0#0#0" : c.monsterId + "#" + CardLevel(c) + "#" + c.skillLevel)),
+			};
+			Dictionary<string, RankRecord> floor;
+			if (!_ranks.TryGetValue(b.floorId, out floor))
+				_ranks[b.floorId] = floor = new Dictionary<string, RankRecord>();
+			RankRecord best;
+			if (!floor.TryGetValue(u.uid, out best) || best.score < record.score)
+				floor[u.uid] = record;
+		}
+
+		private JObject FloorRetry(JObject r, User u)
+		{
+			CheckBattle(r, u);
+			if (u.diamond < Setting("diamondFloorRetry"))
+				throw Fail(1, "Not enough magic stones.");
+			u.diamond -= Setting("diamondFloorRetry");
+			return UserBlock(u);
+		}
+
+		// uid|name|status|lastLogin|level|helperCardId|helperCard|rank|score|timeUsed|team|updated
+		private JObject Leaderboard(JObject r, User u)
+		{
+			Dictionary<string, RankRecord> floor = _ranks.GetValueOrDefault(I(r, "floorId")) ?? new Dictionary<string, RankRecord>();
+			List<RankRecord> order = floor.Values.OrderByDescending(x => x.score).ThenBy(x => x.updated).ToList();
+			Func<RankRecord, string> row = x =>
+			{
+				User p = FindUser(x.uid);
+				CardState c = HelperCard(p);
+				return string.Join("|", p.uid, p.name, p.caption, p.lastLogin, p.level, c.cardId, HelperCardString(c) + "#" + c.unassignAP, order.IndexOf(x) + 1, x.score, x.timeUsed, x.team, x.updated);
+			};
+			JObject data = new JObject { ["topUsers"] = new JArray(order.Take(10).Select(row)), ["nextUpdateTime"] = Now };
+			if (floor.ContainsKey(u.uid))
+				data["selfRecord"] = row(floor[u.uid]);
+			JObject reply = UserBlock(u);
+			reply["data"] = data;
+			return reply;
+		}
+	}
+}

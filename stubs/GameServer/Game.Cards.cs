@@ -1,0 +1,141 @@
+// Stand-in for the game server's cards: merge, evolve, sell, top/favourite and the three lucky draws.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Game
+	{
+		// Materials: the player's cards, not the target, not in a team.
+		private List<CardState> Materials(User u, IEnumerable<int> ids, int targetId)
+		{
+			List<int> list = ids.ToList();
+			List<int> team = TeamCards(u);
+			if (list.Count == 0 || list.Distinct().Count() != list.Count || list.Any(id => id == targetId || !u.cards.ContainsKey(id) || team.Contains(id)))
+				throw Stop("These cards cannot be used.");
+			return list.Select(id => u.cards[id]).ToList();
+		}
+
+		private void RemoveCards(User u, IEnumerable<CardState> cards)
+		{
+			foreach (CardState c in cards)
+			{
+				u.cards.Remove(c.cardId);
+				u.top.Remove(c.cardId);
+				u.favourite.Remove(c.cardId);
+			}
+		}
+
+		private CardState OwnCard(User u, int cardId)
+		{
+			CardState c;
+			if (!u.cards.TryGetValue(cardId, out c))
+				throw Stop("This card is not yours.");
+			return c;
+		}
+
+		// The game's merge (InventoryController.CalculateMergeExp, GameMaths.MergeCoin): each material gives its merge exp,
+		// half as much again for the target's attribute, for 100 coins times the target's level; a lucky merge gives 1.5 or 2 times.
+		// A material of the same monster raises the skill level.
+		private JObject CardMerge(JObject r, User u)
+		{
+			CardState target = OwnCard(u, I(r, "sourceCardId"));
+			List<CardState> materials = Materials(u, Ids(S(r, "targetCardIds")), target.cardId);
+			MonsterRow m = _data.monsters[target.monsterId];
+			int cost = materials.Count * 100 * CardLevel(target);
+			if (u.coin < cost)
+				throw Stop("Not enough coins.");
+			int exp = 0;
+			foreach (CardState c in materials)
+			{
+				MonsterRow cm = _data.monsters[c.monsterId];
+				int e = cm.baseMergeExp + cm.incMergeExp * (CardLevel(c) - 1);
+				exp += cm.attribute == m.attribute ? (int)(e * 1.5f) : e;
+			}
+			int roll = _random.Next(100), bonus = roll < 5 ? 3 : roll < 20 ? 2 : 1;
+			target.exp = Math.Min(m.LevelToExp(m.maxLevel), target.exp + exp * (bonus + 1) / 2);
+			target.skillLevel = Math.Min(Math.Max(1, m.skillCap), target.skillLevel + materials.Count(c => c.monsterId == target.monsterId));
+			u.coin -= cost;
+			RemoveCards(u, materials);
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject { ["coin"] = cost, ["bonus"] = bonus, ["card"] = CardJson(target) };
+			return reply;
+		}
+
+		// A card at its maximum level with exactly the monster's evolve materials becomes the next monster at level 1.
+		private JObject CardEvolve(JObject r, User u)
+		{
+			List<Tuple<CardState, List<CardState>>> evolves = new List<Tuple<CardState, List<CardState>>>();
+			foreach (JToken e in (JArray)r["evolveCardList"] ?? new JArray())
+			{
+				CardState card = OwnCard(u, (int)e["sourceCardId"]);
+				MonsterRow m = _data.monsters[card.monsterId];
+				List<CardState> materials = Materials(u, e["targetCardIds"].Select(t => (int)t), card.cardId);
+				if (m.evolveTo == 0 || CardLevel(card) < m.maxLevel || !materials.Select(c => c.monsterId).OrderBy(x => x).SequenceEqual(m.evolveFrom.OrderBy(x => x)))
+					throw Stop("This card cannot evolve with these materials.");
+				evolves.Add(Tuple.Create(card, materials));
+			}
+			if (evolves.Count == 0 || evolves.SelectMany(e => e.Item2).Distinct().Count() != evolves.Sum(e => e.Item2.Count))
+				throw Stop("Nothing to evolve.");
+			foreach (Tuple<CardState, List<CardState>> e in evolves)
+			{
+				e.Item1.monsterId = _data.monsters[e.Item1.monsterId].evolveTo;
+				e.Item1.exp = 0;
+				Seen(u, e.Item1.monsterId, true);
+				RemoveCards(u, e.Item2);
+			}
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject { ["card"] = new JArray(evolves.Select(e => CardJson(e.Item1))) };
+			return reply;
+		}
+
+		// Card.sellCoin: baseSellCoin + incSellCoin * level.
+		private JObject CardSell(JObject r, User u)
+		{
+			List<CardState> cards = Materials(u, Ids(S(r, "targetCardIds")), 0);
+			foreach (CardState c in cards)
+			{
+				MonsterRow m = _data.monsters[c.monsterId];
+				u.coin += m.baseSellCoin + m.incSellCoin * CardLevel(c);
+			}
+			RemoveCards(u, cards);
+			return UserBlock(u);
+		}
+
+		private JObject CardSetTopFav(JObject r, User u)
+		{
+			u.top = Ids(S(r, "topdisplayCardIds")).Where(u.cards.ContainsKey).ToList();
+			u.favourite = Ids(S(r, "favouriteCardIds")).Where(u.cards.ContainsKey).ToList();
+			return UserBlock(u);
+		}
+
+		// A machine of luckydrawEvent (type 0 stones, 1 friend points, 2 the item typeValue) costs typeCount a draw and gives
+		// a seeded random pick of its machineCards; ten stone draws give eleven cards, the first stone draw is free.
+		private JObject Draw(JObject r, User u, int type, int noCurrency, int bagFull)
+		{
+			MachineRow machine;
+			int quantity = Math.Max(1, I(r, "quantity"));
+			if (!_data.machines.TryGetValue(I(r, "machine"), out machine) || machine.type != type)
+				throw Stop("There is no such lucky draw machine.");
+			int count = type == 0 && quantity == 10 ? 11 : quantity;
+			if (u.cards.Count + count > u.inventoryCapacity)
+				throw Fail(bagFull, "The inventory is full.");
+			int cost = type == 0 && quantity == 1 && u.diamondDrawTotal == 0 ? 0 : machine.typeCount * quantity;
+			int have = type == 0 ? u.diamond : type == 1 ? u.friendPoint : Count(u, machine.typeValue);
+			if (have < cost)
+				throw Fail(noCurrency, type == 0 ? "Not enough magic stones." : type == 1 ? "Not enough friend points." : "Not enough items.");
+			if (type == 0) u.diamond -= cost;
+			else if (type == 1) u.friendPoint -= cost;
+			else AddItem(u, machine.typeValue, -cost);
+			JToken pool = _data["machineCards"][machine.id.ToString()];
+			List<CardState> cards = Enumerable.Range(0, count).Select(i => NewCard(u, (int)pool[_random.Next(pool.Count())], 1, type == 0)).ToList();
+			if (type == 0)
+				u.diamondDrawTotal += count;
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject { ["cardList"] = new JArray(cards.Select(CardJson)), ["cardIds"] = new JArray(cards.Select(c => c.cardId)) };
+			return reply;
+		}
+	}
+}

@@ -1,0 +1,437 @@
+// Stand-in for the game server's logic: the players, their account, items, rewards and diamond uses.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Game
+	{
+		private readonly GameData _data;
+		private readonly Random _random;
+		private readonly Dictionary<string, User> _users = new Dictionary<string, User>();
+		private int _nextUid = 100001;
+		private int _nextCardId = 1;
+
+		public Game(GameData data)
+		{
+			_data = data;
+			_random = new Random((int)data["seed"]);
+		}
+
+		private static long Now
+		{
+			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		}
+
+		private static long Day
+		{
+			get { return Now / 86400; }
+		}
+
+		private static ApiError Fail(int subcode, string message)
+		{
+			return new ApiError(0, subcode, message);
+		}
+
+		private static ApiError Stop(string message)
+		{
+			return new ApiError(10, 0, message);
+		}
+
+		private static int I(JObject r, string key)
+		{
+			return r[key] == null ? 0 : (int)r[key];
+		}
+
+		private static string S(JObject r, string key)
+		{
+			return (string)r[key] ?? "";
+		}
+
+		private static List<int> Ids(string list)
+		{
+			return list.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+		}
+
+		private int Setting(string key)
+		{
+			return (int)_data["settings"][key];
+		}
+
+		public User FindUser(string uid)
+		{
+			User user;
+			return uid != null && _users.TryGetValue(uid, out user) ? user : null;
+		}
+
+		// A call of another session, or of a session from before the day changed, must log in again (respond 3).
+		public User CheckSession(string uid, string session)
+		{
+			User user = FindUser(uid);
+			if (user == null || session != user.session || user.sessionDay != Day)
+				throw new ApiError(3, 0, "");
+			return user;
+		}
+
+		public JObject Handle(string call, JObject r, User u)
+		{
+			switch (call)
+			{
+				case "system/config": return new JObject { ["data"] = _data["config"].DeepClone() };
+				case "system/bundleCheck": return new JObject();
+				case "system/watchdog":
+				case "system/csReport":
+					Console.WriteLine("[server] " + call + " from " + S(r, "uid") + ": " + S(r, "logmessage") + S(r, "content"));
+					return new JObject();
+				case "user/register": return Register(r);
+				case "user/login": return Login(r, u);
+				case "user/sync":
+				case "item/list": return UserBlock(u);
+				case "user/teamSave": return TeamSave(r, u);
+				case "user/preference": StorePreference(r, u); return UserBlock(u);
+				case "user/search": return Search(r, u);
+				case "user/changeLanguage": u.locale = S(r, "change_language"); return UserBlock(u);
+				case "user/changeCaption": u.caption = S(r, "caption").Replace('|', '/'); return UserBlock(u);
+				case "user/portfolio":
+				case "friend/portfolio": return Portfolio(r, u);
+				case "guide/dailyUpdate": return new JObject { ["data"] = _data["dailyUpdate"][(int)(Day % _data["dailyUpdate"].Count())].DeepClone() };
+				case "guide/claimRegularReward": return ClaimRegularReward(u);
+				case "diamond/restoreStamina": return RestoreStamina(u);
+				case "diamond/extendFriend": return ExtendFriend(u);
+				case "diamond/extendInventory": return ExtendInventory(r, u);
+				case "item/merge": return MergeItem(r, u);
+				case "item/use": return UseItem(r, u);
+				case "floor/chooseHelper": return ChooseHelper(u);
+				case "floor/enter": return FloorEnter(r, u);
+				case "floor/complete": return FloorComplete(r, u);
+				case "floor/fail": u.battle = null; return UserBlock(u);
+				case "floor/retry": return FloorRetry(r, u);
+				case "floor/leaderboard": return Leaderboard(r, u);
+				case "card/merge": return CardMerge(r, u);
+				case "card/evolve": return CardEvolve(r, u);
+				case "card/sell": return CardSell(r, u);
+				case "card/setTopFav": return CardSetTopFav(r, u);
+				case "draw/diamond": return Draw(r, u, 0, 1, 2);
+				case "draw/friendPoint": return Draw(r, u, 1, 3, 4);
+				case "draw/item": return Draw(r, u, 2, 5, 6);
+				case "friend/requestSend": return FriendRequestSend(r, u);
+				case "friend/requestList": return new JObject { ["user"] = UserJson(u), ["data"] = new JArray(u.requests.Select(q => RequestString(FindUser(q.Key), q.Value))) };
+				case "friend/requestAccept": return FriendRequestAccept(r, u);
+				case "friend/requestAcceptAll": return FriendRequestAcceptAll(u);
+				case "friend/requestRemove": u.requests.Remove(S(r, "targetUid")); return UserBlock(u);
+				case "friend/requestRemoveAll": u.requests.Clear(); return UserBlock(u);
+				case "friend/list": return new JObject { ["user"] = UserJson(u), ["data"] = new JArray(u.friends.Select(f => FriendString(FindUser(f)))) };
+				case "friend/remove": return FriendRemove(r, u);
+				case "social/mailBox": return MailBox(u);
+				case "social/readMsg": return ReadMsg(r, u);
+				case "social/sendMsg": return SendMsg(r, u);
+			}
+			throw Stop("The server stand-in does not answer " + call);
+		}
+
+		private JObject Register(JObject r)
+		{
+			string name = S(r, "name").Replace('|', '/').Trim();
+			int starter = I(r, "monsterId");
+			if (name.Length == 0 || !_data.monsters.ContainsKey(starter))
+				throw Stop("Give a name and pick a first monster.");
+			JToken start = _data["start"];
+			User u = new User
+			{
+				uid = (_nextUid++).ToString(), name = name, loginToken = S(r, "loginToken"), loginType = S(r, "loginType"), timezone = I(r, "timezone"),
+				created = Now, lastStaminaRecharge = Now, nextRegularReward = Now, coin = (int)start["coin"], diamond = (int)start["diamond"], friendPoint = (int)start["friendPoint"],
+				inventoryCapacity = (int)start["inventoryCapacity"], friendCapacity = (int)start["friendCapacity"], teamNumber = (int)start["teamNumber"],
+			};
+			u.stamina = MaxStamina(u);
+			List<int> team = new[] { starter }.Concat(start["cards"].Select(c => (int)c)).Select(m => NewCard(u, m, 1, false).cardId).ToList().Take(5).ToList();
+			u.teamList = string.Join("|", Enumerable.Repeat(string.Join(",", team), u.teamNumber));
+			foreach (JProperty item in start["items"])
+				u.items[int.Parse(item.Name)] = (int)item.Value;
+			_users[u.uid] = u;
+			return LoginReply(u, true);
+		}
+
+		private JObject Login(JObject r, User u)
+		{
+			if (u == null)
+				throw new ApiError(7, 0, "This player is not on the server (it keeps its players in memory only). Start again to register.");
+			if (u.loginToken != S(r, "loginToken"))
+				throw Stop("The login token does not match this player.");
+			return LoginReply(u, false);
+		}
+
+		// The login and register reply: the player, the settings and every master list with its hash.
+		private JObject LoginReply(User u, bool isNew)
+		{
+			bool firstToday = u.lastLogin / 86400 != Day;
+			if (firstToday)
+				u.loginCount++;
+			u.lastLogin = Now;
+			u.session = Guid.NewGuid().ToString("N");
+			u.sessionDay = Day;
+			JObject data = new JObject
+			{
+				["isNewUser"] = isNew, ["dailyFirstLogin"] = firstToday, ["luckydrawEvent"] = _data["luckydrawEvent"].DeepClone(),
+				["nextRegularRewardTime"] = u.nextRegularReward, ["nextRegularRewardCount"] = u.regularRewardCount,
+			};
+			foreach (string[] h in GameData.HASHED)
+			{
+				data[h[0]] = _data.hashes[h[0]];
+				foreach (string key in h.Skip(1))
+					data[key] = _data[key].DeepClone();
+			}
+			JObject reply = UserBlock(u);
+			reply["settings"] = _data["settings"].DeepClone();
+			reply["data"] = data;
+			return reply;
+		}
+
+		private JObject TeamSave(JObject r, User u)
+		{
+			string[] teams = S(r, "teamList").Split('|');
+			foreach (string team in teams)
+			{
+				List<int> ids = Ids(team);
+				if (teams.Length > u.teamNumber || ids.Count > 5 || ids.Any(id => id != 0 && !u.cards.ContainsKey(id)) || !Ids(teams[0]).Any(id => id != 0))
+					throw Stop("This team cannot be saved.");
+			}
+			u.teamList = S(r, "teamList");
+			return UserBlock(u);
+		}
+
+		// The settings come as numbers and booleans; the client reads them back as numbers.
+		private static void StorePreference(JObject r, User u)
+		{
+			u.preference = new JObject();
+			foreach (string key in new[] { "music", "soundEffect", "previewStyle", "statusBar", "notification", "filterProfile", "skillConfirmation", "evolveAnimation", "isSkipBattle", "urgentGroup" })
+				if (r[key] != null)
+					u.preference[key] = r[key].Type == JTokenType.Boolean ? ((bool)r[key] ? 1 : 0) : r[key].DeepClone();
+		}
+
+		private JObject ClaimRegularReward(User u)
+		{
+			string reward = "";
+			if (Now >= u.nextRegularReward)
+			{
+				JToken pool = _data["regularReward"]["rewards"];
+				reward = (string)pool[_random.Next(pool.Count())];
+				int[] v = reward.Split('|').Take(3).Select(int.Parse).ToArray();
+				if (v[0] == 0) AddItem(u, v[1], v[2]);
+				else if (v[0] == 1) u.coin += v[1] * v[2];
+				else if (v[0] == 2) u.friendPoint += v[1] * v[2];
+				else if (v[0] == 5) u.diamond += v[1] * v[2];
+				u.regularRewardCount++;
+				u.nextRegularReward = Now + (int)_data["regularReward"]["seconds"];
+			}
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject { ["reward"] = reward, ["nextRegularRewardTime"] = u.nextRegularReward, ["count"] = u.regularRewardCount };
+			return reply;
+		}
+
+		private JObject RestoreStamina(User u)
+		{
+			Regen(u);
+			if (u.diamond < Setting("diamondRestoreStamina"))
+				throw Fail(4, "Not enough magic stones.");
+			if (u.stamina >= MaxStamina(u))
+				throw Fail(5, "Stamina is already full.");
+			u.diamond -= Setting("diamondRestoreStamina");
+			u.stamina += MaxStamina(u);
+			return UserBlock(u);
+		}
+
+		private JObject ExtendFriend(User u)
+		{
+			if (u.diamond < Setting("diamondExtendFriendCapacity"))
+				throw Fail(6, "Not enough magic stones.");
+			if (u.friendCapacity + 5 > Setting("friendsCapacity"))
+				throw Fail(1, "The friend list is at its largest.");
+			u.diamond -= Setting("diamondExtendFriendCapacity");
+			u.friendCapacity += 5;
+			return UserBlock(u);
+		}
+
+		private JObject ExtendInventory(JObject r, User u)
+		{
+			int qty = Math.Max(1, I(r, "qty"));
+			if (u.diamond < qty * Setting("diamondExtendInventory"))
+				throw Fail(2, "Not enough magic stones.");
+			if (u.inventoryCapacity + qty * 5 > Setting("inventoryCapacity"))
+				throw Fail(3, "The inventory is at its largest.");
+			u.diamond -= qty * Setting("diamondExtendInventory");
+			u.inventoryCapacity += qty * 5;
+			return UserBlock(u);
+		}
+
+		// Merging turns material[0][0] of the item into one result (mergeResult type^values), amount times.
+		private JObject MergeItem(JObject r, User u)
+		{
+			ItemRow item;
+			int amount = I(r, "amount");
+			if (!_data.items.TryGetValue(I(r, "itemId"), out item) || item.material.Length == 0 || amount <= 0)
+				throw Stop("This item cannot be merged.");
+			int need = item.material[0][0] * amount;
+			if (Count(u, item.id) < need)
+				throw Fail(1, "Not enough items to merge.");
+			AddItem(u, item.id, -need);
+			JArray result = new JArray();
+			for (int i = 0; i < amount; i++)
+			{
+				int value = item.mergeResultValues[_random.Next(item.mergeResultValues.Length)];
+				if (item.mergeResultType == 0) AddItem(u, value, 1);
+				else if (item.mergeResultType == 1) u.coin += value;
+				else if (item.mergeResultType == 2) u.friendPoint += value;
+				else if (item.mergeResultType == 3 || item.mergeResultType == 4) NewCard(u, value, 1, false);
+				else if (item.mergeResultType == 5) u.diamond += value;
+				result.Add(item.mergeResultType + "|" + value + "|1|1");
+			}
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject { ["description"] = "", ["result"] = result };
+			return reply;
+		}
+
+		// Stamina potions: each gives useResultEffect stamina; the reply's data is the stamina restored.
+		private JObject UseItem(JObject r, User u)
+		{
+			ItemRow item;
+			int amount = I(r, "amount");
+			if (!_data.items.TryGetValue(I(r, "itemId"), out item) || (item.type != 4 && item.type != 6) || amount <= 0)
+				throw Stop("This item cannot be used.");
+			if (Count(u, item.id) < amount)
+				throw Fail(1, "Not enough items.");
+			Regen(u);
+			AddItem(u, item.id, -amount);
+			u.stamina += amount * item.useEffect;
+			JObject reply = UserBlock(u);
+			reply["data"] = amount * item.useEffect;
+			return reply;
+		}
+
+		private static int Count(User u, int itemId)
+		{
+			int n;
+			return u.items.TryGetValue(itemId, out n) ? n : 0;
+		}
+
+		private static void AddItem(User u, int itemId, int amount)
+		{
+			u.items[itemId] = Count(u, itemId) + amount;
+			if (u.items[itemId] <= 0)
+				u.items.Remove(itemId);
+		}
+
+		private int MaxStamina(User u)
+		{
+			return (int)_data["stamina"]["base"] + (int)_data["stamina"]["perLevel"] * u.level;
+		}
+
+		// One stamina point every restoreSeconds up to the maximum; the clock runs from the last point given.
+		private void Regen(User u)
+		{
+			int step = (int)_data["stamina"]["restoreSeconds"];
+			if (u.stamina >= MaxStamina(u))
+			{
+				u.lastStaminaRecharge = Now;
+				return;
+			}
+			long points = (Now - u.lastStaminaRecharge) / step;
+			u.stamina = (int)Math.Min(MaxStamina(u), u.stamina + points);
+			u.lastStaminaRecharge = u.stamina >= MaxStamina(u) ? Now : u.lastStaminaRecharge + points * step;
+		}
+
+		// The player's level: 100 * n exp from level n to n + 1 (the game's UserLevelManager); a new level refills stamina.
+		private bool AddExp(User u, int exp)
+		{
+			int before = u.level;
+			u.exp += exp;
+			while (u.level < Setting("maxLevel") && u.exp >= 50 * u.level * (u.level + 1))
+				u.level++;
+			if (u.level > before)
+				u.stamina = Math.Max(u.stamina, MaxStamina(u));
+			return u.level > before;
+		}
+
+		private CardState NewCard(User u, int monsterId, int level, bool diamondDraw)
+		{
+			MonsterRow m = _data.monsters[monsterId];
+			CardState c = new CardState { cardId = _nextCardId++, monsterId = monsterId, exp = m.LevelToExp(Math.Min(level, m.maxLevel)), created = (int)Now, isDiamondDraw = diamondDraw ? 1 : 0 };
+			u.cards[c.cardId] = c;
+			Seen(u, monsterId, true);
+			return c;
+		}
+
+		private static void Seen(User u, int monsterId, bool owned)
+		{
+			if (!u.appeared.Contains(monsterId)) u.appeared.Add(monsterId);
+			if (owned && !u.collected.Contains(monsterId)) u.collected.Add(monsterId);
+		}
+
+		private int CardLevel(CardState c)
+		{
+			return _data.monsters[c.monsterId].ExpToLevel(c.exp);
+		}
+
+		private static List<int> TeamCards(User u)
+		{
+			return u.teamList.Split('|', ',').Where(s => s.Length > 0).Select(int.Parse).Where(id => id != 0).ToList();
+		}
+
+		// The card other players borrow: the leader of the first team.
+		private static CardState HelperCard(User u)
+		{
+			return u.cards[TeamCards(u)[0]];
+		}
+
+		// created|cardId|monsterId|level|exp|awakeSkillLV|skillLevel|skillExp|atkAP|hpAP|recAP|unassignAP|isDiamondDraw
+		private string CardString(CardState c)
+		{
+			return string.Join("|", c.created, c.cardId, c.monsterId, CardLevel(c), c.exp, 0, c.skillLevel, c.skillExp, c.atkAP, c.hpAP, c.recAP, c.unassignAP, c.isDiamondDraw);
+		}
+
+		private JObject CardJson(CardState c)
+		{
+			return new JObject
+			{
+				["cardId"] = c.cardId, ["monsterId"] = c.monsterId, ["level"] = CardLevel(c), ["exp"] = c.exp, ["awakeSkillLV"] = 0, ["skillLevel"] = c.skillLevel, ["skillExp"] = c.skillExp,
+				["created"] = c.created, ["atkAP"] = c.atkAP, ["hpAP"] = c.hpAP, ["recAP"] = c.recAP, ["unassignAP"] = c.unassignAP, ["isDiamondDraw"] = c.isDiamondDraw,
+			};
+		}
+
+		// The "user" block (UserDataDetail).
+		private JObject UserJson(User u)
+		{
+			Regen(u);
+			return new JObject
+			{
+				["uid"] = u.uid, ["name"] = u.name, ["code"] = u.uid, ["statusCaption"] = u.caption, ["session"] = u.session, ["loginType"] = u.loginType, ["locale"] = u.locale,
+				["localDateTime"] = DateTime.UtcNow.AddHours(u.timezone).ToString("yyyy-MM-dd HH:mm:ss"), ["timezone"] = u.timezone, ["lastLogin"] = u.lastLogin, ["loginCount"] = u.loginCount,
+				["created"] = u.created, ["updated"] = Now, ["level"] = u.level, ["exp"] = u.exp, ["coin"] = u.coin, ["diamond"] = u.diamond, ["ring"] = 0, ["friendPoint"] = u.friendPoint,
+				["friendCount"] = u.friends.Count, ["friendCapacity"] = u.friendCapacity, ["helperCardId"] = HelperCard(u).cardId, ["diamondDrawTotal"] = u.diamondDrawTotal,
+				["inventoryCapacity"] = u.inventoryCapacity, ["cardCount"] = u.cards.Count, ["currentStamina"] = u.stamina, ["maxStamina"] = MaxStamina(u),
+				["lastStaminaRecharge"] = u.lastStaminaRecharge, ["staminaRestoreCountdown"] = (int)_data["stamina"]["restoreSeconds"], ["urgentStageGroup"] = 0, ["servertime"] = Now,
+				["teamSize"] = 5, ["teamNumber"] = u.teamNumber, ["teamList"] = u.teamList, ["dailyUpdateExpire"] = (Day + 1) * 86400 - Now,
+				["notificationList"] = new JObject { ["newFriend"] = 0, ["newFdRequest"] = u.requests.Count, ["newReward"] = 0, ["newMissionReward"] = 0, ["newMessage"] = u.unread.Values.Sum() },
+			};
+		}
+
+		// The full player (UserDataExtend): user, userData, every card and item.
+		private JObject UserBlock(User u)
+		{
+			JObject userData = new JObject
+			{
+				["completedFloorIds"] = new JArray(u.completedFloors), ["completedStageIds"] = new JArray(u.completedStages), ["playedFloorIds"] = new JArray(u.playedFloors),
+				["lockedFloorIds"] = new JArray(), ["collectedMonsterIds"] = new JArray(u.collected), ["appearedMonsterIds"] = new JArray(u.appeared),
+				["myFavourite"] = new JArray(u.favourite), ["topDisplay"] = new JArray(u.top), ["dailyPlayedStageIds"] = new JObject(),
+			};
+			if (u.preference != null)
+				userData["preference"] = u.preference.DeepClone();
+			return new JObject
+			{
+				["user"] = UserJson(u), ["userData"] = userData, ["cards"] = new JArray(u.cards.Values.Select(CardString)),
+				["userItems"] = new JArray(u.items.Select(i => i.Key + "|" + i.Value + "|" + u.created)),
+			};
+		}
+	}
+}

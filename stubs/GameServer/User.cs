@@ -1,0 +1,51 @@
+// Stand-in for the game server's player records, kept in memory.
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public class CardState
+	{
+		public int cardId, monsterId, exp, skillLevel = 1, skillExp, created, atkAP, hpAP, recAP, unassignAP, isDiamondDraw;
+	}
+
+	public class MailEntry
+	{
+		public string from, content;
+		public long time;
+	}
+
+	// The floor a player entered and has not finished yet.
+	public class BattleEntry
+	{
+		public int floorId;
+		public string hash, helperUid;
+		public bool helperIsFriend;
+		public long start;
+	}
+
+	public class RankRecord
+	{
+		public string uid, team;
+		public int score;
+		public long timeUsed, updated;
+	}
+
+	public class User
+	{
+		public string uid, name, loginToken, loginType, session, caption = "", locale = "en_US", teamList;
+		public long sessionDay, created, lastLogin, lastStaminaRecharge, nextRegularReward;
+		public int timezone, loginCount, level = 1, exp, coin, diamond, friendPoint, stamina, inventoryCapacity, friendCapacity, teamNumber, diamondDrawTotal, regularRewardCount;
+		public Dictionary<int, CardState> cards = new Dictionary<int, CardState>();
+		public SortedDictionary<int, int> items = new SortedDictionary<int, int>();
+		public List<int> completedFloors = new List<int>(), completedStages = new List<int>(), playedFloors = new List<int>(), collected = new List<int>(), appeared = new List<int>(), favourite = new List<int>(), top = new List<int>();
+		public JObject preference;
+		public List<string> friends = new List<string>();
+		// Friend requests sent to this player: sender uid -> time.
+		public Dictionary<string, long> requests = new Dictionary<string, long>();
+		// Conversations by the other player's uid, and how many of their messages are unread.
+		public Dictionary<string, List<MailEntry>> mail = new Dictionary<string, List<MailEntry>>();
+		public Dictionary<string, int> unread = new Dictionary<string, int>();
+		public BattleEntry battle;
+	}
+}
