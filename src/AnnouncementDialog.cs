@@ -681,6 +681,20 @@ public partial class AnnouncementDialog : MonoBehaviour
         }
     }
 
+    // Downloads each banner or content picture once, keeps it in dictAnnouncementContentImages and hands it to the items waiting for it.
+    private IEnumerator DownloadImage(List<AnnouncementItem> allItem, List<string> needDown)
+    {
+        foreach (string url in needDown)
+        {
+            yield return API.GetInstance().DownloadImageAsTexture2DCoroutine(url, (tex) =>
+            {
+                dictAnnouncementContentImages[url] = tex;
+                allItem.ForEach(item => item.SetContentImage(url, tex));
+            });
+        }
+        Reposition(false);
+    }
+
     public void ScrollToBottom(UIWidget bottomWidget, bool isForce = false)
     {
     }

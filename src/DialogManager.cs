@@ -1852,7 +1852,7 @@ public class DialogManager : MonoBehaviour
 		ShowDialog();
 	}
 
-    public void ShowDecomposeDialog(List<int> monsterIdList, int fromCoins, int toCoins, bool hasRare, SimpleCallback confirmCallback, SimpleCallback cancelCallback)
+    public void ShowDecomposeDialog(List<int> monsterIdList, int fromCoins, int toCoins, bool hasRare, SimpleCallback confirmCallback, SimpleCallback cancelCallback = null)
     {
         DecomposeDialogData data = new DecomposeDialogData();
         data.typeDetail = DialogTypeDetail.DecomposeDialog;

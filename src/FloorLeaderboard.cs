@@ -109,7 +109,7 @@ public class FloorLeaderboard : MonoBehaviour
         }
         else
         {
-            DialogManager.GetInstance().ShowMessageDialog(LM.Text("LABEL_LEADERBOARD_TITLE", TranslationTable.MCSV), LM.Text("LABEL_LEADERBOARD_NODATA", TranslationTable.MCSV), LM.Text("LABEL_OK", TranslationTable.MCSV));
+            DialogManager.GetInstance().CustomSimpleDialog(LM.Text("LABEL_LEADERBOARD_TITLE", TranslationTable.MCSV), LM.Text("LABEL_LEADERBOARD_NODATA", TranslationTable.MCSV));
         }
     }
 
@@ -124,7 +124,7 @@ public class FloorLeaderboard : MonoBehaviour
         else
         {
             this.isSetupFlow = false;
-            DialogManager.GetInstance().ShowMessageDialog(LM.Text("LABEL_LEADERBOARD_TITLE", TranslationTable.MCSV), LM.Text("LABEL_LEADERBOARD_NODATA", TranslationTable.MCSV), LM.Text("LABEL_OK", TranslationTable.MCSV));
+            DialogManager.GetInstance().CustomSimpleDialog(LM.Text("LABEL_LEADERBOARD_TITLE", TranslationTable.MCSV), LM.Text("LABEL_LEADERBOARD_NODATA", TranslationTable.MCSV));
         }
     }
 

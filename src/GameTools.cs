@@ -32,7 +32,7 @@ public static class GameTools
 		return new Vector2(x, y);
 	}
 
-	public static void DoAction(Action action, float duration)
+	public static void DoAction(Action action, float duration = 0f)
 	{
 		if (_host == null)
 		{

@@ -169,11 +169,9 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
     void Start ()
     {
         confirmUpgradeBtn.Init(GameTools.CreateCallback(ConfirmUpgrade),
-            LM.Text(LMConst.LABEL_OK),
-            UIButtonTween.TweenType.PressOrHightlightOrDisable);
+            LM.Text(LMConst.LABEL_OK));
         confirmEvolBtn.Init(GameTools.CreateCallback(ConfirmEvol),
-            LM.Text(LMConst.LABEL_EVOLUTION),
-            UIButtonTween.TweenType.PressOrHightlightOrDisable);
+            LM.Text(LMConst.LABEL_EVOLUTION));
     }
     #endregion
 
@@ -196,14 +194,14 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         goSellCardHolder.SetActive(false);
         handbookLock.gameObject.SetActive(false);
 
-        sellCardPageBtn.Init(GameTools.CreateCallback(GoSellCardView), LM.Text(LMConst.LABEL_SELL), UIButtonTween.TweenType.PressOrHightlightOrDisable);
+        sellCardPageBtn.Init(GameTools.CreateCallback(GoSellCardView), LM.Text(LMConst.LABEL_SELL));
         sellCardPageBtn.isEnable = true;
         handbookPageBtn.uiLabel.gameObject.SetActive(true);
         confirmSellCardBtn.uiLabel.gameObject.SetActive(false);
 
         UpgradeAnimationFinish();
 
-        handbookPageBtn.Init(GameTools.CreateCallback(()=>MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(GamePage.HandbookPage)), LM.Text(LMConst.LABEL_BESTIARY), UIButtonTween.TweenType.PressOrHightlightOrDisable);
+        handbookPageBtn.Init(GameTools.CreateCallback(()=>MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(GamePage.HandbookPage)), LM.Text(LMConst.LABEL_BESTIARY));
         
         var userData = YPData.userData;
         _topList = new List<int>();
@@ -243,7 +241,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         }
 
         UpdateCardCountLabel();
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList: dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
     }
 
     /// <summary>
@@ -367,7 +365,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         }
 
 
-        confirmUpgradeBtn.Init(GameTools.CreateCallback(ConfirmUpgrade), LM.Text(LMConst.LABEL_OK), UIButtonTween.TweenType.PressOrHightlightOrDisable);
+        confirmUpgradeBtn.Init(GameTools.CreateCallback(ConfirmUpgrade), LM.Text(LMConst.LABEL_OK));
         mergeExp = 0;
         _SetData();
     }
@@ -601,7 +599,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
                 dataList.Add(data);
             }
         }
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList:dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
     }
 
     public void GoUpgradeView()
@@ -669,7 +667,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         handbookPageBtn.uiLabel.gameObject.SetActive(false);
         confirmSellCardBtn.uiLabel.gameObject.SetActive(true);
 
-        confirmSellCardBtn.Init(GameTools.CreateCallback(() => ConfirmAmplifySelectedCard()), LM.Text(LMConst.LABEL_AMPLIFY_SELECT), UIButtonTween.TweenType.PressOrHightlightOrDisable);
+        confirmSellCardBtn.Init(GameTools.CreateCallback(() => ConfirmAmplifySelectedCard()), LM.Text(LMConst.LABEL_AMPLIFY_SELECT));
         confirmSellCardBtn.isEnable = true;
         
         leftBtnLabel2.text = LM.Text(LMConst.LABEL_AMPLIFYPOINT) + ": 0";
@@ -722,7 +720,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
                 }
             }
         }
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList:dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
         CardGridController.GetInstance().gridView.Refresh();
     }
     public void SelectCardInAmplify(Card card)
@@ -782,7 +780,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         handbookPageBtn.uiLabel.gameObject.SetActive(false);
         confirmSellCardBtn.uiLabel.gameObject.SetActive(true);
 
-        confirmSellCardBtn.Init(GameTools.CreateCallback(() => ConfirmSellCard()), LM.Text(LMConst.DIALOG_CONFIRM_SELL), UIButtonTween.TweenType.PressOrHightlightOrDisable);
+        confirmSellCardBtn.Init(GameTools.CreateCallback(() => ConfirmSellCard()), LM.Text(LMConst.DIALOG_CONFIRM_SELL));
         confirmSellCardBtn.isEnable = false;
         
         leftBtnLabel2.text = "0";
@@ -804,7 +802,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
                 dataList.Add(data);
             }
         }
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList: dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
     }
 
     public void SelectCardInSellCardView(Card card)
@@ -909,7 +907,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
                 dataList.Add(data);
             }
         }
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList:dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
         CardGridController.GetInstance().gridView.Refresh();
         CardGridController.GetInstance().gridView.RestrictGridView();
         leftBtnLabel2.text = "0";
@@ -957,7 +955,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         UpdateCardCountLabel();
 
         //Create card button list
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList: dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
         CardGridController.GetInstance().gridView.Refresh();
     }
     public void SelectMaterial(Card card)
@@ -1321,7 +1319,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         }
         Debug.Log("Material Card Id == " + yy);
 
-        confirmEvolBtn.Init(GameTools.CreateCallback(ConfirmEvol), LM.Text(LMConst.LABEL_EVOLVE), UIButtonTween.TweenType.PressOrHightlightOrDisable);
+        confirmEvolBtn.Init(GameTools.CreateCallback(ConfirmEvol), LM.Text(LMConst.LABEL_EVOLVE));
         confirmEvolBtn.isEnable = true;
         confirmEvolBtn.uiSpriteArr[0].color = PublicColor.DefaultColor;
         var label = confirmEvolBtn.uiLabel as MHLabel;
@@ -1845,7 +1843,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         Debug.Log("MonsterDB.monsterIdDic == " + MonsterDB.monsterIdList.Count);
 
 
-        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, dataList:dataList);
+        CardGridController.GetInstance().gridView.Init(MenuButtonType.Card, cardList: dataList);
         cardCountLabel.text = YPData.userData.collectedMonsterIds.Count + " / " + count;
 
     }
