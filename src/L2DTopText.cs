@@ -218,6 +218,14 @@ public class L2DTopText : MonoBehaviour {
 		_counter ++;
 	}
 
+	// The board's slide-in tween, back at its start and ready to play.
+	public TweenPosition ResetTextPositionTween()
+	{
+		TweenPosition tween = GetComponent<TweenPosition>();
+		tween.ResetToBeginning();
+		return tween;
+	}
+
 	[ContextMenu("LabelPivot")]
 	public void LabelPivot()
 	{

@@ -570,14 +570,14 @@ public partial class Live2DManager : MonoBehaviour {
             }
             _invExpiryItemList.Clear();
             DialogManager.GetInstance().ShowMessageDialog(mTitle, messageExpiredItem,
-                () => {
+                GameTools.CreateCallback(() => {
                     GameTools.DoAction(() => {
                         _ResetInventoryPage();
                         _GoInventoryPage();
                         ButtonsBlocker(false);
                         isInvItemReach00s = true;
                     }, 0.5f);
-                }
+                })
             );
         }
 

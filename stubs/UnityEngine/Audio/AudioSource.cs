@@ -6,11 +6,17 @@ namespace UnityEngine
         private float _playingUntil = -1f;
 
         public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
         public bool isPlaying { get { return Time.time < _playingUntil; } }
 
         public void Play()
         {
             _playingUntil = Time.time + (clip != null ? clip.length : 0f);
+        }
+
+        public void Stop()
+        {
+            _playingUntil = -1f;
         }
 
         public void PlayOneShot(AudioClip clip)

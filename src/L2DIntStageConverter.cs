@@ -1,0 +1,16 @@
+using System;
+
+// Reads back a stage name stored with L2DIntStage.ToString() (PlayerPrefs "LIVE2DINTSTAGE").
+public static class L2DIntStageConverter
+{
+	public static bool TryParse(string value, out L2DIntStage stage)
+	{
+		if (Enum.IsDefined(typeof(L2DIntStage), value))
+		{
+			stage = (L2DIntStage)Enum.Parse(typeof(L2DIntStage), value);
+			return true;
+		}
+		stage = L2DIntStage.QnA;
+		return false;
+	}
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+namespace LuckyDraw
+{
+    // The result page of a draw of several cards (MenuContent.DrawCardEndResult): the card icons of the last result stay
+    // under its grid until the next draw of several cards needs the page again.
+    public class LuckyDrawResultPanel : MonoBehaviour
+    {
+        private static LuckyDrawResultPanel _instance;
+
+        public UIGrid cardGrid;
+
+        public static LuckyDrawResultPanel GetInstance()
+        {
+            if (_instance == null)
+            {
+                _instance = new GameObject("LuckyDrawResultPanel").AddComponent<LuckyDrawResultPanel>();
+            }
+            return _instance;
+        }
+
+        void Awake()
+        {
+            _instance = this;
+        }
+
+        void OnDestroy()
+        {
+            if (_instance == this)
+            {
+                _instance = null;
+            }
+        }
+
+        public void ReleaseDataIfNeed()
+        {
+            if (cardGrid != null && cardGrid.transform.childCount > 0)
+            {
+                NGUITools.DestroyChildren(cardGrid.transform);
+            }
+        }
+    }
+}
