@@ -1,0 +1,26 @@
+using UnityEngine;
+
+// On a buff icon of the team's buff bar (PlayerBuffUiManager.goBuffUi): holding the icon shows the buff's description.
+public class BuffDescriptionScript : MonoBehaviour
+{
+    public GameObject goDescription;
+    public UILabel textDescription;
+
+    private void OnPress(bool isPressed)
+    {
+        if (isPressed)
+        {
+            textDescription.text = GetComponentInChildren<BuffUiScript>(true).description;
+            goDescription.SetActive(true);
+        }
+        else
+        {
+            HideDescription();
+        }
+    }
+
+    public void HideDescription()
+    {
+        goDescription.SetActive(false);
+    }
+}
