@@ -32,7 +32,7 @@ public class AttackController : BaseStageController<AttackController>
 	private Dictionary<BlockType, intProtected> _brickTypeMergedCount;
 	
 	private Dictionary<int, float> enemyHpList;
-	public List<int> targetPosList; //傷害的目標
+	public List<int> targetPosList = new List<int>(); //傷害的目標
 	public bool isAbleToChangeTarget = true;
 	
 	private int _attackCount;
@@ -2438,4 +2438,12 @@ public class AttackController : BaseStageController<AttackController>
 		}
 	}
 #endregion
+
+	// A skill cast this round (ActiveSkillManager): who cast it and its type, for the cut-in choice; kept over a resume.
+	[Serializable]
+	public class ActiveSkillData
+	{
+		public int teamIndex;
+		public int skillType;
+	}
 }

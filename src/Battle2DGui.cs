@@ -3376,7 +3376,7 @@ public class Battle2DGui : BaseStageController<Battle2DGui>
         goPoisonEffect.SetActive(true);
     }
 
-    public void ShowCharAttackUi(int charIdx, int orgAttack, float finalAttack, AttributeType attribute, AttackType attackType, AttackAmount attackAmount, bool isFinal)
+    public void ShowCharAttackUi(int charIdx, int orgAttack, float finalAttack, AttributeType attribute, AttackType attackType, AttackAmount attackAmount, bool isFinal = false)
     {
         if (attribute != AttributeType.None && attribute != AttributeType.Heal)
         {
@@ -3384,7 +3384,7 @@ public class Battle2DGui : BaseStageController<Battle2DGui>
         }
     }
 
-    public void ShowChargeEffect(AttributeType attribute, Vector3 pos, int count, bool cache)
+    public void ShowChargeEffect(AttributeType attribute, Vector3 pos, int count, bool cache = false)
     {
         GameObject eff;
         Vector3 destScreenPos;

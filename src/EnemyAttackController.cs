@@ -67,7 +67,7 @@ public class EnemyAttackController : BaseStageController<EnemyAttackController> 
         this.attackLength = 0;
         this.attackCount = 0;
 
-        shouldAttackEnemyList = IsEnemyAttack(new List<BattleEnemy>(), true);
+        shouldAttackEnemyList = IsEnemyAttack(FilterDeadEnemy(battleEnemyList.ValueToList()), true);
 
         while (shouldAttackEnemyList.Count > 0) {
             foreach (BattleEnemy re in shouldAttackEnemyList) {
@@ -136,7 +136,7 @@ public class EnemyAttackController : BaseStageController<EnemyAttackController> 
                 re.currentCd = re.NormalCd;
                 BaseSingleton<Battle2DGui>.GetInstance().UpdateEnemyCd(re.PositionIndex, re.currentCd);
 
-                attackCount++;
+                attackCount += re.MultiHit;
 
                 BattleStatController.RecordEnemyAttackCount();
                 BattleStatController.RecordPlayerDamageTaken(damage);
@@ -146,7 +146,7 @@ public class EnemyAttackController : BaseStageController<EnemyAttackController> 
 
             // update enemy list
             // update again, because there may be new enemy which do not attack previous turn
-            shouldAttackEnemyList = IsEnemyAttack(new List<BattleEnemy>(), true);
+            shouldAttackEnemyList = IsEnemyAttack(FilterDeadEnemy(battleEnemyList.ValueToList()), false);
         }
 
         StartCoroutine(BaseSingleton<TeamController>.GetInstance()._UpdatePlayerHpUiFade());

@@ -294,6 +294,14 @@ public class TeamController : BaseStageController<TeamController>
         _oldHp = Hp;
     }
 
+    // After the enemy round: once the last hit has shown, the bar settles on the hp left and comes back in full view.
+    public System.Collections.IEnumerator _UpdatePlayerHpUiFade()
+    {
+        yield return new WaitForSeconds(AnimationTime.EndEnemyAttackDurationHaveAttack);
+        UpdatePlayerHpUi(0, false);
+        BaseSingleton<Battle2DGui>.GetInstance().FadeInHpBar();
+    }
+
     public bool IsDead()
     {
         return Hp <= 0;

@@ -1,0 +1,17 @@
+// What the attack effects need of one hit: who strikes (charIdx, 6 = the hp icon, -1 = an enemy), the enemy and its hp, the damage
+// and the kind of attack.
+public class AttackEffectInfo
+{
+	public int charIdx;
+	public int monsterIdx;
+	public int monsterHp;
+	public int monsterMaxHp;
+	public int charDamage;
+	public int realDamage;
+	public float uiDamage;
+	public AttributeType attribute;
+	public AttackType attackType;
+	public AttackAmount attackAmount;
+	public MonsterSize monsterSize;
+	public SpecialAttackType specialAttackType;
+}

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The battle's pause menu: it stops the battle's clock, shows what the floor has dropped so far (card grades and items, also kept
+// over a resume) and leads to quitting; the Live2D view can open over it.
+public class PauseMenuController : MonoBehaviour
+{
+	public GameObject goPausePanel;
+	public UIWidget pauseContainer;
+	public UIRoot pauseRoot;
+	public UITexture screenShot;
+	public UISprite spriteMaskH;
+	public UILabel[] dropCardLabels;
+	public UILabel dropItemLabel;
+
+	public List<int> dropCardList = new List<int>();
+	public Dictionary<int, int> dropItemDic = new Dictionary<int, int>();
+
+	private static PauseMenuController _instance;
+
+	public static PauseMenuController GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		_instance = this;
+	}
+
+	void OnDestroy()
+	{
+		_instance = null;
+	}
+
+	// The drops are already there on a resume (BattleController.OnEnter): only the menu is set up.
+	public void Init()
+	{
+		goPausePanel.SetActive(false);
+		spriteMaskH.gameObject.SetActive(false);
+		screenShot.gameObject.SetActive(false);
+	}
+
+	// The pause button.
+	public void OpenPauseMenu()
+	{
+		BaseSingleton<BattleController>.GetInstance().isGamePause = true;
+		Time.timeScale = 0f;
+		for (int i = 0; i < dropCardLabels.Length; i++)
+		{
+			int grade = i;
+			dropCardLabels[i].text = dropCardList.FindAll(g => g == grade).Count.ToString();
+		}
+		int items = 0;
+		foreach (int amount in dropItemDic.Values)
+			items += amount;
+		dropItemLabel.text = items.ToString();
+		goPausePanel.SetActive(true);
+	}
+
+	// The resume button.
+	public void ClosePauseMenu()
+	{
+		goPausePanel.SetActive(false);
+		Time.timeScale = 1f;
+		BaseSingleton<BattleController>.GetInstance().isGamePause = false;
+	}
+
+	// "true" from the pause menu, "false" from the game-over dialog (cancelling goes back to it).
+	public void OpenConfirmQuitDialog(string isPauseMenu)
+	{
+		bool fromPauseMenu = bool.Parse(isPauseMenu);
+		DialogManager.GetInstance().ShowMessageDialog(LM.Text("DIALOG_QUIT_BATTLE_TITLE", TranslationTable.MCSV), LM.Text("DIALOG_QUIT_BATTLE_CONTENT", TranslationTable.MCSV),
+			GameTools.CreateCallback(() => QuitGame(fromPauseMenu)),
+			GameTools.CreateCallback(() =>
+			{
+				if (!fromPauseMenu)
+					BaseSingleton<Battle2DGui>.GetInstance().ShowReviveDialog();
+			}),
+			DialogButtonType.TwoButtons);
+	}
+
+	public void QuitGame(bool isPauseMenu)
+	{
+		ClosePauseMenu();
+		BaseSingleton<BattleController>.GetInstance().QuitBattle(isPauseMenu);
+	}
+
+	// The Live2D view opened from the pause menu has closed: the menu is back.
+	public void HideLive2D()
+	{
+		goPausePanel.SetActive(true);
+	}
+}

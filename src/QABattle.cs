@@ -1,0 +1,30 @@
+using UnityEngine;
+
+// The battle's help button: it steps aside while a skill effect plays and comes back after the given time.
+public class QABattle : MonoBehaviour
+{
+	public GameObject goRoot;
+
+	private static QABattle _instance;
+
+	public static QABattle GetInstance()
+	{
+		return _instance;
+	}
+
+	void Awake()
+	{
+		_instance = this;
+	}
+
+	void OnDestroy()
+	{
+		_instance = null;
+	}
+
+	public void HideAndShow(float duration)
+	{
+		goRoot.SetActive(false);
+		GameTools.DelayAction(this, () => goRoot.SetActive(true), duration);
+	}
+}

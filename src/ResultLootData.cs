@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+// What a cleared floor gave, for the result screen.
+public class ResultLootData
+{
+	public int coin;
+	public int exp;
+	public List<UserItem> itemIDList = new List<UserItem>();
+	public List<int> newCardIdList = new List<int>();
+}
