@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The engine stand-in is one global world, so the game's tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the engine stand-in for the game's tests: a fresh world and save folder per test, frames stepped as the game sees them.
+public static class TestEngine
+{
+	// Destroys every object, resets time and input, and points the save folder (PlayerPrefs, Restore) at a new temporary one.
+	public static string Fresh()
+	{
+		PlayerLoop.Reset();
+		string folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", folder);
+		return folder;
+	}
+
+	public static void Frames(int count, float deltaTime = 1f / 30f)
+	{
+		for (int i = 0; i < count; i++) PlayerLoop.Step(deltaTime);
+	}
+
+	// Steps frames until done() holds or maxFrames have run; returns done().
+	public static bool RunUntil(Func<bool> done, int maxFrames = 3000, float deltaTime = 1f / 30f)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++) PlayerLoop.Step(deltaTime);
+		return done();
+	}
+}
