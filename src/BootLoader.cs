@@ -93,6 +93,7 @@ public class BootLoader : MonoBehaviour
 
         DialogManager.GetInstance().CloseDialogAndClearQueue();
 
+        YPData.Init();
         YPData.setting.MusicVolume = MPlayerPrefs.LoadPref<float>("GAME_BGM_VOLUME", 1.0f);
         YPData.setting.SFXVolume = MPlayerPrefs.LoadPref<float>("GAME_SFX_VOLUME", 1.0f);
 

@@ -58,6 +58,7 @@ public class GameManager : MonoBehaviour {
 			if (LuckyDrawACG2016.GetInstance() == null) {
 				LogForDontDestroy.GetInstance().DontDestroyOnLoad(this.gameObject);
 			}
+			LoadL2DPrefab();
 			
 			allExtLink = new string[] {
 				"fb://page/000000000000001",

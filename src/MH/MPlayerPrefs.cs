@@ -23,8 +23,9 @@ namespace MH
 
 		public static T LoadPref<T>(string key, T defaultValue = default(T))
 		{
+			// a missing string reads as "" (PlayerPrefs.GetString's default): callers compare it with string.Empty
 			if (!PlayerPrefs.HasKey(key))
-				return defaultValue;
+				return defaultValue == null && typeof(T) == typeof(string) ? (T)(object)string.Empty : defaultValue;
 			object v;
 			if (typeof(T) == typeof(int))
 				v = PlayerPrefs.GetInt(key);

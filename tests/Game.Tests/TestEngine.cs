@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using AntiCheatTools.CheatDetection;
 using UnityEngine;
 
 // The engine stand-in is one global world, so the game's tests run one at a time.
@@ -12,10 +14,19 @@ public static class TestEngine
 	public static string Fresh()
 	{
 		PlayerLoop.Reset();
+		// the game hooks these once for its whole life (GameManager.Start, LogManager): a test's objects are gone now
+		ClearStaticEvents(typeof(CheatDetector));
+		ClearStaticEvents(typeof(Application));
 		string folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", folder);
 		return folder;
+	}
+
+	static void ClearStaticEvents(Type type)
+	{
+		foreach (EventInfo e in type.GetEvents(BindingFlags.Public | BindingFlags.Static))
+			type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public static void Frames(int count, float deltaTime = 1f / 30f)

@@ -62,8 +62,13 @@ namespace UnityEngine
 		// Destroys every object (OnDestroy only) and resets time and input, for tests.
 		public static void Reset()
 		{
-			foreach (GameObject go in _objects.ToArray())
-				if (!go._destroyed && go._transform._parent == null) DestroyNow(go, false);
+			// OnDestroy may create objects (a singleton asked for again): destroy until none is left
+			for (int count = -1; count != _objects.Count; )
+			{
+				count = _objects.Count;
+				foreach (GameObject go in _objects.ToArray())
+					if (!go._destroyed && go._transform._parent == null) DestroyNow(go, false);
+			}
 			_objects.Clear();
 			_behaviours.Clear();
 			_coroutines.Clear();

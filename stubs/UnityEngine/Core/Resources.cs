@@ -71,12 +71,14 @@ namespace UnityEngine
 		static Object Blank(string path, Type type)
 		{
 			string name = Path.GetFileName(path);
-			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			if (typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = new GameObject(name, false, typeof(Transform));
-				if (!typeof(Component).IsAssignableFrom(type)) return go;
-				return type.IsAbstract ? null : go.AddComponent(type);
+				// as in Unity, a component load gives that component of the prefab (the one GameObject template of the path)
+				GameObject template = (GameObject)Load(path, typeof(GameObject));
+				return template.GetComponent(type) ?? (type.IsAbstract ? null : template.AddComponent(type));
 			}
+			if (type == typeof(Object)) return Load(path, typeof(GameObject));
+			if (type == typeof(GameObject)) return new GameObject(name, false, typeof(Transform));
 			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);

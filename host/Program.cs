@@ -1,0 +1,106 @@
+// The start: builds the boot scene as Unity would load it, then runs the player loop frame by frame with the run's input.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+	public class Options
+	{
+		public int frames = -1;
+		public float seconds = -1f;
+		public float fps = 30f;
+		// frame -> what happens on it: a GameObject name to tap (NGUI click), "" for a touch on the screen, or name=text to type.
+		public List<KeyValuePair<int, string>> inputs = new List<KeyValuePair<int, string>>();
+
+		public static Options Parse(string[] args)
+		{
+			Options o = new Options();
+			for (int i = 0; i < args.Length; i += 2)
+			{
+				if (i + 1 == args.Length) throw new ArgumentException(args[i] == "--help" ? "" : "no value for " + args[i]);
+				string value = args[i + 1];
+				switch (args[i])
+				{
+					case "--frames": o.frames = int.Parse(value); break;
+					case "--seconds": o.seconds = float.Parse(value, CultureInfo.InvariantCulture); break;
+					case "--fps": o.fps = float.Parse(value, CultureInfo.InvariantCulture); break;
+					case "--tap":
+					case "--text":
+						int colon = value.IndexOf(':');
+						string what = colon < 0 ? "" : value.Substring(colon + 1);
+						if (args[i] == "--text" && what.IndexOf('=') < 0) throw new ArgumentException("--text <frame>:<UIInput object>=<text>");
+						o.inputs.Add(new KeyValuePair<int, string>(int.Parse(colon < 0 ? value : value.Substring(0, colon)), what));
+						break;
+					default: throw new ArgumentException("unknown option " + args[i]);
+				}
+			}
+			return o;
+		}
+	}
+
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Options options;
+			try { options = Options.Parse(args); }
+			catch (Exception e)
+			{
+				if (e.Message.Length > 0) Console.Error.WriteLine(e.Message);
+				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]...");
+				return 2;
+			}
+			Console.WriteLine("[host] server " + APIConfig.serverUrl + ", save folder " + Application.persistentDataPath);
+			int frames = Run(options);
+			Console.WriteLine("[host] " + (PlayerLoop.QuitRequested ? "the game quit" : "stopped") + " after " + frames + " frames (" + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s)");
+			return 0;
+		}
+
+		// Loads the boot scene and plays; returns the frames run.
+		public static int Run(Options o)
+		{
+			Scenes.LoadBootScene();
+			return Play(o);
+		}
+
+		// Steps frames in real time, giving each frame its input (frames counted from here), until the game quits or the limits pass.
+		public static int Play(Options o)
+		{
+			float dt = 1f / o.fps;
+			Stopwatch clock = Stopwatch.StartNew();
+			int frame = 0;
+			for (; !PlayerLoop.QuitRequested && (o.frames < 0 || frame < o.frames) && (o.seconds < 0f || frame * dt < o.seconds); frame++)
+			{
+				Input.SetTouches();
+				Input.SetMouseButton(0, false);
+				foreach (KeyValuePair<int, string> input in o.inputs)
+					if (input.Key == frame) Give(input.Value);
+				PlayerLoop.Step(dt);
+				int wait = (int)((frame + 1) * dt * 1000f - clock.ElapsedMilliseconds);
+				if (wait > 0) Thread.Sleep(wait);
+			}
+			return frame;
+		}
+
+		static void Give(string what)
+		{
+			Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			int eq = what.IndexOf('=');
+			GameObject go = what.Length == 0 ? null : GameObject.Find(eq < 0 ? what : what.Substring(0, eq));
+			if (what.Length == 0)
+			{
+				Input.mousePosition = centre;
+				Input.SetMouseButton(0, true);
+				Input.SetTouches(new Touch { position = centre, phase = TouchPhase.Began, tapCount = 1 });
+				UICamera.Click(null, centre);
+			}
+			else if (go == null) Console.WriteLine("[host] no active GameObject " + what);
+			else if (eq < 0) UICamera.Click(go, centre);
+			else go.GetComponent<UIInput>().value = what.Substring(eq + 1);
+		}
+	}
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using AntiCheatTools.CheatDetection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The start (host/): the boot scene as host builds it, played in real time with a run's input, against the server stand-in.
+public class HostTests : IDisposable
+{
+	private IDisposable _server;
+
+	public HostTests()
+	{
+		TestEngine.Fresh();
+		// APIConfig reads the address once: a free port unless a run has set it already.
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
+			probe.Stop();
+		}
+		// the game's static data outlives a test: a device that has not played yet
+		YPData.userData = new UserData();
+		YPData.userData.Init();
+		YPData.configData = null;
+		YPData.curFloorData = null;
+		// a Restore made while the last world was torn down outlives PlayerLoop.Reset with that world's save: drop it
+		UnityEngine.Object.DestroyImmediate(Restore.GetInstance().gameObject);
+	}
+
+	public void Dispose()
+	{
+		if (_server != null)
+			_server.Dispose();
+		// host and the boot's managers hook static events that outlive the world: unhook them as their app would end
+		SceneManager.sceneLoaded -= Host.Scenes.OnSceneLoaded;
+		if (BaseSingleton<LogManager>.GetInstance() != null)
+			BaseSingleton<LogManager>.GetInstance().gameObject.SetActive(false);
+		foreach (string name in new[] { "OnDetectAssemblyInjections", "OnDetectMemoryModification" })
+		{
+			EventInfo e = typeof(CheatDetector).GetEvent(name);
+			e.RemoveEventHandler(null, Delegate.CreateDelegate(e.EventHandlerType, GameManager.GetInstance(), name));
+		}
+		PlayerLoop.Reset();
+	}
+
+	private void StartServer()
+	{
+		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
+	}
+
+	private static int Play(params string[] args)
+	{
+		return Host.Program.Play(Host.Options.Parse(args));
+	}
+
+	private static bool Shown(string name)
+	{
+		return GameObject.Find(name) != null;
+	}
+
+	[Fact]
+	public void BootFetchesTheConfigAndTheTitleWaitsForATap()
+	{
+		StartServer();
+		Assert.Equal(120, Host.Program.Run(Host.Options.Parse(new[] { "--frames", "120" })));
+
+		Assert.Equal("en_US", YPData.configData.defaultLang);
+		Assert.Equal("en_US", YPData.userData.languageInUse);
+		Assert.NotNull(LandingSceneController.GetInstance());
+		Assert.True(Shown("TapToContinue"));
+	}
+
+	[Fact]
+	public void ANewPlayerRegistersFromTheTitleAndGoesToTheFirstFloor()
+	{
+		StartServer();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "120" }));
+		Play("--frames", "120", "--tap", "0", "--text", "10:NameInput=Tester", "--tap", "20:Starter2", "--tap", "30:ConfirmButton");
+
+		Assert.False(string.IsNullOrEmpty(YPData.userData.uid));
+		Assert.Equal("Tester", YPData.userData.displayName);
+		Assert.Equal(1, YPData.curFloorData.floorId);
+		Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void WithoutTheServerTheConfigCallOffersARetryThatGoesOnOnceItAnswers()
+	{
+		Host.Scenes.LoadBootScene();
+		Play("--frames", "45");
+		SmallDialog error = DialogManager.GetInstance().GetCurrentDialog<SmallDialog>();
+		Assert.Equal("LABEL_SYSTEM_ERROR_TITLE", error.titleLabel.text);
+		Assert.Null(YPData.configData);
+
+		StartServer();
+		Play("--frames", "75", "--tap", "0:ConfirmButton");
+		Assert.Equal("en_US", YPData.configData.defaultLang);
+		Assert.True(Shown("TapToContinue"));
+	}
+}
