@@ -8,7 +8,7 @@ public static class AnalyticsManager
 
 	private static void _LogEvent(string eventName, string parameters = "")
 	{
-		Debug.Log("[Analytics] " + eventName + (_isSessionStarted ? " " : " (no session) ") + parameters);
+		UnityEngine.Debug.Log("[Analytics] " + eventName + (_isSessionStarted ? " " : " (no session) ") + parameters);
 	}
 
 	public static void StartFlurrySession()

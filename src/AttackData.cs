@@ -3,7 +3,7 @@ using AntiCheatTools.ProtectedTypes;
 using UnityEngine;
 
 // One teammate's attack of a round. A merge attack is Atk x A x B x C: A the ratios of the merges that charged it (each with its mark
-// bonus), B the combo and combo-chain bonus, C the leader, partner and eliminate-skill attack factors (UpdateLeaderRatio). A skill,
+// bonus), B the combo and combo-chain bonus, C the leader, partner and eliminate-skill attack factors and the attack buffs (UpdateLeaderRatio). A skill,
 // fever or follow-up attack carries one value: a ratio of Atk, a fixed damage or, for gravity, a share of the enemy's hp.
 // The enemy takes it through the attribute matrix (GameUtils.PowerFactor), its skill's defence and its defence.
 public class AttackData
@@ -89,7 +89,8 @@ public class AttackData
 		BattleController battle = BaseSingleton<BattleController>.GetInstance();
 		EliminateSkillManager eliminate = BaseSingleton<EliminateSkillManager>.GetInstance();
 		_leaderRatio = GlobalStatus.GetCharPowerFactorFromLeader(idx) * GlobalStatus.GetCharPowerFactorFromPartner(idx, battle != null && battle.IsInFeverMode)
-			* (1f + (eliminate != null ? eliminate.GetAttackBuff(attackAttribute, attackRace) : 0f) / 100f);
+			* (1f + (eliminate != null ? eliminate.GetAttackBuff(attackAttribute, attackRace) : 0f) / 100f)
+			* BaseSingleton<PlayerBuffManager>.GetInstance().GetAttackBuffFactor(_teammate);
 	}
 	#endregion
 
@@ -121,7 +122,7 @@ public class AttackData
 
 	public int GetAttackDamageAfterCombo()
 	{
-		return _teammate == null ? 0 : GameMaths.RoundUp(_teammate.Atk * GetAttackRatioAfterCombo());
+		return _teammate == null ? 0 : GameMaths.RoundUp(_Atk(_teammate) * GetAttackRatioAfterCombo());
 	}
 
 	// The damage of a skill, fever or follow-up attack before the enemy; a gravity attack has none of its own (the share of the
@@ -133,14 +134,14 @@ public class AttackData
 			return 0f;
 		if (_magnitudeType == SkillMagnitudeType.Fixed || attackType == AttackType.Fixed || _teammate == null)
 			return value;
-		return _teammate.Atk * value;
+		return _Atk(_teammate) * value;
 	}
 	#endregion
 
 	#region Final damage
 	public int GetFinalAttackDamage(TeammateData teammate, BattleEnemy enemy)
 	{
-		return _DamageToEnemy(GameMaths.RoundUp(teammate.Atk * GetAttackRatioAfterCombo()), enemy);
+		return _DamageToEnemy(GameMaths.RoundUp(_Atk(teammate) * GetAttackRatioAfterCombo()), enemy);
 	}
 
 	public int GetFinalAttackDamageSpecialAttack(BattleEnemy enemy)
@@ -148,6 +149,12 @@ public class AttackData
 		if (_IsGravity())
 			return _DamageToEnemy(GameMaths.RoundUp(enemy.Hp * GetAttackRatio()), enemy);
 		return _DamageToEnemy(GameMaths.RoundUp(GetAttackDamage()), enemy);
+	}
+
+	// The teammate's attack with its fixed self boost (PlayerBuffManager).
+	static float _Atk(TeammateData teammate)
+	{
+		return teammate.Atk + BaseSingleton<PlayerBuffManager>.GetInstance().GetFixedAttackSelfBuffFactor(teammate.TeamIndex);
 	}
 
 	bool _IsGravity()

@@ -1035,6 +1035,7 @@ public class BattleController : BaseStageController<BattleController>
 	}
 	
 	private void _Dragging_Update () {
+		FSTowerController.GetInstance().HandleBlockStatus();
 		RoundTimeController.GetInstance().UpdateDragTime();
 		RoundTimeController.GetInstance().UpdateEliminateSkillValue();
 		RoundTimeController.GetInstance().UpdatEliminateSkillDuration();
@@ -1508,7 +1509,7 @@ public class BattleController : BaseStageController<BattleController>
 		{
 			TowerResources.GetResource().EndBattle();
 			Debug.Log("GoToReady After FadeIn:" + Watchdog.ReadTimer("GoToReady") + " ms ***");
-			BaseSingleton<GameManager>.GetInstance().EndBattle();
+			GameManager.GetInstance().EndBattle();
 			DialogManager.GetInstance().SetLayer(LayerMask.NameToLayer("UI"));
 			Debug.Log("GoToReady DelayAction:" + Watchdog.ReadTimer("GoToReady") + " ms ***");
 			BaseSingleton<Battle2DGui>.GetInstance().FadeIn();

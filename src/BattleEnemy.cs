@@ -28,8 +28,8 @@ public class BattleEnemy : MonoBehaviour
 	private intProtected _atk;
 	private intProtected _def;
 	private intProtected _currentCd;
-	private intProtected _fixedDamage;
-	private intProtected _bonusDamage;
+	private intProtected _fixedDamage = 0;
+	private intProtected _bonusDamage = 0;
 	private intProtected _multiHit = 1;
 	private int _positionIndex;
 	private int _lootPosition;
@@ -115,6 +115,21 @@ public class BattleEnemy : MonoBehaviour
 	{
 		Battle2DGui gui = BaseSingleton<Battle2DGui>.GetInstance();
 		gui.StartCoroutine(gui.ToggleEnemyTargetUi(_positionIndex, isTargeted && !_isDead));
+	}
+
+	// The player's finger on the enemy (NGUI's touch events): held, its information shows until released.
+	void OnPress(bool isPressed)
+	{
+		if (isPressed)
+			BaseSingleton<Battle2DGui>.GetInstance().ShowEnemyInformationPanel(_positionIndex);
+		else
+			BaseSingleton<Battle2DGui>.GetInstance().HideEnemyInformationPanel();
+	}
+
+	// A tap on the enemy locks it as the target (or releases the lock).
+	void OnClick()
+	{
+		ToggleEnemyTargetUi();
 	}
 	#endregion
 

@@ -63,6 +63,41 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
     {
     }
 
+    // The enemies' phases wait out what their skills return (one skill after the other), then the battle moves on.
+    public override void EnemyFirstStrike()
+    {
+        StartCoroutine(_RunThen(skill => skill.OnEnemyFirstStrike(), BattleState.EnemyFirstStrike, BattleState.EnemySkill));
+    }
+
+    public override void EnemySkillStart()
+    {
+        StartCoroutine(_RunThen(skill => skill.OnEnemySkillStart(), BattleState.EnemySkill, BattleState.StartRound));
+    }
+
+    public override void EnemySkillTower()
+    {
+        StartCoroutine(_RunThen(skill => skill.OnEnemySkillTower(), BattleState.EnemySkillTower, BattleState.WaitDrag));
+    }
+
+    public override void StartCounterAttack()
+    {
+        StartCoroutine(_RunThen(skill => skill.OnStartCounterAttack(), BattleState.CounterAttack, BattleState.EnemyAttack));
+    }
+
+    private System.Collections.IEnumerator _RunThen(System.Func<BaseSkill, UnityEngine.WaitForSeconds> phase, BattleState state, BattleState next)
+    {
+        List<BaseSkill> skills = new List<BaseSkill>(_currentSkillList);
+        for (int i = 0; i < skills.Count; i++)
+        {
+            yield return phase(skills[i]);
+        }
+        BattleController battle = BaseSingleton<BattleController>.GetInstance();
+        if (battle.state == state)
+        {
+            battle.state = next;
+        }
+    }
+
     /// <summary>
     /// 敵人出場時建立它的技能，並讓技能修正敵人資料。
     /// </summary>

@@ -42,13 +42,13 @@ public class FBController : MonoBehaviour
 	// Sign-in answers on a later frame, as the SDK does: here always with an error (no app id to sign in with).
 	public void Login(Action onComplete, Action<string> onError, Action onCancel)
 	{
-		Debug.Log("FBController.Login: " + NOT_AVAILABLE + " (app id '" + FB.AppId + "')");
+		UnityEngine.Debug.Log("FBController.Login: " + NOT_AVAILABLE + " (app id '" + FB.AppId + "')");
 		StartCoroutine(_Answer(() => onError(NOT_AVAILABLE)));
 	}
 
 	public void API(HttpMethod method, string query, string parameters, Action<FBAPIResult> onResult, Action<string> onError)
 	{
-		Debug.Log("FBController.API " + method + " " + query + parameters + ": not signed in");
+		UnityEngine.Debug.Log("FBController.API " + method + " " + query + parameters + ": not signed in");
 		StartCoroutine(_Answer(() => onError("not signed in")));
 	}
 

@@ -82,9 +82,15 @@ public static class GameTools
 		return AddChild(parent, prefab, keepLocalTransform);
 	}
 
+	// An existing object moved under parent as AddChild places a new one (a brick taken back from its pool).
 	public static void AddExistingObjChild(GameObject parent, GameObject child)
 	{
-		child.transform.SetParent(parent.transform, false);
+		Transform t = child.transform;
+		t.SetParent(parent.transform, false);
+		t.localPosition = Vector3.zero;
+		t.localRotation = Quaternion.identity;
+		t.localScale = Vector3.one;
+		child.layer = parent.layer;
 	}
 
 	public static void SetLayerRecursively(Transform t, int layer)

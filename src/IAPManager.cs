@@ -15,7 +15,7 @@ public class IAPManager
 	// Boot: the store is set up, then asked for the products the shop lists.
 	public void InitIAP()
 	{
-		Debug.Log("IAPManager: no store on this platform; payments are unavailable");
+		UnityEngine.Debug.Log("IAPManager: no store on this platform; payments are unavailable");
 		RequestProductData();
 	}
 

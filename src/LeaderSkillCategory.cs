@@ -1,7 +1,8 @@
-// The server sends the number; the order is that of LeaderSkillManager's switch.
+// The server sends the number; the order is that of LeaderSkillManager's switch, from 1 (CardLeaderSkill.GetTeamRankScore's cases:
+// 1, 2, 30 race skills, 3, 15, 18, 19, 28, 29, 31 attribute skills, 4 both, 9 by the team's attributes); 0 is no skill.
 public enum LeaderSkillCategory
 {
-	BOOST_BY_RACE, BOOST_BY_RACE_AMOUNT, BOOST_BY_ATTRIBUTE, BOOST_BY_ATTRIBUTE_RACE,
+	BOOST_BY_RACE = 1, BOOST_BY_RACE_AMOUNT, BOOST_BY_ATTRIBUTE, BOOST_BY_ATTRIBUTE_RACE,
 	BOOST_BY_TIME_REDUCE, BOOST_BY_HP, BOOST_TIME, DISABLE_ENEMY_ATTRIBUTE,
 	BOOST_ATTACK_UNDER_CERTAIN_HP, AUTO_HEAL, BONUS_DAMAGE_ABSORPTION, REDUCE_DAMAGE_FOR_GIVE_UP,
 	BOOST_BY_COMBO, SHARE_BRICK, BOOST_BY_ATTRIBUTE_ADD_BRICK, FOLLOW_UP_ATTACK, SELF_RESURRECTION,

@@ -462,7 +462,7 @@ public partial class Live2DManager : MonoBehaviour
 				_goInvItemUseAdj				();
             }
         }
-        else if (selectedItem.category == ItemCategory.CONSUME)
+        else if (selectedItem.category == ItemCategory.PROPS)
 		{
                 invCombPreview					.gameObject.SetActive(false);
                 invItemUseAdj					.gameObject.SetActive(true);

@@ -45,6 +45,6 @@ public class LocalNotificationController
 	public void OnRegNotification()
 	{
 		notifications.Sort((a, b) => a.fireDate.CompareTo(b.fireDate));
-		Debug.Log("LocalNotificationController: " + notifications.Count + " notifications scheduled");
+		UnityEngine.Debug.Log("LocalNotificationController: " + notifications.Count + " notifications scheduled");
 	}
 }

@@ -81,6 +81,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 	void Start()
 	{
 		timestampIntoMenu = Time.time;
+		_LoadMonsterIcons();
 		isStatusBarShow = YPData.setting != null && YPData.setting.isShowStatusBar;
 		topBoundHeight = isStatusBarShow ? GameTools.GetStatusBarHeight() : 0f;
 		// the middle content's height: the screen less the status bar, the top panel and the bottom menu
@@ -98,6 +99,24 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		else
 		{
 			EnterMainMenu();
+		}
+	}
+
+	// The menu's monster icon atlases (list, long and floor views, and the plain ones of ResourcesManager), one a sprite sheet
+	// up to the last known monster or floor icon: the buttons take them by sheet.
+	void _LoadMonsterIcons()
+	{
+		int last = 0;
+		foreach (int monsterId in MonsterDB.monsterIdList)
+			last = Mathf.Max(last, monsterId);
+		foreach (FloorData floor in YPData.floors.floorDic.Values)
+			last = Mathf.Max(last, floor.monsterIconId);
+		for (int sheet = 0; sheet <= GameMaths.GetMonsterSpriteSheetId(last); sheet++)
+		{
+			listViewMonsterIconDic[sheet] = Resources.Load<UIAtlas>("MonsterIcons/ListView/MonsterIcon" + sheet);
+			longMonsterIconDic[sheet] = Resources.Load<UIAtlas>("MonsterIcons/Long/MonsterIcon" + sheet);
+			floorViewMonsterIconDic[sheet] = Resources.Load<UIAtlas>("MonsterIcons/FloorView/MonsterIcon" + sheet);
+			StartCoroutine(ResourcesManager.GetInstance().LoadMonsterIconAtlasToDic(sheet));
 		}
 	}
 
@@ -244,6 +263,11 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			currentMCO.moveInAction.SendCallback();
 		}
 		GridControllerBase grid = _GridOf(currentMCO);
+		// a card page's cards are shown in its sort order (and the filter's choice)
+		if (grid != null && currentMCO.type == ViewType.CardGrid)
+		{
+			grid.Refresh();
+		}
 		if (grid != null)
 		{
 			grid.Move(InOrOut.In, GameTools.CreateCallback(_MoveInFinish));
@@ -261,6 +285,12 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		_isBack = false;
 		moveViewBlock.gameObject.SetActive(false);
 		currrentState = currentView == MenuContent.Quest2 || currentView == MenuContent.Quest3 || (int)currentView == ArthurEventZone ? State.FLOOR_MAP : State.MENU;
+		// the missions completed meanwhile are told on the main pages
+		MissionMessageManager missions = MissionMessageManager.GetInstance();
+		if (missions != null && missions.CanShowMessage(currentView))
+		{
+			missions.ShowMessage();
+		}
 		if (_pendingContent >= 0)
 		{
 			int content = _pendingContent;
@@ -349,8 +379,15 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		switch (content)
 		{
 		case MenuContent.Quest1:
+			// the home page: the player's data and the helper card
 			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateUserData();
+			MenuSceneSingleton<MenuMainController>.GetInstance().ChangeHelperButton();
 			goTopPanelHolder.SetActive(true);
+			// the server's news line runs over the home page
+			if (BaseSingleton<MarqueeMessage>.GetInstance() != null && !BaseSingleton<MarqueeMessage>.GetInstance().isShow)
+			{
+				BaseSingleton<MarqueeMessage>.GetInstance().ShowMessage();
+			}
 			break;
 		case MenuContent.Team1:
 			team.LoadTeamEdit();

@@ -211,16 +211,13 @@ public static class MonsterDB
 			eliminateSkills[r.head[0]] = new CardEliminateSkill(r.head[0], r.head[1], r.head[2], r.head[3], r.head[4], r.head[5], r.param);
 	}
 
-	// The fever skills FeverSkillManager.SaveData("qf#") stored in Parse4 (ObjectSerializer text of its skillParams).
+	// The fever skills FeverSkillManager.SaveData("qf#") stored in Parse4 (ObjectSerializer text of a JSONData.FeverSkillData list),
+	// taken in as the login takes them.
 	public static void LoadFeverSkillsData()
 	{
-		string json = Restore.GetInstance().LoadData<string>("Parse4", "qf#", null);
-		Dictionary<int, FeverSkillData> saved = ObjectSerializer.DeserializeObject<Dictionary<int, FeverSkillData>>(json);
-		if (saved == null)
-			return;
-		FeverSkillManager.skillParams.Clear();
-		foreach (KeyValuePair<int, FeverSkillData> pair in saved)
-			FeverSkillManager.skillParams.Add(pair.Key, pair.Value);
+		List<JSONData.FeverSkillData> saved = ObjectSerializer.DeserializeObject<List<JSONData.FeverSkillData>>(Restore.GetInstance().LoadData<string>("Parse4", "qf#", null));
+		if (saved != null)
+			APIReturnProcessHelper.FeverSkillsData(new ReturnJSONData.FeverSkillsData { feverSkills = saved.ToArray() });
 	}
 
 	// Protected values are masked with per-run keys, so they are stored as plain floats.

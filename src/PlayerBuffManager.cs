@@ -285,6 +285,37 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return Math.Max(0f, factor);
     }
 
+    /// <summary>
+    /// 隊員的攻擊倍率（AttackData.UpdateLeaderRatio）：全隊的攻擊增減（無參數，或參數含其屬性、種族、系列、角色）乘上其自身的攻擊強化。
+    /// </summary>
+    public float GetAttackBuffFactor(TeammateData teammate)
+    {
+        return _Product(-1, b => _IsAttackBuff(b) && (b.parameter == null || b.parameter.Count == 0 || _Contains(b, teammate.Attribute) ||
+            _Contains(b, teammate.Race) || _Contains(b, teammate.Card.monster.series) || _Contains(b, teammate.Card.monster.id)))
+            * _Product(teammate.TeamIndex, b => b.buffType == BuffType.SelfAttackEnhance);
+    }
+
+    /// <summary>
+    /// 隊員自身攻擊力的固定加值（AttackData 的攻擊力）。
+    /// </summary>
+    public float GetFixedAttackSelfBuffFactor(int teamIndex)
+    {
+        return _Sum(teamIndex, b => b.buffType == BuffType.SelfFixedAttackEnhance);
+    }
+
+    /// <summary>
+    /// 拖曳時間的加時（RoundTimeController.InitCurrentDragTime；Buff_BonusTime 結束時先把 magnitude 歸零再重算）。
+    /// </summary>
+    public float GetBonusDragTime()
+    {
+        float time = 0;
+        foreach (int key in _currentBuff.Keys)
+        {
+            time += _Sum(key, b => b.state == BuffState.BonusDragTime);
+        }
+        return time;
+    }
+
     public float GetMarkBonusFactor(AttributeType attribute)
     {
         return _Product(-1, b => b.state == BuffState.MarkEnhance && (b.parameter == null || b.parameter.Count == 0 || _Contains(b, attribute)));
@@ -311,6 +342,12 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
     {
         return b.state == BuffState.HpEnhance || b.state == BuffState.FeverBuffParameterEnhance ||
             b.state == BuffState.FloorBuffHpEnhance || b.state == BuffState.FloorBuffHpReduce;
+    }
+
+    private static bool _IsAttackBuff(BaseBuff b)
+    {
+        return b.state == BuffState.AttackEnhance || b.state == BuffState.AttackReduce || b.state == BuffState.FeverBuffParameterEnhance ||
+            b.state == BuffState.FloorBuffAttackEnhance || b.state == BuffState.FloorBuffAttackReduce;
     }
 
     private static bool _IsRecoverBuff(BaseBuff b)

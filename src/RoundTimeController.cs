@@ -58,7 +58,8 @@ public class RoundTimeController
 	#region Drag time
 	public void InitCurrentDragTime()
 	{
-		float time = _fixedDragTime >= 0f ? (float)_fixedDragTime : (BASIC_DRAG_TIME + _bonusDragTime - _reducedDragTime) * _multiplyDragTime;
+		PlayerBuffManager buffs = BaseSingleton<PlayerBuffManager>.GetInstance();
+		float time = _fixedDragTime >= 0f ? (float)_fixedDragTime : (BASIC_DRAG_TIME + _bonusDragTime + (buffs != null ? buffs.GetBonusDragTime() : 0f) - _reducedDragTime) * _multiplyDragTime;
 		time = Mathf.Clamp(time, 0f, BasicMaxDragTime);
 		_Data.BasicDragTime = time;
 		_Data.CurrentDragTime = time;

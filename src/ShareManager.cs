@@ -28,7 +28,7 @@ public class ShareManager : MonoBehaviour
 
 	private void _Share(ShareLocation location, string content, Texture2D picture = null)
 	{
-		Debug.Log("ShareManager: not posted to " + location + ": " + content + (picture != null ? " [picture " + picture.width + "x" + picture.height + "]" : ""));
+		UnityEngine.Debug.Log("ShareManager: not posted to " + location + ": " + content + (picture != null ? " [picture " + picture.width + "x" + picture.height + "]" : ""));
 	}
 
 	public void ShareCard(Card card, ShareLocation location) { _Share(location, "card " + card.name + " (monster " + card.monsterId + ")"); }

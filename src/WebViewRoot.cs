@@ -41,7 +41,7 @@ public class WebViewRoot : MonoBehaviour
 			webView = gameObject.AddComponent<UniWebView>();
 		webView.OnWebViewShouldClose -= _OnWebViewShouldClose;
 		webView.OnWebViewShouldClose += _OnWebViewShouldClose;
-		Debug.Log("WebViewRoot: " + url + " (no page is shown on this platform)");
+		UnityEngine.Debug.Log("WebViewRoot: " + url + " (no page is shown on this platform)");
 		isShowing = true;
 		webView.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
 	}

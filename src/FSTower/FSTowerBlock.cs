@@ -486,9 +486,11 @@ namespace FSTower
 
         #region Touch
 
+        // Free again: out of any merge (the merge code clears its node, then enables the brick).
         public void EnableDrag()
         {
             _isDragEnable = true;
+            isMergeing = false;
         }
 
         public void DisableDrag()
@@ -572,9 +574,14 @@ namespace FSTower
             baseBlock.OnTouchUp(worldpos, speed, isForce);
         }
 
+        // A heal brick dragged out gives the team its hp back (AttackController.AssignHealByDrag).
         private void RemoveByDrag(Vector2 worldpos, Vector2 speed)
         {
             EndDrag(worldpos, speed, false);
+            if (FSTowerSettings.IsBlockType(property, BlockType.Heal))
+            {
+                BaseSingleton<AttackController>.GetInstance().AssignHealByDrag(this, _tower.isPreloading());
+            }
             removeDirection = Position2D.x < 0f ? RemoveBlockDirection.Left : RemoveBlockDirection.Right;
             StartCoroutine(RemoveMove(1));
         }

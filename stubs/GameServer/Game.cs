@@ -11,6 +11,8 @@ namespace GameServer
 		private readonly GameData _data;
 		private readonly Random _random;
 		private readonly Dictionary<string, User> _users = new Dictionary<string, User>();
+		// The clients' watchdog and contact reports, as received.
+		public readonly List<JObject> reports = new List<JObject>();
 		private int _nextUid = 100001;
 		private int _nextCardId = 1;
 
@@ -84,6 +86,7 @@ namespace GameServer
 				case "system/watchdog":
 				case "system/csReport":
 					Console.WriteLine("[server] " + call + " from " + S(r, "uid") + ": " + S(r, "logmessage") + S(r, "content"));
+					reports.Add(r);
 					return new JObject();
 				case "user/register": return Register(r);
 				case "user/login": return Login(r, u);
@@ -150,7 +153,7 @@ namespace GameServer
 			foreach (JProperty item in start["items"])
 				u.items[int.Parse(item.Name)] = (int)item.Value;
 			_users[u.uid] = u;
-			return LoginReply(u, true);
+			return LoginReply(u, true, r);
 		}
 
 		private JObject Login(JObject r, User u)
@@ -159,11 +162,12 @@ namespace GameServer
 				throw new ApiError(7, 0, "This player is not on the server (it keeps its players in memory only). Start again to register.");
 			if (u.loginToken != S(r, "loginToken"))
 				throw Stop("The login token does not match this player.");
-			return LoginReply(u, false);
+			return LoginReply(u, false, r);
 		}
 
-		// The login and register reply: the player, the settings and every master list with its hash.
-		private JObject LoginReply(User u, bool isNew)
+		// The login and register reply: the player, the settings and each master list's hash, with the list when the
+		// client's hash of it differs (a client that has the list gets no copy).
+		private JObject LoginReply(User u, bool isNew, JObject r)
 		{
 			bool firstToday = u.lastLogin / 86400 != Day;
 			if (firstToday)
@@ -173,14 +177,15 @@ namespace GameServer
 			u.sessionDay = Day;
 			JObject data = new JObject
 			{
-				["isNewUser"] = isNew, ["dailyFirstLogin"] = firstToday, ["luckydrawEvent"] = _data["luckydrawEvent"].DeepClone(),
+				["isNewUser"] = isNew, ["dailyFirstLogin"] = firstToday, ["userReport"] = true, ["luckydrawEvent"] = _data["luckydrawEvent"].DeepClone(),
 				["nextRegularRewardTime"] = u.nextRegularReward, ["nextRegularRewardCount"] = u.regularRewardCount,
 			};
 			foreach (string[] h in GameData.HASHED)
 			{
 				data[h[0]] = _data.hashes[h[0]];
-				foreach (string key in h.Skip(1))
-					data[key] = _data[key].DeepClone();
+				if (S(r, h[0]) != _data.hashes[h[0]])
+					foreach (string key in h.Skip(1))
+						data[key] = _data[key].DeepClone();
 			}
 			JObject reply = UserBlock(u);
 			reply["settings"] = _data["settings"].DeepClone();

@@ -26,7 +26,7 @@ namespace GameServer
 
 	public class Server : IDisposable
 	{
-		private const string SERVER_PRIVATE_KEY = @"-----BEGIN PRIVATE KEY-----
+		public const string SERVER_PRIVATE_KEY = @"-----BEGIN PRIVATE KEY-----
 MIIEvAIBADANBgkqhkiG9w0BAQEFAASCBKYwggSiAgEAAoIBAQDBVVRoDF51wsij
 LzU1G9MND5EWydTBF8Rh0EO+QC1i2fxStqhyAhuG8qiRJC2TgRQlKAxFlseqNlqv
 95UJaFbQzy9lcY19X36I9+F12uuLlVH/6KcxXfWyJaqjw28d+thAgHMJ/n2+tpZd
@@ -90,6 +90,11 @@ Zyq4qYNGcrNm+aWZJN2gvCcrRReA1Tn2FzX+AaP2Rh74B6Bu2s/O7dnV9Xiu6YDA
 			return new Server(port, new Game(GameData.Load()));
 		}
 
+		public List<JObject> Reports
+		{
+			get { return _game.reports; }
+		}
+
 		public void Dispose()
 		{
 			_listener.Close();
@@ -119,8 +124,10 @@ Zyq4qYNGcrNm+aWZJN2gvCcrRReA1Tn2FzX+AaP2Rh74B6Bu2s/O7dnV9Xiu6YDA
 				MemoryStream body = new MemoryStream();
 				context.Request.InputStream.CopyTo(body);
 				byte[] raw = body.ToArray();
-				bool encrypted = raw.Length > 0 && raw[0] != '{' && raw.Length % 256 == 0;
-				string reply = Reply(context.Request.Url.AbsolutePath, encrypted ? Decrypt(raw) : Encoding.UTF8.GetString(raw));
+				// a body of whole RSA blocks that decrypts is encrypted (its first byte may be anything); else plain JSON
+				string text = raw.Length > 0 && raw.Length % 256 == 0 ? Decrypt(raw) : null;
+				bool encrypted = text != null;
+				string reply = Reply(context.Request.Url.AbsolutePath, encrypted ? text : Encoding.UTF8.GetString(raw));
 				byte[] bytes = encrypted ? Encrypt(reply) : Encoding.UTF8.GetBytes(reply);
 				context.Response.ContentType = encrypted ? "application/octet-stream" : "application/json";
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -176,11 +183,19 @@ Zyq4qYNGcrNm+aWZJN2gvCcrRReA1Tn2FzX+AaP2Rh74B6Bu2s/O7dnV9Xiu6YDA
 			}
 		}
 
+		// null when the body is not the client's encryption
 		private string Decrypt(byte[] data)
 		{
 			MemoryStream result = new MemoryStream();
-			for (int i = 0; i < data.Length; i += 256)
-				result.Write(_serverKey.Decrypt(new ArraySegment<byte>(data, i, 256).ToArray(), RSAEncryptionPadding.OaepSHA1));
+			try
+			{
+				for (int i = 0; i < data.Length; i += 256)
+					result.Write(_serverKey.Decrypt(new ArraySegment<byte>(data, i, 256).ToArray(), RSAEncryptionPadding.OaepSHA1));
+			}
+			catch (CryptographicException)
+			{
+				return null;
+			}
 			return Encoding.UTF8.GetString(result.ToArray());
 		}
 

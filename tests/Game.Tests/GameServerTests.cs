@@ -1,9 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using UnityEngine;
 using Xunit;
 
 [CollectionDefinition("GameServer", DisableParallelization = true)]
@@ -15,41 +10,16 @@ public class GameServerCollection
 [Collection("GameServer")]
 public class GameServerTests : IDisposable
 {
-	private readonly IDisposable _server;
-
-	public GameServerTests()
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", Path.Combine(Path.GetTempPath(), "GameServerTests-" + Guid.NewGuid().ToString("N")));
-		// APIConfig reads the address once: a free port unless a run has set it already.
-		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-			probe.Stop();
-		}
-		PlayerLoop.Reset();
-		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
-	}
+	private readonly NetRig _rig = new NetRig().WithGameServer();
 
 	public void Dispose()
 	{
-		_server.Dispose();
-		PlayerLoop.Reset();
+		_rig.Dispose();
 	}
 
-	// Runs frames until the call's callback has come.
 	private static T Await<T>(Action<Action<T>> call) where T : class
 	{
-		T result = null;
-		call(r => result = r);
-		for (int i = 0; i < 3000 && result == null; i++)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(5);
-		}
-		Assert.NotNull(result);
-		return result;
+		return NetRig.Await(call);
 	}
 
 	[Fact]

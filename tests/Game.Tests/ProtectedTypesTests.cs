@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Text.Json;
 using AntiCheatTools.CheatDetection;
 using AntiCheatTools.ProtectedTypes;
 using UnityEngine;
@@ -89,5 +92,82 @@ public class ProtectedTypesTests
 		{
 			CheatDetector.OnDetectMemoryModification -= onDetect;
 		}
+	}
+}
+
+// PlayerPrefsProtected (job 41): a later run on the same device reads back what was saved; a value changed in the file
+// reads as the default and is reported as forged, and a file from another device reads as the default.
+[Collection("CheatDetector")]
+public class PlayerPrefsProtectedTests : IDisposable
+{
+	private readonly PlayerPrefsProtected.SecurityType _security = PlayerPrefsProtected.sCurrentSecurityType;
+
+	public void Dispose()
+	{
+		PlayerPrefsProtected.sCurrentSecurityType = _security;
+		PlayerPrefsProtected.SetCustomDeviceID(SystemInfo.deviceUniqueIdentifier.Replace("-", string.Empty));
+	}
+
+	// Saves "stones" = 1200 with the game's security type, then starts the next run with the saved file (each value edited).
+	private static void SaveThenNextRun(Func<byte[], byte[]> edit)
+	{
+		TestEngine.Fresh();
+		PlayerPrefsProtected.sCurrentSecurityType = PlayerPrefsProtected.SecurityType.InternalOnly;
+		PlayerPrefsProtected.SetInt("stones", 1200);
+		PlayerPrefsProtected.Save();
+		Dictionary<string, string> saved = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
+		foreach (string key in new List<string>(saved.Keys))
+			saved[key] = Convert.ToBase64String(edit(Convert.FromBase64String(saved[key])));
+		File.WriteAllText(Path.Combine(TestEngine.Fresh(), "PlayerPrefs.json"), JsonSerializer.Serialize(saved));
+		CheatDetectorCollection.EnsureDetector();
+	}
+
+	[Theory]
+	[InlineData(PlayerPrefsProtected.SecurityType.InternalOnly)]
+	[InlineData(PlayerPrefsProtected.SecurityType.InternalAndExternal)]
+	[InlineData(PlayerPrefsProtected.SecurityType.ExternalOnly)]
+	public void NextRunReadsBackWhatWasSaved(PlayerPrefsProtected.SecurityType security)
+	{
+		TestEngine.Fresh();
+		PlayerPrefsProtected.sCurrentSecurityType = security;
+		PlayerPrefsProtected.SetInt("stones", 1200);
+		PlayerPrefsProtected.SetFloat("volume", 0.75f);
+		PlayerPrefsProtected.SetString("name", "Tester");
+		PlayerPrefsProtected.SetVector3("camera", new Vector3(1f, 2f, 3f));
+		PlayerPrefsProtected.Save();
+		string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
+		File.WriteAllText(Path.Combine(TestEngine.Fresh(), "PlayerPrefs.json"), saved);
+
+		Assert.Equal(1200, PlayerPrefsProtected.GetInt("stones"));
+		Assert.Equal(0.75f, PlayerPrefsProtected.GetFloat("volume"));
+		Assert.Equal("Tester", PlayerPrefsProtected.GetString("name"));
+		Assert.Equal(new Vector3(1f, 2f, 3f), PlayerPrefsProtected.GetVector3("camera"));
+		Assert.DoesNotContain("Tester", saved);
+	}
+
+	[Fact]
+	public void ForgedValueReadsAsDefaultAndIsReported()
+	{
+		SaveThenNextRun(bytes => { bytes[1] ^= 0x10; return bytes; });
+		object reported = null;
+		CheatDetector.CheatDetectedHandler onForging = o => reported = o;
+		CheatDetector.OnDetectPreferencesForging += onForging;
+		try
+		{
+			Assert.Equal(-1, PlayerPrefsProtected.GetInt("stones", -1));
+			Assert.NotNull(reported);
+		}
+		finally
+		{
+			CheatDetector.OnDetectPreferencesForging -= onForging;
+		}
+	}
+
+	[Fact]
+	public void AnotherDevicesFileReadsAsDefault()
+	{
+		SaveThenNextRun(bytes => bytes);
+		PlayerPrefsProtected.SetCustomDeviceID(Convert.ToBase64String(new byte[20]));
+		Assert.Equal(-1, PlayerPrefsProtected.GetInt("stones", -1));
 	}
 }

@@ -123,7 +123,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			for (int i = 0; i < KEYS.Length; i++)
 			{
-				KEYS[i] = BitConverter.ToDouble(randomBytes, i * 128);
+				KEYS[i] = i == 0 ? 0 : BitConverter.ToDouble(randomBytes, i * 128);
 			}
 		}
 
@@ -555,7 +555,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			for (int i = 0; i < KEYS.Length; i++)
 			{
-				KEYS[i] = BitConverter.ToSingle(randomBytes, i * 128);
+				KEYS[i] = i == 0 ? 0 : BitConverter.ToSingle(randomBytes, i * 128);
 			}
 		}
 
@@ -987,7 +987,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			for (int i = 0; i < KEYS.Length; i++)
 			{
-				KEYS[i] = BitConverter.ToInt32(randomBytes, i * 128);
+				KEYS[i] = i == 0 ? 0 : BitConverter.ToInt32(randomBytes, i * 128);
 			}
 		}
 
@@ -1359,7 +1359,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			for (int i = 0; i < KEYS.Length; i++)
 			{
-				KEYS[i] = BitConverter.ToInt64(randomBytes, i * 128);
+				KEYS[i] = i == 0 ? 0 : BitConverter.ToInt64(randomBytes, i * 128);
 			}
 		}
 
@@ -1731,7 +1731,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			for (int i = 0; i < KEYS.Length; i++)
 			{
-				KEYS[i] = (sbyte)randomBytes[i * 128];
+				KEYS[i] = i == 0 ? (sbyte)0 : (sbyte)randomBytes[i * 128];
 			}
 		}
 
@@ -2102,7 +2102,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			for (int i = 0; i < KEYS.Length; i++)
 			{
-				KEYS[i] = BitConverter.ToInt16(randomBytes, i * 128);
+				KEYS[i] = i == 0 ? (short)0 : BitConverter.ToInt16(randomBytes, i * 128);
 			}
 		}
 

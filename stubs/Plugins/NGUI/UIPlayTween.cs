@@ -32,10 +32,10 @@ public class UIPlayTween : MonoBehaviour
 		foreach (UITweener tw in Tweens())
 		{
 			if (tw.tweenGroup != tweenGroup) continue;
+			++mActive;
 			if (resetOnPlay) { tw.Play(forward); tw.ResetToBeginning(); }
 			tw.Play(forward);
 			EventDelegate.Add(tw.onFinished, OnFinished, true);
-			++mActive;
 		}
 	}
 

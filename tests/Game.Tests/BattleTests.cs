@@ -1,0 +1,532 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using FSTower;
+using FSTower.Blocks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The battle as the game reaches it: the server stand-in, a registered player, the boot and menu scenes' objects, and the
+// objects the scenes LoadingScene, BattleInitScene/BattleAll (all built with the first) and LoadingScene2 (the menu the battle
+// returns to) and the battle's prefabs would hold.
+public static class BattleRig
+{
+	static IDisposable _server;
+	static readonly List<Component> _scene = new List<Component>();
+	static readonly List<Component> _parts = new List<Component>();
+	// What the prefabs that GameObject fields name hold: their script, or a named child with a widget.
+	static readonly Dictionary<string, Action<GameObject>> _prefabs = new Dictionary<string, Action<GameObject>>
+	{
+		{ "goChargeEffect", go => Part(go, typeof(ChargeEffectScript)) }, { "goEnemyUi", go => Part(go, typeof(EnemyUiScript)) },
+		{ "goEnemyDamage", go => Part(go, typeof(EnemyDamageUiScript)) }, { "goEnemyTargetUi", go => Part(go, typeof(EnemyLockTargetScript)) },
+		{ "goTimeBonusUi", go => Part(go, typeof(TimeBonusUiScript)) }, { "goBombBlockTimerUi", go => Part(go, typeof(BombBlockTimerUIScript)) },
+		{ "goEliminateSkillUi", go => Part(go, typeof(EliminateSkillUiScript)) }, { "goCharInformationPanel", go => Part(go, typeof(CharInformationPanel)) },
+		{ "goEnemyInformationPanel", go => Part(go, typeof(EnemyInformationPanel)) }, { "goBattleResult", go => Part(go, typeof(BattleResultController)) },
+		{ "goComboWordingUi", go => Make(go.transform, "Label", typeof(UILabel), 0) }, { "goDropItem", go => Make(go.transform, "live2ditems", typeof(UISprite), 0) },
+	};
+
+	// A fresh world with the server stand-in and a registered player on the menu scene; the battle's prefabs.
+	public static void Start()
+	{
+		if (_server != null)
+			Stop();
+		TestEngine.Fresh();
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
+			probe.Stop();
+		}
+		SceneManager.sceneLoaded += _Loaded;
+		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
+		Boot();
+		YPData.Init();
+		YPData.userData.loginType = "guest";
+		YPData.userData.loginToken = "battle-tests";
+		Await<ReturnJSONData.LoginData>(done => APICallHelper.Register("Tester", 140, API.Mode.FORCE_SLIENT, done));
+	}
+
+	// The boot and menu scenes' objects and the battle's prefabs.
+	static void Boot()
+	{
+		_scene.Clear();
+		Resources.Load<GameObject>("Live2D/Live2DManager").AddComponent<Live2DManager>();
+		Build(false, typeof(LogForDontDestroy), typeof(GameManager));
+		Build(true, typeof(DialogManager), typeof(MenuMainController), typeof(StoryManager));
+		Scene<MenuMainController>().enabled = false;
+		UnityEngine.Object.DontDestroyOnLoad(Scene<DialogManager>());
+		Scene<DialogManager>().maskCollider.gameObject.AddComponent<MHPlaySound>();
+		Resources.Load<BaseDialog>("Dialogs/LoadingDialog").type = DialogType.LoadingDialog;
+		GameManager.GetInstance().LoadL2DPrefab();
+		GameManager.GetInstance().l2dPrefab.GetComponent<Live2DManager>().enabled = false;
+		AudioManager.GetInstance();
+		Prefab(Resources.Load<GameObject>("Prefabs/DoorToBattle/DoorToBattle"), typeof(DoorOperation));
+		Prefab(Resources.Load<GameObject>("Dialogs/SmallDialog"), typeof(SmallDialog));
+		Prefab(Resources.Load<TowerResources>("Tower/TowerResources").gameObject, null, _TowerResources);
+		foreach (int id in new[] { 1, 2, 3, 4, 6, 7, 9, 10, 12, 13, 138, 140 })
+			Prefab(Resources.Load<GameObject>("Monsters/" + id), typeof(MonsterPrefabData), m => m.gameObject.AddComponent<BoxCollider>());
+		foreach (int id in new[] { 1015, 1016 })
+			Prefab(Resources.Load<GameObject>("Scenes/Scene" + id), id == 1015 ? typeof(Scene1015) : typeof(Scene1016), _StageScene);
+	}
+
+	// The game is killed and started again on the same save: the boot resumes the floor left behind as BootLoader does it.
+	public static void Restart()
+	{
+		PlayerLoop.Reset();
+		Boot();
+		Restore.GetInstance().LoadGame();
+		DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
+		Restore.GetInstance().GoToBattle();
+	}
+
+	// What the game does at the end of each battle (GameManager.EndBattleCoroutine) is done for a battle left running.
+	public static void Stop()
+	{
+		if (Battle != null)
+			RoundTimeController.GetInstance().Destroy();
+		SceneManager.sceneLoaded -= _Loaded;
+		_server.Dispose();
+		_server = null;
+		PlayerLoop.Reset();
+	}
+
+	// The floor is entered as the world map's battle button does it (the floors before it cleared): apiFloorEnter, then the
+	// door to the loading scene.
+	public static void Enter(int floorId)
+	{
+		FriendData[] helpers = Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		YPData.curFriendData = helpers[helpers.Length - 1];
+		for (int id = 1; id < floorId; id++)
+		{
+			Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(id, YPData.userData.currentTeamIndex, YPData.curFriendData, done));
+			Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(id, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		}
+		Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(floorId, YPData.userData.currentTeamIndex, YPData.curFriendData, done));
+		YPData.gameState = GameState.Battling;
+		GameManager.GetInstance().StartGoToBattleTransition(GameTools.CreateCallback(() => GameManager.LoadScene("LoadingScene")));
+	}
+
+	// Enters the floor and plays up to the first drag; the tower's first bricks from the bottom up are the given ones.
+	public static void ToFirstDrag(int floorId, params BlockType[] bricks)
+	{
+		Enter(floorId);
+		PlayToFirstDrag(bricks);
+	}
+
+	public static void PlayToFirstDrag(params BlockType[] bricks)
+	{
+		Assert.True(TestEngine.RunUntil(() => Battle != null && Battle.state == BattleState.PrepareBattle));
+		foreach (BlockType type in bricks)
+			Tower.blockDropHandler.insertDropList.Add(TowerBlockProperty.CreateFromType(type));
+		Assert.True(TestEngine.RunUntil(() => Battle.state == BattleState.WaitDrag && Tower.state == TowerState.WaitDrag));
+	}
+
+	// Frames while the server may be answering.
+	public static bool RunUntil(Func<bool> done, int maxFrames = 3000)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++)
+		{
+			PlayerLoop.Step(1f / 30f);
+			Thread.Sleep(1);
+		}
+		return done();
+	}
+
+	public static BattleController Battle { get { return BaseSingleton<BattleController>.GetInstance(); } }
+
+	public static List<BattleEnemy> Enemies { get { return new List<BattleEnemy>(BattleEnemyController.GetInstance().waveEnemyDic.Values); } }
+
+	public static FSTowerController Tower { get { return BaseSingleton<FSTowerController>.GetInstance(); } }
+
+	// The player's finger on the tower's screen: down on the brick, quickly sideways out of the tower, up.
+	public static void DragOut(FSTowerBlock brick)
+	{
+		Vector2 point = brick.GetScreenPoint();
+		for (int i = 0; i <= 6; i++)
+		{
+			Input.SetTouches(new Touch { fingerId = 1, position = point + new Vector2(60f * i, 0f), phase = i == 0 ? TouchPhase.Began : i == 6 ? TouchPhase.Ended : TouchPhase.Moved });
+			TestEngine.Frames(1);
+		}
+		Input.SetTouches();
+	}
+
+	public static T Scene<T>() where T : Component { return (T)_scene.Find(c => c is T); }
+
+	// Runs frames until the call's callback has come (the server answers on its own threads).
+	public static T Await<T>(Action<Action<T>> call) where T : class
+	{
+		T result = null;
+		call(r => result = r);
+		for (DateTime end = DateTime.Now.AddSeconds(30); DateTime.Now < end && result == null; )
+		{
+			PlayerLoop.Step(0.02f);
+			Thread.Sleep(5);
+		}
+		Assert.NotNull(result);
+		return result;
+	}
+
+	static void _Loaded(Scene scene, LoadSceneMode mode)
+	{
+		if (scene.name == "LoadingScene")
+			Build(false, typeof(GameLoader));
+		else if (scene.name == "LoadingScene2")
+		{
+			Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager));
+			Scene<MenuMainController>().enabled = false;
+			new GameObject("OrthCamera", typeof(Camera));
+			Scene<MenuController>().goBattleResult.GetComponent<BattleResultController>().bottomPanel.gameObject.AddComponent<UIScrollView>();
+		}
+		else if (scene.name == "BattleInitScene")
+		{
+			Prefab(Resources.Load<TowerResources>("Tower/TowerResources").blockPrefab.colliderObject, typeof(BoxCollider), c => ((BoxCollider)c).size = new Vector3(1.1f, 0.385f, 1f));
+			Build(true, typeof(AddressProtectedManager), typeof(Battle2DGui), typeof(FSTowerController), typeof(BattleController), typeof(TeamController),
+				typeof(AttackController), typeof(EnemyAttackController), typeof(BattleEnemyController), typeof(StageSceneController), typeof(CamPathController),
+				typeof(BattleTutorialController), typeof(UiTimer), typeof(CameraTweenAnimation), typeof(ConversationManager), typeof(PauseMenuController),
+				typeof(NextBlockUiManager), typeof(AttackEffectManager), typeof(DamageEffectManager), typeof(SkillCutInManager), typeof(EnemySkillUiManager),
+				typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(FSTower.Tower));
+			Tower.towerCamera.transform.localPosition = new Vector3(0f, 2f, -8f);
+			Battle2DGui gui = Scene<Battle2DGui>();
+			gui.transform.parent = new GameObject("UI Root").transform;
+			gui.textBonus.text = "+0%";
+			gui.textPlayerDamageText.text = gui.textPlayerHealText.text = "0";
+		}
+	}
+
+	// The tower's prefab: a brick model for each type (Stone looks like a basic brick), the merge effects (the upgraded one
+	// also turns bricks into copper).
+	static void _TowerResources(Component c)
+	{
+		TowerResources resources = (TowerResources)c;
+		resources.blockModelPrefab = Parts<BlockModel>(resources, typeof(BasicBlock), typeof(UpgradedBlockCopper), typeof(UpgradedBlockSilver),
+			typeof(UpgradedBlockGold), typeof(UpgradedBlockDiamond), typeof(HealBlock), typeof(UniversalBlock), typeof(BasicBlock), typeof(BombBlock), typeof(CatBlock));
+		resources.mergeEffectPrefab = Parts<FSTower.Effect.AbstractMergeEffect>(resources, typeof(RigMergeEffect), typeof(RigMergeEffect));
+		resources.mergeEffectPrefab[1].gameObject.AddComponent<FSTower.Effect.ChangeToCopperEffect>();
+	}
+
+	// The scene's stage: locators and shadows for four stages of five places, and a camera path between any two places.
+	static void _StageScene(Component scene)
+	{
+		StageScene stage = scene.GetComponent<StageScene>();
+		ResolutionStageHolder resolution = Parts<ResolutionStageHolder>(stage, typeof(ResolutionStageHolder))[0];
+		resolution.StageLocatorHolderList = new List<StageLocatorHolder>(Parts<StageLocatorHolder>(resolution, typeof(StageLocatorHolder), typeof(StageLocatorHolder),
+			typeof(StageLocatorHolder), typeof(StageLocatorHolder)));
+		foreach (StageLocatorHolder holder in resolution.StageLocatorHolderList)
+		{
+			holder.locatorList = new List<GameObject>(Array.ConvertAll(Parts<Transform>(holder, typeof(Transform), typeof(Transform), typeof(Transform), typeof(Transform), typeof(Transform)), t => t.gameObject));
+			holder.shadowList = new List<GameObject>();
+		}
+		stage.resolutionStageList = new List<ResolutionStageHolder> { resolution, resolution };
+		stage.camPathList = new List<AnimationClip>();
+		foreach (string from in new[] { "00", "01", "02", "03", "04", "0A", "0C", "0L" })
+			foreach (string to in new[] { "00", "01", "02", "03", "04", "0A", "0C", "0L" })
+				stage.camPathList.Add(new AnimationClip { name = "ST" + from + "-" + to, length = 0.5f });
+		stage.startPositionList = stage.camPathList.ConvertAll(c => Vector3.zero);
+		stage.endPositionList = stage.startPositionList;
+		stage.startRotationList = stage.startPositionList;
+		stage.endRotationList = stage.startPositionList;
+	}
+
+	// A scene's objects: each root is wired (or not) while inactive, then they all wake together.
+	static void Build(bool wire, params Type[] types)
+	{
+		List<Component> roots = new List<Component>();
+		_parts.Clear();
+		foreach (Type t in types)
+		{
+			GameObject go = new GameObject(t.Name);
+			go.SetActive(false);
+			roots.Add(go.AddComponent(t));
+		}
+		_scene.RemoveAll(c => c == null);
+		_scene.AddRange(roots);
+		foreach (Component c in roots)
+			if (wire)
+				Wire(c, 0);
+		foreach (Component c in roots)
+			c.gameObject.SetActive(true);
+	}
+
+	// A prefab (from Resources: a blank object of that name) with the script it holds, set up and wired. Its parts wait
+	// asleep until the game instantiates it.
+	static void Prefab(GameObject prefab, Type script, Action<Component> setup = null)
+	{
+		prefab.SetActive(false);
+		_parts.Clear();
+		Component c = script == null ? prefab.GetComponents<Component>()[1] : prefab.AddComponent(script);
+		if (setup != null)
+			setup(c);
+		Wire(c, 0);
+		prefab.SetActive(true);
+	}
+
+	// Parts of an object: one child each with the given component.
+	static T[] Parts<T>(Component owner, params Type[] types) where T : Component
+	{
+		return Array.ConvertAll(types, t => (T)Make(owner, t.Name, t, 0));
+	}
+
+	// Serialized object fields as a scene sets them: a child object (a model: mesh and renderer) with the component the field
+	// names (arrays and lists of ten, named by their index), the scene's singletons by reference; the game's own components
+	// are wired in turn, three levels down.
+	static void Wire(Component c, int depth)
+	{
+		for (Type t = c.GetType(); t.Assembly == typeof(BattleController).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly)
+					continue;
+				Type ft = f.FieldType;
+				object value = f.GetValue(c);
+				Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+				if (et != null && (value == null || ((IList)value).Count == 0))
+				{
+					int n = !IsObject(et) ? 0 : f.Name == "spawnEnemyEffectList" ? 3 : 10;
+					IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
+					for (int i = 0; i < n; i++)
+					{
+						object item = Make(c, i.ToString(), et, depth, false, f.Name);
+						if (ft.IsArray) list[i] = item;
+						else list.Add(item);
+					}
+					f.SetValue(c, list);
+				}
+				else if (et == null && value == null && IsObject(ft))
+					f.SetValue(c, Make(c, f.Name, ft, depth, true));
+			}
+	}
+
+	// The components the game adds itself at run time are not parts of a scene.
+	static bool IsObject(Type t)
+	{
+		return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(FSTowerBlock) && t != typeof(BattleEnemy);
+	}
+
+	// A field's part: the scene's singleton, the one part of that script the object already has, or a new child.
+	static object Make(Component owner, string name, Type t, int depth, bool single = false, string field = null)
+	{
+		field = field ?? name;
+		Component found = _scene.Find(s => s != null && t.IsInstanceOfType(s)) ?? (single ? _parts.Find(s => t.IsInstanceOfType(s)) : null);
+		if (found != null)
+			return found;
+		if (t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null)
+			return null;
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(owner.transform, false);
+		go.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		go.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[24] };
+		Action<GameObject> prefab;
+		if (t == typeof(GameObject))
+		{
+			if (_prefabs.TryGetValue(field, out prefab))
+				prefab(go);
+			return go;
+		}
+		return Part(go, t, depth);
+	}
+
+	static Component Part(GameObject go, Type t, int depth = 0)
+	{
+		Component part = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
+		if (t.Assembly == typeof(BattleController).Assembly)
+		{
+			_parts.Add(part);
+			if (depth < 3)
+				Wire(part, depth + 1);
+		}
+		return part;
+	}
+}
+
+// The script of the merge effects' prefabs, which the source does not hold: it shows nothing.
+public class RigMergeEffect : FSTower.Effect.AbstractMergeEffect
+{
+	protected override void OnStartEffect() { }
+	protected override void OnMergeBegin() { }
+	protected override void OnMergeEnd() { }
+	protected override void OnEndEffect() { }
+	protected override void OnInitEffect() { }
+	protected override void OnResetEffect() { }
+}
+
+[Collection("GameServer")]
+public class BattleTests : IDisposable
+{
+	static readonly BlockType W = BlockType.Water, F = BlockType.Fire, N = BlockType.Wind, T = BlockType.Thunder;
+
+	public BattleTests()
+	{
+		BattleRig.Start();
+	}
+
+	public void Dispose()
+	{
+		BattleRig.Stop();
+	}
+
+	// Job 10: from the floor's server data through the door, the loading scene and the battle scenes to the first drag: the first
+	// wave's enemies stand at their places with the server's hp, and the tower is built.
+	[Fact]
+	public void EnteringAFloorLoadsTheBattleUpToTheFirstDrag()
+	{
+		BattleRig.Enter(2);
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle != null && BattleRig.Battle.state == BattleState.WaitDrag));
+		Assert.Equal(new[] { 0, 2 }, BattleEnemyController.GetInstance().waveEnemyDic.Keys.OrderBy(k => k));
+		Assert.All(BattleRig.Enemies, e => Assert.Equal(400, e.Hp));
+		Assert.Equal(10, BattleRig.Tower.towerBlocks.Count);
+		Assert.Equal(FSTower.TowerState.WaitDrag, BattleRig.Tower.state);
+	}
+
+	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team.
+	[Fact]
+	public void ARoundEndsWithTheEnemiesCountingDownThenAttacking()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		int hp = TeamController.GetInstance().Hp;
+		PlayRound();
+		Assert.Equal(1, BattleStatController.GetTotalTurns());
+		Assert.All(BattleRig.Enemies, e => Assert.Equal(1, e.currentCd));
+		Assert.Equal(hp, TeamController.GetInstance().Hp);
+		PlayRound();
+		Assert.True(TeamController.GetInstance().Hp < hp);
+		Assert.All(BattleRig.Enemies, e => Assert.Equal(2, e.currentCd));
+	}
+
+	// Jobs 11 and 21: killing a wave brings the next one; killing the last wave wins: the victory shows.
+	[Fact]
+	public void KillingTheLastWaveWinsTheFloor()
+	{
+		BattleRig.ToFirstDrag(4, W, F, N, T, W, F, N, T, W, F);
+		Assert.Equal(new[] { 0, 1, 2 }, BattleEnemyController.GetInstance().waveEnemyDic.Keys.OrderBy(k => k));
+		KillTheWave();
+		Assert.Equal(1, BattleRig.Battle.CurrentWave);
+		Assert.Equal(new[] { 0, 2 }, BattleEnemyController.GetInstance().waveEnemyDic.Keys.OrderBy(k => k));
+		KillTheWave();
+		Assert.Equal(BattleState.Gameover, BattleRig.Battle.state);
+		Assert.Equal(GameState.WinBattle, YPData.gameState);
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 60));
+	}
+
+	// Job 23: the won battle ends through the door to the menu, which reports the floor to the server and plays the result.
+	[Fact]
+	public void AWonFloorIsReportedAndTheResultPlays()
+	{
+		BattleRig.ToFirstDrag(4, W, F, N, T, W, F, N, T, W, F);
+		int exp = YPData.userData.exp;
+		KillTheWave();
+		KillTheWave();
+		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
+			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton));
+		Assert.Contains(4, YPData.floors.completedFloorIdList);
+		Assert.True(YPData.userData.exp > exp);
+	}
+
+	// The enemies at their last hp, a merge of the three lowest bricks, and the round played out.
+	static void KillTheWave()
+	{
+		BattleRig.Enemies.ForEach(e => e.Hp = 1);
+		FSTowerBlock[] bottom = { BattleRig.Tower.towerBlocks[0], BattleRig.Tower.towerBlocks[1], BattleRig.Tower.towerBlocks[2] };
+		BattleRig.Tower.blockOpHelper.ChangeBlock(bottom, W, false);
+		TestEngine.Frames(30);
+		PlayRound();
+	}
+
+	// Job 11: a floor's limits end the battle: turns, time, revives.
+	[Theory]
+	[InlineData("turns")]
+	[InlineData("time")]
+	[InlineData("revives")]
+	public void AFloorLimitLosesTheBattle(string limit)
+	{
+		BattleRig.Enter(2);
+		FloorLimitData limits = YPData.curFloorData.battleData.FloorLimit;
+		if (limit == "turns") limits.turnLimit = 1;
+		if (limit == "time") limits.timeLimit = 2f;
+		if (limit == "revives") limits.reviveTimes = 0;
+		BattleRig.PlayToFirstDrag(W, F, N, T, W, F, N, T, W, F);
+		if (limit == "revives")
+			BattleRig.Enemies.ForEach(e => { e.Atk = 1000000; e.currentCd = 1; });
+		if (limit != "time")
+			PlayRound();
+		Assert.True(TestEngine.RunUntil(() => YPData.gameState == GameState.LoseBattle));
+		Assert.Equal(0, TeamController.GetInstance().Hp);
+		Assert.False(DialogManager.GetInstance().isShowing);
+	}
+
+	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
+	// with the team's hp full.
+	[Fact]
+	public void AFallenTeamRevivesForMagicStones()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		int stones = YPData.userData.stone;
+		BattleRig.Enemies.ForEach(e => { e.Atk = 1000000; e.currentCd = 1; });
+		BattleRig.DragOut(BattleRig.Tower.towerBlocks[9]);
+		Assert.True(TestEngine.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<SmallDialog>() != null));
+		Assert.Equal(BattleState.Gameover, BattleRig.Battle.state);
+		DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
+		Assert.True(BattleRig.RunUntil(() => BattleRig.Battle.state == BattleState.WaitDrag));
+		Assert.Equal(stones - 1, YPData.userData.stone);
+		Assert.Equal(TeamController.GetInstance().TeamMaxHp, TeamController.GetInstance().Hp);
+	}
+
+	// Job 21: an enemy held shows its information until it is let go.
+	[Fact]
+	public void HoldingAnEnemyShowsItsInformation()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		GameObject panel = BattleRig.Scene<Battle2DGui>().goEnemyInformationPanel.GetComponent<EnemyInformationPanel>().goPanel;
+		UICamera.Press(BattleRig.Enemies[0].gameObject, Vector2.zero);
+		Assert.True(TestEngine.RunUntil(() => panel.activeSelf, 30));
+		UICamera.Release(Vector2.zero);
+		Assert.True(TestEngine.RunUntil(() => !panel.activeSelf, 30));
+	}
+
+	// Job 22: a battle left at the drag resumes after a restart as it was (the wave, the enemies' hp and countdowns, the tower, the
+	// bricks to come), and it draws the same new bricks as the interrupted one did.
+	[Fact]
+	public void AnInterruptedBattleResumesAsItWas()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		PlayRound();
+		TestEngine.Frames(30);
+		string save = Path.Combine(Application.persistentDataPath, "Restore");
+		Dictionary<string, byte[]> files = Directory.GetFiles(save).ToDictionary(f => f, File.ReadAllBytes);
+		string before = Describe();
+		string drawn = DragOutAndDraw();
+		foreach (KeyValuePair<string, byte[]> file in files)
+			File.WriteAllBytes(file.Key, file.Value);
+		BattleRig.Restart();
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle != null && BattleRig.Battle.state == BattleState.WaitDrag && BattleRig.Tower.state == FSTower.TowerState.WaitDrag));
+		Assert.Equal(before, Describe());
+		Assert.Equal(drawn, DragOutAndDraw());
+	}
+
+	static string Describe()
+	{
+		return BattleRig.Battle.CurrentWave + " " + string.Join(",", BattleRig.Enemies.Select(e => e.PositionIndex + ":" + e.Hp + ":" + e.currentCd)) + " "
+			+ string.Join(",", BattleRig.Tower.towerBlocks.Select(b => b.property.type)) + " " + string.Join(",", BattleRig.Tower.blockDropHandler.tipBlockList.Select(b => b.type));
+	}
+
+	static string DragOutAndDraw()
+	{
+		BattleRig.DragOut(BattleRig.Tower.towerBlocks[BattleRig.Tower.towerBlocks.Count - 1]);
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Dragging && BattleRig.Tower.towerBlocks.Count == 10));
+		return string.Join(",", BattleRig.Tower.blockDropHandler.tipBlockList.Select(b => b.type));
+	}
+
+	static void PlayRound()
+	{
+		BattleRig.DragOut(BattleRig.Tower.towerBlocks[BattleRig.Tower.towerBlocks.Count - 1]);
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state != BattleState.WaitDrag));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.WaitDrag || BattleRig.Battle.state == BattleState.Gameover));
+	}
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The card jobs: the inventory (24), enhancement (25) and the grids' filter and sort (26), through the menu scene of MenuRig.
+public class CardTests : IDisposable
+{
+	private readonly MenuRig _rig = new MenuRig();
+
+	public void Dispose()
+	{
+		_rig.Dispose();
+	}
+
+	// Job 24: the inventory lists the player's cards; a card's profile marks it favourite and top; leaving the inventory
+	// sends the marks to the server.
+	[Fact]
+	public void InventoryProfileMarksFavouriteAndTopOnTheServer()
+	{
+		Card golem = YPData.userData.cardDic.Values.First(c => c.monsterId == 9);
+		MonsterProfileController profile = _rig.BuildMenu().OpenProfile(golem);
+		Assert.Equal("5 / 50", _rig.Get<InventoryController>().cardCountLabel.text);
+		Assert.Contains("No.9", profile.monsterNameLabel.text);
+		profile.favorBtn.OnClick();
+		profile.topBtn.OnClick();
+		profile.closeButton.OnClick();
+		Assert.True(MenuRig.Run(() => !profile.isShowing));
+		_rig.Get<MenuController>().BackAction(false);
+		_rig.WaitPage(MenuContent.Quest1);
+		_rig.Await<ReturnJSONData.LoginData>(done => APICallHelper.Login(API.Mode.FORCE_SLIENT, done));
+		Assert.True(YPData.userData.cardDic[golem.cardId].isFavor);
+		Assert.True(YPData.userData.cardDic[golem.cardId].isTop);
+		_rig.NoErrors();
+	}
+
+	// Job 25: from a card's profile, "strengthen" opens the enhancement page; the chosen materials preview their exp, and
+	// "OK" merges them into the card on the server (the materials gone, the card's exp up, the coins paid).
+	[Fact]
+	public void EnhanceMergesTheChosenMaterialsIntoTheCard()
+	{
+		Card[] drawn = _rig.Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 2, done));
+		Card leader = YPData.userData.cardDic[YPData.userData.currentTeam[0]];
+		MenuRig.Click(_rig.BuildMenu().OpenProfile(leader).buttons[1]);
+		_rig.WaitPage(MenuContent.Inventory3);
+		InventoryController inventory = _rig.Get<InventoryController>();
+		foreach (Card material in drawn)
+			_rig.GridButton(c => c.cardId == material.cardId).OnClick();
+		int preview = drawn.Sum(m => m.attribute == leader.attribute ? (int)(m.mergeExp * 1.5f) : m.mergeExp);
+		Assert.Equal(preview + " EXP", inventory.mergeExpLabel.text);
+		int gold = YPData.userData.gold;
+		inventory.confirmUpgradeBtn.OnClick();
+		Assert.True(MenuRig.Run(() => !YPData.userData.cardDic.ContainsKey(drawn[0].cardId)), string.Join("\n", _rig.errors));
+		Assert.False(YPData.userData.cardDic.ContainsKey(drawn[1].cardId));
+		Assert.True(YPData.userData.cardDic[leader.cardId].exp >= leader.exp + preview);
+		Assert.Equal(gold - 2 * 100 * leader.level, YPData.userData.gold);
+		_rig.NoErrors();
+	}
+
+	// Job 26: the filter panel of the inventory: the water and wind filters leave those cards, the attack sort orders them.
+	[Fact]
+	public void InventoryFilterAndSortShowTheChosenCardsInOrder()
+	{
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		_rig.Get<MenuController>().ShiftMiddleContent(MenuContent.Inventory1);
+		_rig.WaitPage(MenuContent.Inventory1);
+		FilterSortingController panel = _rig.Get<FilterSortingController>();
+		panel.Show(0);
+		panel.filterBtnList[(int)AttributeType.Water].OnClick();
+		panel.filterBtnList[(int)AttributeType.Wind].OnClick();
+		panel.sortBtnDic[SortType.Attack].OnClick();
+		List<Card> shown = CardGridController.GetInstance().gridView.gridCardList.Select(d => d.card).ToList();
+		// the helper card first, then by attack: the wind archer (120) before the other aqua knight (100)
+		Assert.Equal(new[] { 3, 9, 3 }, shown.Select(c => c.monsterId));
+		Assert.Equal(YPData.userData.helperCardId, shown[0].cardId);
+		_rig.NoErrors();
+	}
+
+	// Job 25: the sell page offers only the cards outside the team; the chosen ones are sold on the server for their coins.
+	[Fact]
+	public void SellOffersSpareCardsAndSellsThemForCoins()
+	{
+		Card[] drawn = _rig.Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 2, done));
+		DecomposeDialog dialog = (DecomposeDialog)_rig.Prefab("Dialogs/DecomposeDialog", typeof(DecomposeDialog));
+		dialog.type = DialogType.DecomposeDialog;
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		_rig.Get<MenuController>().ShiftMiddleContent(MenuContent.Inventory1);
+		_rig.WaitPage(MenuContent.Inventory1);
+		InventoryController inventory = _rig.Get<InventoryController>();
+		inventory.sellCardPageBtn.OnClick();
+		_rig.WaitPage(MenuContent.Inventory7);
+		Assert.Equal(drawn.Select(c => c.cardId).OrderBy(id => id), CardGridController.GetInstance().gridView.gridCardList.Select(d => d.card.cardId).OrderBy(id => id));
+		foreach (Card card in drawn)
+			_rig.GridButton(c => c.cardId == card.cardId).OnClick();
+		int coins = drawn.Sum(c => c.sellCoin);
+		Assert.Equal(coins.ToString("n0"), inventory.leftBtnLabel2.text);
+		int gold = YPData.userData.gold;
+		inventory.confirmSellCardBtn.OnClick();
+		Assert.True(MenuRig.Run(() => DialogManager.GetInstance().GetCurrentDialog<DecomposeDialog>() != null, 30), string.Join("\n", _rig.errors) + DialogManager.GetInstance().GetCurrentDialog<BaseDialog>());
+		DialogManager.GetInstance().GetCurrentDialog<DecomposeDialog>().OnConfirmButtonClicked();
+		Assert.True(MenuRig.Run(() => YPData.userData.gold == gold + coins), string.Join("\n", _rig.errors));
+		Assert.False(drawn.Any(c => YPData.userData.cardDic.ContainsKey(c.cardId)));
+		_rig.NoErrors();
+	}
+
+	// Job 26 rule: the sorts order the cards by their key (then monster number, then exp); the helper card is left out here
+	// (it is always first).
+	[Theory]
+	[InlineData(SortType.Attack, "attack")]
+	[InlineData(SortType.Life, "hp")]
+	[InlineData(SortType.Recover, "recover")]
+	[InlineData(SortType.Element, "element")]
+	[InlineData(SortType.MonsterId, "id")]
+	public void SortOrdersTheCardsByItsKey(SortType sort, string key)
+	{
+		List<CardButtonData> cards = YPData.userData.cardDic.Values.Where(c => !c.isHelperCard).Select(c => new CardButtonData(c, false)).ToList();
+		Func<Card, int> by = c => key == "attack" ? -c.attack : key == "hp" ? -c.hp : key == "recover" ? -c.recover : key == "element" ? (int)c.attribute : c.monsterId;
+		List<Card> sorted = new GameObject("Filter").AddComponent<FilterSortingController>().sortToList(cards, sort).Select(d => d.card).ToList();
+		Assert.Equal(sorted.OrderBy(by).ThenBy(c => c.monsterId).Select(c => c.monsterId), sorted.Select(c => c.monsterId));
+	}
+
+	// Job 26 rule: the filter keeps the cards of any chosen element (0-4) and any chosen race (5 on: Human, ...), both when
+	// both kinds are chosen.
+	[Theory]
+	[InlineData(new[] { 0 }, new[] { 3, 3 })]
+	[InlineData(new[] { 1, 2 }, new[] { 6, 9 })]
+	[InlineData(new[] { 5 }, new[] { 3, 3, 6, 9, 12 })]
+	[InlineData(new[] { 3, 5 }, new[] { 12 })]
+	[InlineData(new[] { 0, 8 }, new int[0])]
+	public void FilterKeepsTheChosenElementsAndRaces(int[] chosen, int[] monsters)
+	{
+		List<bool> filter = Enumerable.Range(0, 11).Select(i => chosen.Contains(i)).ToList();
+		List<CardButtonData> cards = YPData.userData.cardDic.Values.Select(c => new CardButtonData(c, false)).ToList();
+		List<CardButtonData> kept = new GameObject("Filter").AddComponent<FilterSortingController>().filterToList(cards, filter);
+		Assert.Equal(monsters, kept.Select(d => d.card.monsterId).OrderBy(id => id));
+	}
+}

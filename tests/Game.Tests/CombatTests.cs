@@ -1,0 +1,425 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using FSTower;
+using FSTower.Blocks;
+using UnityEngine;
+using Xunit;
+
+// The battle scene as the combat rules see it: the team, the wave's enemies and the battle's controllers and managers.
+public static class CombatRig
+{
+	// A monster of the server's master data (APIReturnProcessHelper.MonstersData): hp, attack and recovery the same at every level.
+	public static string Monster(int id, AttributeType element, RacialType race, int hp, int atk, int rec, int leaderSkill = 0, string activeSkills = "0", int eliminateSkill = 0, string cd = "0")
+	{
+		return id + "|M" + id + "|" + (int)element + "|1|" + (int)race + "|3|50|1000|" + hp + "|" + hp + "|" + atk + "|" + atk + "|" + rec + "|" + rec + "|" + leaderSkill + "|" + activeSkills + "|" + eliminateSkill + "|1|1|1|0|0|0|0|0||1|" + cd + "|5|0|0|0|0";
+	}
+
+	// Master data as login sends it (skills first, then the monsters naming them), then a battle with the team (monster ids,
+	// 0 the leader, the last the helper) in the scene.
+	public static void Start(string[] monsters, int[] team, string[] activeSkills = null, string[] leaderSkills = null, string[] eliminateSkills = null, string[] enemySkills = null)
+	{
+		TestEngine.Fresh();
+		_errors.Clear();
+		Application.logMessageReceived += _Log;
+		YPData.Init();
+		GlobalStatus.Init();
+		GlobalStatus.IS_LIMITED_COMBO_ATTACK_RATIO = false;
+		APIReturnProcessHelper.ActiveSkillsData(Parse<JSONData.ActiveSkillData>(activeSkills, (d, s) => d.ParseCustomArray(s)));
+		// Skill 0 stands for none (category 0): every monster names a leader and an eliminate skill.
+		APIReturnProcessHelper.LeaderSkillsData(Parse<JSONData.LeaderSkillData>(With("0|0|0|0|0", leaderSkills), (d, s) => d.ParseCustomArray(s)));
+		APIReturnProcessHelper.EliminateSkillsData(Parse<JSONData.EliminateSkillData>(With("0|0|0|0|0|0|0", eliminateSkills), (d, s) => d.ParseCustomArray(s)));
+		APIReturnProcessHelper.EnemySkillData(Parse<JSONData.EnemySkillData>(enemySkills, (d, s) => d.ParseCustomArray(s)));
+		APIReturnProcessHelper.MonstersData(new ReturnJSONData.MonstersData { monsters = Parse<JSONData.MonsterData>(monsters, (d, s) => d.ParseCustomArray(s)) });
+		YPData.curTeamData = new Dictionary<int, TeammateData>();
+		for (int i = 0; i < team.Length; i++)
+		{
+			TeamMemberType type = i == 0 ? TeamMemberType.Leader : i == team.Length - 1 ? TeamMemberType.Ally : TeamMemberType.Normal;
+			int index = i == team.Length - 1 ? 5 : i;
+			YPData.curTeamData.Add(index, new TeammateData(new Card(MonsterDB.GetMonsterDataDic(team[i])), type, index));
+		}
+		// A floor of one wave (its enemies come with Enemy()), no limits, no loot.
+		FloorData floor = new FloorData();
+		floor.battleData = new BattleData();
+		floor.battleData.FloorLimit = new FloorLimitData();
+		floor.battleData.LootData = new LootData();
+		floor.battleData.WaveDataList.Add(new BattleData.WaveData());
+		YPData.curFloorData = floor;
+		AudioManager.GetInstance();
+
+		// The boot scene's GameManager (asleep: its start-up belongs to the boot), the tower's resources, then BattleInitScene's
+		// objects (the tower controller without its tower).
+		if (GameManager.GetInstance() == null)
+		{
+			Build(typeof(LogForDontDestroy), typeof(GameManager));
+			GameManager.GetInstance().enabled = false;
+		}
+		Prefab(Resources.Load<TowerResources>("Tower/TowerResources"), r => r.blockModelPrefab = Parts<BlockModel>(r, typeof(BasicBlock),
+			typeof(UpgradedBlockCopper), typeof(UpgradedBlockSilver), typeof(UpgradedBlockGold), typeof(UpgradedBlockDiamond), typeof(HealBlock),
+			typeof(UniversalBlock), typeof(BasicBlock), typeof(BombBlock), typeof(CatBlock)));
+		TowerResources.CreateResource(null);
+		Build(typeof(AddressProtectedManager), typeof(BattleController), typeof(FSTowerController), typeof(Battle2DGui), typeof(TeamController),
+			typeof(AttackController), typeof(EnemyAttackController), typeof(BattleEnemyController), typeof(CameraTweenAnimation), typeof(PauseMenuController),
+			typeof(BattleTutorialController), typeof(AttackEffectManager), typeof(DamageEffectManager), typeof(SkillCutInManager), typeof(EnemySkillUiManager),
+			typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(UiTimer), typeof(QABattle), typeof(CamPathController));
+		// The scene sets three spawn effects, gives the interface's pooled prefabs their scripts and hides the panels that wait.
+		BattleEnemyController.GetInstance().spawnEnemyEffectList.RemoveRange(3, 7);
+		foreach (UILabel label in new[] { Battle2DGui.GetInstance().textPlayerHealText, Battle2DGui.GetInstance().textPlayerDamageText })
+		{
+			GameObject panel = new GameObject(label.name + "Panel");
+			panel.transform.SetParent(label.transform.parent, false);
+			label.transform.SetParent(panel.transform, false);
+			panel.SetActive(false);
+		}
+		foreach (GameObject effect in Battle2DGui.GetInstance().goChargeEffect)
+			Holds(effect, typeof(ChargeEffectScript));
+		Holds(Battle2DGui.GetInstance().goEnemyTargetUi, typeof(EnemyLockTargetScript));
+		GameObject information = Battle2DGui.GetInstance().goEnemyInformationPanel;
+		information.SetActive(false);
+		Wire(information.AddComponent<EnemyInformationPanel>(), 1);
+		information.GetComponent<EnemyInformationPanel>().goPanel.SetActive(false);
+		information.SetActive(true);
+		TestEngine.Frames(1);
+		// BattleController.OnEnter (its stage, camera path, tower and wave loading are not part of these tests): the battle's data,
+		// the first wave, the skill and buff managers, the team, the interface.
+		GameObject battle = BattleController.GetInstance().gameObject;
+		typeof(BattleController).GetField("_battleData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(BattleController.GetInstance(), floor.battleData);
+		BattleController.GetInstance().CurrentWave = 0;
+		battle.AddComponent<LeaderSkillManager>();
+		battle.AddComponent<ActiveSkillManager>();
+		battle.AddComponent<EliminateSkillManager>();
+		battle.AddComponent<FeverSkillManager>();
+		battle.AddComponent<EnemySkillManager>();
+		battle.AddComponent<PlayerBuffManager>();
+		battle.AddComponent<EnemyBuffManager>();
+		TeamController.GetInstance().OnEnter();
+		AttackController.GetInstance().OnEnter();
+		Battle2DGui.GetInstance().OnEnter();
+		// The round clock is the battle's own (GameManager.EndBattle drops the last one).
+		RoundTimeController.GetInstance().Destroy();
+		RoundTimeController.GetInstance();
+		AttackController.GetInstance().StartBattleCalculation();
+		TestEngine.Frames(1);
+	}
+
+	// A scene's objects, each wired while asleep, then woken together; the tower controller without its tower.
+	static void Build(params Type[] types)
+	{
+		List<Component> roots = new List<Component>();
+		foreach (Type t in types)
+		{
+			GameObject go = new GameObject(t.Name);
+			go.SetActive(false);
+			Component c = go.AddComponent(t);
+			// The tower stands still: it has its camera and world but builds no bricks (its own tests build it).
+			FSTowerController tower = c as FSTowerController;
+			if (tower != null)
+			{
+				tower.isPreLoad = true;
+				tower.towerCamera = (Camera)Make(tower, "towerCamera", typeof(Camera), 2);
+				tower.towerWorld = (TowerWorld)Make(tower, "towerWorld", typeof(TowerWorld), 2);
+				tower.towerWorld.enabled = false;
+			}
+			else
+				Wire(c, 0);
+			roots.Add(c);
+		}
+		foreach (Component c in roots)
+			c.gameObject.SetActive(true);
+		if (FSTowerController.GetInstance() != null)
+			FSTowerController.GetInstance().enabled = false;
+	}
+
+	// A prefab the interface pools (made blank by the wiring) with the script it holds.
+	static void Holds(GameObject prefab, Type script)
+	{
+		prefab.SetActive(false);
+		Wire(prefab.AddComponent(script), 1);
+	}
+
+	static bool _prefabParts;
+	static int _parts;
+
+	static T Prefab<T>(T prefab, Action<T> setup) where T : Component
+	{
+		prefab.gameObject.SetActive(false);
+		_prefabParts = true;
+		setup(prefab);
+		Wire(prefab, 0);
+		_prefabParts = false;
+		prefab.gameObject.SetActive(true);
+		return prefab;
+	}
+
+	static T[] Parts<T>(Component owner, params Type[] types) where T : Component
+	{
+		return Array.ConvertAll(types, t => (T)Make(owner, t.Name, t, 0));
+	}
+
+	// Serialized object fields as a scene sets them: a child with the component the field names (arrays and lists of ten);
+	// the game's own components are wired in turn, two levels down.
+	static void Wire(Component c, int depth)
+	{
+		for (Type t = c.GetType(); t.Assembly == typeof(BattleController).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly)
+					continue;
+				Type ft = f.FieldType;
+				object value = f.GetValue(c);
+				Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+				if (et != null && (value == null || ((IList)value).Count == 0))
+				{
+					int n = IsObject(et) ? 10 : 0;
+					IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
+					for (int i = 0; i < n; i++)
+					{
+						object item = Make(c, f.Name + i, et, depth);
+						if (ft.IsArray) list[i] = item;
+						else list.Add(item);
+					}
+					f.SetValue(c, list);
+				}
+				else if (et == null && value == null && IsObject(ft))
+					f.SetValue(c, Make(c, f.Name, ft, depth));
+			}
+	}
+
+	static bool IsObject(Type t)
+	{
+		return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract;
+	}
+
+	static object Make(Component owner, string name, Type t, int depth)
+	{
+		if (t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null)
+			return null;
+		// A prefab's parts are asset templates (out of the scene) until the game instantiates the prefab.
+		GameObject go = _prefabParts ? Resources.Load<GameObject>("CombatRig/" + (++_parts) + "/" + name) : new GameObject(name);
+		go.transform.SetParent(owner.transform, false);
+		if (t == typeof(GameObject))
+			return go;
+		Component part = t == typeof(Transform) ? go.transform : go.AddComponent(t);
+		if (part is MeshFilter)
+			((MeshFilter)part).sharedMesh = new Mesh();
+		if (part is FSTowerBlock)
+			((FSTowerBlock)part).isInPool = true;
+		if (depth < 2 && t.Assembly == typeof(BattleController).Assembly)
+			Wire(part, depth + 1);
+		return part;
+	}
+
+	static string[] With(string first, string[] rows)
+	{
+		List<string> all = new List<string> { first };
+		all.AddRange(rows ?? new string[0]);
+		return all.ToArray();
+	}
+
+	static T[] Parse<T>(string[] rows, Action<T, string> parse) where T : new()
+	{
+		rows = rows ?? new string[0];
+		T[] result = new T[rows.Length];
+		for (int i = 0; i < rows.Length; i++)
+		{
+			result[i] = new T();
+			parse(result[i], rows[i]);
+		}
+		return result;
+	}
+
+	public static void Stop()
+	{
+		Application.logMessageReceived -= _Log;
+		PlayerLoop.Reset();
+		Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+	}
+
+	static readonly List<string> _errors = new List<string>();
+
+	static void _Log(string message, string stack, LogType type)
+	{
+		if (type == LogType.Exception)
+			_errors.Add(message + "\n" + stack);
+	}
+
+	public static TeammateData Teammate(int index)
+	{
+		return TeamController.GetInstance().GetTeammate(index);
+	}
+
+	// An enemy of the wave as BattleEnemyController._SpawnEnemy sets it up on its monster prefab: its data, then its skill.
+	public static BattleEnemy Enemy(int position, AttributeType attribute, int hp, int atk, int def, int cd = 3, int skillId = 0)
+	{
+		GameObject monster = new GameObject("Monster" + position);
+		monster.SetActive(false);
+		MonsterPrefabData prefab = monster.AddComponent<MonsterPrefabData>();
+		Wire(prefab, 0);
+		BattleEnemy enemy = monster.AddComponent<BattleEnemy>();
+		enemy.InitWithData(new EnemyData(1, 1, 0, hp, atk, def, (int)attribute, cd, cd, skillId, position, 1, false, -1, false), prefab);
+		enemy = EnemySkillManager.GetInstance().UpdateEnemyData(enemy);
+		monster.SetActive(true);
+		BattleEnemyController.GetInstance().waveEnemyDicKeyList.Add(enemy.PositionIndex);
+		BattleEnemyController.GetInstance().waveEnemyDic.Add(enemy.PositionIndex, enemy);
+		return enemy;
+	}
+
+	// A merge of the tower as FSTowerController hands it on.
+	public static void Merge(BlockType type, int count)
+	{
+		List<TowerBlockProperty> blocks = new List<TowerBlockProperty>();
+		List<BlockType> types = new List<BlockType>();
+		for (int i = 0; i < count; i++)
+		{
+			blocks.Add(new TowerBlockProperty { type = type });
+			types.Add(type);
+		}
+		AttackController.GetInstance().AssignBlocks(blocks, types, RemoveBlockDirection.None, Vector3.zero);
+	}
+}
+
+public class CombatTests : IDisposable
+{
+	const int WATER = 1, FIRE = 2;
+
+	// A water and a fire teammate (attack 100, hp 1000, recovery 50 each); the fire one is the helper.
+	static void Team(params string[] enemySkills)
+	{
+		CombatRig.Start(new[] { CombatRig.Monster(WATER, AttributeType.Water, RacialType.Human, 1000, 100, 50), CombatRig.Monster(FIRE, AttributeType.Fire, RacialType.Human, 1000, 100, 50) },
+			new[] { WATER, FIRE }, enemySkills: enemySkills);
+	}
+
+	// The damage each enemy takes from the round's merge attacks, by position.
+	static Dictionary<int, int> Damage()
+	{
+		int hits;
+		Dictionary<int, int> damage = new Dictionary<int, int>();
+		foreach (List<DamageIndex> teammate in AttackController.GetInstance().AttackOrder(out hits))
+			foreach (DamageIndex hit in teammate)
+				damage[hit.index] = (damage.ContainsKey(hit.index) ? damage[hit.index] : 0) + hit.realDamage;
+		return damage;
+	}
+
+	public void Dispose()
+	{
+		CombatRig.Stop();
+	}
+
+	// Job 15: a merge charges the teammates of the bricks' attribute (the icon shows the multiplier) and their attack hits the enemy.
+	[Fact]
+	public void MergingThreeWaterBricksChargesTheWaterTeammateAndHitsTheEnemy()
+	{
+		Team();
+		CombatRig.Enemy(2, AttributeType.Fire, 5000, 100, 10);
+		CombatRig.Merge(BlockType.Water, 3);
+		TestEngine.Frames(30);
+		Assert.Equal("x1.0", Battle2DGui.GetInstance().charIcon[0].textMultiplier.text);
+		Assert.False(Battle2DGui.GetInstance().charIcon[5].widgetMultiplier.gameObject.activeSelf);
+		Assert.Equal(new Dictionary<int, int> { { 2, 100 * 2 - 10 } }, Damage());
+	}
+
+	// Merge size (3-4 bricks strike one enemy, 5 every enemy, 25% more a brick), the attribute matrix and the enemy's defence (at least 1).
+	[Theory]
+	[InlineData(3, AttributeType.Water, 0, 100, 1)]
+	[InlineData(4, AttributeType.Water, 0, 125, 1)]
+	[InlineData(5, AttributeType.Water, 0, 150, 2)]
+	[InlineData(3, AttributeType.Fire, 0, 200, 1)]
+	[InlineData(3, AttributeType.Thunder, 0, 50, 1)]
+	[InlineData(3, AttributeType.Nihility, 0, 150, 1)]
+	[InlineData(3, AttributeType.Water, 30, 70, 1)]
+	[InlineData(3, AttributeType.Water, 500, 1, 1)]
+	public void TheMergeTheAttributesAndTheDefenceSetTheDamage(int bricks, AttributeType enemyAttribute, int def, int damage, int enemiesHit)
+	{
+		Team();
+		CombatRig.Enemy(1, enemyAttribute, 5000, 100, def);
+		CombatRig.Enemy(3, enemyAttribute, 5000, 100, def);
+		CombatRig.Merge(BlockType.Water, bricks);
+		Dictionary<int, int> dealt = Damage();
+		Assert.Equal(enemiesHit, dealt.Count);
+		Assert.All(dealt.Values, d => Assert.Equal(damage, d));
+	}
+
+	// A single attack hits the enemy it hurts most, unless the player has locked another one with a tap.
+	[Theory]
+	[InlineData(false, 1, 200)]
+	[InlineData(true, 3, 50)]
+	public void ASingleAttackHitsTheLockedEnemyOrTheOneItHurtsMost(bool lockThunder, int target, int damage)
+	{
+		Team();
+		CombatRig.Enemy(1, AttributeType.Fire, 5000, 100, 0);
+		BattleEnemy thunder = CombatRig.Enemy(3, AttributeType.Thunder, 5000, 100, 0);
+		if (lockThunder)
+			UICamera.Click(thunder.gameObject, Vector2.zero);
+		CombatRig.Merge(BlockType.Water, 3);
+		Assert.Equal(new Dictionary<int, int> { { target, damage } }, Damage());
+	}
+
+	// The combo adds 10% a merge after the first, each chain 20%; past 20 the limited mode (a floor's rule) lets each further combo
+	// count less, and from the sixth merge of one brick type in a round each merge 10% less.
+	[Theory]
+	[InlineData(1, 1, 0, false, 100)]
+	[InlineData(1, 5, 0, false, 140)]
+	[InlineData(1, 1, 3, false, 160)]
+	[InlineData(1, 25, 0, false, 340)]
+	[InlineData(1, 25, 0, true, 333)]
+	[InlineData(6, 1, 0, false, 600)]
+	[InlineData(6, 1, 0, true, 590)]
+	public void ComboAndChainMultiplyTheMergeAttack(int merges, int combo, int chain, bool limited, int damage)
+	{
+		Team();
+		GlobalStatus.IS_LIMITED_COMBO_ATTACK_RATIO = limited;
+		CombatRig.Enemy(2, AttributeType.Water, 5000, 100, 0);
+		for (int i = 0; i < merges; i++)
+			CombatRig.Merge(BlockType.Water, 3);
+		AddressProtectedManager.GetInstance().GetData().ComboCount = combo;
+		AddressProtectedManager.GetInstance().GetData().MaxComboChainCount = chain;
+		Assert.Equal(damage, Damage()[2]);
+	}
+
+	// Job 15, heal: the round's heal (here an eliminate skill's, from the team's recovery) restores hp at the end of the attack, up to the team's maximum.
+	[Theory]
+	[InlineData(1000, 1100)]
+	[InlineData(1950, 2000)]
+	public void TheRoundsHealRestoresHpUpToTheMaximum(int hp, int restored)
+	{
+		Team();
+		TeamController.GetInstance().Hp = hp;
+		AttackController.GetInstance().AssignHealByRecover(1f);
+		AttackController.GetInstance().RestoreHpProcess();
+		TestEngine.Frames(5);
+		Assert.Equal(restored, TeamController.GetInstance().Hp);
+	}
+
+	// Job 16: in the enemy round an enemy whose cooldown runs out hits the team for its attack and starts its cooldown again; the others count down.
+	[Fact]
+	public void AnEnemyWhoseCooldownRunsOutHitsTheTeam()
+	{
+		Team();
+		BattleEnemy ready = CombatRig.Enemy(1, AttributeType.Fire, 5000, 300, 0, 1);
+		BattleEnemy waiting = CombatRig.Enemy(3, AttributeType.Fire, 5000, 300, 0, 3);
+		EnemyAttackController.GetInstance().StartEnemyRound();
+		TestEngine.Frames(5);
+		Assert.Equal(2000 - 300, TeamController.GetInstance().Hp);
+		Assert.Equal(1, ready.currentCd);
+		Assert.Equal(2, waiting.currentCd);
+	}
+
+	// Job 16, enemy skills: the server's enemy skill data (id|icon|type|category|params) gives the enemy its skill: shields against
+	// the water attack, a percentage shield of its hp, or a weakening of the team from the round's start.
+	[Theory]
+	[InlineData("7|1|1|0|0", 100)]
+	[InlineData("7|1|1|10|0#0.5", 50)]
+	[InlineData("7|1|1|43|0", 1)]
+	[InlineData("7|1|1|47|0.02", 100)]
+	[InlineData("7|1|1|47|0.01", 50)]
+	[InlineData("7|1|1|5|0.5#1#1#0", 50)]
+	public void AnEnemysSkillComesFromItsDataCategory(string skill, int damage)
+	{
+		Team(skill);
+		CombatRig.Enemy(2, AttributeType.Water, 5000, 100, 0, 3, 7);
+		EnemySkillManager.GetInstance().StartRound();
+		CombatRig.Merge(BlockType.Water, 3);
+		Assert.Equal(damage, Damage()[2]);
+	}
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 31-33: the Live2D assistant, its Q&A page, its item inventory and regular reward.
+[Collection("GameServer")]
+public class Live2DTests : IDisposable
+{
+	private readonly IDisposable _server = SocialRig.Start();
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		PlayerLoop.Reset();
+	}
+
+	// Opens the assistant over the menu (on the page she was last left on) and waits until her page is in.
+	static Live2DManager Open(string lastPage = null)
+	{
+		if (lastPage != null)
+			PlayerPrefs.SetString("LIVE2DINTSTAGE", lastPage);
+		SocialRig.Menu();
+		Live2DManager l2d = Live2DManager.GetInstance();
+		l2d.Show();
+		SocialRig.Until(() => l2d.content.activeSelf && !l2d.isLoading);
+		return l2d;
+	}
+
+	// Job 31: the angel opens over the menu (which she blocks meanwhile) on her page with her face and motion; closing
+	// gives the menu back.
+	[Fact]
+	public void AssistantOpensOverTheMenuAndClosesBackToIt()
+	{
+		Live2DManager l2d = Open();
+		MenuController menu = SocialRig.Get<MenuController>();
+		Assert.True(l2d.isShowing);
+		Assert.True(l2d.chatBot.gameObject.activeSelf);
+		Assert.False(menu.goBottomHolder.activeSelf);
+		TestEngine.Frames(60);
+		l2d.OnCloseButtonClicked();
+		SocialRig.Until(() => !l2d.content.activeSelf);
+		TestEngine.Frames(30);
+		Assert.False(l2d.isShowing);
+		Assert.False(l2d.chatBot.gameObject.activeSelf);
+		Assert.True(menu.goBottomHolder.activeSelf);
+	}
+
+	// Job 31: on the day's first login (a player who has drawn with stones) the news come down with the angel's daily
+	// voice: she opens with the server's message of the day.
+	[Fact]
+	public void DailyFirstLoginOpensTheAngelWithTheDaysMessage()
+	{
+		Dictionary<string, object> draw = new Dictionary<string, object> { { "machine", 1 }, { "drawGroup", 1 }, { "quantity", 1 } };
+		APIReturnProcessHelper.UserExtendData(SocialRig.Await<ReturnJSONData.DrawCardData>(done => API.Request<ReturnJSONData.DrawCardData>(APIEntry.apiUserDiamondDraw, draw, done)).user);
+		string message = SocialRig.Await<ReturnJSONData.GuidanceDailyUpdateData>(done => APICallHelper.GuidanceDailyUpdate(done)).responseText;
+		Assert.True(YPData.userData.isDailyFirstLogin);
+		SocialRig.Menu();
+		SocialRig.Get<MenuMainController>().ShowDialog();
+		Live2DManager l2d = Live2DManager.GetInstance();
+		SocialRig.Until(() => l2d.dvStatus == L2DDVStatus.HasData && l2d.isShowing);
+		Assert.Equal(message, l2d.dailyVoiceMessage.text);
+		TestEngine.Frames(100);
+		SocialRig.NoErrors();
+	}
+
+	// Job 33: the regular reward page's button claims the timed reward from the server: the player gets it and the page
+	// names it.
+	[Fact]
+	public void RegularRewardIsClaimedFromTheServer()
+	{
+		Live2DManager l2d = Open("RegularReward");
+		Assert.True(l2d.RegularRewardPage.activeSelf);
+		int[] before = { YPData.userData.gold, YPData.userData.friendPoint, YPData.userData.stone, YPData.userData.itemData.GetUserItemFromId(12).count };
+		l2d.RR_OnGetButtonClicked();
+		SocialRig.Until(() => l2d.rrRewardItemNameText.text.Length > 0);
+		int[] after = { YPData.userData.gold, YPData.userData.friendPoint, YPData.userData.stone, YPData.userData.itemData.GetUserItemFromId(12).count };
+		Assert.Single(Enumerable.Range(0, 4).Where(i => after[i] > before[i]));
+		Assert.True(YPData.userData.nextRegularRewardTime > ServerTime.getCurrentTimeStamp() + 3600);
+		SocialRig.NoErrors();
+	}
+
+	// Job 33: a stamina potion picked in the item inventory and given to the angel restores stamina on the server and
+	// leaves one potion less.
+	[Fact]
+	public void StaminaPotionGivenToTheAngelRestoresStamina()
+	{
+		SocialRig.Menu();
+		FriendData[] helpers = SocialRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
+		SocialRig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(2, 0, helpers[0], done));
+		int stamina = YPData.userData.stamina;
+		PlayerPrefs.SetString("LIVE2DINTSTAGE", "ItemSystem");
+		Live2DManager l2d = Live2DManager.GetInstance();
+		l2d.Show();
+		SocialRig.Until(() => l2d.content.activeSelf && !l2d.isLoading);
+		l2d.InvOnSmallItemBoxClicked(YPData.userData.itemData.GetUserItemFromId(12));
+		TestEngine.Frames(20);
+		l2d.InvOnItemUseAdjConfirmClicked();
+		SocialRig.Until(() => YPData.userData.itemData.GetUserItemFromId(12).count == 2);
+		Assert.Equal(stamina + 10, YPData.userData.stamina);
+		SocialRig.NoErrors();
+	}
+
+	// Job 32: the Q&A page asks the server for the questions of the screen under it; the server stand-in has no questions
+	// to give (it does not answer guide/questions), so the page marks the call failed and lists no question.
+	[Fact]
+	public void QnAWithoutTheServersQuestionsListsNone()
+	{
+		Live2DManager l2d = Open("QnA");
+		Assert.True(l2d.qnAPage.activeSelf);
+		SocialRig.Until(() => l2d.qaAPIerror);
+		Assert.Empty(l2d.qnABtnDict);
+		Assert.Equal(0, l2d.qaScript.qGroup.childCount);
+		SocialRig.NoErrors();
+	}
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using LuckyDraw;
+using UnityEngine;
+using Xunit;
+
+// Job 27: the lucky draw machines, their confirm dialogs, the server's cards and the brick reveal.
+[Collection("GameServer")]
+public class LuckyDrawTests : IDisposable
+{
+	private readonly IDisposable _server = SocialRig.Start();
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		PlayerLoop.Reset();
+	}
+
+	// Job 27: on the draw page a machine's button asks to confirm; the draw's card, decided by the server, joins the
+	// player's cards for the machine's price (the first stone draw is free) and the lucky draw reveals it.
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]
+	[InlineData(2)]
+	public void DrawGivesTheServersCardForItsPriceAndRevealsIt(int machine)
+	{
+		SocialRig.Menu();
+		SocialRig.LuckyDraw();
+		SocialRig.Page(MenuContent.DrawCard1);
+		int cards = YPData.userData.cardDic.Count;
+		int[] wallet = { YPData.userData.stone, YPData.userData.friendPoint, YPData.userData.itemData.GetUserItemFromId(13).count };
+		SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>()[machine].OnClick();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
+		SocialRig.Until(() => LuckyDrawManager.GetInstance() != null);
+		Card drawn = LuckyDrawManager.GetInstance().settings.drawCards.Single();
+		Assert.Equal(cards + 1, YPData.userData.cardDic.Count);
+		Assert.Equal(drawn.monsterId, YPData.userData.cardDic[drawn.cardId].monsterId);
+		int[] price = { 0, 200, 1 };
+		Assert.Equal(wallet[machine] - price[machine], new[] { YPData.userData.stone, YPData.userData.friendPoint, YPData.userData.itemData.GetUserItemFromId(13).count }[machine]);
+
+		// the bricks fall; the tapped one turns into the drawn card's brick and the card view shows the card
+		LuckyDrawBrickController bricks = LuckyDrawManager.GetInstance().brickControl;
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.WaitTouch);
+		Assert.Equal(machine == 0 ? 9 : 10, bricks.towerBricks.Count);
+		bricks.SelectedBrickIndex(bricks.towerBricks[3]);
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.ShowCard);
+		Assert.Contains(bricks.towerBricks, b => b.type != LuckyDrawBrickType.Gray);
+		Assert.True(CardView.GetInstance().isShowing);
+		Assert.Equal(drawn.monsterId, CardView.GetInstance().id);
+		SocialRig.NoErrors();
+	}
+
+	// A machine's button with too little of its currency says so and draws nothing (the client's check, before the server).
+	[Theory]
+	[InlineData(0, "ERROR_NOT_ENOUGH_MAGICSTONE2")]
+	[InlineData(1, "ERROR_NT_ENOUGH_FD_PT")]
+	[InlineData(2, "ERROR_NT_ENOUGH_ITEM")]
+	public void MachineWithoutEnoughCurrencyDrawsNothing(int machine, string message)
+	{
+		SocialRig.Menu();
+		SocialRig.LuckyDraw();
+		SocialRig.Page(MenuContent.DrawCard1);
+		YPData.userData.stone = 0;
+		YPData.userData.totalDiamondDrawCard = 1;
+		YPData.userData.friendPoint = 0;
+		YPData.userData.itemData.userItems.Clear();
+		int cards = YPData.userData.cardDic.Count;
+		SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>()[machine].OnClick();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		Assert.Equal(message, SocialRig.Current<SmallDialog>().messageLabel.text);
+		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
+		TestEngine.Frames(30);
+		Assert.True(LuckyDrawManager.GetInstance() == null);
+		Assert.Equal(cards, YPData.userData.cardDic.Count);
+		SocialRig.NoErrors();
+	}
+
+	// LDBrickRandomTable: the scripted merge sequence for a drawn rarity ends in that rarity's brick, and its bricks are all
+	// coloured (the table's placeholders 0..4 become attribute bricks 1..4).
+	[Theory]
+	[InlineData(LuckyDrawBrickType.Silver)]
+	[InlineData(LuckyDrawBrickType.Gold)]
+	[InlineData(LuckyDrawBrickType.Diamond)]
+	public void RevealSequenceEndsInTheDrawnRarity(LuckyDrawBrickType rarity)
+	{
+		for (int i = 0; i < 20; i++)
+		{
+			LuckyDrawRandomData data = LDBrickRandomTable.GetARandomData(rarity);
+			Assert.Equal((int)rarity, data.finalType);
+			Assert.All(data.brickList, b => Assert.InRange(b, 1, 9));
+		}
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 34-36, 38, 42: settings and language, the dialog service, purchases and diamond uses, sharing, the debug data builders.
+[Collection("GameServer")]
+public class SettingsTests : IDisposable
+{
+	private readonly IDisposable _server = SocialRig.Start();
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		PlayerLoop.Reset();
+	}
+
+	// Job 35: dialogs queue and show one at a time; a button calls its callback and the next dialog follows.
+	[Fact]
+	public void DialogQueueShowsOneAtATimeAndButtonsCallBack()
+	{
+		SocialRig.Scene();
+		bool confirmed = false;
+		DialogManager.GetInstance().ShowMessageDialog("First", "one", GameTools.CreateCallback(() => confirmed = true));
+		DialogManager.GetInstance().CustomSimpleDialog("Second", "two");
+		TestEngine.Frames(10);
+		Assert.Equal("First", SocialRig.Current<SmallDialog>().titleLabel.text);
+		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
+		Assert.True(confirmed);
+		TestEngine.Frames(20);
+		Assert.Equal("two", SocialRig.Current<SmallDialog>().messageLabel.text);
+		SocialRig.NoErrors();
+	}
+
+	// Job 35: the back key (or a tap beside a message) answers it as its own buttons would: a one-button message confirms,
+	// a two-button one cancels; a message that must be answered stays.
+	[Theory]
+	[InlineData(DialogButtonType.OneButton, true, "confirm")]
+	[InlineData(DialogButtonType.TwoButtons, true, "cancel")]
+	[InlineData(DialogButtonType.TwoButtons, false, "")]
+	public void BackAnswersTheMessageAsItsButtonsWould(DialogButtonType buttons, bool closeAnywhere, string answer)
+	{
+		SocialRig.Menu();
+		string answered = "";
+		DialogManager dialogs = DialogManager.GetInstance();
+		dialogs.ShowMessageDialog("Title", "text", "OK", "Cancel", 0, 0, closeAnywhere, GameTools.CreateCallback(() => answered = "confirm"), GameTools.CreateCallback(() => answered = "cancel"), buttons);
+		SocialRig.Until(() => !dialogs.isTweening);
+		dialogs.BackAction();
+		TestEngine.Frames(10);
+		Assert.Equal(answer, answered);
+		Assert.Equal(answer == "", dialogs.IsShowingDialog(DialogTypeDetail.MessageSmallDialog));
+		SocialRig.NoErrors();
+	}
+
+	// Job 36: the store answers unpaid: it offers no products, so the diamond page has nothing to buy.
+	[Fact]
+	public void StoreOffersNothingToBuy()
+	{
+		SocialRig.Menu();
+		IAPManager.GetInstance().InitIAP();
+		SocialRig.Get<ShopController>().ShowDiamondShop();
+		Assert.Empty(YPData.productDataArr);
+		Assert.True(SocialRig.Get<MenuController>().noContentLabel.gameObject.activeSelf);
+		Assert.Equal("LABEL_SHOP_UNAVAILABLE", SocialRig.Get<MenuController>().noContentLabel.text);
+		SocialRig.NoErrors();
+	}
+
+	// Job 36: a stamina refill costs the server's price in stones and fills the stamina.
+	[Fact]
+	public void StaminaRefillSpendsAStoneOnTheServer()
+	{
+		SocialRig.Menu();
+		FriendData[] helpers = SocialRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
+		SocialRig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(2, 0, helpers[0], done));
+		int stamina = YPData.userData.stamina, stones = YPData.userData.stone;
+		DialogManager.GetInstance().ShowRestoreStaminaDialog();
+		SocialRig.Until(() => SocialRig.Current<SmallIconDialog>() != null);
+		SocialRig.Current<SmallIconDialog>().OnConfirmButtonClicked();
+		SocialRig.Until(() => DialogManager.GetInstance().IsShowingDialog(DialogTypeDetail.RewardStaminaDialog));
+		Assert.Equal(stones - YPData.globalSettings.stoneForStaminaRestore, YPData.userData.stone);
+		Assert.Equal(stamina + YPData.userData.maxStamina, YPData.userData.stamina);
+		SocialRig.NoErrors();
+	}
+
+	// Job 36: each diamond use goes to the server; when the player has no stones there (whatever the client believed), the
+	// server refuses and the "not enough stones" dialog shows, and nothing changes.
+	[Theory]
+	[InlineData("friend slots")]
+	[InlineData("inventory slots")]
+	public void DiamondUseWithoutStonesShowsNotEnoughStones(string use)
+	{
+		SocialRig.Menu();
+		Dictionary<string, object> ten = new Dictionary<string, object> { { "qty", 10 } };
+		for (int i = 0; i < 2; i++)
+			SocialRig.Await<ReturnJSONData.UserSyncData>(done => API.Request<ReturnJSONData.UserSyncData>(APIEntry.apiUserDiamondExtendInventory, ten, done));
+		int friends = YPData.userData.friendCapacity, inventory = YPData.userData.maxInventorySize;
+		YPData.userData.stone = 20;
+		if (use == "friend slots")
+		{
+			DialogManager.GetInstance().ShowAddFriendSlotDialog();
+			SocialRig.Until(() => SocialRig.Current<SmallIconDialog>() != null);
+			SocialRig.Current<SmallIconDialog>().OnConfirmButtonClicked();
+		}
+		else
+		{
+			DialogManager.GetInstance().ShowAddInventorySlotDialog();
+			SocialRig.Until(() => SocialRig.Current<ThreeButtonDialog>() != null);
+			SocialRig.Current<ThreeButtonDialog>().OnFunctionBtn1Clicked();
+		}
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		Assert.Equal("ERROR_NOT_ENOUGH_MAGICSTONE", SocialRig.Current<SmallDialog>().messageLabel.text);
+		Assert.Equal(new[] { friends, inventory }, new[] { YPData.userData.friendCapacity, YPData.userData.maxInventorySize });
+		SocialRig.NoErrors();
+	}
+
+	// Job 34: on the language page the Hong Kong Chinese option switches the game's texts at once (labels with a text key
+	// read their table again) and the server's answer keeps the choice.
+	[Fact]
+	public void LanguageOptionSwitchesTheTextsAndKeepsTheChoice()
+	{
+		string resources = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"), "Resources");
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "Localization"));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Localization", "MCSV.csv"), "KEY,en_US,zh_HK,zh_TW,zh_CN\nLABEL_SETTING,Settings,設定,設定,设置\n");
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
+		try
+		{
+			SocialRig.Menu();
+			MHLabel title = SocialRig.Child(SocialRig.Get<MenuController>().gameObject, "Title").AddComponent<MHLabel>();
+			title.keyID = "LABEL_SETTING";
+			SocialRig.Page(MenuContent.Social6);
+			// (MenuController does not refresh a list page's grid yet: its buttons get their data here)
+			VerticalGridController.GetInstance().gridView.Refresh(false);
+			NormalOptionButton[] options = VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>();
+			Assert.Equal(new[] { "中文(香港)", "中文(台灣)", "ENGLISH" }, options.Select(o => o.optionData.text));
+			options[0].OnClick();
+			SocialRig.Until(() => title.text == "設定" && YPData.userData.languageInUse == "zh_HK");
+			SocialRig.Settle();
+			Assert.Equal("zh_HK", MH.MPlayerPrefs.LoadPref<string>("languageInUse", string.Empty));
+			Assert.Equal("設定", LM.Text("LABEL_SETTING"));
+			SocialRig.NoErrors();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_RESOURCES", resources);
+			LanguageManager.GetInstance().ReloadCSV(UserLanguage.en_US).MoveNext();
+		}
+	}
+
+	// Job 38: the team page's share button shares the full team (only a full team): there is no Facebook here, so the
+	// share is logged and nothing is posted.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TeamShareIsLoggedNotPosted(bool fullTeam)
+	{
+		SocialRig.Menu();
+		if (!fullTeam)
+			YPData.userData.currentTeam.Remove(4);
+		string team = string.Join(",", YPData.userData.currentTeam.Values);
+		SocialRig.Get<TeamEditController>().ShareTeam();
+		Assert.Equal(fullTeam ? 1 : 0, SocialRig.Logs.Count(l => l == "ShareManager: not posted to FacebookSDK: team of cards " + team));
+		SocialRig.NoErrors();
+	}
+
+	// Job 42: the debug harness's test stage 998 is one wave of four of its monster (a monster smaller than 4x4 fills the
+	// four places), and its dummy team is a leader, four members and an ally.
+	[Fact]
+	public void DebugHarnessBuildsTheTestStageAndTeam()
+	{
+		StageManager.GetInstance().CreateDummyStageData(998);
+		BattleData.WaveData wave = Assert.Single(YPData.curFloorData.battleData.WaveDataList);
+		Assert.Equal(new[] { 0, 1, 2, 3 }, wave.enemyDataList.Select(e => e.PositionIndex));
+		Assert.All(wave.enemyDataList, e => Assert.Equal(10061, e.Id));
+		StageManager.GetInstance().CreateDummyTeamData();
+		Assert.Equal(new[] { TeamMemberType.Leader, TeamMemberType.Normal, TeamMemberType.Normal, TeamMemberType.Normal, TeamMemberType.Normal, TeamMemberType.Ally },
+			YPData.curTeamData.Values.Select(t => t.Type));
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using FSTower;
+using UnityEngine;
+using Xunit;
+
+// The tower of the battle (jobs 12, 13, 14) in the battle the game runs, played with touches; the bricks from the bottom up.
+[Collection("GameServer")]
+public class TowerTests : IDisposable
+{
+	static readonly BlockType W = BlockType.Water, F = BlockType.Fire, N = BlockType.Wind, T = BlockType.Thunder;
+
+	public TowerTests()
+	{
+		BattleRig.Start();
+	}
+
+	public void Dispose()
+	{
+		BattleRig.Stop();
+	}
+
+	static FSTowerBlock Brick(int index)
+	{
+		return BattleRig.Tower.towerBlocks[index];
+	}
+
+	// Job 12: a brick dragged out of the tower leaves it, the round's drag starts, the bricks above fall and a new one drops in.
+	[Fact]
+	public void ABrickDraggedOutLeavesTheTowerAndANewOneDropsIn()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		BattleRig.DragOut(Brick(1));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Dragging, 60));
+		Assert.Equal(new[] { W, N, T, W, F, N, T, W, F }, BattleRig.Tower.towerBlocks.Take(9).Select(b => b.property.type));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.towerBlocks.Count == 10, 120));
+		Assert.True(TestEngine.RunUntil(() => Math.Abs(Brick(1).Position2D.y - 1.5f * FSTowerSettings.BLOCK_HEIGHT) < 0.05f, 60));
+	}
+
+	// Job 13: three bricks of one colour that come to touch merge: they leave the tower as one upgraded brick and the combo counts.
+	[Fact]
+	public void ThreeTouchingBricksOfOneColourMergeIntoAnUpgradedBrick()
+	{
+		BattleRig.ToFirstDrag(2, W, F, W, W, F, N, T, N, T, F);
+		BattleRig.DragOut(Brick(1));
+		BlockType[] merged = { BlockType.Bronze, F, N, T, N, T, F };
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.towerBlocks.Count >= 7 && BattleRig.Tower.towerBlocks.Take(7).Select(b => b.property.type).SequenceEqual(merged), 150));
+		Assert.Equal(1, BattleRig.Tower.stat.comboCount);
+	}
+
+	// Job 13: which bricks merge with which, and how many make a merge.
+	[Theory]
+	[InlineData(BlockType.Water, BlockType.Water, true, true)]
+	[InlineData(BlockType.Water, BlockType.Fire, false, false)]
+	[InlineData(BlockType.Fire, BlockType.Universal, true, true)]
+	[InlineData(BlockType.Wind, BlockType.Gold, false, true)]
+	[InlineData(BlockType.Diamond, BlockType.Stone, false, false)]
+	[InlineData(BlockType.Stone, BlockType.Bomb, true, true)]
+	[InlineData(BlockType.Heal, BlockType.Thunder, false, true)]
+	public void MergeRulesSayWhichBricksEatAndConnect(BlockType a, BlockType b, bool eats, bool connects)
+	{
+		MergeRule.GetInstance();
+		Assert.Equal(eats, MergeRule.canTypesEat(a, b));
+		Assert.Equal(connects, MergeRule.canTypesConnect(a, b));
+	}
+
+	[Theory]
+	[InlineData(BlockType.Thunder, 3)]
+	[InlineData(BlockType.Silver, 3)]
+	[InlineData(BlockType.Heal, 2)]
+	[InlineData(BlockType.Universal, 0)]
+	public void MergeRulesSayHowManyBricksMerge(BlockType type, int count)
+	{
+		MergeRule.GetInstance();
+		Assert.Equal(count, MergeRule.MergeNumberOf(type));
+	}
+
+	// Job 12: a bomb brick counts down while the player drags and then explodes: it leaves the tower and hurts the team.
+	[Fact]
+	public void ABombExplodesWhileThePlayerDragsAndHurtsTheTeam()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, BlockType.Bomb, W, F, N, T, W);
+		int hp = TeamController.GetInstance().Hp;
+		BattleRig.DragOut(Brick(9));
+		Assert.True(TestEngine.RunUntil(() => !BattleRig.Tower.towerBlocks.Exists(b => b.property.type == BlockType.Bomb), 150));
+		Assert.True(TeamController.GetInstance().Hp < hp);
+	}
+
+	// Job 12: two heal bricks that touch merge, once they have settled, into one heal brick with their energy; dragged out, it
+	// gives the team hp back.
+	[Fact]
+	public void TwoTouchingHealBricksMergeIntoOneThatHealsTheTeam()
+	{
+		BattleRig.ToFirstDrag(2, W, F, BlockType.Heal, T, BlockType.Heal, W, F, N, T, W);
+		TeamController.GetInstance().Hp = TeamController.GetInstance().TeamMaxHp / 2;
+		int hp = TeamController.GetInstance().Hp;
+		BattleRig.DragOut(Brick(3));
+		Assert.True(TestEngine.RunUntil(() => Brick(2).property.type == BlockType.Heal && Brick(3).property.type == W && Brick(2).IsDragable(), 120));
+		Assert.Equal(1, Brick(2).healEnergy);
+		BattleRig.DragOut(Brick(2));
+		Assert.True(TestEngine.RunUntil(() => TeamController.GetInstance().Hp > hp, 300));
+	}
+
+	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, and the wave has had its fever.
+	[Fact]
+	public void ADiamondMergeStartsTheFeverRound()
+	{
+		BattleRig.ToFirstDrag(2, W, BlockType.Diamond, F, BlockType.Diamond, BlockType.Diamond, N, T, W, F, N);
+		BattleRig.DragOut(Brick(2));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Fever && BattleRig.Tower.state == TowerState.Fever, 120));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.state == TowerState.Dragging, 900));
+		Assert.Equal(BattleState.Dragging, BattleRig.Battle.state);
+		Assert.Equal(1, TowerFeverController.waveFeverCount);
+	}
+}
