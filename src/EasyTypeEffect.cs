@@ -1,9 +1,9 @@
 using System;
-using System.Collections;
 using UnityEngine;
 
-// Typewriter for a label: shows one more character of the text at a time (NGUI [..] tags come in whole) and calls back
-// after each step; IsFinish is set on the last one. The full text stays in original.
+// Typewriter for a label: shows the label and one more character of the text at a time (NGUI [..] tags come in whole) and
+// calls back after each step; IsFinish is set on the last one. The full text stays in original. It types in Update, so a
+// label under a page not shown yet is typed once the page shows, and disabling the effect stops it.
 public class EasyTypeEffect : MonoBehaviour
 {
 	private const float CHARS_PER_SECOND = 30f;
@@ -12,41 +12,52 @@ public class EasyTypeEffect : MonoBehaviour
 
 	public bool IsFinish { get; private set; }
 
+	private UILabel _label;
+	private float _speed;
+	private float _shown;
+	private Action<EasyTypeEffect> _onProcess;
+
 	// speed: characters per second (NaN: the default speed).
 	public static void ByFadeIn(UILabel label, string text, float speed = float.NaN, Action<EasyTypeEffect> onProcess = null)
 	{
 		EasyTypeEffect effect = label.GetComponent<EasyTypeEffect>();
 		if (effect == null)
 			effect = label.gameObject.AddComponent<EasyTypeEffect>();
-		effect.StopAllCoroutines();
 		effect.enabled = true;
+		effect._label = label;
 		effect.original = text ?? string.Empty;
+		effect._speed = float.IsNaN(speed) ? CHARS_PER_SECOND : speed;
+		effect._shown = 0f;
+		effect._onProcess = onProcess;
 		effect.IsFinish = false;
-		effect.StartCoroutine(effect._Type(label, float.IsNaN(speed) ? CHARS_PER_SECOND : speed, onProcess));
+		label.text = string.Empty;
+		label.gameObject.SetActive(true);
+		if (effect.isActiveAndEnabled)
+			effect._Step();
 	}
 
-	private IEnumerator _Type(UILabel label, float speed, Action<EasyTypeEffect> onProcess)
+	void Update()
 	{
-		float shown = 0f;
-		while (!IsFinish)
+		if (!IsFinish)
+			_Step();
+	}
+
+	private void _Step()
+	{
+		_shown += _speed * Time.deltaTime;
+		int left = Mathf.FloorToInt(_shown);
+		int end = 0;
+		while (end < original.Length && (left > 0 || _TagLength(end) > 0))
 		{
-			shown += speed * Time.deltaTime;
-			int left = Mathf.FloorToInt(shown);
-			int end = 0;
-			while (end < original.Length && (left > 0 || _TagLength(end) > 0))
-			{
-				int tag = _TagLength(end);
-				if (tag == 0)
-					left--;
-				end += Mathf.Max(tag, 1);
-			}
-			IsFinish = end >= original.Length;
-			label.text = original.Substring(0, end);
-			if (onProcess != null)
-				onProcess(this);
-			if (!IsFinish)
-				yield return null;
+			int tag = _TagLength(end);
+			if (tag == 0)
+				left--;
+			end += Mathf.Max(tag, 1);
 		}
+		IsFinish = end >= original.Length;
+		_label.text = original.Substring(0, end);
+		if (_onProcess != null)
+			_onProcess(this);
 	}
 
 	// Length of the NGUI markup tag ("[FF0000]", "[-]", "[b]", "[url=..]") that starts at index, or 0.

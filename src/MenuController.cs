@@ -69,6 +69,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 	private bool _isBlocked;
 	private bool _isBackBlocked;
 	private int _pendingContent = -1;
+	private bool _isHomeShown;
 
 	void Awake()
 	{
@@ -263,10 +264,14 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			currentMCO.moveInAction.SendCallback();
 		}
 		GridControllerBase grid = _GridOf(currentMCO);
-		// a card page's cards are shown in its sort order (and the filter's choice)
+		// a card page's cards are shown in its sort order (and the filter's choice); a list page's buttons get its data
 		if (grid != null && currentMCO.type == ViewType.CardGrid)
 		{
 			grid.Refresh();
+		}
+		else if (grid != null)
+		{
+			grid.gridView.Refresh(currentMCO.couldChangeSort);
 		}
 		if (grid != null)
 		{
@@ -338,9 +343,8 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		case MenuContent.Social12: title = "LABEL_SOCIALWEB"; hasGrid = true; break;
 		case MenuContent.GameInfo: title = "LABEL_GAMEINFO"; hasGrid = true; break;
 		case MenuContent.ContactUs: title = "LABEL_CONTACTUS"; hasGrid = true; break;
-		case MenuContent._subInfoDepth1:
-		case MenuContent._subInfoDepth2:
-		case MenuContent.ContactUs2: hasGrid = true; break;
+		case MenuContent._subInfoDepth1: hasGrid = true; break;
+		case MenuContent.Shop2: title = "LABEL_BUY_STONE"; hasGrid = true; break;
 		case MenuContent.Credits: title = "LABEL_CREDITS"; break;
 		case MenuContent.Social11: title = "LABEL_ACINFO"; break;
 		case MenuContent.Social13: title = "LABEL_FRIENDINFO"; break;
@@ -379,9 +383,15 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		switch (content)
 		{
 		case MenuContent.Quest1:
-			// the home page: the player's data and the helper card
+			// the home page: the player's data and the helper card; at its first showing the news (and the day's first login's
+			// angel voice) come down
 			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateUserData();
 			MenuSceneSingleton<MenuMainController>.GetInstance().ChangeHelperButton();
+			if (!_isHomeShown)
+			{
+				_isHomeShown = true;
+				MenuSceneSingleton<MenuMainController>.GetInstance().InvokeShowDialog();
+			}
 			goTopPanelHolder.SetActive(true);
 			// the server's news line runs over the home page
 			if (BaseSingleton<MarqueeMessage>.GetInstance() != null && !BaseSingleton<MarqueeMessage>.GetInstance().isShow)
@@ -437,6 +447,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		case MenuContent.Social13: FriendShowcase.GetInstance().moveInAction(); break;
 		case MenuContent.DrawCard1:
 		case MenuContent.DrawCard2: MenuSceneSingleton<ShopController>.GetInstance().InitSummonPageData(); break;
+		case MenuContent.Shop2: MenuSceneSingleton<ShopController>.GetInstance().ShowDiamondShop(); break;
 		default:
 			if ((int)content == ArthurEventZone)
 				worldMap.eventArthur.MoveIn();

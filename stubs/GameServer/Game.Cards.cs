@@ -1,4 +1,4 @@
-// Stand-in for the game server's cards: merge, evolve, sell, top/favourite and the three lucky draws.
+// Stand-in for the game server's cards: merge, evolve, sell, amplify, top/favourite and the three lucky draws.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,6 +102,27 @@ namespace GameServer
 			}
 			RemoveCards(u, cards);
 			return UserBlock(u);
+		}
+
+		// Amplify (AmplificationUI): materials of the card's series (or of the Special race, 8) give their monster's stars and the
+		// AP they carry; the points, up to the AP the card can still take (its monster's maxAP), go to the stat of amplifyType
+		// (0 hp, 1 attack, 2 recovery).
+		private JObject CardAmplify(JObject r, User u)
+		{
+			CardState target = OwnCard(u, I(r, "sourceCardId"));
+			List<CardState> materials = Materials(u, Ids(S(r, "targetCardIds")), target.cardId);
+			MonsterRow m = _data.monsters[target.monsterId];
+			int type = I(r, "amplifyType"), room = m.maxAP - target.hpAP - target.atkAP - target.recAP - target.unassignAP;
+			if (room <= 0 || type < 0 || type > 2 || materials.Any(c => _data.monsters[c.monsterId].series != m.series && _data.monsters[c.monsterId].race != 8))
+				throw Stop("This card cannot be amplified with these materials.");
+			int points = Math.Min(room, materials.Sum(c => _data.monsters[c.monsterId].star + c.hpAP + c.atkAP + c.recAP + c.unassignAP));
+			if (type == 0) target.hpAP += points;
+			else if (type == 1) target.atkAP += points;
+			else target.recAP += points;
+			RemoveCards(u, materials);
+			JObject reply = UserBlock(u);
+			reply["data"] = new JObject { ["coin"] = 0, ["bonus"] = 1, ["card"] = CardJson(target) };
+			return reply;
 		}
 
 		private JObject CardSetTopFav(JObject r, User u)

@@ -15,6 +15,7 @@ namespace GameServer
 		public readonly List<JObject> reports = new List<JObject>();
 		private int _nextUid = 100001;
 		private int _nextCardId = 1;
+		private int _nextRewardId = 1;
 
 		public Game(GameData data)
 		{
@@ -99,6 +100,12 @@ namespace GameServer
 				case "user/changeCaption": u.caption = S(r, "caption").Replace('|', '/'); return UserBlock(u);
 				case "user/portfolio":
 				case "friend/portfolio": return Portfolio(r, u);
+				case "user/helperSet": u.helperCardId = OwnCard(u, I(r, "helperCardId")).cardId; return UserBlock(u);
+				case "guide/questions": return Questions(r);
+				case "reward/list": return RewardList(u);
+				case "reward/claim": return RewardClaim(r, u);
+				case "reward/claimAll": return RewardClaimAll(r, u);
+				case "reward/missionClaim": return MissionClaim(r, u);
 				case "guide/dailyUpdate": return new JObject { ["data"] = _data["dailyUpdate"][(int)(Day % _data["dailyUpdate"].Count())].DeepClone() };
 				case "guide/claimRegularReward": return ClaimRegularReward(u);
 				case "diamond/restoreStamina": return RestoreStamina(u);
@@ -116,6 +123,7 @@ namespace GameServer
 				case "card/evolve": return CardEvolve(r, u);
 				case "card/sell": return CardSell(r, u);
 				case "card/setTopFav": return CardSetTopFav(r, u);
+				case "card/amplify": return CardAmplify(r, u);
 				case "draw/diamond": return Draw(r, u, 0, 1, 2);
 				case "draw/friendPoint": return Draw(r, u, 1, 3, 4);
 				case "draw/item": return Draw(r, u, 2, 5, 6);
@@ -152,6 +160,8 @@ namespace GameServer
 			u.teamList = string.Join("|", Enumerable.Repeat(string.Join(",", team), u.teamNumber));
 			foreach (JProperty item in start["items"])
 				u.items[int.Parse(item.Name)] = (int)item.Value;
+			foreach (string[] gift in start["rewards"].Select(g => ((string)g).Split('|')))
+				u.rewards.Add(new RewardEntry { id = _nextRewardId++, type = int.Parse(gift[0]), value = int.Parse(gift[1]), name = gift[2], created = Now });
 			_users[u.uid] = u;
 			return LoginReply(u, true, r);
 		}
@@ -180,6 +190,8 @@ namespace GameServer
 				["isNewUser"] = isNew, ["dailyFirstLogin"] = firstToday, ["userReport"] = true, ["luckydrawEvent"] = _data["luckydrawEvent"].DeepClone(),
 				["nextRegularRewardTime"] = u.nextRegularReward, ["nextRegularRewardCount"] = u.regularRewardCount,
 			};
+			if (u.rewards.Count > 0)
+				data["rewardMessage"] = "There are " + u.rewards.Count + " gifts in your reward box.";
 			foreach (string[] h in GameData.HASHED)
 			{
 				data[h[0]] = _data.hashes[h[0]];
@@ -213,6 +225,102 @@ namespace GameServer
 			foreach (string key in new[] { "music", "soundEffect", "previewStyle", "statusBar", "notification", "filterProfile", "skillConfirmation", "evolveAnimation", "isSkipBattle", "urgentGroup" })
 				if (r[key] != null)
 					u.preference[key] = r[key].Type == JTokenType.Boolean ? ((bool)r[key] ? 1 : 0) : r[key].DeepClone();
+		}
+
+		// The guide's help (Live2D Q&A): the questions of a screen (view: its name), the sub-questions of a question that has
+		// them (isParent 1) or the answer of one (view: its refId).
+		private JObject Questions(JObject r)
+		{
+			string view = S(r, "view");
+			JToken answer = _data["answers"][view], questions = _data["questions"][view];
+			JObject data = answer != null ? new JObject { ["type"] = "answer", ["back"] = 1, ["result"] = answer.DeepClone() }
+				: I(r, "isParent") == 1 && questions != null ? new JObject { ["type"] = "sub-question", ["back"] = 1, ["result"] = questions.DeepClone() }
+				: new JObject { ["type"] = "question", ["back"] = 0, ["result"] = questions == null ? new JArray() : questions.DeepClone() };
+			return new JObject { ["data"] = data };
+		}
+
+		// Gives a prize (reward box and missions) and counts it in the reply's data as RewardClaimData reads it.
+		private void Give(User u, int type, int value, JObject data)
+		{
+			if (type == 3)
+			{
+				if (u.cards.Count >= u.inventoryCapacity)
+					throw Fail(1, "The inventory is full.");
+				((JArray)(data["cardList"] ?? (data["cardList"] = new JArray()))).Add(CardJson(NewCard(u, value, 1, false)));
+				return;
+			}
+			string key = type == 1 ? "diamond" : type == 2 ? "coin" : type == 6 ? "friendPoint" : null;
+			if (key == null)
+				throw Stop("This reward cannot be given.");
+			if (type == 1) u.diamond += value;
+			else if (type == 2) u.coin += value;
+			else u.friendPoint += value;
+			data[key] = (data[key] == null ? 0 : (int)data[key]) + value;
+		}
+
+		// A mission of gamedata (id|group title|title|floor to clear|prize type|prize value): done once the floor is cleared.
+		private string[] Mission(int id)
+		{
+			return _data["missions"].Select(m => ((string)m).Split('|')).FirstOrDefault(m => int.Parse(m[0]) == id);
+		}
+
+		private static bool MissionDone(User u, string[] mission)
+		{
+			return u.completedFloors.Contains(int.Parse(mission[3]));
+		}
+
+		// The reward box (id|0|created|claimBefore|name|0|0|type|value|isNew) and the missions (JSONData.MissionRewardItemData).
+		private JObject RewardList(User u)
+		{
+			JArray missions = new JArray(_data["missions"].Select(m => ((string)m).Split('|')).Select(m => string.Join("|", m[0], 1, 1, m[0], 1, m[3], 1, m[4], m[5], 0, 0, 0, 0, m[1], m[2],
+				MissionDone(u, m) ? 1 : 0, MissionDone(u, m) ? 1 : 0, 1, u.claimedMissions.GetValueOrDefault(int.Parse(m[0])), 1)));
+			JObject data = new JObject { ["bonusReward"] = new JArray(u.rewards.Select(g => string.Join("|", g.id, 0, g.created, 0, g.name, 0, 0, g.type, g.value, 1))), ["missionReward"] = missions };
+			return new JObject { ["user"] = UserJson(u), ["data"] = data };
+		}
+
+		private JObject RewardClaim(JObject r, User u)
+		{
+			RewardEntry gift = u.rewards.Find(g => g.id == I(r, "userRewardId"));
+			if (gift == null)
+				throw Stop("This reward is not in the reward box.");
+			JObject data = new JObject();
+			Give(u, gift.type, gift.value, data);
+			u.rewards.Remove(gift);
+			JObject reply = UserBlock(u);
+			reply["data"] = data;
+			return reply;
+		}
+
+		// Every coin (type "coin") or stone ("diamond") gift of the box at once.
+		private JObject RewardClaimAll(JObject r, User u)
+		{
+			int type = S(r, "type") == "diamond" ? 1 : S(r, "type") == "coin" ? 2 : 0;
+			JObject data = new JObject();
+			foreach (RewardEntry gift in u.rewards.Where(g => g.type == type).ToList())
+			{
+				Give(u, gift.type, gift.value, data);
+				u.rewards.Remove(gift);
+			}
+			JObject reply = UserBlock(u);
+			reply["data"] = data;
+			return reply;
+		}
+
+		private JObject MissionClaim(JObject r, User u)
+		{
+			string[] mission = Mission(I(r, "missionRewardId"));
+			if (mission == null)
+				throw Stop("There is no such mission.");
+			if (!MissionDone(u, mission))
+				throw Fail(1, "The mission is not complete.");
+			if (u.claimedMissions.ContainsKey(int.Parse(mission[0])))
+				throw Fail(2, "The mission's reward is already claimed.");
+			JObject data = new JObject();
+			Give(u, int.Parse(mission[4]), int.Parse(mission[5]), data);
+			u.claimedMissions[int.Parse(mission[0])] = Now;
+			JObject reply = UserBlock(u);
+			reply["data"] = data;
+			return reply;
 		}
 
 		private JObject ClaimRegularReward(User u)
@@ -383,10 +491,11 @@ namespace GameServer
 			return u.teamList.Split('|', ',').Where(s => s.Length > 0).Select(int.Parse).Where(id => id != 0).ToList();
 		}
 
-		// The card other players borrow: the leader of the first team.
+		// The card other players borrow: the one the player set (user/helperSet), else the leader of the first team.
 		private static CardState HelperCard(User u)
 		{
-			return u.cards[TeamCards(u)[0]];
+			CardState c;
+			return u.cards.TryGetValue(u.helperCardId, out c) ? c : u.cards[TeamCards(u)[0]];
 		}
 
 		// created|cardId|monsterId|level|exp|awakeSkillLV|skillLevel|skillExp|atkAP|hpAP|recAP|unassignAP|isDiamondDraw
@@ -417,7 +526,8 @@ namespace GameServer
 				["inventoryCapacity"] = u.inventoryCapacity, ["cardCount"] = u.cards.Count, ["currentStamina"] = u.stamina, ["maxStamina"] = MaxStamina(u),
 				["lastStaminaRecharge"] = u.lastStaminaRecharge, ["staminaRestoreCountdown"] = (int)_data["stamina"]["restoreSeconds"], ["urgentStageGroup"] = 0, ["servertime"] = Now,
 				["teamSize"] = 5, ["teamNumber"] = u.teamNumber, ["teamList"] = u.teamList, ["dailyUpdateExpire"] = (Day + 1) * 86400 - Now,
-				["notificationList"] = new JObject { ["newFriend"] = 0, ["newFdRequest"] = u.requests.Count, ["newReward"] = 0, ["newMissionReward"] = 0, ["newMessage"] = u.unread.Values.Sum() },
+				["notificationList"] = new JObject { ["newFriend"] = 0, ["newFdRequest"] = u.requests.Count, ["newReward"] = u.rewards.Count,
+					["newMissionReward"] = _data["missions"].Select(m => ((string)m).Split('|')).Count(m => MissionDone(u, m) && !u.claimedMissions.ContainsKey(int.Parse(m[0]))), ["newMessage"] = u.unread.Values.Sum() },
 			};
 		}
 

@@ -15,6 +15,14 @@ namespace GameServer
 		public long time;
 	}
 
+	// A gift in the player's reward box: its prize type (1 stones, 2 coins, 3 a card of the monster, 6 friend points) and value.
+	public class RewardEntry
+	{
+		public int id, type, value;
+		public string name;
+		public long created;
+	}
+
 	// The floor a player entered and has not finished yet.
 	public class BattleEntry
 	{
@@ -35,10 +43,13 @@ namespace GameServer
 	{
 		public string uid, name, loginToken, loginType, session, caption = "", locale = "en_US", teamList;
 		public long sessionDay, created, lastLogin, lastStaminaRecharge, nextRegularReward;
-		public int timezone, loginCount, level = 1, exp, coin, diamond, friendPoint, stamina, inventoryCapacity, friendCapacity, teamNumber, diamondDrawTotal, regularRewardCount;
+		public int timezone, loginCount, level = 1, exp, coin, diamond, friendPoint, stamina, inventoryCapacity, friendCapacity, teamNumber, diamondDrawTotal, regularRewardCount, helperCardId;
 		public Dictionary<int, CardState> cards = new Dictionary<int, CardState>();
 		public SortedDictionary<int, int> items = new SortedDictionary<int, int>();
 		public List<int> completedFloors = new List<int>(), completedStages = new List<int>(), playedFloors = new List<int>(), collected = new List<int>(), appeared = new List<int>(), favourite = new List<int>(), top = new List<int>();
+		public List<RewardEntry> rewards = new List<RewardEntry>();
+		// Missions whose reward is claimed: mission id -> time.
+		public Dictionary<int, long> claimedMissions = new Dictionary<int, long>();
 		public JObject preference;
 		public List<string> friends = new List<string>();
 		// Friend requests sent to this player: sender uid -> time.

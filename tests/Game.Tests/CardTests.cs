@@ -58,6 +58,33 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
+	// Job 25: the amplify screen (opened on the card as the amplify button of its profile opens it) takes a material of the
+	// card's series from the amplify page; confirmed for attack, the server adds the material's amplify points to the card's
+	// attack and takes the material.
+	[Fact]
+	public void AmplifyGivesTheMaterialsPointsToTheChosenStat()
+	{
+		Card[] drawn = _rig.Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 2, done));
+		AmplificationUI template = (AmplificationUI)_rig.Prefab("Prefabs/Amplification/AmplificationUI", typeof(AmplificationUI));
+		Card material = drawn.First(d => YPData.userData.currentTeam.Values.Any(id => YPData.userData.cardDic[id].monster.series == d.monster.series));
+		Card target = YPData.userData.currentTeam.Values.Select(id => YPData.userData.cardDic[id]).First(c => c.monster.series == material.monster.series);
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		AmplificationUI ui = GameTools.AddChild(_rig.Get<MenuController>().uiroot.gameObject, template.gameObject, true).GetComponent<AmplificationUI>();
+		ui.Setup(target);
+		ui.Show();
+		ui.OnMaterialBoxClicked();
+		_rig.WaitPage(MenuContent.Inventory9);
+		_rig.GridButton(c => c.cardId == material.cardId).OnClick();
+		_rig.Get<InventoryController>().confirmSellCardBtn.OnClick();
+		_rig.WaitPage(MenuContent.Quest1);
+		ui.statToggles[1].value = true;
+		ui.confirmButton.OnClick();
+		Assert.True(MenuRig.Run(() => !YPData.userData.cardDic.ContainsKey(material.cardId)), string.Join("\n", _rig.errors));
+		Assert.Equal(material.monster.star, YPData.userData.cardDic[target.cardId].atkAP);
+		Assert.Equal(0, YPData.userData.cardDic[target.cardId].hpAP);
+		_rig.NoErrors();
+	}
+
 	// Job 26: the filter panel of the inventory: the water and wind filters leave those cards, the attack sort orders them.
 	[Fact]
 	public void InventoryFilterAndSortShowTheChosenCardsInOrder()

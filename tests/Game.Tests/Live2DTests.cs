@@ -47,8 +47,8 @@ public class Live2DTests : IDisposable
 		Assert.True(menu.goBottomHolder.activeSelf);
 	}
 
-	// Job 31: on the day's first login (a player who has drawn with stones) the news come down with the angel's daily
-	// voice: she opens with the server's message of the day.
+	// Job 31: on the day's first login (a player who has drawn with stones) the news come down over the home page at its first
+	// showing, with the angel's daily voice: she opens with the server's message of the day.
 	[Fact]
 	public void DailyFirstLoginOpensTheAngelWithTheDaysMessage()
 	{
@@ -57,7 +57,6 @@ public class Live2DTests : IDisposable
 		string message = SocialRig.Await<ReturnJSONData.GuidanceDailyUpdateData>(done => APICallHelper.GuidanceDailyUpdate(done)).responseText;
 		Assert.True(YPData.userData.isDailyFirstLogin);
 		SocialRig.Menu();
-		SocialRig.Get<MenuMainController>().ShowDialog();
 		Live2DManager l2d = Live2DManager.GetInstance();
 		SocialRig.Until(() => l2d.dvStatus == L2DDVStatus.HasData && l2d.isShowing);
 		Assert.Equal(message, l2d.dailyVoiceMessage.text);
@@ -104,16 +103,27 @@ public class Live2DTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 32: the Q&A page asks the server for the questions of the screen under it; the server stand-in has no questions
-	// to give (it does not answer guide/questions), so the page marks the call failed and lists no question.
+	// Job 32: the Q&A page asks the server for the questions of the screen under it (the home page) and lists them.
 	[Fact]
-	public void QnAWithoutTheServersQuestionsListsNone()
+	public void QnAListsTheServersQuestionsOfTheScreen()
 	{
 		Live2DManager l2d = Open("QnA");
 		Assert.True(l2d.qnAPage.activeSelf);
+		SocialRig.Until(() => l2d.qnABtnDict.Count > 0);
+		Assert.False(l2d.qaAPIerror);
+		Assert.Equal(new[] { "How does stamina come back?", "How do bricks merge?", "Where do I find new monsters?" }, l2d.qnABtnDict.Values.Select(b => b.uiLabel.text));
+		SocialRig.NoErrors();
+	}
+
+	// Job 32: without the server the page lists no question and the angel says on her text board that the network failed.
+	[Fact]
+	public void QnAWithoutTheServerSaysTheNetworkFailed()
+	{
+		_server.Dispose();
+		Live2DManager l2d = Open("QnA");
 		SocialRig.Until(() => l2d.qaAPIerror);
+		SocialRig.Until(() => l2d.topCommonText.text == "LABEL_L2D_NETWORKFAIL");
 		Assert.Empty(l2d.qnABtnDict);
-		Assert.Equal(0, l2d.qaScript.qGroup.childCount);
 		SocialRig.NoErrors();
 	}
 }

@@ -30,7 +30,7 @@ public class MenuRig : IDisposable
 	{
 		{ "cardButtonHolderList", 5 }, { "monsterInfoArr", 5 }, { "editTeamCardList", 5 }, { "page1PartList", 1 }, { "uiSpriteArr", 1 },
 		{ "onPressSpriteArr", 1 }, { "onUpSpriteArr", 1 }, { "filterBtnList", 11 }, { "buttons", 6 }, { "buttonLabels", 6 },
-		{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 },
+		{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 }, { "materialButtons", 5 }, { "statToggles", 3 }, { "statLabels", 3 },
 	};
 	// What a prefab has beyond its fields (children found by name or index).
 	private readonly Dictionary<Type, Action<Component>> _shapes;
@@ -348,6 +348,29 @@ public class MenuTests : IDisposable
 		MenuRig.Run(() => false, 60);
 		Assert.True(string.CompareOrdinal(home.staminaTimeLabel.text, timer) < 0, home.staminaTimeLabel.text + " after " + timer);
 		Assert.Equal(YPData.userData.helperCard.monsterId.ToString(), home.helperCardButton.monsterIcon.spriteName);
+		_rig.NoErrors();
+	}
+
+	// Job 5: the helper card of the home page opens the player's profile; "change" lists the cards, and the one picked and
+	// selected there becomes the helper on the server and on the home page.
+	[Fact]
+	public void ChangeHelperFromTheCardGridIsSavedOnTheServer()
+	{
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		MenuMainController home = _rig.Get<MenuMainController>();
+		MonsterProfileController profile = _rig.Get<MonsterProfileController>();
+		home.helperCardButton.OnClick();
+		Assert.True(MenuRig.Run(() => profile.isShowing && profile.closeButton.isEnable));
+		MenuRig.Click(profile.buttons[1]);
+		_rig.WaitPage(MenuContent.ChangeHelper);
+		Card archer = YPData.userData.cardDic.Values.First(c => c.monsterId == 9);
+		_rig.GridButton(c => c.cardId == archer.cardId).OnClick();
+		Assert.True(MenuRig.Run(() => profile.isShowing && profile.closeButton.isEnable));
+		MenuRig.Click(profile.buttons[0]);
+		_rig.WaitPage(MenuContent.Quest1);
+		_rig.Await<ReturnJSONData.LoginData>(done => APICallHelper.Login(API.Mode.FORCE_SLIENT, done));
+		Assert.Equal(archer.cardId, YPData.userData.helperCardId);
+		Assert.True(MenuRig.Run(() => home.helperCardButton.monsterIcon.spriteName == "9"));
 		_rig.NoErrors();
 	}
 

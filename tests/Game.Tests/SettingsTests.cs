@@ -53,13 +53,14 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 36: the store answers unpaid: it offers no products, so the diamond page has nothing to buy.
+	// Job 36: the store answers unpaid: it offers no products, so the diamond page (where "not enough stones" sends the
+	// player) has nothing to buy.
 	[Fact]
 	public void StoreOffersNothingToBuy()
 	{
 		SocialRig.Menu();
 		IAPManager.GetInstance().InitIAP();
-		SocialRig.Get<ShopController>().ShowDiamondShop();
+		SocialRig.Page(MenuContent.Shop2);
 		Assert.Empty(YPData.productDataArr);
 		Assert.True(SocialRig.Get<MenuController>().noContentLabel.gameObject.activeSelf);
 		Assert.Equal("LABEL_SHOP_UNAVAILABLE", SocialRig.Get<MenuController>().noContentLabel.text);
@@ -132,8 +133,6 @@ public class SettingsTests : IDisposable
 			MHLabel title = SocialRig.Child(SocialRig.Get<MenuController>().gameObject, "Title").AddComponent<MHLabel>();
 			title.keyID = "LABEL_SETTING";
 			SocialRig.Page(MenuContent.Social6);
-			// (MenuController does not refresh a list page's grid yet: its buttons get their data here)
-			VerticalGridController.GetInstance().gridView.Refresh(false);
 			NormalOptionButton[] options = VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>();
 			Assert.Equal(new[] { "中文(香港)", "中文(台灣)", "ENGLISH" }, options.Select(o => o.optionData.text));
 			options[0].OnClick();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using FSTower;
 using UnityEngine;
 using Xunit;
@@ -148,6 +149,27 @@ public class SkillTests : IDisposable
 		BattleController.GetInstance().state = BattleState.Dragging;
 		CombatRig.Enemy(2, AttributeType.Water, 5000, 100, 0);
 		Assert.Equal(damage, WaterMergeDamage());
+	}
+
+	// Rows of the server stand-in's master data (gamedata.json), as login sends them.
+	static string[] ServerRows(string key)
+	{
+		return GameServer.GameData.Load()[key].Select(t => (string)t).ToArray();
+	}
+
+	// Jobs 17 and 19 on the server stand-in's data: the aqua knight leads (its leader skill doubles the water members' attack)
+	// and the guardian angel helps (her heal gives the team half her recovery).
+	[Fact]
+	public void TheServersSkillDataGiveWorkingSkills()
+	{
+		CombatRig.Start(ServerRows("monsters"), new[] { 3, 138 }, ServerRows("activeSkills"), ServerRows("leaderSkills"), ServerRows("eliminateSkills"));
+		BattleController.GetInstance().state = BattleState.Dragging;
+		CombatRig.Enemy(2, AttributeType.Water, 5000, 100, 0);
+		Assert.Equal(100 * 2, WaterMergeDamage());
+		TeamController.GetInstance().Hp = 100;
+		Assert.True(TeamController.GetInstance().CanUseTeammateSkill(5, 0));
+		TeamController.GetInstance().UseTeammateSkill(5, 0);
+		Assert.Equal(100 + 200 / 2, TeamController.GetInstance().Hp);
 	}
 }
 

@@ -229,14 +229,14 @@ public static class SocialRig
 		catalog.root = root;
 		Fill(catalog);
 		Add<UIWidget>(page, "Layer 1/Scroll Bar");
-		Fill(Add<SimpleButton>(page, "Layer 2/BackButton")).gameObject.AddComponent<UIWidget>();
+		Fill(Add<SimpleButton>(page, "Layer 2/BackButton")).gameObject.AddComponent<UIWidget>().gameObject.AddComponent<UIButton>();
 		Add<UIWidget>(page, "Layer 2/Catalog");
 		Add<UILabel>(page, "Layer 2/Catalog/BackText");
 		Add<UILabel>(page, "Layer 2/TopQuestionLabel");
 		Add<UITexture>(page, "Layer 3/Fade Grouping/Answer Image");
 		Add<UISprite>(page, "Layer 3/Fade Grouping/Border");
 		Add<UITexture>(page, "Layer 3/Fade Grouping/Black");
-		Fill(Add<L2DQnAButton>(page, "QnAButtonPrefab/QnAButton"));
+		Fill(Fill(Add<L2DQnAButton>(page, "QnAButtonPrefab/QnAButton")).gameObject.AddComponent<L2DQnAQ>());
 		root.qGroup = Add<UIWidget>(view, "Group").transform;
 		root.cGroup = Add<UIWidget>(page, "Layer 1/CatalogGroup").transform;
 		root.title = Add<UILabel>(page, "Layer 2/Title");
@@ -259,6 +259,14 @@ public static class SocialRig
 		},
 		{ typeof(MenuMainController), c => ((MenuMainController)c).dialog = Fill(Child(c.gameObject, "dialog").AddComponent<AnnouncementDialog>()).gameObject },
 		{ typeof(MHScrollBar), c => c.gameObject.AddComponent<BoxCollider>() },
+		// the filter panel's buttons: five elements, then the races
+		{ typeof(FilterSortingController), c => ((FilterSortingController)c).filterBtnList.AddRange(Enumerable.Range(0, 11).Select(i =>
+			{
+				SimpleButton b = Fill(Child(c.gameObject, "Filter" + i).AddComponent<SimpleButton>());
+				b.onPressSpriteArr = new string[1];
+				b.onUpSpriteArr = new string[1];
+				return b;
+			})) },
 		{ typeof(CardBackground), c => Child(((CardBackground)c).platform.gameObject, "Platform") },
 		// the opening animations take two seconds
 		{ typeof(LuckyDraw.LDTurnTable), c => ((LuckyDraw.LDTurnTable)c).self.AddComponent<Animation>().clip = new AnimationClip { name = "open", length = 2f } },
@@ -549,13 +557,56 @@ public class SocialTests : IDisposable
 		Tap("LABEL_CONTACTUS_TITLE1", MenuContent._subInfoDepth1);
 		Tap("LABEL_CONTACT_US_TITLE_1.1", MenuContent.ContactUs2);
 		ContactUsController form = SocialRig.Get<ContactUsController>();
-		Assert.True(form.content.activeSelf);
+		SocialRig.Until(() => form.content.activeSelf);
 		Assert.Equal("LABEL_CONTACT_US_CONTENT_1.1", form.descriptionLabel.text);
 		form.emailInput.value = "player@example.com";
 		form.messageInput.value = "My stones are gone";
 		form.sendButton.OnClick();
 		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null && SocialRig.Current<SmallDialog>().messageLabel.text == "LABEL_CONTACTUS_SENT");
 		Assert.Equal(string.Empty, form.messageInput.value);
+		SocialRig.NoErrors();
+	}
+
+	// Job 30: the game guide: a topic lists its entries; an entry opens its article in place of the list (the list goes out).
+	[Fact]
+	public void GameGuideEntryOpensItsArticleInPlaceOfTheList()
+	{
+		SocialRig.Menu();
+		SocialRig.Page(MenuContent.GameInfo);
+		Tap("LABEL_GAMEINFO_TITLE1", MenuContent._subInfoDepth1);
+		Tap("LABEL_GAMEINFO_TITLE_1.1", MenuContent._subInfoDepth2);
+		GameInfoController article = SocialRig.Get<GameInfoController>();
+		SocialRig.Until(() => article.content.activeSelf);
+		Assert.Equal("LABEL_GAMEINFO_CONTENT_1.1", article.contentLabel.text);
+		Assert.Equal(0f, VerticalGridController.GetInstance().panel.alpha);
+		SocialRig.NoErrors();
+	}
+
+	// Job 6: the news panel tells of the reward box and leads to the reward page; a completed mission's reward confirmed in the
+	// reward dialog is claimed on the server (the player has its stones) and cannot be claimed again.
+	[Fact]
+	public void MissionRewardConfirmedInTheRewardDialogIsClaimedOnTheServer()
+	{
+		FriendData[] helpers = SocialRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
+		SocialRig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		SocialRig.Menu();
+		AnnouncementItem news = SocialRig.Get<MenuMainController>().dialog.GetComponentsInChildren<AnnouncementItem>(true).First(i => i.title.text == YPData.notifications.rewardMessage);
+		news.LikeBtnClick();
+		SocialRig.Until(() => SocialRig.Get<MenuController>().currentView == MenuContent.RewardPage);
+		JSONData.MissionRewardItemData done = SocialRig.Await<ReturnJSONData.RewardListData>(list => API.Request<ReturnJSONData.RewardListData>(APIEntry.apiUserRewardList, null, list)).items2[0];
+		Assert.True(done.isCompleted);
+		Assert.Equal(1, YPData.userData.newMissionReward);
+		RewardData reward = new RewardData { category = RewardCategory.MissionReward, missionRewardId = done.missionRewardId, rewardName = done.missionTitle, rewardType = RewardType.MagicStone, isCompleted = true };
+		int stones = YPData.userData.stone;
+		ReturnJSONData.RewardClaimData claimed = null;
+		DialogManager.GetInstance().ShowGetRewardDialog(new OptionData { rewardData = reward }, "icon_stone", done.missionTitle, null, (data, option, callback) => claimed = data, null);
+		SocialRig.Until(() => SocialRig.Current<SmallIconDialog>() != null);
+		SocialRig.Current<SmallIconDialog>().OnConfirmButtonClicked();
+		SocialRig.Until(() => claimed != null);
+		Assert.Equal(3, claimed.rewardResult.diamonds);
+		Assert.Equal(stones + 3, YPData.userData.stone);
+		Assert.Equal(0, YPData.userData.newMissionReward);
 		SocialRig.NoErrors();
 	}
 }
