@@ -257,6 +257,7 @@ public class Restore : MonoBehaviour
 		BaseSingleton<LeaderSkillManager>.GetInstance().SaveParameter("co#");
 		BaseSingleton<ActiveSkillManager>.GetInstance().SaveParameter("cu#");
 		BaseSingleton<EliminateSkillManager>.GetInstance().SaveParameter("ct#");
+		BaseSingleton<EnemySkillManager>.GetInstance().SaveParameter();
 		BaseSingleton<PlayerBuffManager>.GetInstance().SaveData("cl#");
 		BaseSingleton<EnemyBuffManager>.GetInstance().SaveData("cm#");
 	}
