@@ -203,8 +203,16 @@ public sealed class ScriptedServer : IDisposable
 			context.Request.InputStream.CopyTo(body);
 			byte[] raw = body.ToArray();
 			MemoryStream plain = new MemoryStream();
-			for (int i = 0; raw.Length > 0 && raw[0] != '{' && i < raw.Length; i += 256)
-				plain.Write(_key.Decrypt(new ArraySegment<byte>(raw, i, 256).ToArray(), RSAEncryptionPadding.OaepSHA1));
+			// whole RSA blocks that decrypt are an encrypted body (its first byte may be anything); else plain JSON
+			try
+			{
+				for (int i = 0; raw.Length % 256 == 0 && i < raw.Length; i += 256)
+					plain.Write(_key.Decrypt(new ArraySegment<byte>(raw, i, 256).ToArray(), RSAEncryptionPadding.OaepSHA1));
+			}
+			catch (CryptographicException)
+			{
+				plain.SetLength(0);
+			}
 			JObject call = JObject.Parse(plain.Length > 0 ? Encoding.UTF8.GetString(plain.ToArray()) : raw.Length > 0 ? Encoding.UTF8.GetString(raw) : "{}");
 			call["path"] = context.Request.Url.AbsolutePath;
 			call["encrypted"] = plain.Length > 0;
