@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -24,13 +23,6 @@ public class NetRig : IDisposable
 	public NetRig()
 	{
 		TestEngine.Fresh();
-		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-			probe.Stop();
-		}
 		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
 		BuildDialogLayer();
 		YPData.Init();

@@ -1,10 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using FSTower;
@@ -38,13 +35,6 @@ public static class BattleRig
 		if (_server != null)
 			Stop();
 		TestEngine.Fresh();
-		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-			probe.Stop();
-		}
 		SceneManager.sceneLoaded += _Loaded;
 		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
 		Boot();
@@ -279,29 +269,8 @@ public static class BattleRig
 	// are wired in turn, three levels down.
 	static void Wire(Component c, int depth)
 	{
-		for (Type t = c.GetType(); t.Assembly == typeof(BattleController).Assembly; t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly)
-					continue;
-				Type ft = f.FieldType;
-				object value = f.GetValue(c);
-				Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-				if (et != null && (value == null || ((IList)value).Count == 0))
-				{
-					int n = !IsObject(et) ? 0 : f.Name == "spawnEnemyEffectList" ? 3 : 10;
-					IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
-					for (int i = 0; i < n; i++)
-					{
-						object item = Make(c, i.ToString(), et, depth, false, f.Name);
-						if (ft.IsArray) list[i] = item;
-						else list.Add(item);
-					}
-					f.SetValue(c, list);
-				}
-				else if (et == null && value == null && IsObject(ft))
-					f.SetValue(c, Make(c, f.Name, ft, depth, true));
-			}
+		TestEngine.Wire(c, IsObject, f => f.Name == "spawnEnemyEffectList" ? 3 : 10,
+			(f, i, t) => i < 0 ? Make(c, f.Name, t, depth, true) : Make(c, i.ToString(), t, depth, false, f.Name));
 	}
 
 	// The components the game adds itself at run time are not parts of a scene.

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using FSTower;
@@ -161,29 +160,7 @@ public static class CombatRig
 	// the game's own components are wired in turn, two levels down.
 	static void Wire(Component c, int depth)
 	{
-		for (Type t = c.GetType(); t.Assembly == typeof(BattleController).Assembly; t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly)
-					continue;
-				Type ft = f.FieldType;
-				object value = f.GetValue(c);
-				Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-				if (et != null && (value == null || ((IList)value).Count == 0))
-				{
-					int n = IsObject(et) ? 10 : 0;
-					IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
-					for (int i = 0; i < n; i++)
-					{
-						object item = Make(c, f.Name + i, et, depth);
-						if (ft.IsArray) list[i] = item;
-						else list.Add(item);
-					}
-					f.SetValue(c, list);
-				}
-				else if (et == null && value == null && IsObject(ft))
-					f.SetValue(c, Make(c, f.Name, ft, depth));
-			}
+		TestEngine.Wire(c, IsObject, f => 10, (f, i, t) => Make(c, i < 0 ? f.Name : f.Name + i, t, depth));
 	}
 
 	static bool IsObject(Type t)

@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using AntiCheatTools.CheatDetection;
 using UnityEngine;
@@ -15,14 +13,6 @@ public class HostTests : IDisposable
 	public HostTests()
 	{
 		TestEngine.Fresh();
-		// APIConfig reads the address once: a free port unless a run has set it already.
-		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-			probe.Stop();
-		}
 		// the game's static data outlives a test: a device that has not played yet
 		YPData.userData = new UserData();
 		YPData.userData.Init();

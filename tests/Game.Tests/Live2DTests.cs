@@ -86,10 +86,7 @@ public class Live2DTests : IDisposable
 	public void StaminaPotionGivenToTheAngelRestoresStamina()
 	{
 		SocialRig.Menu();
-		FriendData[] helpers = SocialRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
-		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
-		SocialRig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
-		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(2, 0, helpers[0], done));
+		SocialRig.ClearFirstFloor(true);
 		int stamina = YPData.userData.stamina;
 		PlayerPrefs.SetString("LIVE2DINTSTAGE", "ItemSystem");
 		Live2DManager l2d = Live2DManager.GetInstance();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -69,13 +67,6 @@ public class MenuRig : IDisposable
 			{ typeof(AnnouncementDialog), c => { AnnouncementDialog a = (AnnouncementDialog)c; a.table.gameObject.AddComponent<UIWidget>(); a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>(); } },
 		};
 		TestEngine.Fresh();
-		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-			probe.Stop();
-		}
 		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
 		Application.logMessageReceived += _OnLog;
 		// what the boot scene leaves: the keeper of the lasting objects, the game manager, the dialogs, the assistant, the game's data

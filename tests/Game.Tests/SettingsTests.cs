@@ -72,10 +72,7 @@ public class SettingsTests : IDisposable
 	public void StaminaRefillSpendsAStoneOnTheServer()
 	{
 		SocialRig.Menu();
-		FriendData[] helpers = SocialRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
-		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
-		SocialRig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
-		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(2, 0, helpers[0], done));
+		SocialRig.ClearFirstFloor(true);
 		int stamina = YPData.userData.stamina, stones = YPData.userData.stone;
 		DialogManager.GetInstance().ShowRestoreStaminaDialog();
 		SocialRig.Until(() => SocialRig.Current<SmallIconDialog>() != null);

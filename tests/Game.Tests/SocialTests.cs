@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Linq;
 using System.Threading;
@@ -28,13 +26,6 @@ public static class SocialRig
 			if (type == LogType.Exception)
 				Errors.Add(text + "\n" + stack);
 		};
-		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-			probe.Stop();
-		}
 		IDisposable server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
 		// what the boot leaves: the keeper of the lasting objects, the sound, the game's data
 		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
@@ -91,6 +82,16 @@ public static class SocialRig
 		call(r => result = r);
 		Until(() => result != null);
 		return result;
+	}
+
+	// The first floor played and cleared on the server; with enterNext the second entered too (its stamina spent).
+	public static void ClearFirstFloor(bool enterNext)
+	{
+		FriendData[] helpers = Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
+		Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		if (enterNext)
+			Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(2, 0, helpers[0], done));
 	}
 
 	public static GameObject Child(GameObject parent, string name)
@@ -583,13 +584,11 @@ public class SocialTests : IDisposable
 	}
 
 	// Job 6: the news panel tells of the reward box and leads to the reward page; a completed mission's reward confirmed in the
-	// reward dialog is claimed on the server (the player has its stones) and cannot be claimed again.
+	// reward dialog is claimed on the server (the player has its stones) and none is left to claim.
 	[Fact]
 	public void MissionRewardConfirmedInTheRewardDialogIsClaimedOnTheServer()
 	{
-		FriendData[] helpers = SocialRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
-		SocialRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
-		SocialRig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		SocialRig.ClearFirstFloor(false);
 		SocialRig.Menu();
 		AnnouncementItem news = SocialRig.Get<MenuMainController>().dialog.GetComponentsInChildren<AnnouncementItem>(true).First(i => i.title.text == YPData.notifications.rewardMessage);
 		news.LikeBtnClick();
