@@ -21,7 +21,7 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         List<JSONData.EnemySkillData> list = new List<JSONData.EnemySkillData>();
         foreach (EnemySkillData data in skillParams.Values)
         {
-            list.Add(new JSONData.EnemySkillData() { id = data.id, iconId = data.iconId, typeId = data.typeId, category = data.category, param = _ToFloat(data.param) });
+            list.Add(new JSONData.EnemySkillData() { id = data.id, iconId = data.iconId, typeId = data.typeId, category = data.category, param = data.param.ToFloats() });
         }
         Restore.GetInstance().AddData("Parse4", key, ObjectSerializer.SerializeObject(list));
         Restore.GetInstance().SaveData("Parse4");
@@ -34,29 +34,9 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         {
             foreach (JSONData.EnemySkillData item in list)
             {
-                skillParams[item.id] = new EnemySkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = item.category, param = _ToProtected(item.param) };
+                skillParams[item.id] = new EnemySkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = item.category, param = item.param.ToProtected() };
             }
         }
-    }
-
-    private static float[][] _ToFloat(ProtectedTypes.floatProtected[][] param)
-    {
-        float[][] result = new float[param.Length][];
-        for (int i = 0; i < param.Length; i++)
-        {
-            result[i] = param[i] == null ? null : System.Array.ConvertAll(param[i], v => (float)v);
-        }
-        return result;
-    }
-
-    private static ProtectedTypes.floatProtected[][] _ToProtected(float[][] param)
-    {
-        ProtectedTypes.floatProtected[][] result = new ProtectedTypes.floatProtected[param.Length][];
-        for (int i = 0; i < param.Length; i++)
-        {
-            result[i] = param[i] == null ? null : System.Array.ConvertAll(param[i], v => (ProtectedTypes.floatProtected)v);
-        }
-        return result;
     }
 
     public void testing()

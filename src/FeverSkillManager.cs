@@ -25,7 +25,7 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
         List<JSONData.FeverSkillData> list = new List<JSONData.FeverSkillData>();
         foreach (FeverSkillData data in skillParams.Values)
         {
-            list.Add(new JSONData.FeverSkillData() { id = data.id, iconId = data.iconId, typeId = data.typeId, feverSkillCat = (FeverSkillCategory)data.category, param = _ToFloat(data.param) });
+            list.Add(new JSONData.FeverSkillData() { id = data.id, iconId = data.iconId, typeId = data.typeId, feverSkillCat = (FeverSkillCategory)data.category, param = data.param.ToFloats() });
         }
         Restore.GetInstance().AddData("Parse4", key, ObjectSerializer.SerializeObject(list));
         Restore.GetInstance().SaveData("Parse4");
@@ -38,29 +38,9 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
         {
             foreach (JSONData.FeverSkillData item in list)
             {
-                skillParams[item.id] = new FeverSkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = (int)item.feverSkillCat, param = _ToProtected(item.param) };
+                skillParams[item.id] = new FeverSkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = (int)item.feverSkillCat, param = item.param.ToProtected() };
             }
         }
-    }
-
-    private static float[][] _ToFloat(ProtectedTypes.floatProtected[][] param)
-    {
-        float[][] result = new float[param.Length][];
-        for (int i = 0; i < param.Length; i++)
-        {
-            result[i] = param[i] == null ? null : System.Array.ConvertAll(param[i], v => (float)v);
-        }
-        return result;
-    }
-
-    private static ProtectedTypes.floatProtected[][] _ToProtected(float[][] param)
-    {
-        ProtectedTypes.floatProtected[][] result = new ProtectedTypes.floatProtected[param.Length][];
-        for (int i = 0; i < param.Length; i++)
-        {
-            result[i] = param[i] == null ? null : System.Array.ConvertAll(param[i], v => (ProtectedTypes.floatProtected)v);
-        }
-        return result;
     }
 
     /// <summary>

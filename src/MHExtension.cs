@@ -111,6 +111,17 @@ public static class MHExtension
 	}
 
 	// Lower-case hex MD5 of the UTF-8 text.
+	// Skill parameters: protected in the game, plain where they are stored (a null row stays null).
+	public static float[][] ToFloats(this AntiCheatTools.ProtectedTypes.floatProtected[][] values)
+	{
+		return Array.ConvertAll(values, row => row == null ? null : Array.ConvertAll(row, v => (float)v));
+	}
+
+	public static AntiCheatTools.ProtectedTypes.floatProtected[][] ToProtected(this float[][] values)
+	{
+		return Array.ConvertAll(values, row => row == null ? null : Array.ConvertAll(row, v => (AntiCheatTools.ProtectedTypes.floatProtected)v));
+	}
+
 	public static string ToMD5(this string text)
 	{
 		using (MD5 md5 = MD5.Create())

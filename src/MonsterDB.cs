@@ -161,7 +161,7 @@ public static class MonsterDB
 	{
 		List<SkillRecord> list = new List<SkillRecord>();
 		foreach (CardActiveSkill skill in activeSkills.Values)
-			list.Add(new SkillRecord { head = new int[] { skill.skillId, skill.typeId, skill.iconId, skill.category }, param = Plain(skill.param), factor = Plain(skill.factor) });
+			list.Add(new SkillRecord { head = new int[] { skill.skillId, skill.typeId, skill.iconId, skill.category }, param = skill.param.ToFloats(), factor = skill.factor.ToFloats() });
 		SaveSkills(key + "asd#", list);
 	}
 
@@ -179,7 +179,7 @@ public static class MonsterDB
 	{
 		List<SkillRecord> list = new List<SkillRecord>();
 		foreach (CardLeaderSkill skill in leaderSkills.Values)
-			list.Add(new SkillRecord { head = new int[] { skill.skillId, skill.typeId, skill.iconId, skill.category }, param = Plain(skill.param) });
+			list.Add(new SkillRecord { head = new int[] { skill.skillId, skill.typeId, skill.iconId, skill.category }, param = skill.param.ToFloats() });
 		SaveSkills(key + "lsd#", list);
 	}
 
@@ -197,7 +197,7 @@ public static class MonsterDB
 	{
 		List<SkillRecord> list = new List<SkillRecord>();
 		foreach (CardEliminateSkill skill in eliminateSkills.Values)
-			list.Add(new SkillRecord { head = new int[] { skill.skillId, skill.typeId, skill.iconId, skill.category, skill.bonusType, skill.buffId }, param = Plain(skill.param) });
+			list.Add(new SkillRecord { head = new int[] { skill.skillId, skill.typeId, skill.iconId, skill.category, skill.bonusType, skill.buffId }, param = skill.param.ToFloats() });
 		SaveSkills(key + "esd#", list);
 	}
 
@@ -221,20 +221,6 @@ public static class MonsterDB
 	}
 
 	// Protected values are masked with per-run keys, so they are stored as plain floats.
-	private static float[][] Plain(floatProtected[][] values)
-	{
-		float[][] result = new float[values.Length][];
-		for (int i = 0; i < values.Length; i++)
-		{
-			if (values[i] == null)
-				continue;
-			result[i] = new float[values[i].Length];
-			for (int j = 0; j < values[i].Length; j++)
-				result[i][j] = values[i][j];
-		}
-		return result;
-	}
-
 	private static void SaveSkills(string key, List<SkillRecord> list)
 	{
 		Restore.GetInstance().AddData("Parse4", key, ObjectSerializer.SerializeObject(list), false);
