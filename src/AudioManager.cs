@@ -65,22 +65,22 @@ public class AudioManager : BaseSingleton<AudioManager>
 		_isPaused = false;
 		AudioClip clip;
 		if (!ResourcesManager.GetInstance().bgmDic.TryGetValue(music, out clip))
-			clip = _GetClip("BGM/" + music);
+			clip = _LoadMusic(music.ToString());
 		_music.clip = clip;
 		_music.Play();
 	}
 
 	public void PreloadBGMusic(BGMusic music)
 	{
-		ResourcesManager.GetInstance().bgmDic[music] = _GetClip("BGM/" + music);
+		ResourcesManager.GetInstance().bgmDic[music] = _LoadMusic(music.ToString());
 	}
 
 	// The floor's own tracks become the battle and boss music.
 	public void PreloadBattleMusic(string bgmName, string bossBgmName)
 	{
 		Dictionary<BGMusic, AudioClip> dic = ResourcesManager.GetInstance().bgmDic;
-		dic[BGMusic.BATTLE_BGM] = _GetClip("BGM/" + (string.IsNullOrEmpty(bgmName) ? BGMusic.BATTLE_BGM.ToString() : bgmName));
-		dic[BGMusic.BATTLE_BOSS] = _GetClip("BGM/" + (string.IsNullOrEmpty(bossBgmName) ? BGMusic.BATTLE_BOSS.ToString() : bossBgmName));
+		dic[BGMusic.BATTLE_BGM] = _LoadMusic(string.IsNullOrEmpty(bgmName) ? BGMusic.BATTLE_BGM.ToString() : bgmName);
+		dic[BGMusic.BATTLE_BOSS] = _LoadMusic(string.IsNullOrEmpty(bossBgmName) ? BGMusic.BATTLE_BOSS.ToString() : bossBgmName);
 	}
 
 	// Fades the music out over fadeTime seconds (0: at once) and stops it.
@@ -171,6 +171,12 @@ public class AudioManager : BaseSingleton<AudioManager>
 		_nextSfx = (_nextSfx + 1) % SFX_CHANNELS;
 		source.clip = clip;
 		source.Play();
+	}
+
+	// Music is kept only in ResourcesManager.bgmDic, so that its release there frees it.
+	private static AudioClip _LoadMusic(string name)
+	{
+		return Resources.Load<AudioClip>("Sound/BGM/" + name);
 	}
 
 	private AudioClip _GetClip(string path)

@@ -32,10 +32,7 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         List<JSONData.EnemySkillData> list = ObjectSerializer.DeserializeObject<List<JSONData.EnemySkillData>>(Restore.GetInstance().LoadData<string>("Parse4", key, null));
         if (list != null)
         {
-            foreach (JSONData.EnemySkillData item in list)
-            {
-                skillParams[item.id] = new EnemySkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = item.category, param = item.param.ToProtected() };
-            }
+            APIReturnProcessHelper.EnemySkillData(list.ToArray());
         }
     }
 

@@ -3,8 +3,6 @@ using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
 {
-    private const string SAVE_KEY = "qf#";
-
     /// <summary>
     /// 狂熱技能資料（伺服器資料，以Id為鍵）
     /// </summary>
@@ -31,18 +29,6 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
         Restore.GetInstance().SaveData("Parse4");
     }
 
-    private static void _LoadData(string key)
-    {
-        List<JSONData.FeverSkillData> list = ObjectSerializer.DeserializeObject<List<JSONData.FeverSkillData>>(Restore.GetInstance().LoadData<string>("Parse4", key, null));
-        if (list != null)
-        {
-            foreach (JSONData.FeverSkillData item in list)
-            {
-                skillParams[item.id] = new FeverSkillData() { id = item.id, iconId = item.iconId, typeId = item.typeId, category = (int)item.feverSkillCat, param = item.param.ToProtected() };
-            }
-        }
-    }
-
     /// <summary>
     /// 依樓層的狂熱技能Id建立技能。分類號碼的對照表不在原始碼中，
     /// 依 Skills.cs 中 FS_* 類別的次序編號（0 或未知為無技能），參數依各建構子的次序。
@@ -51,7 +37,7 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
     {
         if (skillParams.Count == 0)
         {
-            _LoadData(SAVE_KEY);
+            MonsterDB.LoadFeverSkillsData();
         }
         FeverSkillData data;
         skillParams.TryGetValue(id, out data);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Text;
 
 // Overloads take T[] / List<T> / Dictionary<K,V> (not IEnumerable<T>) so that they win over System.Linq's in files that import it.
@@ -110,7 +109,6 @@ public static class MHExtension
 		return result;
 	}
 
-	// Lower-case hex MD5 of the UTF-8 text.
 	// Skill parameters: protected in the game, plain where they are stored (a null row stays null).
 	public static float[][] ToFloats(this AntiCheatTools.ProtectedTypes.floatProtected[][] values)
 	{
@@ -122,15 +120,10 @@ public static class MHExtension
 		return Array.ConvertAll(values, row => row == null ? null : Array.ConvertAll(row, v => (AntiCheatTools.ProtectedTypes.floatProtected)v));
 	}
 
+	// Lower-case hex MD5 of the UTF-8 text.
 	public static string ToMD5(this string text)
 	{
-		using (MD5 md5 = MD5.Create())
-		{
-			StringBuilder sb = new StringBuilder();
-			foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(text)))
-				sb.Append(b.ToString("x2"));
-			return sb.ToString();
-		}
+		return AntiCheatTools.Utils.Hash.GetHash(text, AntiCheatTools.Utils.HashType.MD5);
 	}
 
 	// 1..3999 in Roman numerals: 4 -> "IV".

@@ -59,7 +59,6 @@ public class MailContentController : MenuSceneSingleton<MailContentController>
 		MailContentDialog dialog = GameTools.AddChild(table.gameObject, dialogPrefab.gameObject).GetComponent<MailContentDialog>();
 		dialog.isSystemMail = _isSystemMail;
 		dialog.AssignData(data);
-		table.Reposition();
 		return dialog;
 	}
 

@@ -54,6 +54,8 @@ public class Restore : MonoBehaviour
 
 	void LateUpdate()
 	{
+		if (_dirty.Count == 0)
+			return;
 		foreach (string file in _dirty.ToArray())
 			SaveData(file);
 	}

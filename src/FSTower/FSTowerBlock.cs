@@ -113,10 +113,7 @@ namespace FSTower
             set
             {
                 body.Position = value;
-                Vector3 pos = transform.localPosition;
-                pos.x = value.x;
-                pos.y = value.y;
-                transform.localPosition = pos;
+                _PlaceModel(value);
             }
         }
 
@@ -126,9 +123,7 @@ namespace FSTower
             set
             {
                 body.Angle = value;
-                Vector3 rot = transform.localEulerAngles;
-                rot.z = value;
-                transform.localEulerAngles = rot;
+                _TurnModel(value);
             }
         }
 
@@ -451,13 +446,23 @@ namespace FSTower
             {
                 return;
             }
-            Vector2 p = body.Position;
+            _PlaceModel(body.Position);
+            _TurnModel(body.Angle);
+        }
+
+        // The brick's transform follows its body: x, y and the angle in degrees.
+        private void _PlaceModel(Vector2 p)
+        {
             Vector3 pos = transform.localPosition;
             pos.x = p.x;
             pos.y = p.y;
             transform.localPosition = pos;
+        }
+
+        private void _TurnModel(float angle)
+        {
             Vector3 rot = transform.localEulerAngles;
-            rot.z = body.Angle;
+            rot.z = angle;
             transform.localEulerAngles = rot;
         }
 
@@ -592,11 +597,17 @@ namespace FSTower
 
         private void LeaveTower(bool isMerge = true, bool isRemoveOnly = false)
         {
+            _Detach();
+            _tower.blockHandler.ReadyToRemove(this, isMerge, isRemoveOnly);
+        }
+
+        // Out of play: no drag, no physics, no pending tower event.
+        private void _Detach()
+        {
             isGoingToRemove = true;
             DisableDrag();
             IsEnablePhysics = false;
             ClearTowerEvent();
-            _tower.blockHandler.ReadyToRemove(this, isMerge, isRemoveOnly);
         }
 
         private void PlaySingleRemoveEffect()
@@ -649,8 +660,7 @@ namespace FSTower
             LeaveTower();
             if (changeColor)
             {
-                baseBlock.ChangeMaterial(Tower.GetInstance().towerMatWAlpha, Tower.GetInstance().towerMatSWAlpha);
-                baseBlock.currentModel.FadeOut(() => _tower.RemoveBlockFromMergeGroup(this));
+                FadeOut(() => _tower.RemoveBlockFromMergeGroup(this));
             }
             else
             {
@@ -661,10 +671,7 @@ namespace FSTower
         // The old brick of a change; the handler has taken it out of the tower already.
         public void OnChangeBlockRemove(bool isSlow)
         {
-            isGoingToRemove = true;
-            DisableDrag();
-            IsEnablePhysics = false;
-            ClearTowerEvent();
+            _Detach();
             if (isSlow)
             {
                 baseBlock.OnRemove(() => needDestroy = true, true);
@@ -718,10 +725,10 @@ namespace FSTower
             baseBlock.currentModel.FadeIn(() => baseBlock.ChangeMaterial(Tower.GetInstance().towerMatNoAlpha, Tower.GetInstance().towerMatSNoAlpha));
         }
 
-        public void FadeOut()
+        public void FadeOut(System.Action callback = null)
         {
             baseBlock.ChangeMaterial(Tower.GetInstance().towerMatWAlpha, Tower.GetInstance().towerMatSWAlpha);
-            baseBlock.currentModel.FadeOut();
+            baseBlock.currentModel.FadeOut(callback);
         }
 
         public Vector3 GetScreenPoint()

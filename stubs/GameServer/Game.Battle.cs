@@ -36,9 +36,16 @@ namespace GameServer
 			return list;
 		}
 
+		// The card lent by the player or the game's own helper of that uid (null: nobody).
+		private CardState HelperOf(string uid)
+		{
+			User owner = FindUser(uid);
+			return uid == (string)_data["npcHelper"]["uid"] ? NpcCard() : owner != null ? HelperCard(owner) : null;
+		}
+
 		private JObject ChooseHelper(User u)
 		{
-			return new JObject { ["user"] = UserJson(u), ["data"] = new JObject { ["helpers"] = Helpers(u) } };
+			return UserReply(u, new JObject { ["helpers"] = Helpers(u) });
 		}
 
 		private JObject FloorEnter(JObject r, User u)
@@ -56,8 +63,7 @@ namespace GameServer
 				throw Fail(3, "Not enough stamina.");
 			u.stamina -= f.stamina;
 			string helperUid = S(r, "helperUid");
-			User owner = FindUser(helperUid);
-			CardState helper = helperUid == (string)_data["npcHelper"]["uid"] ? NpcCard() : owner != null ? HelperCard(owner) : null;
+			CardState helper = HelperOf(helperUid);
 			u.battle = new BattleEntry { floorId = floorId, hash = Guid.NewGuid().ToString("N"), helperUid = helper != null ? helperUid : null, helperIsFriend = u.friends.Contains(helperUid), start = Now };
 			if (!u.playedFloors.Contains(floorId))
 				u.playedFloors.Add(floorId);
@@ -69,15 +75,13 @@ namespace GameServer
 				["stamina"] = f.stamina, ["floorExp"] = f.exp, ["floorCoin"] = f.coin, ["isFever"] = f.isFever, ["feverMode"] = f.feverMode, ["feverBonus"] = f.feverBonus, ["isRank"] = 0,
 				["script"] = "", ["wavePositionList"] = battle["wavePositionList"].DeepClone(), ["bgmName"] = "50", ["bossBgmName"] = "51", ["brickType"] = 0, ["floorHash"] = u.battle.hash,
 			};
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject
+			return UserBlock(u, new JObject
 			{
 				["floor"] = floor,
 				["helper"] = helper == null ? "" : string.Join("|", helper.cardId, helper.monsterId, helper.exp, CardLevel(helper), helper.skillLevel, helper.created, helper.atkAP, helper.hpAP, helper.recAP),
 				["floorLimit"] = new JArray(f.floorLimit.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Replace('@', '|'))),
 				["enemy"] = battle["enemy"].DeepClone(), ["waveList"] = battle["waveList"].DeepClone(),
-			};
-			return reply;
+			});
 		}
 
 		private BattleEntry CheckBattle(JObject r, User u)
@@ -130,20 +134,18 @@ namespace GameServer
 			if (f.showRanking == 1)
 				Rank(u, b, S(r, "team"));
 			u.battle = null;
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject
+			return UserBlock(u, new JObject
 			{
 				["isLvUp"] = levelUp, ["isStageClear"] = stageClear, ["cardList"] = cardList, ["cardIds"] = cardIds, ["gainDiamonds"] = diamonds,
 				["gainCoin"] = coin, ["gainExp"] = f.exp, ["gainFdPt"] = friendPoint, ["items"] = items,
-			};
-			return reply;
+			});
 		}
 
 		// A clear's score falls with the seconds between floor enter and complete; the best one counts.
 		private void Rank(User u, BattleEntry b, string team)
 		{
 			long time = Now - b.start;
-			CardState helper = b.helperUid == null ? null : FindUser(b.helperUid) != null ? HelperCard(FindUser(b.helperUid)) : NpcCard();
+			CardState helper = b.helperUid == null ? null : HelperOf(b.helperUid);
 			IEnumerable<CardState> members = Ids(team).Select(id => u.cards.GetValueOrDefault(id)).Append(helper);
 			RankRecord record = new RankRecord
 			{
@@ -181,9 +183,7 @@ namespace GameServer
 			JObject data = new JObject { ["topUsers"] = new JArray(order.Take(10).Select(row)), ["nextUpdateTime"] = Now };
 			if (floor.ContainsKey(u.uid))
 				data["selfRecord"] = row(floor[u.uid]);
-			JObject reply = UserBlock(u);
-			reply["data"] = data;
-			return reply;
+			return UserBlock(u, data);
 		}
 	}
 }

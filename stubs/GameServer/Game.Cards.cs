@@ -59,9 +59,7 @@ namespace GameServer
 			target.skillLevel = Math.Min(Math.Max(1, m.skillCap), target.skillLevel + materials.Count(c => c.monsterId == target.monsterId));
 			u.coin -= cost;
 			RemoveCards(u, materials);
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject { ["coin"] = cost, ["bonus"] = bonus, ["card"] = CardJson(target) };
-			return reply;
+			return UserBlock(u, new JObject { ["coin"] = cost, ["bonus"] = bonus, ["card"] = CardJson(target) });
 		}
 
 		// A card at its maximum level with exactly the monster's evolve materials becomes the next monster at level 1.
@@ -86,9 +84,7 @@ namespace GameServer
 				Seen(u, e.Item1.monsterId, true);
 				RemoveCards(u, e.Item2);
 			}
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject { ["card"] = new JArray(evolves.Select(e => CardJson(e.Item1))) };
-			return reply;
+			return UserBlock(u, new JObject { ["card"] = new JArray(evolves.Select(e => CardJson(e.Item1))) });
 		}
 
 		// Card.sellCoin: baseSellCoin + incSellCoin * level.
@@ -120,9 +116,7 @@ namespace GameServer
 			else if (type == 1) target.atkAP += points;
 			else target.recAP += points;
 			RemoveCards(u, materials);
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject { ["coin"] = 0, ["bonus"] = 1, ["card"] = CardJson(target) };
-			return reply;
+			return UserBlock(u, new JObject { ["coin"] = 0, ["bonus"] = 1, ["card"] = CardJson(target) });
 		}
 
 		private JObject CardSetTopFav(JObject r, User u)
@@ -154,9 +148,7 @@ namespace GameServer
 			List<CardState> cards = Enumerable.Range(0, count).Select(i => NewCard(u, (int)pool[_random.Next(pool.Count())], 1, type == 0)).ToList();
 			if (type == 0)
 				u.diamondDrawTotal += count;
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject { ["cardList"] = new JArray(cards.Select(CardJson)), ["cardIds"] = new JArray(cards.Select(c => c.cardId)) };
-			return reply;
+			return UserBlock(u, new JObject { ["cardList"] = new JArray(cards.Select(CardJson)), ["cardIds"] = new JArray(cards.Select(c => c.cardId)) });
 		}
 	}
 }

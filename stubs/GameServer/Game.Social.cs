@@ -57,7 +57,7 @@ namespace GameServer
 				["top5UsedMonsterId"] = string.Join("|", team.Select(c => c.cardId + "#" + c.monsterId)), ["top5LeaderMonsterId"] = team[0].cardId + "#" + team[0].monsterId,
 				["top5UsedHelperMonsterId"] = "", ["topUsedFriendUId"] = "",
 			};
-			return new JObject { ["user"] = UserJson(u), ["data"] = data };
+			return UserReply(u, data);
 		}
 
 		private JObject FriendRequestSend(JObject r, User u)
@@ -118,7 +118,7 @@ namespace GameServer
 			JObject box = new JObject();
 			foreach (KeyValuePair<string, List<MailEntry>> c in u.mail.Where(c => u.friends.Contains(c.Key) && c.Value.Count > 0))
 				box[c.Key] = u.unread.GetValueOrDefault(c.Key) + "|" + c.Value.Last().content + "|" + c.Value.Last().time;
-			return new JObject { ["user"] = UserJson(u), ["data"] = new JObject { ["mailbox"] = box, ["friendList"] = new JArray(u.friends.Select(f => FriendString(FindUser(f)))) } };
+			return UserReply(u, new JObject { ["mailbox"] = box, ["friendList"] = new JArray(u.friends.Select(f => FriendString(FindUser(f)))) });
 		}
 
 		// The conversation with to_uid, oldest first: "content|senderUid|x|sendTime"; it is read now.
@@ -126,7 +126,7 @@ namespace GameServer
 		{
 			User t = Other(r, "to_uid", u);
 			u.unread.Remove(t.uid);
-			return new JObject { ["user"] = UserJson(u), ["data"] = new JArray(u.mail.GetValueOrDefault(t.uid, new List<MailEntry>()).Select(m => m.content + "|" + m.from + "|0|" + m.time)) };
+			return UserReply(u, new JArray(u.mail.GetValueOrDefault(t.uid, new List<MailEntry>()).Select(m => m.content + "|" + m.from + "|0|" + m.time)));
 		}
 
 		private static List<MailEntry> Conversation(User u, string other)

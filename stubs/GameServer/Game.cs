@@ -128,12 +128,12 @@ namespace GameServer
 				case "draw/friendPoint": return Draw(r, u, 1, 3, 4);
 				case "draw/item": return Draw(r, u, 2, 5, 6);
 				case "friend/requestSend": return FriendRequestSend(r, u);
-				case "friend/requestList": return new JObject { ["user"] = UserJson(u), ["data"] = new JArray(u.requests.Select(q => RequestString(FindUser(q.Key), q.Value))) };
+				case "friend/requestList": return UserReply(u, new JArray(u.requests.Select(q => RequestString(FindUser(q.Key), q.Value))));
 				case "friend/requestAccept": return FriendRequestAccept(r, u);
 				case "friend/requestAcceptAll": return FriendRequestAcceptAll(u);
 				case "friend/requestRemove": u.requests.Remove(S(r, "targetUid")); return UserBlock(u);
 				case "friend/requestRemoveAll": u.requests.Clear(); return UserBlock(u);
-				case "friend/list": return new JObject { ["user"] = UserJson(u), ["data"] = new JArray(u.friends.Select(f => FriendString(FindUser(f)))) };
+				case "friend/list": return UserReply(u, new JArray(u.friends.Select(f => FriendString(FindUser(f)))));
 				case "friend/remove": return FriendRemove(r, u);
 				case "social/mailBox": return MailBox(u);
 				case "social/readMsg": return ReadMsg(r, u);
@@ -199,9 +199,8 @@ namespace GameServer
 					foreach (string key in h.Skip(1))
 						data[key] = _data[key].DeepClone();
 			}
-			JObject reply = UserBlock(u);
+			JObject reply = UserBlock(u, data);
 			reply["settings"] = _data["settings"].DeepClone();
-			reply["data"] = data;
 			return reply;
 		}
 
@@ -258,10 +257,16 @@ namespace GameServer
 			data[key] = (data[key] == null ? 0 : (int)data[key]) + value;
 		}
 
-		// A mission of gamedata (id|group title|title|floor to clear|prize type|prize value): done once the floor is cleared.
+		// A mission by its id (done once its floor is cleared).
 		private string[] Mission(int id)
 		{
-			return _data["missions"].Select(m => ((string)m).Split('|')).FirstOrDefault(m => int.Parse(m[0]) == id);
+			return Missions.FirstOrDefault(m => int.Parse(m[0]) == id);
+		}
+
+		// The missions of gamedata: id|group title|title|floor to clear|prize type|prize value.
+		private IEnumerable<string[]> Missions
+		{
+			get { return _data["missions"].Select(m => ((string)m).Split('|')); }
 		}
 
 		private static bool MissionDone(User u, string[] mission)
@@ -272,10 +277,10 @@ namespace GameServer
 		// The reward box (id|0|created|claimBefore|name|0|0|type|value|isNew) and the missions (JSONData.MissionRewardItemData).
 		private JObject RewardList(User u)
 		{
-			JArray missions = new JArray(_data["missions"].Select(m => ((string)m).Split('|')).Select(m => string.Join("|", m[0], 1, 1, m[0], 1, m[3], 1, m[4], m[5], 0, 0, 0, 0, m[1], m[2],
+			JArray missions = new JArray(Missions.Select(m => string.Join("|", m[0], 1, 1, m[0], 1, m[3], 1, m[4], m[5], 0, 0, 0, 0, m[1], m[2],
 				MissionDone(u, m) ? 1 : 0, MissionDone(u, m) ? 1 : 0, 1, u.claimedMissions.GetValueOrDefault(int.Parse(m[0])), 1)));
 			JObject data = new JObject { ["bonusReward"] = new JArray(u.rewards.Select(g => string.Join("|", g.id, 0, g.created, 0, g.name, 0, 0, g.type, g.value, 1))), ["missionReward"] = missions };
-			return new JObject { ["user"] = UserJson(u), ["data"] = data };
+			return UserReply(u, data);
 		}
 
 		private JObject RewardClaim(JObject r, User u)
@@ -286,9 +291,7 @@ namespace GameServer
 			JObject data = new JObject();
 			Give(u, gift.type, gift.value, data);
 			u.rewards.Remove(gift);
-			JObject reply = UserBlock(u);
-			reply["data"] = data;
-			return reply;
+			return UserBlock(u, data);
 		}
 
 		// Every coin (type "coin") or stone ("diamond") gift of the box at once.
@@ -301,9 +304,7 @@ namespace GameServer
 				Give(u, gift.type, gift.value, data);
 				u.rewards.Remove(gift);
 			}
-			JObject reply = UserBlock(u);
-			reply["data"] = data;
-			return reply;
+			return UserBlock(u, data);
 		}
 
 		private JObject MissionClaim(JObject r, User u)
@@ -318,9 +319,7 @@ namespace GameServer
 			JObject data = new JObject();
 			Give(u, int.Parse(mission[4]), int.Parse(mission[5]), data);
 			u.claimedMissions[int.Parse(mission[0])] = Now;
-			JObject reply = UserBlock(u);
-			reply["data"] = data;
-			return reply;
+			return UserBlock(u, data);
 		}
 
 		private JObject ClaimRegularReward(User u)
@@ -338,9 +337,7 @@ namespace GameServer
 				u.regularRewardCount++;
 				u.nextRegularReward = Now + (int)_data["regularReward"]["seconds"];
 			}
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject { ["reward"] = reward, ["nextRegularRewardTime"] = u.nextRegularReward, ["count"] = u.regularRewardCount };
-			return reply;
+			return UserBlock(u, new JObject { ["reward"] = reward, ["nextRegularRewardTime"] = u.nextRegularReward, ["count"] = u.regularRewardCount });
 		}
 
 		private JObject RestoreStamina(User u)
@@ -400,9 +397,7 @@ namespace GameServer
 				else if (item.mergeResultType == 5) u.diamond += value;
 				result.Add(item.mergeResultType + "|" + value + "|1|1");
 			}
-			JObject reply = UserBlock(u);
-			reply["data"] = new JObject { ["description"] = "", ["result"] = result };
-			return reply;
+			return UserBlock(u, new JObject { ["description"] = "", ["result"] = result });
 		}
 
 		// Stamina potions: each gives useResultEffect stamina; the reply's data is the stamina restored.
@@ -417,9 +412,7 @@ namespace GameServer
 			Regen(u);
 			AddItem(u, item.id, -amount);
 			u.stamina += amount * item.useEffect;
-			JObject reply = UserBlock(u);
-			reply["data"] = amount * item.useEffect;
-			return reply;
+			return UserBlock(u, amount * item.useEffect);
 		}
 
 		private static int Count(User u, int itemId)
@@ -527,12 +520,18 @@ namespace GameServer
 				["lastStaminaRecharge"] = u.lastStaminaRecharge, ["staminaRestoreCountdown"] = (int)_data["stamina"]["restoreSeconds"], ["urgentStageGroup"] = 0, ["servertime"] = Now,
 				["teamSize"] = 5, ["teamNumber"] = u.teamNumber, ["teamList"] = u.teamList, ["dailyUpdateExpire"] = (Day + 1) * 86400 - Now,
 				["notificationList"] = new JObject { ["newFriend"] = 0, ["newFdRequest"] = u.requests.Count, ["newReward"] = u.rewards.Count,
-					["newMissionReward"] = _data["missions"].Select(m => ((string)m).Split('|')).Count(m => MissionDone(u, m) && !u.claimedMissions.ContainsKey(int.Parse(m[0]))), ["newMessage"] = u.unread.Values.Sum() },
+					["newMissionReward"] = Missions.Count(m => MissionDone(u, m) && !u.claimedMissions.ContainsKey(int.Parse(m[0]))), ["newMessage"] = u.unread.Values.Sum() },
 			};
 		}
 
-		// The full player (UserDataExtend): user, userData, every card and item.
-		private JObject UserBlock(User u)
+		// A reply of the player's user row and its own data.
+		private JObject UserReply(User u, JToken data)
+		{
+			return new JObject { ["user"] = UserJson(u), ["data"] = data };
+		}
+
+		// The full player (UserDataExtend): user, userData, every card and item, with the reply's own data.
+		private JObject UserBlock(User u, JToken data = null)
 		{
 			JObject userData = new JObject
 			{
@@ -542,11 +541,14 @@ namespace GameServer
 			};
 			if (u.preference != null)
 				userData["preference"] = u.preference.DeepClone();
-			return new JObject
+			JObject block = new JObject
 			{
 				["user"] = UserJson(u), ["userData"] = userData, ["cards"] = new JArray(u.cards.Values.Select(CardString)),
 				["userItems"] = new JArray(u.items.Select(i => i.Key + "|" + i.Value + "|" + u.created)),
 			};
+			if (data != null)
+				block["data"] = data;
+			return block;
 		}
 	}
 }
