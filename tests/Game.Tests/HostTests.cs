@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using AntiCheatTools.CheatDetection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -30,11 +29,7 @@ public class HostTests : IDisposable
 		SceneManager.sceneLoaded -= Host.Scenes.OnSceneLoaded;
 		if (BaseSingleton<LogManager>.GetInstance() != null)
 			BaseSingleton<LogManager>.GetInstance().gameObject.SetActive(false);
-		foreach (string name in new[] { "OnDetectAssemblyInjections", "OnDetectMemoryModification" })
-		{
-			EventInfo e = typeof(CheatDetector).GetEvent(name);
-			e.RemoveEventHandler(null, Delegate.CreateDelegate(e.EventHandlerType, GameManager.GetInstance(), name));
-		}
+		TestEngine.ClearStaticEvents(typeof(CheatDetector));
 		PlayerLoop.Reset();
 	}
 

@@ -87,11 +87,7 @@ public class MenuRig : IDisposable
 		Application.logMessageReceived -= _OnLog;
 		_server.Dispose();
 		// the game manager hooks the cheat detector's static events for the app's life: unhook them as the app would end
-		foreach (string name in new[] { "OnDetectAssemblyInjections", "OnDetectMemoryModification" })
-		{
-			EventInfo e = typeof(AntiCheatTools.CheatDetection.CheatDetector).GetEvent(name);
-			e.RemoveEventHandler(null, Delegate.CreateDelegate(e.EventHandlerType, GameManager.GetInstance(), name));
-		}
+		TestEngine.ClearStaticEvents(typeof(AntiCheatTools.CheatDetection.CheatDetector));
 		PlayerLoop.Reset();
 	}
 

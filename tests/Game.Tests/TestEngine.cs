@@ -35,7 +35,7 @@ public static class TestEngine
 		return folder;
 	}
 
-	static void ClearStaticEvents(Type type)
+	public static void ClearStaticEvents(Type type)
 	{
 		foreach (EventInfo e in type.GetEvents(BindingFlags.Public | BindingFlags.Static))
 			type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

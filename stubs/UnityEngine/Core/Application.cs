@@ -38,11 +38,21 @@ namespace UnityEngine
 		{
 			get
 			{
-				string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA");
-				if (string.IsNullOrEmpty(path))
-					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity3d", companyName, productName);
+				string path = PersistentDataFolder;
 				Directory.CreateDirectory(path);
 				return path;
+			}
+		}
+
+		// The same folder, not made yet (PlayerPrefs makes it when it saves).
+		internal static string PersistentDataFolder
+		{
+			get
+			{
+				string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA");
+				return string.IsNullOrEmpty(path)
+					? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity3d", companyName, productName)
+					: path;
 			}
 		}
 

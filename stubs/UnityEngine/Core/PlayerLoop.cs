@@ -124,8 +124,18 @@ namespace UnityEngine
 			return table;
 		}
 
-		// The most derived method of that name, public or private, with no parameter (or one, when oneParameter).
+		static readonly Dictionary<(Type, string, bool), MethodInfo> _methods = new Dictionary<(Type, string, bool), MethodInfo>();
+
+		// The most derived method of that name, public or private, with no parameter (or one, when oneParameter); found once a type.
 		internal static MethodInfo FindMethod(Type type, string name, bool oneParameter)
+		{
+			MethodInfo found;
+			if (!_methods.TryGetValue((type, name, oneParameter), out found))
+				_methods[(type, name, oneParameter)] = found = _FindMethod(type, name, oneParameter);
+			return found;
+		}
+
+		static MethodInfo _FindMethod(Type type, string name, bool oneParameter)
 		{
 			MethodInfo other = null;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
@@ -171,16 +181,18 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb == null) return;
 			_behaviours.Add(mb);
-			if (!mb._gameObject.activeInHierarchy) return;
-			Awake(mb);
-			if (mb.enabled && !mb._destroyed && mb._gameObject.activeInHierarchy) Call(mb, Messages(mb).OnEnable, null);
+			if (mb._gameObject.activeInHierarchy) Wake(mb);
 		}
 
-		static void Awake(MonoBehaviour mb)
+		// Awake (once), then OnEnable if it is still enabled and active.
+		static void Wake(MonoBehaviour mb)
 		{
-			if (mb._awoken) return;
-			mb._awoken = true;
-			Call(mb, Messages(mb).Awake, null);
+			if (!mb._awoken)
+			{
+				mb._awoken = true;
+				Call(mb, Messages(mb).Awake, null);
+			}
+			if (mb.enabled && !mb._destroyed && mb._gameObject.activeInHierarchy) Call(mb, Messages(mb).OnEnable, null);
 		}
 
 		// go has just become active in the hierarchy.
@@ -190,8 +202,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb._destroyed || !go.activeInHierarchy) continue;
-				Awake(mb);
-				if (mb.enabled && !mb._destroyed && go.activeInHierarchy) Call(mb, Messages(mb).OnEnable, null);
+				Wake(mb);
 			}
 			foreach (Transform child in go._transform._children.ToArray())
 				if (child._gameObject._activeSelf && go.activeInHierarchy) Activate(child._gameObject);

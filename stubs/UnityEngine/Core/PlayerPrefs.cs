@@ -15,7 +15,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+				string file = Path.Combine(Application.PersistentDataFolder, "PlayerPrefs.json");
 				if (_values == null || _file != file)
 				{
 					_file = file;
@@ -49,6 +49,7 @@ namespace UnityEngine
 		public static void Save()
 		{
 			Dictionary<string, string> values = Values;
+			Directory.CreateDirectory(Path.GetDirectoryName(_file));
 			File.WriteAllText(_file, JsonSerializer.Serialize(values));
 		}
 
