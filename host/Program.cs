@@ -15,6 +15,8 @@ namespace Host
 		public float fps = 30f;
 		// frame -> what happens on it: a GameObject name to tap (NGUI click), "" for a touch on the screen, or name=text to type.
 		public List<KeyValuePair<int, string>> inputs = new List<KeyValuePair<int, string>>();
+		// frame -> the GameObject a finger drags sideways out of the tower, from that frame on
+		public List<KeyValuePair<int, string>> drags = new List<KeyValuePair<int, string>>();
 
 		public static Options Parse(string[] args)
 		{
@@ -30,10 +32,12 @@ namespace Host
 					case "--fps": o.fps = float.Parse(value, CultureInfo.InvariantCulture); break;
 					case "--tap":
 					case "--text":
+					case "--drag":
 						int colon = value.IndexOf(':');
 						string what = colon < 0 ? "" : value.Substring(colon + 1);
 						if (args[i] == "--text" && what.IndexOf('=') < 0) throw new ArgumentException("--text <frame>:<UIInput object>=<text>");
-						o.inputs.Add(new KeyValuePair<int, string>(int.Parse(colon < 0 ? value : value.Substring(0, colon)), what));
+						if (args[i] == "--drag" && what.Length == 0) throw new ArgumentException("--drag <frame>:<GameObject>");
+						(args[i] == "--drag" ? o.drags : o.inputs).Add(new KeyValuePair<int, string>(int.Parse(colon < 0 ? value : value.Substring(0, colon)), what));
 						break;
 					default: throw new ArgumentException("unknown option " + args[i]);
 				}
@@ -51,7 +55,7 @@ namespace Host
 			catch (Exception e)
 			{
 				if (e.Message.Length > 0) Console.Error.WriteLine(e.Message);
-				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]...");
+				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]... [--drag <frame>:<GameObject>]...");
 				return 2;
 			}
 			Console.WriteLine("[host] server " + APIConfig.serverUrl + ", save folder " + Application.persistentDataPath);
@@ -67,11 +71,13 @@ namespace Host
 			return Play(o);
 		}
 
-		// Steps frames in real time, giving each frame its input (frames counted from here), until the game quits or the limits pass.
+		// Steps frames in real time, giving each frame its input (frames counted from here), until the game quits or the limits pass;
+		// after each frame the screen's new texts are printed.
 		public static int Play(Options o)
 		{
 			float dt = 1f / o.fps;
 			Stopwatch clock = Stopwatch.StartNew();
+			Dictionary<int, Vector2> fingers = new Dictionary<int, Vector2>();
 			int frame = 0;
 			for (; !PlayerLoop.QuitRequested && (o.frames < 0 || frame < o.frames) && (o.seconds < 0f || frame * dt < o.seconds); frame++)
 			{
@@ -79,11 +85,43 @@ namespace Host
 				Input.SetMouseButton(0, false);
 				foreach (KeyValuePair<int, string> input in o.inputs)
 					if (input.Key == frame) Give(input.Value);
+				for (int i = 0; i < o.drags.Count; i++)
+					Drag(i, frame - o.drags[i].Key, o.drags[i].Value, fingers);
 				PlayerLoop.Step(dt);
+				PrintScreen();
 				int wait = (int)((frame + 1) * dt * 1000f - clock.ElapsedMilliseconds);
 				if (wait > 0) Thread.Sleep(wait);
 			}
 			return frame;
+		}
+
+		// A finger down on the object's place on the screen (step 0), sideways out of the tower, and up (step 6).
+		static void Drag(int finger, int step, string name, Dictionary<int, Vector2> fingers)
+		{
+			if (step == 0)
+			{
+				GameObject go = GameObject.Find(name);
+				if (go == null) Console.WriteLine("[host] no active GameObject " + name);
+				// a brick is seen by the tower's camera, anything else (the tutorial's hint) by the battle interface's
+				else if (go.GetComponent<FSTower.FSTowerBlock>() != null) fingers[finger] = go.GetComponent<FSTower.FSTowerBlock>().GetScreenPoint();
+				else fingers[finger] = Battle2DGui.GetInstance().GetOrthoCamera().WorldToScreenPoint(go.transform.position);
+			}
+			if (step < 0 || step > 6 || !fingers.ContainsKey(finger)) return;
+			Input.SetTouches(new Touch { fingerId = finger + 1, position = fingers[finger] + new Vector2(60f * step, 0f), phase = step == 0 ? TouchPhase.Began : step == 6 ? TouchPhase.Ended : TouchPhase.Moved });
+		}
+
+		static readonly Dictionary<UILabel, string> _shown = new Dictionary<UILabel, string>();
+
+		// Each active label whose text is new or changed: "[screen] <GameObject>: <text>".
+		static void PrintScreen()
+		{
+			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			{
+				string text;
+				if (!label.gameObject.activeInHierarchy || string.IsNullOrEmpty(label.text) || _shown.TryGetValue(label, out text) && text == label.text) continue;
+				_shown[label] = label.text;
+				Console.WriteLine("[screen] " + label.name + ": " + label.text.Replace("\n", " "));
+			}
 		}
 
 		static void Give(string what)

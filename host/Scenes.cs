@@ -55,6 +55,7 @@ namespace Host
 		public static void LoadBootScene()
 		{
 			LoadBootPrefabs();
+			BattleScene.LoadPrefabs();
 			SceneManager.sceneLoaded -= OnSceneLoaded;
 			SceneManager.sceneLoaded += OnSceneLoaded;
 
@@ -71,6 +72,25 @@ namespace Host
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UICamera>();
 
+			DialogLayer(root);
+
+			GameObject title = Child(root, "Title");
+			title.SetActive(false);
+			TitleUIController titleUI = title.AddComponent<TitleUIController>();
+			titleUI.splashes = new UIWidget[] { Child(title, "Splash").AddComponent<UISprite>() };
+			titleUI.splashes[0].gameObject.SetActive(false);
+			titleUI.goTitle = Child(title, "TitlePicture");
+			titleUI.tapLabel = Child(title, "TapToContinue").AddComponent<UILabel>();
+
+			GameObject boot = new GameObject("BootLoader");
+			boot.SetActive(false);
+			boot.AddComponent<BootLoader>().goTitleScreen = new GameObject[] { title };
+			boot.SetActive(true);
+		}
+
+		// The dialog layer each scene's UI root holds: the manager, its container with the closing fade, and the mask.
+		public static DialogManager DialogLayer(GameObject root)
+		{
 			GameObject dialogs = Child(root, "DialogManager");
 			dialogs.SetActive(false);
 			DialogManager dialogManager = dialogs.AddComponent<DialogManager>();
@@ -89,25 +109,15 @@ namespace Host
 			dialogManager.maskCollider = mask.AddComponent<BoxCollider>();
 			mask.AddComponent<MHPlaySound>();
 			dialogs.SetActive(true);
-
-			GameObject title = Child(root, "Title");
-			title.SetActive(false);
-			TitleUIController titleUI = title.AddComponent<TitleUIController>();
-			titleUI.splashes = new UIWidget[] { Child(title, "Splash").AddComponent<UISprite>() };
-			titleUI.splashes[0].gameObject.SetActive(false);
-			titleUI.goTitle = Child(title, "TitlePicture");
-			titleUI.tapLabel = Child(title, "TapToContinue").AddComponent<UILabel>();
-
-			GameObject boot = new GameObject("BootLoader");
-			boot.SetActive(false);
-			boot.AddComponent<BootLoader>().goTitleScreen = new GameObject[] { title };
-			boot.SetActive(true);
+			return dialogManager;
 		}
 
 		// Scene "LandingScene" (additive): the register panel with the name field and the first-monster buttons.
 		public static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "BootLoader") LoadBootScene();
+			if (scene.name == "LoadingScene") BattleScene.LoadingScene();
+			if (scene.name == "BattleInitScene") BattleScene.BattleInitScene();
 			if (scene.name != "LandingScene") return;
 			GameObject landing = new GameObject("LandingScene");
 			landing.SetActive(false);

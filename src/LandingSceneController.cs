@@ -117,6 +117,8 @@ public class LandingSceneController : MonoBehaviour
 			APICallHelper.FloorEnterForReg(delegate(ReturnJSONData.FloorEnterReturnData rtnData)
 			{
 				DialogManager.GetInstance().KillAllDialogs();
+				// the guide lent for the first floor (helperUid 1): a resumed floor takes the helper's card into it
+				YPData.curFriendData = new FriendData { friendId = "1" };
 				Restore.GetInstance().EnterFloor();
 				YPData.gameState = GameState.Battling;
 				GameManager.LoadScene("LoadingScene");

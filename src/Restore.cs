@@ -116,8 +116,12 @@ public class Restore : MonoBehaviour
 	{
 		if (file == null)
 		{
+			// the server's config (BootLoader) is the device's, not the player's: it stays for the next start
+			string config = LoadData<string>("Parse0", "aj#");
 			for (int i = 0; i < FILE_COUNT; i++)
 				DeleteData("Parse" + i);
+			if (config != null)
+				AddData("Parse0", "aj#", config, true);
 			return;
 		}
 		_files.Remove(file);

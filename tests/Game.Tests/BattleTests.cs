@@ -10,82 +10,65 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The battle as the game reaches it: the server stand-in, a registered player, the boot and menu scenes' objects, and the
-// objects the scenes LoadingScene, BattleInitScene/BattleAll (all built with the first) and LoadingScene2 (the menu the battle
-// returns to) and the battle's prefabs would hold.
+// The battle as the game reaches it: the server stand-in, host's boot scene with a registered player, and the scenes host
+// builds as the game loads them (LoadingScene, BattleInitScene, the menu the battle returns to).
 public static class BattleRig
 {
 	static IDisposable _server;
-	static readonly List<Component> _scene = new List<Component>();
-	static readonly List<Component> _parts = new List<Component>();
-	// What the prefabs that GameObject fields name hold: their script, or a named child with a widget.
-	static readonly Dictionary<string, Action<GameObject>> _prefabs = new Dictionary<string, Action<GameObject>>
-	{
-		{ "goChargeEffect", go => Part(go, typeof(ChargeEffectScript)) }, { "goEnemyUi", go => Part(go, typeof(EnemyUiScript)) },
-		{ "goEnemyDamage", go => Part(go, typeof(EnemyDamageUiScript)) }, { "goEnemyTargetUi", go => Part(go, typeof(EnemyLockTargetScript)) },
-		{ "goTimeBonusUi", go => Part(go, typeof(TimeBonusUiScript)) }, { "goBombBlockTimerUi", go => Part(go, typeof(BombBlockTimerUIScript)) },
-		{ "goEliminateSkillUi", go => Part(go, typeof(EliminateSkillUiScript)) }, { "goCharInformationPanel", go => Part(go, typeof(CharInformationPanel)) },
-		{ "goEnemyInformationPanel", go => Part(go, typeof(EnemyInformationPanel)) }, { "goBattleResult", go => Part(go, typeof(BattleResultController)) },
-		{ "goComboWordingUi", go => Make(go.transform, "Label", typeof(UILabel), 0) }, { "goDropItem", go => Make(go.transform, "live2ditems", typeof(UISprite), 0) },
-	};
+	public static readonly List<string> Errors = new List<string>();
 
-	// A fresh world with the server stand-in and a registered player on the menu scene; the battle's prefabs.
+	// A fresh world with the server stand-in, the boot on its title and a registered player.
 	public static void Start()
 	{
 		if (_server != null)
 			Stop();
 		TestEngine.Fresh();
-		SceneManager.sceneLoaded += _Loaded;
+		Errors.Clear();
+		Application.logMessageReceived += _Log;
 		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
 		Boot();
-		YPData.Init();
 		YPData.userData.loginType = "guest";
 		YPData.userData.loginToken = "battle-tests";
 		Await<ReturnJSONData.LoginData>(done => APICallHelper.Register("Tester", 140, API.Mode.FORCE_SLIENT, done));
+		_Menu();
 	}
 
-	// The boot and menu scenes' objects and the battle's prefabs.
+	// host's boot scene up to its title.
 	static void Boot()
 	{
-		_scene.Clear();
-		Resources.Load<GameObject>("Live2D/Live2DManager").AddComponent<Live2DManager>();
-		Build(false, typeof(LogForDontDestroy), typeof(GameManager));
-		Build(true, typeof(DialogManager), typeof(MenuMainController), typeof(StoryManager));
-		Scene<MenuMainController>().enabled = false;
-		UnityEngine.Object.DontDestroyOnLoad(Scene<DialogManager>());
-		Scene<DialogManager>().maskCollider.gameObject.AddComponent<MHPlaySound>();
-		Resources.Load<BaseDialog>("Dialogs/LoadingDialog").type = DialogType.LoadingDialog;
-		GameManager.GetInstance().LoadL2DPrefab();
-		GameManager.GetInstance().l2dPrefab.GetComponent<Live2DManager>().enabled = false;
-		AudioManager.GetInstance();
-		Prefab(Resources.Load<GameObject>("Prefabs/DoorToBattle/DoorToBattle"), typeof(DoorOperation));
-		Prefab(Resources.Load<GameObject>("Dialogs/SmallDialog"), typeof(SmallDialog));
-		Prefab(Resources.Load<TowerResources>("Tower/TowerResources").gameObject, null, _TowerResources);
-		foreach (int id in new[] { 1, 2, 3, 4, 6, 7, 9, 10, 12, 13, 138, 140 })
-			Prefab(Resources.Load<GameObject>("Monsters/" + id), typeof(MonsterPrefabData), m => m.gameObject.AddComponent<BoxCollider>());
-		foreach (int id in new[] { 1015, 1016 })
-			Prefab(Resources.Load<GameObject>("Scenes/Scene" + id), id == 1015 ? typeof(Scene1015) : typeof(Scene1016), _StageScene);
+		Host.Scenes.LoadBootScene();
+		Assert.True(RunUntil(() => LandingSceneController.GetInstance() != null));
 	}
 
-	// The game is killed and started again on the same save: the boot resumes the floor left behind as BootLoader does it.
+	// The game is killed and started again on the same save: the boot offers to resume the floor left behind, and the player
+	// confirms.
 	public static void Restart()
 	{
 		PlayerLoop.Reset();
-		Boot();
-		Restore.GetInstance().LoadGame();
-		DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
-		Restore.GetInstance().GoToBattle();
+		Host.Scenes.LoadBootScene();
+		Assert.True(RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<SmallDialog>() != null));
+		DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().confirmButton.SendMessage("OnClick");
 	}
 
-	// What the game does at the end of each battle (GameManager.EndBattleCoroutine) is done for a battle left running.
+	// What the game does at the end of each battle (GameManager.EndBattleCoroutine) is done for a battle left running; no
+	// script or coroutine failed on the way.
 	public static void Stop()
 	{
 		if (Battle != null)
 			RoundTimeController.GetInstance().Destroy();
-		SceneManager.sceneLoaded -= _Loaded;
+		SceneManager.sceneLoaded -= Host.Scenes.OnSceneLoaded;
+		Application.logMessageReceived -= _Log;
 		_server.Dispose();
 		_server = null;
+		TestEngine.ClearStaticEvents(typeof(AntiCheatTools.CheatDetection.CheatDetector));
 		PlayerLoop.Reset();
+		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+	}
+
+	static void _Log(string message, string stack, LogType type)
+	{
+		if (type == LogType.Exception)
+			Errors.Add(message + "\n" + stack);
 	}
 
 	// The floor is entered as the world map's battle button does it (the floors before it cleared): apiFloorEnter, then the
@@ -148,7 +131,7 @@ public static class BattleRig
 		Input.SetTouches();
 	}
 
-	public static T Scene<T>() where T : Component { return (T)_scene.Find(c => c is T); }
+	public static T Scene<T>() where T : Component { return Host.BattleScene.Get<T>(); }
 
 	// Runs frames until the call's callback has come (the server answers on its own threads).
 	public static T Await<T>(Action<Action<T>> call) where T : class
@@ -164,166 +147,20 @@ public static class BattleRig
 		return result;
 	}
 
-	static void _Loaded(Scene scene, LoadSceneMode mode)
+	// TEMP until host builds the menu: the menu's objects the way to battle and back reads.
+	static void _Menu()
 	{
-		if (scene.name == "LoadingScene")
-			Build(false, typeof(GameLoader));
-		else if (scene.name == "LoadingScene2")
-		{
-			Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager));
-			Scene<MenuMainController>().enabled = false;
-			new GameObject("OrthCamera", typeof(Camera));
-			Scene<MenuController>().goBattleResult.GetComponent<BattleResultController>().bottomPanel.gameObject.AddComponent<UIScrollView>();
-		}
-		else if (scene.name == "BattleInitScene")
-		{
-			Prefab(Resources.Load<TowerResources>("Tower/TowerResources").blockPrefab.colliderObject, typeof(BoxCollider), c => ((BoxCollider)c).size = new Vector3(1.1f, 0.385f, 1f));
-			Build(true, typeof(AddressProtectedManager), typeof(Battle2DGui), typeof(FSTowerController), typeof(BattleController), typeof(TeamController),
-				typeof(AttackController), typeof(EnemyAttackController), typeof(BattleEnemyController), typeof(StageSceneController), typeof(CamPathController),
-				typeof(BattleTutorialController), typeof(UiTimer), typeof(CameraTweenAnimation), typeof(ConversationManager), typeof(PauseMenuController),
-				typeof(NextBlockUiManager), typeof(AttackEffectManager), typeof(DamageEffectManager), typeof(SkillCutInManager), typeof(EnemySkillUiManager),
-				typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(FSTower.Tower));
-			Tower.towerCamera.transform.localPosition = new Vector3(0f, 2f, -8f);
-			Battle2DGui gui = Scene<Battle2DGui>();
-			gui.transform.parent = new GameObject("UI Root").transform;
-			gui.textBonus.text = "+0%";
-			gui.textPlayerDamageText.text = gui.textPlayerHealText.text = "0";
-		}
+		SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "LoadingScene2") _MenuScene(); };
+		Host.BattleScene.Build(true, typeof(MenuMainController), typeof(StoryManager));
+		Scene<MenuMainController>().enabled = false;
 	}
-
-	// The tower's prefab: a brick model for each type (Stone looks like a basic brick), the merge effects (the upgraded one
-	// also turns bricks into copper).
-	static void _TowerResources(Component c)
+	static void _MenuScene()
 	{
-		TowerResources resources = (TowerResources)c;
-		resources.blockModelPrefab = Parts<BlockModel>(resources, typeof(BasicBlock), typeof(UpgradedBlockCopper), typeof(UpgradedBlockSilver),
-			typeof(UpgradedBlockGold), typeof(UpgradedBlockDiamond), typeof(HealBlock), typeof(UniversalBlock), typeof(BasicBlock), typeof(BombBlock), typeof(CatBlock));
-		resources.mergeEffectPrefab = Parts<FSTower.Effect.AbstractMergeEffect>(resources, typeof(RigMergeEffect), typeof(RigMergeEffect));
-		resources.mergeEffectPrefab[1].gameObject.AddComponent<FSTower.Effect.ChangeToCopperEffect>();
+		Host.BattleScene.Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager));
+		Scene<MenuMainController>().enabled = false;
+		new GameObject("OrthCamera", typeof(Camera));
+		Scene<MenuController>().goBattleResult.GetComponent<BattleResultController>().bottomPanel.gameObject.AddComponent<UIScrollView>();
 	}
-
-	// The scene's stage: locators and shadows for four stages of five places, and a camera path between any two places.
-	static void _StageScene(Component scene)
-	{
-		StageScene stage = scene.GetComponent<StageScene>();
-		ResolutionStageHolder resolution = Parts<ResolutionStageHolder>(stage, typeof(ResolutionStageHolder))[0];
-		resolution.StageLocatorHolderList = new List<StageLocatorHolder>(Parts<StageLocatorHolder>(resolution, typeof(StageLocatorHolder), typeof(StageLocatorHolder),
-			typeof(StageLocatorHolder), typeof(StageLocatorHolder)));
-		foreach (StageLocatorHolder holder in resolution.StageLocatorHolderList)
-		{
-			holder.locatorList = new List<GameObject>(Array.ConvertAll(Parts<Transform>(holder, typeof(Transform), typeof(Transform), typeof(Transform), typeof(Transform), typeof(Transform)), t => t.gameObject));
-			holder.shadowList = new List<GameObject>();
-		}
-		stage.resolutionStageList = new List<ResolutionStageHolder> { resolution, resolution };
-		stage.camPathList = new List<AnimationClip>();
-		foreach (string from in new[] { "00", "01", "02", "03", "04", "0A", "0C", "0L" })
-			foreach (string to in new[] { "00", "01", "02", "03", "04", "0A", "0C", "0L" })
-				stage.camPathList.Add(new AnimationClip { name = "ST" + from + "-" + to, length = 0.5f });
-		stage.startPositionList = stage.camPathList.ConvertAll(c => Vector3.zero);
-		stage.endPositionList = stage.startPositionList;
-		stage.startRotationList = stage.startPositionList;
-		stage.endRotationList = stage.startPositionList;
-	}
-
-	// A scene's objects: each root is wired (or not) while inactive, then they all wake together.
-	static void Build(bool wire, params Type[] types)
-	{
-		List<Component> roots = new List<Component>();
-		_parts.Clear();
-		foreach (Type t in types)
-		{
-			GameObject go = new GameObject(t.Name);
-			go.SetActive(false);
-			roots.Add(go.AddComponent(t));
-		}
-		_scene.RemoveAll(c => c == null);
-		_scene.AddRange(roots);
-		foreach (Component c in roots)
-			if (wire)
-				Wire(c, 0);
-		foreach (Component c in roots)
-			c.gameObject.SetActive(true);
-	}
-
-	// A prefab (from Resources: a blank object of that name) with the script it holds, set up and wired. Its parts wait
-	// asleep until the game instantiates it.
-	static void Prefab(GameObject prefab, Type script, Action<Component> setup = null)
-	{
-		prefab.SetActive(false);
-		_parts.Clear();
-		Component c = script == null ? prefab.GetComponents<Component>()[1] : prefab.AddComponent(script);
-		if (setup != null)
-			setup(c);
-		Wire(c, 0);
-		prefab.SetActive(true);
-	}
-
-	// Parts of an object: one child each with the given component.
-	static T[] Parts<T>(Component owner, params Type[] types) where T : Component
-	{
-		return Array.ConvertAll(types, t => (T)Make(owner, t.Name, t, 0));
-	}
-
-	// Serialized object fields as a scene sets them: a child object (a model: mesh and renderer) with the component the field
-	// names (arrays and lists of ten, named by their index), the scene's singletons by reference; the game's own components
-	// are wired in turn, three levels down.
-	static void Wire(Component c, int depth)
-	{
-		TestEngine.Wire(c, IsObject, f => f.Name == "spawnEnemyEffectList" ? 3 : 10,
-			(f, i, t) => i < 0 ? Make(c, f.Name, t, depth, true) : Make(c, i.ToString(), t, depth, false, f.Name));
-	}
-
-	// The components the game adds itself at run time are not parts of a scene.
-	static bool IsObject(Type t)
-	{
-		return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(FSTowerBlock) && t != typeof(BattleEnemy);
-	}
-
-	// A field's part: the scene's singleton, the one part of that script the object already has, or a new child.
-	static object Make(Component owner, string name, Type t, int depth, bool single = false, string field = null)
-	{
-		field = field ?? name;
-		Component found = _scene.Find(s => s != null && t.IsInstanceOfType(s)) ?? (single ? _parts.Find(s => t.IsInstanceOfType(s)) : null);
-		if (found != null)
-			return found;
-		if (t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null)
-			return null;
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(owner.transform, false);
-		go.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-		go.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[24] };
-		Action<GameObject> prefab;
-		if (t == typeof(GameObject))
-		{
-			if (_prefabs.TryGetValue(field, out prefab))
-				prefab(go);
-			return go;
-		}
-		return Part(go, t, depth);
-	}
-
-	static Component Part(GameObject go, Type t, int depth = 0)
-	{
-		Component part = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
-		if (t.Assembly == typeof(BattleController).Assembly)
-		{
-			_parts.Add(part);
-			if (depth < 3)
-				Wire(part, depth + 1);
-		}
-		return part;
-	}
-}
-
-// The script of the merge effects' prefabs, which the source does not hold: it shows nothing.
-public class RigMergeEffect : FSTower.Effect.AbstractMergeEffect
-{
-	protected override void OnStartEffect() { }
-	protected override void OnMergeBegin() { }
-	protected override void OnMergeEnd() { }
-	protected override void OnEndEffect() { }
-	protected override void OnInitEffect() { }
-	protected override void OnResetEffect() { }
 }
 
 [Collection("GameServer")]

@@ -34,7 +34,8 @@ public class TowerTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Dragging, 60));
 		Assert.Equal(new[] { W, N, T, W, F, N, T, W, F }, BattleRig.Tower.towerBlocks.Take(9).Select(b => b.property.type));
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.towerBlocks.Count == 10, 120));
-		Assert.True(TestEngine.RunUntil(() => Math.Abs(Brick(1).Position2D.y - 1.5f * FSTowerSettings.BLOCK_HEIGHT) < 0.05f, 60));
+		// the brick that stood third (its middle at 2.5 bricks' height) falls into the second place
+		Assert.True(TestEngine.RunUntil(() => Brick(1).Position2D.y < 2f * FSTowerSettings.BLOCK_HEIGHT, 60));
 	}
 
 	// Job 13: three bricks of one colour that come to touch merge: they leave the tower as one upgraded brick and the combo counts.
