@@ -484,8 +484,11 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			break;
 		case MenuContent.Quest2:
 		case MenuContent.Quest3:
-		case MenuContent.Quest7:
-		case MenuContent.Quest5: MenuSceneSingleton<WorldMapController>.GetInstance().HideWorldMap(); break;
+		case MenuContent.Quest7: MenuSceneSingleton<WorldMapController>.GetInstance().HideWorldMap(); break;
+		case MenuContent.Quest5:
+			MenuSceneSingleton<WorldMapController>.GetInstance().HideWorldMap();
+			team.RemoveEmptyTeam();
+			break;
 		case MenuContent.Social1: social.QuitSocialPage(); break;
 		case MenuContent.MailBox: social.CloseMailList(); break;
 		case MenuContent.Social11: MenuSceneSingleton<UserProfolioController>.GetInstance().CloseUserProfolio(); break;

@@ -401,18 +401,22 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 8: a helper picked from the offered list goes with the team to the battle preview; "battle" enters the floor on the
-	// server with that helper and opens the door to the battle.
+	// Job 8: a helper picked from the offered list goes with the team to the battle preview (back from it leads to the list
+	// again, issue 26); "battle" enters the floor on the server with that helper and opens the door to the battle.
 	[Fact]
 	public void HelperChoiceAndPreviewEnterTheFloorWithTheHelper()
 	{
 		_rig.BuildMenu().OpenHelperChoice();
-		HelperOptionButton guide = VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(b => b.gameObject.activeSelf);
-		Assert.Equal("Guide", guide.buttonData.friendData.friendName);
-		guide.OnClick();
+		Func<HelperOptionButton> guide = () => VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(b => b.gameObject.activeSelf);
+		Assert.Equal("Guide", guide().buttonData.friendData.friendName);
+		MenuRig.Click(guide());
+		_rig.WaitPage(MenuContent.Quest5);
+		_rig.Get<MenuController>().BackAction(false);
+		_rig.WaitPage(MenuContent.Quest4);
+		MenuRig.Click(guide());
 		_rig.WaitPage(MenuContent.Quest5);
 		Assert.Equal(YPData.userData.currentTeam[0], _rig.Get<TeamEditController>().cardButtonList[0].buttonData.card.cardId);
-		_rig.Get<WorldMapController>().enterBattleBtn.OnClick();
+		MenuRig.Click(_rig.Get<WorldMapController>().enterBattleBtn);
 		Assert.True(MenuRig.Run(() => YPData.gameState == GameState.Battling), string.Join("\n", _rig.errors));
 		// the server entered floor 1 and sent the helper's card back as the sixth member
 		Assert.Equal(1, YPData.curFloorData.floorId);
