@@ -104,16 +104,29 @@ public class FloorInfoRoot : MonoBehaviour
 	// Enough stamina, the daily count not used up and the required item held: on to the helper choice.
 	void Enter()
 	{
+		if (!CanEnter(floorData, _zoneLevelData))
+		{
+			return;
+		}
+		enterFloor = true;
+		Hide();
+		MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(MenuContent.Quest4);
+	}
+
+	// The checks of "enter" (also those of the battle preview's button): false, with the dialog that says why, when the
+	// player lacks the stamina (the refill is offered), the stage's daily count is used up or the required item is short.
+	public static bool CanEnter(FloorData floorData, ZoneLevelData zoneLevelData)
+	{
 		if (YPData.userData.stamina < floorData.stamina)
 		{
 			DialogManager.GetInstance().ShowRestoreStaminaDialog(null, null, null, true);
-			return;
+			return false;
 		}
-		if (_zoneLevelData.stageType == StageType.DAILY_LIMIT && YPData.userData.dailyPlayedStageIds.ContainsKey(floorData.stageId)
-			&& YPData.userData.dailyPlayedStageIds[floorData.stageId] >= _zoneLevelData.dailyLimit)
+		if (zoneLevelData.stageType == StageType.DAILY_LIMIT && YPData.userData.dailyPlayedStageIds.ContainsKey(floorData.stageId)
+			&& YPData.userData.dailyPlayedStageIds[floorData.stageId] >= zoneLevelData.dailyLimit)
 		{
 			DialogManager.GetInstance().CustomSimpleDialog(LM.Text("LABEL_DAILY_LIMIT_CHALLENGE_COUNT_TITLE", TranslationTable.MCSV), LM.Text("LABEL_DAILY_LIMIT_CHALLENGE_COUNT_CONTENT", TranslationTable.MCSV), null);
-			return;
+			return false;
 		}
 		if (floorData.floorItemRequest != null && floorData.floorItemRequest.itemQty > 0)
 		{
@@ -121,11 +134,9 @@ public class FloorInfoRoot : MonoBehaviour
 			if (item == null || item.count < floorData.floorItemRequest.itemQty)
 			{
 				DialogManager.GetInstance().CustomSimpleDialog(LM.Text("LABEL_STAGE_ITEMNOTENOUGH", TranslationTable.MCSV), LM.Text("LABEL_STAGE_ITEMNOTENOUGH", TranslationTable.MCSV), null);
-				return;
+				return false;
 			}
 		}
-		enterFloor = true;
-		Hide();
-		MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(MenuContent.Quest4);
+		return true;
 	}
 }

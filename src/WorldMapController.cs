@@ -175,11 +175,16 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 	}
 
 	// The floor is entered with the current team and helper (apiFloorEnter); the door then takes the game to the battle.
+	// The floor detail's checks hold here too (a floor chosen from the list comes without them).
 	public void EnterBattle()
 	{
 		if (MenuSceneSingleton<MenuController>.GetInstance().CheckOvercost())
 		{
 			DialogManager.GetInstance().ShowMessageDialog(LM.Text("LABEL_READYBATTLE", TranslationTable.MCSV), LM.Text("ERROR_NOCOST", TranslationTable.MCSV), null, null, DialogButtonType.OneButton);
+			return;
+		}
+		if (!FloorInfoRoot.CanEnter(selectFloorInfo, selectFloorInfo.zoneLevelData))
+		{
 			return;
 		}
 		enterBattleBtn.enabled = false;

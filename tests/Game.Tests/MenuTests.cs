@@ -495,25 +495,32 @@ public class MenuTests : IDisposable
 		Assert.Equal(leader, YPData.userData.currentTeam[0]);
 	}
 
-	// Job 7 rule: the floor detail's "enter" goes on to the helper choice only with the stamina the floor takes and the
-	// stage's daily count not used up; otherwise it offers the stamina refill or says the count is used up.
+	// Job 7 rule (issue 26): a floor chosen from the list is entered only with the stamina it takes and the stage's daily count
+	// not used up: otherwise the preview's "battle" offers the stamina refill or says the count is used up, and nothing is entered.
 	[Theory]
-	[InlineData(21, false, "Quest4")]
 	[InlineData(2, false, "RestoreStaminaDialog")]
 	[InlineData(21, true, "CustomSimpleDialog")]
 	public void FloorEnterChecksStaminaAndDailyLimit(int stamina, bool dailyUsedUp, string outcome)
 	{
-		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		// the first floor cleared: the list's first floor is the second, which takes 3 stamina
+		FriendData[] helpers = _rig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		_rig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
+		_rig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		_rig.BuildMenu().OpenHelperChoice();
+		Assert.Equal(2, _rig.Get<WorldMapController>().selectFloorInfo.floorId);
+		MenuRig.Click(VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(b => b.gameObject.activeSelf));
+		_rig.WaitPage(MenuContent.Quest5);
 		YPData.userData.fillStaminaInSecond = (YPData.userData.maxStamina - stamina) * YPData.userData.rechargeStaminaInSecond;
-		ZoneLevelData stage = new ZoneLevelData { zoneLevelId = 1, stageType = dailyUsedUp ? StageType.DAILY_LIMIT : StageType.MAIN_STORY, dailyLimit = 1 };
-		YPData.userData.dailyPlayedStageIds[1] = 1;
-		FloorInfoRoot info = _rig.Get<WorldMapController>().floorInfo;
-		info.Show(YPData.floors.floorDic[2], stage);
-		info.enterButton.OnClick();
+		if (dailyUsedUp)
+		{
+			YPData.floors.zoneLevelDic[1].stageType = StageType.DAILY_LIMIT;
+			YPData.floors.zoneLevelDic[1].dailyLimit = 1;
+			YPData.userData.dailyPlayedStageIds[1] = 1;
+		}
+		MenuRig.Click(_rig.Get<WorldMapController>().enterBattleBtn);
 		MenuRig.Run(() => false, 30);
-		if (outcome == "Quest4")
-			Assert.Equal(MenuContent.Quest4, _rig.Get<MenuController>().currentView);
-		else
-			Assert.True(DialogManager.GetInstance().IsShowingDialog((DialogTypeDetail)Enum.Parse(typeof(DialogTypeDetail), outcome)));
+		Assert.True(DialogManager.GetInstance().IsShowingDialog((DialogTypeDetail)Enum.Parse(typeof(DialogTypeDetail), outcome)));
+		Assert.NotEqual(GameState.Battling, YPData.gameState);
+		Assert.Equal(MenuContent.Quest5, _rig.Get<MenuController>().currentView);
 	}
 }
