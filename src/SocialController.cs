@@ -912,6 +912,7 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 				}
 			}
 			SetMailContentList(rtnData.mails);
+			DialogManager.GetInstance().CloseDialog();
 			ShowMailContent();
 			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateSocialReminder();
 		}, delegate

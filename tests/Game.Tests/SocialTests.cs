@@ -540,6 +540,25 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
+	// Issue 26: a mail tapped in the mailbox opens its thread, and the loading dialog goes (Back and later dialogs are free).
+	[Fact]
+	public void MailTappedInTheMailboxOpensItsThreadAndTheLoadingDialogGoes()
+	{
+		string a = YPData.userData.uid;
+		string b = SocialRig.Register("device-2");
+		Befriend(a, "device-1", b, "device-2");
+		SocialRig.Await<ReturnJSONData.SocialMailSendMsgData>(done => APICallHelper.MailSend(b, "Hello there", done));
+		SocialRig.LogIn(b, "device-2");
+		SocialRig.Menu();
+		SocialRig.Page(MenuContent.MailBox);
+		MenuRig.Click(VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(o => o.gameObject.activeSelf));
+		MailContentController thread = SocialRig.Get<MailContentController>();
+		SocialRig.Until(() => thread.gameObject.activeSelf);
+		Assert.Equal("Hello there", thread.table.GetComponentInChildren<MailContentDialog>().data.content);
+		SocialRig.Until(() => !DialogManager.GetInstance().isShowing);
+		SocialRig.NoErrors();
+	}
+
 	// Taps the option of the list page's grid with the text and waits until the page it opens is in.
 	static void Tap(string text, MenuContent next)
 	{
