@@ -44,6 +44,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 	public GameObject goWorldMapCardButton;
 	public GameObject goBattleResult;
 	public BattleResultController battleResultController;
+	public EventBannerRoot eventBanner;
 
 	public Dictionary<int, UIAtlas> listViewMonsterIconDic = new Dictionary<int, UIAtlas>();
 	public Dictionary<int, UIAtlas> longMonsterIconDic = new Dictionary<int, UIAtlas>();
@@ -384,13 +385,14 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		{
 		case MenuContent.Quest1:
 			// the home page: the player's data and the helper card; at its first showing the news (and the day's first login's
-			// angel voice) come down
+			// angel voice) come down and the event banners start
 			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateUserData();
 			MenuSceneSingleton<MenuMainController>.GetInstance().ChangeHelperButton();
 			if (!_isHomeShown)
 			{
 				_isHomeShown = true;
 				MenuSceneSingleton<MenuMainController>.GetInstance().InvokeShowDialog();
+				eventBanner.CheckEvent();
 			}
 			goTopPanelHolder.SetActive(true);
 			// the server's news line runs over the home page

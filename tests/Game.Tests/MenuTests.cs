@@ -65,6 +65,8 @@ public class MenuRig : IDisposable
 			// the assistant stays idle (its own area): it is there for the flags the menu reads
 			{ typeof(Live2DManager), c => ((Live2DManager)c).enabled = false },
 			{ typeof(AnnouncementDialog), c => { AnnouncementDialog a = (AnnouncementDialog)c; a.table.gameObject.AddComponent<UIWidget>(); a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>(); } },
+			// the event banner's page dots
+			{ typeof(EventBannerRoot), c => { EventBannerRoot e = (EventBannerRoot)c; for (int i = 0; i < e.balls.Length; i++) e.balls[i] = Child(e.ballGrid.transform, "Ball" + i).AddComponent<UISprite>(); } },
 		};
 		TestEngine.Fresh();
 		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
@@ -442,6 +444,24 @@ public class MenuTests : IDisposable
 		Assert.Contains("The forest is waiting.", titles);
 		Assert.Contains("Double coins", titles);
 		Assert.DoesNotContain("Old event", titles);
+		_rig.NoErrors();
+	}
+
+	// Issue 26: entering the menu, the home page shows the banners of the login's main-menu events running now.
+	[Fact]
+	public void HomePageShowsTheRunningEventBanners()
+	{
+		long now = ServerTime.getCurrentTimeStamp();
+		string image = System.IO.Path.Combine(Application.persistentDataPath, "banner.png");
+		System.IO.File.WriteAllBytes(image, new byte[8]);
+		ReturnJSONData.LoginData.LoginDataNotification news = YPData.notifications;
+		news.loginAdsEvents = new[] { new ReturnJSONData.LoginData.LoginAdsEvent { type = ReturnJSONData.LoginData.LoginAdsType.MainMenu, title = "Spring event",
+			imageUrl = "file://" + image, startTimestamp = now - 3600, endTimestamp = now + 3600 } };
+		YPData.notifications = news;
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		EventBannerRoot banner = _rig.Get<MenuController>().eventBanner;
+		Assert.True(MenuRig.Run(() => banner.widget.gameObject.activeSelf && banner.banner.mainTexture != null));
+		Assert.Equal("Spring event", Assert.Single(banner.events).title);
 		_rig.NoErrors();
 	}
 
