@@ -91,7 +91,9 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		bool isBattleOver = YPData.gameState == GameState.LoseBattle || YPData.gameState == GameState.QuitBattle;
 		if (YPData.gameState == GameState.WinBattle || (isBattleOver && YPData.IsCycleFloor()))
 		{
-			// back from a won (or endless) floor: the door opens on the result (StartBattleResultAnimation)
+			// back from a won (or endless) floor: the menu goes to the result's page (in before the floor's reply comes: the
+			// result's card buttons read the page) and the door opens on the result (StartBattleResultAnimation)
+			ShiftMiddleContent((int)MenuContent.Result2);
 			GameManager.GetInstance().EndGoToMainMenuTransition();
 		}
 		else if (isBattleOver)
@@ -240,8 +242,8 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			return;
 		}
 		// a page shown again with new data (e.g. the friend requests after an answer) is not recorded twice;
-		// the upgrade page's single material choice is a page of its own
-		bool isOtherPage = currentMCO != null && (currentMCO.content != nextMCO.content
+		// the upgrade page's single material choice is a page of its own; the battle result's page is not gone back to
+		bool isOtherPage = currentMCO != null && currentMCO.content != MenuContent.Result2 && (currentMCO.content != nextMCO.content
 			|| (nextMCO.content == MenuContent.Inventory3 && MenuSceneSingleton<InventoryController>.GetInstance().selectedMatIndex >= 0));
 		if (!_isBack && isOtherPage && nextMCO.content != MenuContent.Quest1)
 		{

@@ -60,6 +60,7 @@ public static class BattleRig
 		AudioManager.GetInstance();
 		Prefab(Resources.Load<GameObject>("Prefabs/DoorToBattle/DoorToBattle"), typeof(DoorOperation));
 		Prefab(Resources.Load<GameObject>("Dialogs/SmallDialog"), typeof(SmallDialog));
+		Prefab(Resources.Load<GameObject>("Dialogs/NewCardDialogSP"), typeof(NewCardDialog), c => ((BaseDialog)c).type = DialogType.NewCardDialogSP);
 		Prefab(Resources.Load<TowerResources>("Tower/TowerResources").gameObject, null, _TowerResources);
 		foreach (int id in new[] { 1, 2, 3, 4, 6, 7, 9, 10, 12, 13, 138, 140 })
 			Prefab(Resources.Load<GameObject>("Monsters/" + id), typeof(MonsterPrefabData), m => m.gameObject.AddComponent<BoxCollider>());
@@ -170,7 +171,7 @@ public static class BattleRig
 			Build(false, typeof(GameLoader));
 		else if (scene.name == "LoadingScene2")
 		{
-			Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager));
+			Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager), typeof(MarqueeMessage));
 			Scene<MenuMainController>().enabled = false;
 			new GameObject("OrthCamera", typeof(Camera));
 			Scene<MenuController>().goBattleResult.GetComponent<BattleResultController>().bottomPanel.gameObject.AddComponent<UIScrollView>();
@@ -384,18 +385,23 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 60));
 	}
 
-	// Job 23: the won battle ends through the door to the menu, which reports the floor to the server and plays the result.
+	// Job 23: the won battle ends through the door to the menu (on the result's page), which reports the floor to the server and
+	// plays the result with the card the floor dropped (issue 26).
 	[Fact]
 	public void AWonFloorIsReportedAndTheResultPlays()
 	{
-		BattleRig.ToFirstDrag(4, W, F, N, T, W, F, N, T, W, F);
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
 		int exp = YPData.userData.exp;
 		KillTheWave();
 		KillTheWave();
 		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
 			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton));
-		Assert.Contains(4, YPData.floors.completedFloorIdList);
+		Assert.Contains(2, YPData.floors.completedFloorIdList);
 		Assert.True(YPData.userData.exp > exp);
+		BattleResultController result = MenuController.GetInstance().battleResultController;
+		Assert.Equal(1, YPData.userData.cardDic[Assert.Single(result.resultRewardData.newCardIdList)].monsterId);
+		Assert.True(result.cardButton[0].gameObject.activeSelf);
+		Assert.Equal(MenuContent.Result2, MenuController.GetInstance().currentView);
 	}
 
 	// The enemies at their last hp, a merge of the three lowest bricks, and the round played out.
