@@ -339,7 +339,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		case MenuContent.Social9: title = "LABEL_FRIEND_CONFIRM"; hasGrid = true; sortType = SortType.LoginTime; break;
 		case MenuContent.FriendRequest: title = "LABEL_FDREQUEST"; break;
 		case MenuContent.MailBox: title = "LABEL_MAILBOX"; hasGrid = true; sortType = SortType.MailSendTime; break;
-		case MenuContent.RewardPage: title = "LABEL_REWARD"; break;
+		case MenuContent.RewardPage: title = "LABEL_REWARD"; hasGrid = true; break;
 		case MenuContent.SettingMenu1: title = "LABEL_G_SETTING"; hasGrid = true; break;
 		case MenuContent.SettingMenu2: title = "LABEL_SETTING"; break;
 		case MenuContent.Social6: title = "LABEL_CNGLANG"; hasGrid = true; break;
@@ -547,6 +547,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		case MenuContent.Social8: social.ShowFriendListViewAPI(); return true;
 		case MenuContent.Social9: social.ShowFriendConfirmListAPI(); return true;
 		case MenuContent.MailBox: social.GetMailListAPI(); return true;
+		case MenuContent.RewardPage: social.GetRewardListAPI(); return true;
 		case MenuContent.Social12: social.URLWalkthroughPageAPI(); return true;
 		case MenuContent.Social11: MenuSceneSingleton<UserProfolioController>.GetInstance().GetUserProfolioDataAPI(); return true;
 		case MenuContent.Social13: FriendShowcase.GetInstance().moveInAPI(); return true;

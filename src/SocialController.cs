@@ -760,7 +760,7 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 
 	void CheckRewardIsEmpty()
 	{
-		if (_normalRewardDataList.Count == 0)
+		if (_normalRewardDataList.Count + _missionRewardDataList.Count == 0)
 		{
 			SimpleCallback cb = GameTools.CreateCallback(delegate
 			{
@@ -809,6 +809,77 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 		{
 			_callBack.SendCallback();
 		}
+		_ShowRewardRows();
+		CheckRewardIsEmpty();
+	}
+
+	// The reward page's data (apiUserRewardList): the gifts of the reward box and the missions, each a row.
+	public void GetRewardListAPI()
+	{
+		API.Request<ReturnJSONData.RewardListData>(APIEntry.apiUserRewardList, null, delegate(ReturnJSONData.RewardListData rtnData)
+		{
+			APIReturnProcessHelper.UserDetailData(rtnData.user);
+			YPData.userData.rewardList = new List<JSONData.RewardItemData>(rtnData.items1 ?? new JSONData.RewardItemData[0]);
+			YPData.userData.missionRewardList = new List<JSONData.MissionRewardItemData>(rtnData.items2 ?? new JSONData.MissionRewardItemData[0]);
+			_normalRewardDataList.Clear();
+			_missionRewardDataList.Clear();
+			foreach (JSONData.RewardItemData gift in YPData.userData.rewardList)
+			{
+				RewardData reward = new RewardData { category = RewardCategory.BonusReward, rewardId = gift.id, rewardName = gift.name };
+				_normalRewardDataList.Add(_RewardRow(reward, gift.rewardType, gift.rewardValue));
+			}
+			foreach (JSONData.MissionRewardItemData mission in YPData.userData.missionRewardList)
+			{
+				RewardData reward = new RewardData { category = RewardCategory.MissionReward, missionRewardId = mission.missionRewardId, rewardName = mission.missionTitle,
+					groupTitle = mission.missionGroupTitle, targetRewardValue = mission.criterialValue, currentRewardValue = mission.currentProgress, endTimestamp = mission.endDate,
+					isCompleted = mission.isCompleted, isClaimed = mission.claimedDate > 0, rewardTimestamp = mission.rewardDate };
+				OptionData row = _RewardRow(reward, mission.prizeType, mission.prizeValue);
+				row.isHasProgressBar = true;
+				_missionRewardDataList.Add(row);
+			}
+			MenuSceneSingleton<MenuController>.GetInstance().MoveInViewPart3();
+		});
+	}
+
+	// A row of the reward page for a prize of the server's type (1 stones, 2 coins, 3 cards, 9 several kinds: the reward
+	// dialog checks the inventory's room for the last two; the rest count as coins there); a tap claims it.
+	OptionData _RewardRow(RewardData reward, int prizeType, int prizeValue)
+	{
+		reward.amount = prizeValue;
+		reward.rewardType = prizeType == 1 ? RewardType.MagicStone : prizeType == 3 ? RewardType.Card : prizeType == 9 ? RewardType.MultipleType : RewardType.Gold;
+		OptionData row = new OptionData();
+		row.optionDataType = OptionDataType.Reward;
+		row.isWithIcon = true;
+		row.iconSpriteName = prizeType == 1 ? "icon_stone" : prizeType == 2 ? "icon_coin" : prizeType == 3 ? "icon_card" : "icon_reward";
+		row.rewardData = reward;
+		row.callback = GameTools.CreateCallback(delegate
+		{
+			DialogManager.GetInstance().ShowGetRewardDialog(row, row.iconSpriteName, PublicString.ToCommaString(reward.amount), null, delegate(ReturnJSONData.RewardClaimData rtnData, OptionData claimed, SimpleCallback unblock)
+			{
+				// a claimed mission stays (as obtained); a claimed gift leaves the box
+				if (reward.category == RewardCategory.MissionReward)
+				{
+					reward.isClaimed = true;
+				}
+				else
+				{
+					_normalRewardDataList.Remove(row);
+				}
+				MenuSceneSingleton<ShopController>.GetInstance().block.gameObject.SetActive(false);
+				unblock.SendCallback();
+				_ShowRewardRows();
+				VerticalGridController.GetInstance().gridView.Refresh(false);
+			}, null);
+		});
+		return row;
+	}
+
+	// The gifts, then the missions.
+	void _ShowRewardRows()
+	{
+		optionDataList = new List<OptionData>(_normalRewardDataList);
+		optionDataList.AddRange(_missionRewardDataList);
+		VerticalGridController.GetInstance().gridView.Init(MenuButtonType.Normal, null, null, null, optionDataList);
 	}
 
 	public void ShowChangeLanguage()

@@ -602,29 +602,52 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 6: the news panel tells of the reward box and leads to the reward page; a completed mission's reward confirmed in the
-	// reward dialog is claimed on the server (the player has its stones) and none is left to claim.
+	// The reward page's row of the prize with that name.
+	static NormalOptionButton RewardRow(string name)
+	{
+		return VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().First(o => o.gameObject.activeSelf && o.optionData.rewardData.rewardName == name);
+	}
+
+	// Job 6: the news panel tells of the reward box and leads to the reward page; the completed mission's row, tapped and
+	// confirmed in the reward dialog, is claimed on the server (the player has its stones) and shows as obtained.
 	[Fact]
 	public void MissionRewardConfirmedInTheRewardDialogIsClaimedOnTheServer()
 	{
 		SocialRig.ClearFirstFloor(false);
 		SocialRig.Menu();
+		Assert.Equal(1, YPData.userData.newMissionReward);
 		AnnouncementItem news = SocialRig.Get<MenuMainController>().dialog.GetComponentsInChildren<AnnouncementItem>(true).First(i => i.title.text == YPData.notifications.rewardMessage);
 		news.LikeBtnClick();
-		SocialRig.Until(() => SocialRig.Get<MenuController>().currentView == MenuContent.RewardPage);
-		JSONData.MissionRewardItemData done = SocialRig.Await<ReturnJSONData.RewardListData>(list => API.Request<ReturnJSONData.RewardListData>(APIEntry.apiUserRewardList, null, list)).items2[0];
-		Assert.True(done.isCompleted);
-		Assert.Equal(1, YPData.userData.newMissionReward);
-		RewardData reward = new RewardData { category = RewardCategory.MissionReward, missionRewardId = done.missionRewardId, rewardName = done.missionTitle, rewardType = RewardType.MagicStone, isCompleted = true };
+		SocialRig.Until(() => SocialRig.Get<MenuController>().currentView == MenuContent.RewardPage && !SocialRig.Get<MenuController>().moveViewBlock.gameObject.activeSelf);
 		int stones = YPData.userData.stone;
-		ReturnJSONData.RewardClaimData claimed = null;
-		DialogManager.GetInstance().ShowGetRewardDialog(new OptionData { rewardData = reward }, "icon_stone", done.missionTitle, null, (data, option, callback) => claimed = data, null);
+		MenuRig.Click(RewardRow("Clear the First Battle floor"));
 		SocialRig.Until(() => SocialRig.Current<SmallIconDialog>() != null);
 		SocialRig.Current<SmallIconDialog>().OnConfirmButtonClicked();
-		SocialRig.Until(() => claimed != null);
-		Assert.Equal(3, claimed.rewardResult.diamonds);
-		Assert.Equal(stones + 3, YPData.userData.stone);
+		SocialRig.Until(() => YPData.userData.stone == stones + 3);
 		Assert.Equal(0, YPData.userData.newMissionReward);
+		SocialRig.Until(() => RewardRow("Clear the First Battle floor").rightFrameLabel.text == "[FFED00FF]LABEL_OBTAINED[-]");
+		SocialRig.NoErrors();
+	}
+
+	// Issue 26: the social page's reward button opens the reward page with the reward box's gifts (to obtain) and the missions
+	// (one not done yet); a gift tapped and confirmed is claimed on the server (the player has its coins) and leaves the page.
+	[Fact]
+	public void RewardPageListsTheGiftsAndMissionsAndClaimsAGift()
+	{
+		SocialRig.Menu();
+		SocialRig.Page(MenuContent.Social1);
+		MenuRig.Click(SocialRig.Get<SocialController>().rewardPageBtn);
+		SocialRig.Until(() => SocialRig.Get<MenuController>().currentView == MenuContent.RewardPage && !SocialRig.Get<MenuController>().moveViewBlock.gameObject.activeSelf);
+		Assert.Equal("LABEL_OBTAIN", RewardRow("Welcome gift").rightFrameLabel.text);
+		Assert.Equal("LABEL_OBTAIN", RewardRow("Welcome coins").rightFrameLabel.text);
+		Assert.Equal("LABEL_NOT_COMPLETE", RewardRow("Clear the First Battle floor").rightFrameLabel.text);
+		int gold = YPData.userData.gold;
+		MenuRig.Click(RewardRow("Welcome coins"));
+		SocialRig.Until(() => SocialRig.Current<SmallIconDialog>() != null);
+		SocialRig.Current<SmallIconDialog>().OnConfirmButtonClicked();
+		SocialRig.Until(() => YPData.userData.gold == gold + 1000);
+		SocialRig.Until(() => VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().Count(o => o.gameObject.activeSelf) == 2);
+		Assert.DoesNotContain("Welcome coins", VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().Where(o => o.gameObject.activeSelf).Select(o => o.optionData.rewardData.rewardName));
 		SocialRig.NoErrors();
 	}
 }
