@@ -53,7 +53,8 @@ public class CardTests : IDisposable
 		inventory.confirmUpgradeBtn.OnClick();
 		Assert.True(MenuRig.Run(() => !YPData.userData.cardDic.ContainsKey(drawn[0].cardId)), string.Join("\n", _rig.errors));
 		Assert.False(YPData.userData.cardDic.ContainsKey(drawn[1].cardId));
-		Assert.True(YPData.userData.cardDic[leader.cardId].exp >= leader.exp + preview);
+		// exactly the materials' exp, or 1.5 or 2 times it for a lucky merge
+		Assert.Contains(YPData.userData.cardDic[leader.cardId].exp - leader.exp, new[] { preview, preview * 3 / 2, preview * 2 });
 		Assert.Equal(gold - 2 * 100 * leader.level, YPData.userData.gold);
 		_rig.NoErrors();
 	}
@@ -131,20 +132,20 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 26 rule: the sorts order the cards by their key (then monster number, then exp); the helper card is left out here
-	// (it is always first).
+	// Job 26 rule: the sorts order the cards by their key, the stats highest first, ties by monster number; the helper card is
+	// left out here (it is always first). The starting cards, given out of order: monsters 3, 6, 9, 12 of attack 100, 110, 120,
+	// 130, life 400, 380, 350, 330, recovery 50, 45, 50, 55 and the elements water, fire, wind, thunder.
 	[Theory]
-	[InlineData(SortType.Attack, "attack")]
-	[InlineData(SortType.Life, "hp")]
-	[InlineData(SortType.Recover, "recover")]
-	[InlineData(SortType.Element, "element")]
-	[InlineData(SortType.MonsterId, "id")]
-	public void SortOrdersTheCardsByItsKey(SortType sort, string key)
+	[InlineData(SortType.Attack, new[] { 12, 9, 6, 3 })]
+	[InlineData(SortType.Life, new[] { 3, 6, 9, 12 })]
+	[InlineData(SortType.Recover, new[] { 12, 3, 9, 6 })]
+	[InlineData(SortType.Element, new[] { 3, 6, 9, 12 })]
+	[InlineData(SortType.MonsterId, new[] { 3, 6, 9, 12 })]
+	public void SortOrdersTheCardsByItsKey(SortType sort, int[] monsters)
 	{
-		List<CardButtonData> cards = YPData.userData.cardDic.Values.Where(c => !c.isHelperCard).Select(c => new CardButtonData(c, false)).ToList();
-		Func<Card, int> by = c => key == "attack" ? -c.attack : key == "hp" ? -c.hp : key == "recover" ? -c.recover : key == "element" ? (int)c.attribute : c.monsterId;
-		List<Card> sorted = new GameObject("Filter").AddComponent<FilterSortingController>().sortToList(cards, sort).Select(d => d.card).ToList();
-		Assert.Equal(sorted.OrderBy(by).ThenBy(c => c.monsterId).Select(c => c.monsterId), sorted.Select(c => c.monsterId));
+		List<CardButtonData> cards = new[] { 9, 3, 12, 6 }.Select(m => new CardButtonData(YPData.userData.cardDic.Values.First(c => !c.isHelperCard && c.monsterId == m), false)).ToList();
+		List<CardButtonData> sorted = new GameObject("Filter").AddComponent<FilterSortingController>().sortToList(cards, sort);
+		Assert.Equal(monsters, sorted.Select(d => d.card.monsterId));
 	}
 
 	// Job 26 rule: the filter keeps the cards of any chosen element (0-4) and any chosen race (5 on: Human, ...), both when
