@@ -759,6 +759,8 @@ public class APIReturnProcessHelper
         {
             YPData.setting.MusicVolume = data.preference.MusicVolume;
             YPData.setting.SFXVolume = data.preference.SfxVolume;
+            AudioManager.GetInstance().bgmVolume = YPData.setting.MusicVolume;
+            AudioManager.GetInstance().sfxVolume = YPData.setting.SFXVolume;
             YPData.setting.previewStyle = false;
             YPData.setting.isShowStatusBar = data.preference.isShowStatusBar;
             YPData.setting.isNotification = data.preference.isNotification;

@@ -95,11 +95,13 @@ public class AudioManager : BaseSingleton<AudioManager>
 	public void PauseMusic()
 	{
 		_isPaused = true;
+		_music.Pause();
 	}
 
 	public void ResumeMusic()
 	{
 		_isPaused = false;
+		_music.UnPause();
 	}
 
 	public bool isMusicPlaying(BGMusic music)
@@ -132,6 +134,9 @@ public class AudioManager : BaseSingleton<AudioManager>
 	{
 		_fade = Mathf.MoveTowards(_fade, _fadeTarget, _fadeSpeed * Time.unscaledDeltaTime);
 		_lower = Mathf.MoveTowards(_lower, _lowerTarget, _lowerSpeed * Time.unscaledDeltaTime);
+		_music.volume = musicVolume;
+		foreach (AudioSource source in _sfx)
+			source.volume = sfxVolume;
 		if (!_isPlaying || _isPaused)
 			return;
 		if (_fadeTarget == 0f && _fade == 0f)
@@ -148,6 +153,7 @@ public class AudioManager : BaseSingleton<AudioManager>
 	private void _Stop()
 	{
 		_isPlaying = false;
+		_music.Stop();
 		_music.clip = null;
 	}
 

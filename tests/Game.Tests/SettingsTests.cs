@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,39 @@ public class SettingsTests : IDisposable
 	{
 		_server.Dispose();
 		PlayerLoop.Reset();
+	}
+
+	// Job 34: the volumes the player sets go to the server as the settings are sent, and its answer sets the sound: the
+	// music and effect channels carry them, the assistant's voice lowers the music, a pause pauses it, a stop fades it out.
+	[Fact]
+	public void VolumeSettingsReachTheSoundChannels()
+	{
+		SocialRig.Scene();
+		// a minute of home music (no clip file here)
+		object music = typeof(ResourcesManager).GetField("bgmDic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ResourcesManager.GetInstance());
+		((Dictionary<BGMusic, AudioClip>)music)[BGMusic.HOME_BGM] = AudioClip.Create("home", 44100 * 60, 1, 44100, false);
+		AudioManager sound = AudioManager.GetInstance();
+		sound.PlayBGMusic(BGMusic.HOME_BGM);
+		YPData.setting.MusicVolume = 0.5f;
+		YPData.setting.SFXVolume = 0.25f;
+		SocialRig.Await<ReturnJSONData.UserSyncData>(done => APICallHelper.PreferenceSetting(YPData.setting.ServerSettingData(), done, null));
+		TestEngine.Frames(1);
+		AudioSource[] channels = sound.GetComponents<AudioSource>();
+		Assert.Equal(0.5f, channels[0].volume);
+		Assert.All(channels.Skip(1), c => Assert.Equal(0.25f, c.volume));
+		Live2DManager.GetInstance().PlayDailyVoiceVO();
+		TestEngine.Frames(30);
+		Assert.Equal(0.15f, channels[0].volume, 3);
+		sound.PauseMusic();
+		Assert.False(channels[0].isPlaying);
+		sound.ResumeMusic();
+		Assert.True(channels[0].isPlaying);
+		sound.StopMusic(1f);
+		TestEngine.Frames(15);
+		Assert.InRange(channels[0].volume, 0.01f, 0.14f);
+		TestEngine.Frames(30);
+		Assert.False(channels[0].isPlaying);
+		SocialRig.NoErrors();
 	}
 
 	// Job 35: dialogs queue and show one at a time; a button calls its callback and the next dialog follows.
