@@ -44,10 +44,15 @@ public class AmplificationUI : MonoBehaviour
 		}
 	}
 
-	// The card data have no amplify value: a material gives its monster's stars plus the AP it carries itself.
+	// The card's monster names its materials (the server's lists): a card of a series of apSeriesList gives 1 AP, a
+	// monster of apDirectUpList a whole AP level.
 	public int GetAmplifyPoint(Card card)
 	{
-		return card.monster.star + card.hpAP + card.atkAP + card.recAP + card.unassignAP;
+		if (_card.monster.apDirectUpList.Contains(card.monsterId))
+		{
+			return 5;
+		}
+		return _card.monster.apSeriesList.Contains(card.monster.series) ? 1 : 0;
 	}
 
 	// What the materials give, up to the AP the card can still take.
@@ -65,10 +70,9 @@ public class AmplificationUI : MonoBehaviour
 		return Mathf.Clamp(total, 0, Mathf.Max(0, room));
 	}
 
-	// A material is another card of the same monster series, or a Special-race card.
 	public bool IsAmplifyMaterial(Card card)
 	{
-		return card.cardId != _card.cardId && (card.monster.series == _card.monster.series || card.race == RacialType.Special);
+		return card.cardId != _card.cardId && GetAmplifyPoint(card) > 0;
 	}
 
 	public void Setup(Card card)

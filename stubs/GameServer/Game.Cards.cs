@@ -100,18 +100,19 @@ namespace GameServer
 			return UserBlock(u);
 		}
 
-		// Amplify (AmplificationUI): materials of the card's series (or of the Special race, 8) give their monster's stars and the
-		// AP they carry; the points, up to the AP the card can still take (its monster's maxAP), go to the stat of amplifyType
-		// (0 hp, 1 attack, 2 recovery).
+		// Amplify (AmplificationUI): the card's monster names its materials: a card of a series of apSeries gives 1 AP, a monster
+		// of apDirectUp a whole AP level (5); the points, up to the AP the card can still take (its monster's maxAP), go to the
+		// stat of amplifyType (0 hp, 1 attack, 2 recovery).
 		private JObject CardAmplify(JObject r, User u)
 		{
 			CardState target = OwnCard(u, I(r, "sourceCardId"));
 			List<CardState> materials = Materials(u, Ids(S(r, "targetCardIds")), target.cardId);
 			MonsterRow m = _data.monsters[target.monsterId];
+			Func<CardState, int> give = c => m.apDirectUp.Contains(c.monsterId) ? 5 : m.apSeries.Contains(_data.monsters[c.monsterId].series) ? 1 : 0;
 			int type = I(r, "amplifyType"), room = m.maxAP - target.hpAP - target.atkAP - target.recAP - target.unassignAP;
-			if (room <= 0 || type < 0 || type > 2 || materials.Any(c => _data.monsters[c.monsterId].series != m.series && _data.monsters[c.monsterId].race != 8))
+			if (room <= 0 || type < 0 || type > 2 || materials.Any(c => give(c) == 0))
 				throw Stop("This card cannot be amplified with these materials.");
-			int points = Math.Min(room, materials.Sum(c => _data.monsters[c.monsterId].star + c.hpAP + c.atkAP + c.recAP + c.unassignAP));
+			int points = Math.Min(room, materials.Sum(give));
 			if (type == 0) target.hpAP += points;
 			else if (type == 1) target.atkAP += points;
 			else target.recAP += points;

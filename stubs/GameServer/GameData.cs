@@ -14,6 +14,8 @@ namespace GameServer
 	{
 		public int id, attribute, series, race, star, maxLevel, maxAP, expType, growthType, baseMergeExp, incMergeExp, baseSellCoin, incSellCoin, evolveTo, skillCap;
 		public List<int> evolveFrom = new List<int>();
+		// Its amplify materials: cards of these series, and these monsters (each a whole AP level).
+		public List<int> apSeries, apDirectUp;
 
 		// The game's card curve (Card.LevelToExp): exp of a level for the monster's growth type.
 		public int LevelToExp(int level)
@@ -99,7 +101,7 @@ namespace GameServer
 			{
 				int[] v = Ints(r, 0, 2, 6, 18, 19, 20, 21, 22, 23, 24, 28, 3, 4, 5, 30);
 				MonsterRow m = new MonsterRow { id = v[0], attribute = v[1], maxLevel = v[2], expType = v[3], growthType = v[4], baseMergeExp = v[5], incMergeExp = v[6], baseSellCoin = v[7], incSellCoin = v[8], evolveTo = v[9], skillCap = v[10],
-					series = v[11], race = v[12], star = v[13], maxAP = v[14] };
+					series = v[11], race = v[12], star = v[13], maxAP = v[14], apSeries = r[31].Split('#').Select(int.Parse).ToList(), apDirectUp = r[32].Split('#').Select(int.Parse).ToList() };
 				foreach (string c in r[25].Split(',', StringSplitOptions.RemoveEmptyEntries))
 					m.evolveFrom.AddRange(Enumerable.Repeat(int.Parse(c.Split('@')[0]), int.Parse(c.Split('@')[1])));
 				monsters[m.id] = m;

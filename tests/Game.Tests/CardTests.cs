@@ -58,16 +58,16 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 25: the amplify screen (opened on the card as the amplify button of its profile opens it) takes a material of the
-	// card's series from the amplify page; confirmed for attack, the server adds the material's amplify points to the card's
-	// attack and takes the material.
+	// Job 25: the amplify screen (opened on the card as the amplify button of its profile opens it) takes a material that
+	// its monster's server lists name from the amplify page (a card of a listed series gives 1 AP, a listed monster 5);
+	// confirmed for attack, the server adds those points to the card's attack and takes the material.
 	[Fact]
-	public void AmplifyGivesTheMaterialsPointsToTheChosenStat()
+	public void AmplifyTakesTheMaterialsTheServersListsName()
 	{
-		Card[] drawn = _rig.Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 2, done));
+		Card material = _rig.Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 1, done))[0];
 		AmplificationUI template = (AmplificationUI)_rig.Prefab("Prefabs/Amplification/AmplificationUI", typeof(AmplificationUI));
-		Card material = drawn.First(d => YPData.userData.currentTeam.Values.Any(id => YPData.userData.cardDic[id].monster.series == d.monster.series));
-		Card target = YPData.userData.currentTeam.Values.Select(id => YPData.userData.cardDic[id]).First(c => c.monster.series == material.monster.series);
+		Card target = YPData.userData.currentTeam.Values.Select(id => YPData.userData.cardDic[id]).First(c => c.monster.apSeriesList.Contains(material.monster.series) || c.monster.apDirectUpList.Contains(material.monsterId));
+		int points = target.monster.apDirectUpList.Contains(material.monsterId) ? 5 : 1;
 		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
 		AmplificationUI ui = GameTools.AddChild(_rig.Get<MenuController>().uiroot.gameObject, template.gameObject, true).GetComponent<AmplificationUI>();
 		ui.Setup(target);
@@ -77,10 +77,11 @@ public class CardTests : IDisposable
 		_rig.GridButton(c => c.cardId == material.cardId).OnClick();
 		_rig.Get<InventoryController>().confirmSellCardBtn.OnClick();
 		_rig.WaitPage(MenuContent.Quest1);
+		Assert.EndsWith(": " + points, ui.pointLabel.text);
 		ui.statToggles[1].value = true;
 		ui.confirmButton.OnClick();
 		Assert.True(MenuRig.Run(() => !YPData.userData.cardDic.ContainsKey(material.cardId)), string.Join("\n", _rig.errors));
-		Assert.Equal(material.monster.star, YPData.userData.cardDic[target.cardId].atkAP);
+		Assert.Equal(points, YPData.userData.cardDic[target.cardId].atkAP);
 		Assert.Equal(0, YPData.userData.cardDic[target.cardId].hpAP);
 		_rig.NoErrors();
 	}
