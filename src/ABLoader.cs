@@ -4,8 +4,9 @@ using LitJson;
 using UnityEngine;
 
 // The asset-bundle queue. The server's bundle list (name -> "hash|type|orgName", from apiBundleCheck) is kept on disk with
-// the config's hash; a list whose hash the config no longer gives is dropped. AddDownload queues a listed bundle that is not
-// on disk, DownloadAll every missing one; the AssetsBundleDownloader fetches the queue from the config's bundle address.
+// the config's hash; a list whose hash the config no longer gives is dropped. AddDownload queues a listed bundle whose file
+// is missing or has another hash than the list's, DownloadAll every such one; the AssetsBundleDownloader fetches the queue
+// from the config's bundle address.
 // With no list or no address nothing is queued or fetched and the callback comes at once.
 public class ABLoader : MonoBehaviour
 {
@@ -78,14 +79,14 @@ public class ABLoader : MonoBehaviour
 		_QueueMissing(parts => parts[1] == ((int)type).ToString() && parts[2] == orgName);
 	}
 
-	// Downloads every listed bundle that is missing, then calls back.
+	// Downloads every listed bundle that is missing or changed, then calls back.
 	public void DownloadAll(SimpleCallback callback)
 	{
 		_QueueMissing(parts => true);
 		StartDownload(callback);
 	}
 
-	// Asks the server for the bundle list and fetches the shared data bundles (CSV, Bytes, Texture) that are missing.
+	// Asks the server for the bundle list and fetches the shared data bundles (CSV, Bytes, Texture) that are missing or changed.
 	public void UpdateAssetsBundle()
 	{
 		isLoading = true;
@@ -127,7 +128,7 @@ public class ABLoader : MonoBehaviour
 			string name = abJsonData.GetKey(i);
 			string[] parts = abJsonData[i].ToString().Split('|');
 			string path = AssetsBundleHelper.BundlePath(name);
-			if (parts.Length < 3 || !match(parts) || File.Exists(path) || _queue.Exists(b => b.fileName == path))
+			if (parts.Length < 3 || !match(parts) || AssetsBundleHelper.FileHash(path) == parts[0] || _queue.Exists(b => b.fileName == path))
 				continue;
 			_queue.Add(new BundleInfo(path, name + ".zip", parts[0], (AssetsBundleType)int.Parse(parts[1])));
 		}

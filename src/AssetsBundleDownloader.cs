@@ -48,6 +48,12 @@ public class AssetsBundleDownloader : MonoBehaviour
 				Directory.CreateDirectory(folder);
 				using (ZipArchive zip = new ZipArchive(new MemoryStream(www.bytes)))
 					zip.ExtractToDirectory(folder, true);
+				// not the list's file: gone, so that the next check fetches it again
+				if (AssetsBundleHelper.FileHash(bundle.fileName) != bundle.hash)
+				{
+					Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + " does not hold the listed bundle");
+					File.Delete(bundle.fileName);
+				}
 			}
 			catch (InvalidDataException e)
 			{

@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 34-36, 38, 42: settings and language, the dialog service, purchases and diamond uses, sharing, the debug data builders.
+// Jobs 4, 34-36, 38, 42: bundles fetched from the settings page, settings and language, the dialog service, purchases and
+// diamond uses, sharing, the debug data builders.
 [Collection("GameServer")]
 public class SettingsTests : IDisposable
 {
@@ -47,6 +52,30 @@ public class SettingsTests : IDisposable
 		Assert.InRange(channels[0].volume, 0.01f, 0.14f);
 		TestEngine.Frames(30);
 		Assert.False(channels[0].isPlaying);
+		SocialRig.NoErrors();
+	}
+
+	// Job 4: "download all" on the settings page fetches again a bundle whose file differs from the bundle list's hash (a
+	// bundle the list has changed since the file was fetched).
+	[Fact]
+	public void DownloadAllFetchesABundleWhoseHashChanged()
+	{
+		SocialRig.Menu();
+		string address = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(address);
+		using (ZipArchive zip = ZipFile.Open(Path.Combine(address, "b1.zip"), ZipArchiveMode.Create))
+		using (StreamWriter entry = new StreamWriter(zip.CreateEntry("b1.unity3d").Open()))
+			entry.Write("version 2");
+		File.WriteAllText(AssetsBundleHelper.BundlePath("b1"), "version 1");
+		string hash = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("version 2"))).Replace("-", "").ToLower();
+		YPData.assetsBundleDownloadPath = "file://" + address;
+		ABLoader.StoreJson(LitJson.JsonMapper.ToObject("{\"b1\":\"" + hash + "|3|b1\"}"));
+		SocialRig.Page(MenuContent.SettingMenu1);
+		VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().First(o => o.optionData.text == "DIALOG_DL_AUTO").OnClick();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null && SocialRig.Current<SmallDialog>().titleLabel.text == "DIALOG_DL_COMPLETED");
+		Assert.Equal("version 2", File.ReadAllText(AssetsBundleHelper.BundlePath("b1")));
 		SocialRig.NoErrors();
 	}
 
