@@ -1,7 +1,8 @@
 using System;
 
-// The server's clock: setTimeStampByServer pins the server's unix time (seconds) to the device's UTC clock at that moment,
-// and "now" runs on from there with the device clock. LocalTimezone is the player's zone in hours, as the server sends it.
+// The server's clock: setTimeStampByServer pins the server's unix time (seconds) to the game's running clock
+// (Time.realtimeSinceStartup) at that moment, and "now" runs on from there with that clock, whatever the device's date.
+// ServerUtcNow is the server's time of the last sync. LocalTimezone is the player's zone in hours, as the server sends it.
 public static class ServerTime
 {
 	private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -9,16 +10,18 @@ public static class ServerTime
 	public static DateTime ServerUtcNow = DateTime.UtcNow;
 	public static long ServerTimeStamp = (long)(DateTime.UtcNow - EPOCH).TotalSeconds;
 	public static long LocalTimezone = (long)Math.Round((DateTime.Now - DateTime.UtcNow).TotalHours);
+	private static float _syncedAt = UnityEngine.Time.realtimeSinceStartup;
 
 	public static void setTimeStampByServer(long timeStamp)
 	{
-		ServerUtcNow = DateTime.UtcNow;
+		ServerUtcNow = getRelativeDateTime(timeStamp);
 		ServerTimeStamp = timeStamp;
+		_syncedAt = UnityEngine.Time.realtimeSinceStartup;
 	}
 
 	public static double getCurrentTimeStampDouble(double offset = 0)
 	{
-		return ServerTimeStamp + (DateTime.UtcNow - ServerUtcNow).TotalSeconds + offset;
+		return ServerTimeStamp + (UnityEngine.Time.realtimeSinceStartup - _syncedAt) + offset;
 	}
 
 	public static long getCurrentTimeStamp(long offset = 0)

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -76,6 +77,22 @@ public class SettingsTests : IDisposable
 		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
 		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null && SocialRig.Current<SmallDialog>().titleLabel.text == "DIALOG_DL_COMPLETED");
 		Assert.Equal("version 2", File.ReadAllText(AssetsBundleHelper.BundlePath("b1")));
+		SocialRig.NoErrors();
+	}
+
+	// Job 6 rule: between the server's replies its clock runs with the game's own clock, not the device's: when the device's
+	// clock moves on (a second of it with no frame of the game, as a changed date moves it) a news line about to end still
+	// runs.
+	[Fact]
+	public void ServerClockRunsWithTheGamesClockNotTheDevices()
+	{
+		SocialRig.Menu();
+		long now = ServerTime.getCurrentTimeStamp();
+		MarqueeMessage.QueueMessages(new[] { new MarqueeMessageData { id = 1, startTimestamp = (int)now - 60, endTimestamp = (int)now + 1, message = "Double coins end soon" } });
+		Thread.Sleep(1100);
+		MarqueeMessage marquee = SocialRig.Get<MarqueeMessage>();
+		marquee.ShowMessage();
+		Assert.True(marquee.isShow);
 		SocialRig.NoErrors();
 	}
 
