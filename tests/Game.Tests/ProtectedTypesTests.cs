@@ -52,6 +52,45 @@ public class ProtectedTypesTests
 		}
 	}
 
+	// Whatever key a value gets when it is stored (ten in a row get each one, by the constructor or by a setter), its hidden
+	// copy does not hold it in clear: a memory editor that changes every copy holding the value (the visible one only) is
+	// reported when the game reads it. An unset field reads 0, unreported.
+	[Fact]
+	public void StoredValueChangedInMemoryIsReported()
+	{
+		CheatDetectorCollection.EnsureDetector();
+		int reports = 0;
+		CheatDetector.CheatDetectedHandler onDetect = o => reports++;
+		CheatDetector.OnDetectMemoryModification += onDetect;
+		try
+		{
+			Assert.Equal(0, (int)default(intProtected));
+			List<object> stored = new List<object>();
+			for (int i = 0; i < 10; i++)
+				stored.Add((intProtected)1234);
+			for (int i = 0; i < 10; i++)
+			{
+				intProtected stepped = 1233;
+				stepped++;
+				stored.Add(stepped);
+			}
+			FieldInfo[] copies = { typeof(intProtected).GetField("mValue", BindingFlags.NonPublic | BindingFlags.Instance), typeof(intProtected).GetField("mFake", BindingFlags.NonPublic | BindingFlags.Instance) };
+			foreach (object value in stored)
+			{
+				Assert.NotEqual(1234, copies[0].GetValue(value));
+				foreach (FieldInfo copy in copies)
+					if ((int)copy.GetValue(value) == 1234)
+						copy.SetValue(value, 9999);
+				int read = (intProtected)value;
+			}
+			Assert.Equal(stored.Count, reports);
+		}
+		finally
+		{
+			CheatDetector.OnDetectMemoryModification -= onDetect;
+		}
+	}
+
 	// a's hidden (encrypted) copy is overwritten with b's, as a memory editor would
 	static T Tampered<T>(T a, T b, string field)
 	{

@@ -69,7 +69,7 @@ namespace AntiCheatTools.ProtectedTypes
 				mKeys = null;
 			}
 
-			mIndex = ++sIndex % (sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length;
+			mIndex = ++sIndex % ((sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length - 1) + 1;
 
 			mFake = value;
 			mValue = CalcDouble(value, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
@@ -163,7 +163,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % Keys.Length;
+				mIndex = mIndex % (Keys.Length - 1) + 1;
 			}
 			return Keys [mIndex];
 		}
@@ -207,10 +207,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			set
 			{
-				// A temporary var-key encryption on first key to fake static internal key assignment
-				mIndex = 0;
-				mFake = CalcDouble(value, Keys[0]);
-				mValue = value;
+				Unprotected = value;
 			}
 		}
         #endregion
@@ -501,7 +498,7 @@ namespace AntiCheatTools.ProtectedTypes
 				mKeys = null;
 			}
 
-			mIndex = ++sIndex % (sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length;
+			mIndex = ++sIndex % ((sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length - 1) + 1;
 
 			mFake = value;
 			mValue = CalcFloat(value, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
@@ -595,7 +592,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % Keys.Length;
+				mIndex = mIndex % (Keys.Length - 1) + 1;
 			}
 			return Keys[mIndex];
 		}
@@ -639,10 +636,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			set
 			{
-				// A temporary var-key encryption on first key to fake static internal key assignment
-				mIndex = 0;
-				mFake = CalcFloat(value, Keys[0]);
-				mValue = value;
+				Unprotected = value;
 			}
 		}
         #endregion
@@ -933,7 +927,7 @@ namespace AntiCheatTools.ProtectedTypes
 				mKeys = null;
 			}
 
-			mIndex = ++sIndex % (sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length;
+			mIndex = ++sIndex % ((sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length - 1) + 1;
 
 			mFake  = value;
 			mValue = value ^ (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex];
@@ -1027,7 +1021,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % Keys.Length;
+				mIndex = mIndex % (Keys.Length - 1) + 1;
 			}
 			return Keys [mIndex];
 		}
@@ -1071,10 +1065,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			set
 			{
-				// A temporary var-key encryption on first key to fake static internal key assignment
-				mIndex = 0;
-				mFake  = value ^ Keys[0];
-				mValue = value;
+				Unprotected = value;
 			}
 		}
         #endregion
@@ -1305,7 +1296,7 @@ namespace AntiCheatTools.ProtectedTypes
 				mKeys = null;
 			}
 
-			mIndex = ++sIndex % (sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length;
+			mIndex = ++sIndex % ((sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length - 1) + 1;
 
 			mFake = value;
 			mValue = value ^ (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex];
@@ -1399,7 +1390,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % Keys.Length;
+				mIndex = mIndex % (Keys.Length - 1) + 1;
 			}
 			return Keys [mIndex];
 		}
@@ -1443,10 +1434,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			set
 			{
-				// A temporary var-key encryption on first key to fake static internal key assignment
-				mIndex = 0;
-				mFake = value ^ Keys[0];
-				mValue = value;
+				Unprotected = value;
 			}
 		}
         #endregion
@@ -1677,7 +1665,7 @@ namespace AntiCheatTools.ProtectedTypes
 				mKeys = null;
 			}
 
-			mIndex = ++sIndex % (sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length;
+			mIndex = ++sIndex % ((sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length - 1) + 1;
 
 			mFake = value;
 			mValue = (sbyte)(value ^ (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
@@ -1771,7 +1759,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % Keys.Length;
+				mIndex = mIndex % (Keys.Length - 1) + 1;
 			}
 			return Keys [mIndex];
 		}
@@ -1815,10 +1803,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			set
 			{
-				// A temporary var-key encryption on first key to fake static internal key assignment
-				mIndex = 0;
-				mFake = (sbyte)(value ^ Keys[0]);
-				mValue = value;
+				Unprotected = value;
 			}
 		}
         #endregion
@@ -2048,7 +2033,7 @@ namespace AntiCheatTools.ProtectedTypes
 				mKeys = null;
 			}
 
-			mIndex = ++sIndex % (sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length;
+			mIndex = ++sIndex % ((sAllowRuntimeKeysUpdate ? mKeys : KEYS).Length - 1) + 1;
 
 			mFake = value;
 			mValue = (short)(value ^ (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
@@ -2142,7 +2127,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % Keys.Length;
+				mIndex = mIndex % (Keys.Length - 1) + 1;
 			}
 			return Keys [mIndex];
 		}
@@ -2180,10 +2165,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 			set
 			{
-				// A temporary var-key encryption on first key to fake static internal key assignment
-				mIndex = 0;
-				mFake = (short)(value ^ Keys[0]);
-				mValue = value;
+				Unprotected = value;
 			}
 		}
         #endregion
