@@ -21,7 +21,7 @@ public static class ServerTime
 
 	public static double getCurrentTimeStampDouble(double offset = 0)
 	{
-		return ServerTimeStamp + (UnityEngine.Time.realtimeSinceStartup - _syncedAt) + offset;
+		return ServerTimeStamp + (double)(UnityEngine.Time.realtimeSinceStartup - _syncedAt) + offset;
 	}
 
 	public static long getCurrentTimeStamp(long offset = 0)
