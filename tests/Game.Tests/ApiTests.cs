@@ -404,11 +404,11 @@ public class ApiTests : IDisposable
 	}
 
 	// The update fetches the listed shared bundles missing on the device from the config's address and unpacks them;
-	// one already on the device is not fetched again, and monster bundles wait until a monster needs them.
+	// one already on the device (with the list's hash) is not fetched again, and monster bundles wait until a monster needs them.
 	[Fact]
 	public void BundleUpdateFetchesOnlyMissingSharedBundles()
 	{
-		_rig = new NetRig().WithScript("{\"csvA\":\"h1|1|10\",\"texB\":\"h2|3|11\",\"mon5\":\"h3|0|5\"}");
+		_rig = new NetRig().WithScript("{\"csvA\":\"" + Sha1("from the site") + "|1|10\",\"texB\":\"" + Sha1("on the device") + "|3|11\",\"mon5\":\"h3|0|5\"}");
 		string site = Path.Combine(Application.persistentDataPath, "site");
 		foreach (string name in new[] { "csvA", "texB", "mon5" })
 			Zip(Path.Combine(site, name + ".zip"), name + ".unity3d", "from the site");
@@ -429,12 +429,20 @@ public class ApiTests : IDisposable
 		Assert.False(File.Exists(AssetsBundleHelper.BundlePath("mon5")));
 	}
 
-	private static void Zip(string path, string entry, string text)
+	// A bundle site's zip of one entry holding the text.
+	public static void Zip(string path, string entry, string text)
 	{
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Create))
 		using (StreamWriter writer = new StreamWriter(zip.CreateEntry(entry).Open()))
 			writer.Write(text);
+	}
+
+	// A bundle list's hash of a file holding the text: its SHA1 in lower-case hex.
+	public static string Sha1(string text)
+	{
+		byte[] hash = System.Security.Cryptography.SHA1.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(text));
+		return BitConverter.ToString(hash).Replace("-", "").ToLower();
 	}
 }
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -62,15 +59,11 @@ public class SettingsTests : IDisposable
 	public void DownloadAllFetchesABundleWhoseHashChanged()
 	{
 		SocialRig.Menu();
-		string address = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(address);
-		using (ZipArchive zip = ZipFile.Open(Path.Combine(address, "b1.zip"), ZipArchiveMode.Create))
-		using (StreamWriter entry = new StreamWriter(zip.CreateEntry("b1.unity3d").Open()))
-			entry.Write("version 2");
+		string site = Path.Combine(Application.persistentDataPath, "site");
+		ApiTests.Zip(Path.Combine(site, "b1.zip"), "b1.unity3d", "version 2");
 		File.WriteAllText(AssetsBundleHelper.BundlePath("b1"), "version 1");
-		string hash = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("version 2"))).Replace("-", "").ToLower();
-		YPData.assetsBundleDownloadPath = "file://" + address;
-		ABLoader.StoreJson(LitJson.JsonMapper.ToObject("{\"b1\":\"" + hash + "|3|b1\"}"));
+		YPData.assetsBundleDownloadPath = "file://" + site;
+		ABLoader.StoreJson(LitJson.JsonMapper.ToObject("{\"b1\":\"" + ApiTests.Sha1("version 2") + "|3|b1\"}"));
 		SocialRig.Page(MenuContent.SettingMenu1);
 		VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().First(o => o.optionData.text == "DIALOG_DL_AUTO").OnClick();
 		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
