@@ -1041,7 +1041,7 @@ public partial class API : MonoBehaviour
                     }
                 }
                 extra.Add("loginType", YPData.userData.loginType);
-                extra.Add("clientUniqueKey", YPData.userData.clientUniqueKey);
+                extra.Add("clientUniqueKey", GameUtils.GetUniqueClientKey());
                 if (YPData.userData.serverUniqueKey.Length > 0)
                 {
                     extra.Add("serverUniqueKey", YPData.userData.serverUniqueKey);

@@ -1,8 +1,7 @@
 using System;
-using System.Collections;
 using UnityEngine;
 
-// NGUI fades and count-ups played by a hidden runner, and the global blink that "new" tags and alternating labels follow:
+// NGUI fades and count-ups run by GameTools.DoAction, and the global blink that "new" tags and alternating labels follow:
 // every half cycle globalAlpha fades in, holds and fades out (beyond 0..1, callers clamp it), then globalBool flips and
 // globalAlphaDelegate is called; globalAlpha3 pulses and globalTweenValue goes 0..1..0 for colour tweens.
 public static class AnimationHelper
@@ -11,8 +10,8 @@ public static class AnimationHelper
 
 	private const float HALF_CYCLE = 1.5f;
 
-	private static Runner _runner;
 	private static GlobalAlphaDelegate _globalAlphaDelegate;
+	private static CoroutineHelper _blink;
 
 	public static float globalAlpha
 	{
@@ -40,8 +39,13 @@ public static class AnimationHelper
 
 	public static GlobalAlphaDelegate globalAlphaDelegate
 	{
-		get { _GetRunner(); return _globalAlphaDelegate; }
-		set { _GetRunner(); _globalAlphaDelegate = value; }
+		get { return _globalAlphaDelegate; }
+		set
+		{
+			_globalAlphaDelegate = value;
+			if (_blink == null && value != null)
+				_Blink(globalBool);
+		}
 	}
 
 	public static void FadeUIWidget(UIWidget widget, float from, float to, float duration, float delay = 0f, EaseType easeType = EaseType.Default, SimpleCallback callback = null)
@@ -69,72 +73,54 @@ public static class AnimationHelper
 	// Counts the label from one value to the other in the given number of steps, one step every interval seconds.
 	public static void ChangeValueLabel(UILabel label, int from, int to, string prefix, string suffix, bool _1000Separter, int steps, float interval)
 	{
-		_GetRunner().StartCoroutine(_Count(label, from, to, prefix, suffix, _1000Separter, steps, interval));
+		_Count(label, from, to, prefix, suffix, _1000Separter, steps, interval, 1);
 	}
 
-	private static IEnumerator _Count(UILabel label, int from, int to, string prefix, string suffix, bool separator, int steps, float interval)
+	private static void _Count(UILabel label, int from, int to, string prefix, string suffix, bool separator, int steps, float interval, int i)
 	{
-		for (int i = 1; i <= steps && label != null; i++)
-		{
-			int value = Mathf.RoundToInt(Mathf.Lerp(from, to, (float)i / steps));
-			label.text = prefix + (separator ? PublicString.ToCommaString(value) : value.ToString()) + suffix;
-			if (i < steps)
-				yield return new WaitForSeconds(interval);
-		}
+		if (label == null || i > steps)
+			return;
+		int value = Mathf.RoundToInt(Mathf.Lerp(from, to, (float)i / steps));
+		label.text = prefix + (separator ? PublicString.ToCommaString(value) : value.ToString()) + suffix;
+		if (i < steps)
+			GameTools.DoAction(() => _Count(label, from, to, prefix, suffix, separator, steps, interval, i + 1), interval);
 	}
 
+	// The first step comes at once (after the delay), then one a frame.
 	private static void _Play(UnityEngine.Object target, float duration, float delay, EaseType easeType, Action<float> apply, SimpleCallback callback)
 	{
-		_GetRunner().StartCoroutine(_Tween(target, duration, delay, easeType, apply, callback));
+		if (delay > 0f)
+			GameTools.DoAction(() => _Step(target, duration, Time.time, easeType, apply, callback), delay);
+		else
+			_Step(target, duration, Time.time, easeType, apply, callback);
 	}
 
 	// Default easing is iTween's default, ease-out exponential.
-	private static IEnumerator _Tween(UnityEngine.Object target, float duration, float delay, EaseType easeType, Action<float> apply, SimpleCallback callback)
+	private static void _Step(UnityEngine.Object target, float duration, float start, EaseType easeType, Action<float> apply, SimpleCallback callback)
 	{
-		if (delay > 0f)
-			yield return new WaitForSeconds(delay);
-		for (float time = 0f; ; time += Time.deltaTime)
-		{
-			if (target == null)
-				yield break;
-			float p = duration > 0f ? Mathf.Clamp01(time / duration) : 1f;
-			apply(p >= 1f || easeType == EaseType.linear ? p : 1f - Mathf.Pow(2f, -10f * p));
-			if (p >= 1f)
-				break;
-			yield return null;
-		}
-		if (callback != null)
+		if (target == null)
+			return;
+		float p = duration > 0f ? Mathf.Clamp01((Time.time - start) / duration) : 1f;
+		apply(p >= 1f || easeType == EaseType.linear ? p : 1f - Mathf.Pow(2f, -10f * p));
+		if (p < 1f)
+			GameTools.DoAction(() => _Step(target, duration, start, easeType, apply, callback));
+		else if (callback != null)
 			callback.SendCallback();
 	}
 
-	private static Runner _GetRunner()
+	// Each frame while someone listens: calls globalAlphaDelegate when globalBool flips.
+	private static void _Blink(bool last)
 	{
-		if (_runner == null)
+		_blink = GameTools.DoAction(() =>
 		{
-			GameObject go = new GameObject("[AnimationHelper]");
-			UnityEngine.Object.DontDestroyOnLoad(go);
-			_runner = go.AddComponent<Runner>();
-		}
-		return _runner;
-	}
-
-	// Hosts the fades and calls globalAlphaDelegate when globalBool flips.
-	private class Runner : MonoBehaviour
-	{
-		private bool _lastBool;
-
-		void Start()
-		{
-			_lastBool = globalBool;
-		}
-
-		void Update()
-		{
-			if (globalBool == _lastBool)
+			if (_globalAlphaDelegate == null)
+			{
+				_blink = null;
 				return;
-			_lastBool = globalBool;
-			if (_globalAlphaDelegate != null)
+			}
+			if (globalBool != last)
 				_globalAlphaDelegate();
-		}
+			_Blink(globalBool);
+		});
 	}
 }

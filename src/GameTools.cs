@@ -4,13 +4,6 @@ using UnityEngine;
 
 public static class GameTools
 {
-	// Runs the coroutines of DoAction: a hidden object that survives scene loads.
-	private class ActionHost : MonoBehaviour
-	{
-	}
-
-	private static ActionHost _host;
-
 	public static SimpleCallback CreateCallback(Action action)
 	{
 		return new SimpleCallback(action);
@@ -32,15 +25,14 @@ public static class GameTools
 		return new Vector2(x, y);
 	}
 
-	public static void DoAction(Action action, float duration = 0f)
+	// The action runs on a CoroutineHelper of its own that survives scene loads (returned: it lives until the action ran).
+	public static CoroutineHelper DoAction(Action action, float duration = 0f)
 	{
-		if (_host == null)
-		{
-			GameObject go = new GameObject("GameTools");
-			UnityEngine.Object.DontDestroyOnLoad(go);
-			_host = go.AddComponent<ActionHost>();
-		}
-		_host.StartCoroutine(_Delay(action, new WaitForSeconds(duration)));
+		GameObject go = new GameObject("CoroutineHelper");
+		UnityEngine.Object.DontDestroyOnLoad(go);
+		CoroutineHelper helper = go.AddComponent<CoroutineHelper>();
+		helper.AddAction(action, duration);
+		return helper;
 	}
 
 	public static void DelayAction(MonoBehaviour host, Action action, float delay)

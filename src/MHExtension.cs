@@ -115,11 +115,6 @@ public static class MHExtension
 		return Array.ConvertAll(values, row => row == null ? null : Array.ConvertAll(row, v => (float)v));
 	}
 
-	public static AntiCheatTools.ProtectedTypes.floatProtected[][] ToProtected(this float[][] values)
-	{
-		return Array.ConvertAll(values, row => row == null ? null : Array.ConvertAll(row, v => (AntiCheatTools.ProtectedTypes.floatProtected)v));
-	}
-
 	// Lower-case hex MD5 of the UTF-8 text.
 	public static string ToMD5(this string text)
 	{

@@ -1,11 +1,9 @@
 using System.Globalization;
 
 // Shared UI strings: number strings without allocation, and the sprite names that follow AttributeType
-// (Water, Fire, Wind, Thunder, Nihility: the atlases name them water, fire, wind, storm, none).
+// (Water, Fire, Wind, Thunder, Nihility: GameUtils.GetAttributeSpriteName).
 public static class PublicString
 {
-	private static readonly string[] ELEMENT = { "water", "fire", "wind", "storm", "none" };
-
 	// "0".."1999": levels, stars and monster ids (the icon sprites are named by monster id).
 	public static readonly string[] intStringArr = _Numbers(2000);
 
@@ -46,9 +44,9 @@ public static class PublicString
 
 	private static string[] _Elements(string format)
 	{
-		string[] arr = new string[ELEMENT.Length];
+		string[] arr = new string[(int)AttributeType.Heal];
 		for (int i = 0; i < arr.Length; i++)
-			arr[i] = string.Format(format, ELEMENT[i]);
+			arr[i] = string.Format(format, GameUtils.GetAttributeSpriteName(i));
 		return arr;
 	}
 }

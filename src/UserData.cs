@@ -35,12 +35,6 @@ public class UserData
 	public bool userReport;
 	public int totalLogin;
 
-	// This device.
-	public string clientUniqueKey
-	{
-		get { return SystemInfo.deviceUniqueIdentifier; }
-	}
-
 	#endregion
 
 	#region Level, currencies, stamina

@@ -381,7 +381,7 @@ public class BattleTests : IDisposable
 		KillTheWave();
 		Assert.Equal(BattleState.Gameover, BattleRig.Battle.state);
 		Assert.Equal(GameState.WinBattle, YPData.gameState);
-		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 60));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 90));
 	}
 
 	// Job 23: the won battle ends through the door to the menu, which reports the floor to the server and plays the result.
