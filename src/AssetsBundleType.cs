@@ -1,5 +1,5 @@
 // The server sends the number.
 public enum AssetsBundleType
 {
-	Monsters, CSV, Bytes, Texture, None,
+	Monsters, CSV, Bytes, Texture, None, Scene,
 }

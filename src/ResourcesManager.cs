@@ -5,7 +5,7 @@ using UnityEngine;
 
 // The assets the screens and the battle ask for, cached by id, from Resources: Monsters/<id>, MonsterIcons/MonsterIcon<sheet>,
 // Scenes/Scene<id>, Atlas/SceneAtlas, Atlas/<NGUI|UGUI>/<id>, Textures/<name>, Live2D/ChatBot/*, Tower/*,
-// Prefabs/Buttons/Button<n>. A monster whose asset bundle the ABLoader lists is downloaded first. The texture groups
+// Prefabs/Buttons/Button<n>. A monster or scene whose asset bundle the ABLoader lists is downloaded first. The texture groups
 // release the menu's textures for the battle and the battle's for the menu.
 public class ResourcesManager : MonoBehaviour
 {
@@ -19,7 +19,6 @@ public class ResourcesManager : MonoBehaviour
 	internal Dictionary<BGMusic, AudioClip> bgmDic = new Dictionary<BGMusic, AudioClip>();
 	public bool isTextureSwitching;
 
-	private GameObject[] _towerPrefabs;
 	private readonly List<string> _chatBotTextures = new List<string>();
 
 	public static ResourcesManager GetInstance()
@@ -112,11 +111,12 @@ public class ResourcesManager : MonoBehaviour
 
 	#region Scenes, textures, buttons
 
-	// Battle scenes ship with the game; only a running download is waited for.
+	// Queues the scene's bundle (if listed and missing or changed) and waits for the download.
 	public IEnumerator MakeSureBattleSceneIsReady(int sceneId)
 	{
-		while (ABLoader.GetInstance().isDownloading)
-			yield return null;
+		if (!battleSceneDic.ContainsKey(sceneId))
+			ABLoader.GetInstance().AddDownload(AssetsBundleType.Scene, sceneId.ToString());
+		yield return StartCoroutine(_DownloadQueue(false));
 	}
 
 	public IEnumerator LoadBattleSceneToDic(int sceneId)
@@ -172,7 +172,7 @@ public class ResourcesManager : MonoBehaviour
 
 	public void PreloadTower()
 	{
-		_towerPrefabs = Resources.LoadAll<GameObject>("Tower");
+		Resources.LoadAll<GameObject>("Tower");
 	}
 
 	public GameObject GetButton(int index)
@@ -222,7 +222,6 @@ public class ResourcesManager : MonoBehaviour
 			battleSceneDic.Clear();
 			monsterAtlasDic.Clear();
 			bgmDic.Clear();
-			_towerPrefabs = null;
 			if (backToMenu) _LoadMenuGroup();
 		});
 	}

@@ -7,7 +7,6 @@ namespace FSTower
     {
         bool IsDetechable();
         bool IsDragable();
-        bool IsDragging();
         void OnTouchDown(Vector2 worldpos);
         void OnTouchMove(Vector2 worldpos, Vector2 speed);
         void OnTouchUp(Vector2 worldpos, Vector2 speed, bool isForce = false);

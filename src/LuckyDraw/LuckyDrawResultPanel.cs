@@ -12,10 +12,6 @@ namespace LuckyDraw
 
         public static LuckyDrawResultPanel GetInstance()
         {
-            if (_instance == null)
-            {
-                _instance = new GameObject("LuckyDrawResultPanel").AddComponent<LuckyDrawResultPanel>();
-            }
             return _instance;
         }
 

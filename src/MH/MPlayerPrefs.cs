@@ -40,11 +40,6 @@ namespace MH
 			return (T)v;
 		}
 
-		public static void DeletePref(string key)
-		{
-			PlayerPrefs.DeleteKey(key);
-		}
-
 		public static void DeleteAllPref()
 		{
 			PlayerPrefs.DeleteAll();
