@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 34-36, 38, 42: settings and language, the dialog service, purchases and diamond uses, sharing, the debug data builders.
+// Jobs 4, 34-36, 38, 42: bundles fetched from the settings page, settings and language, the dialog service, purchases and
+// diamond uses, sharing, the debug data builders.
 [Collection("GameServer")]
 public class SettingsTests : IDisposable
 {
@@ -14,6 +18,75 @@ public class SettingsTests : IDisposable
 	{
 		_server.Dispose();
 		PlayerLoop.Reset();
+	}
+
+	// Job 34: the volumes the player sets go to the server as the settings are sent, and its answer sets the sound: the
+	// music and effect channels carry them, the assistant's voice lowers the music, a pause pauses it, a stop fades it out.
+	[Fact]
+	public void VolumeSettingsReachTheSoundChannels()
+	{
+		SocialRig.Scene();
+		// a minute of home music (no clip file here)
+		object music = typeof(ResourcesManager).GetField("bgmDic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ResourcesManager.GetInstance());
+		((Dictionary<BGMusic, AudioClip>)music)[BGMusic.HOME_BGM] = AudioClip.Create("home", 44100 * 60, 1, 44100, false);
+		AudioManager sound = AudioManager.GetInstance();
+		sound.PlayBGMusic(BGMusic.HOME_BGM);
+		YPData.setting.MusicVolume = 0.5f;
+		YPData.setting.SFXVolume = 0.25f;
+		SocialRig.Await<ReturnJSONData.UserSyncData>(done => APICallHelper.PreferenceSetting(YPData.setting.ServerSettingData(), done, null));
+		TestEngine.Frames(1);
+		AudioSource[] channels = sound.GetComponents<AudioSource>();
+		Assert.Equal(0.5f, channels[0].volume);
+		Assert.All(channels.Skip(1), c => Assert.Equal(0.25f, c.volume));
+		Live2DManager.GetInstance().PlayDailyVoiceVO();
+		TestEngine.Frames(30);
+		Assert.Equal(0.15f, channels[0].volume, 3);
+		sound.PauseMusic();
+		Assert.False(channels[0].isPlaying);
+		sound.ResumeMusic();
+		Assert.True(channels[0].isPlaying);
+		sound.StopMusic(1f);
+		TestEngine.Frames(15);
+		Assert.InRange(channels[0].volume, 0.01f, 0.14f);
+		TestEngine.Frames(30);
+		Assert.False(channels[0].isPlaying);
+		SocialRig.NoErrors();
+	}
+
+	// Job 4: "download all" on the settings page fetches again a bundle whose file differs from the bundle list's hash (a
+	// bundle the list has changed since the file was fetched).
+	[Fact]
+	public void DownloadAllFetchesABundleWhoseHashChanged()
+	{
+		SocialRig.Menu();
+		string site = Path.Combine(Application.persistentDataPath, "site");
+		ApiTests.Zip(Path.Combine(site, "b1.zip"), "b1.unity3d", "version 2");
+		File.WriteAllText(AssetsBundleHelper.BundlePath("b1"), "version 1");
+		YPData.assetsBundleDownloadPath = "file://" + site;
+		ABLoader.StoreJson(LitJson.JsonMapper.ToObject("{\"b1\":\"" + ApiTests.Sha1("version 2") + "|3|b1\"}"));
+		SocialRig.Page(MenuContent.SettingMenu1);
+		VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().First(o => o.optionData.text == "DIALOG_DL_AUTO").OnClick();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null && SocialRig.Current<SmallDialog>().titleLabel.text == "DIALOG_DL_COMPLETED");
+		Assert.Equal("version 2", File.ReadAllText(AssetsBundleHelper.BundlePath("b1")));
+		SocialRig.NoErrors();
+	}
+
+	// Job 6 rule: between the server's replies its clock runs with the game's own clock, not the device's: when the device's
+	// clock moves on (a second of it with no frame of the game, as a changed date moves it) a news line about to end still
+	// runs.
+	[Fact]
+	public void ServerClockRunsWithTheGamesClockNotTheDevices()
+	{
+		SocialRig.Menu();
+		long now = ServerTime.getCurrentTimeStamp();
+		MarqueeMessage.QueueMessages(new[] { new MarqueeMessageData { id = 1, startTimestamp = (int)now - 60, endTimestamp = (int)now + 1, message = "Double coins end soon" } });
+		Thread.Sleep(1100);
+		MarqueeMessage marquee = SocialRig.Get<MarqueeMessage>();
+		marquee.ShowMessage();
+		Assert.True(marquee.isShow);
+		SocialRig.NoErrors();
 	}
 
 	// Job 35: dialogs queue and show one at a time; a button calls its callback and the next dialog follows.
