@@ -97,51 +97,54 @@ public class EnemyAttackController : BaseStageController<EnemyAttackController> 
                     attackLength += re.MultiHit;
                 }
 
-                int damage;
+                // each hit of a multi-hit enemy goes through the same buffs and defence
+                for (int hit = 0; hit < re.MultiHit; hit++) {
+                    int damage;
 
-                // Atk buff
-                damage = GameMaths.RoundUp(re.Atk * BaseSingleton<EnemyBuffManager>.GetInstance().GetAttackBuffFactor(re.PositionIndex));
+                    // Atk buff
+                    damage = GameMaths.RoundUp(re.Atk * BaseSingleton<EnemyBuffManager>.GetInstance().GetAttackBuffFactor(re.PositionIndex));
 
-                // def buff
-                _damageReduce = 1 - (BaseSingleton<EliminateSkillManager>.GetInstance().GetDefenseBuff() / 100f);
-                _damageReduce *= 1 - BaseSingleton<FeverSkillManager>.GetInstance().GetDefenseBuff();
-                _damageReduce *= BaseSingleton<PlayerBuffManager>.GetInstance().GetDefenseBuffFactor();
+                    // def buff
+                    _damageReduce = 1 - (BaseSingleton<EliminateSkillManager>.GetInstance().GetDefenseBuff() / 100f);
+                    _damageReduce *= 1 - BaseSingleton<FeverSkillManager>.GetInstance().GetDefenseBuff();
+                    _damageReduce *= BaseSingleton<PlayerBuffManager>.GetInstance().GetDefenseBuffFactor();
 
-                EnemyHitEventArgs e = new EnemyHitEventArgs();
-                e.attribute = re.Attribute;
-                e.damage = damage;
+                    EnemyHitEventArgs e = new EnemyHitEventArgs();
+                    e.attribute = re.Attribute;
+                    e.damage = damage;
 
-                OnStartEnemyHit(e);
+                    OnStartEnemyHit(e);
 
-                damage += re.BonusDamage;
+                    damage += re.BonusDamage;
 
-                // add isIgnoreDefenseUp
-                if (BaseSingleton<BattleEnemyController>.GetInstance().waveEnemyDic[re.PositionIndex].isIgnoreDefenseUp == false) {
-                    damage = GameMaths.RoundUp(damage * _damageReduce);
+                    // add isIgnoreDefenseUp
+                    if (BaseSingleton<BattleEnemyController>.GetInstance().waveEnemyDic[re.PositionIndex].isIgnoreDefenseUp == false) {
+                        damage = GameMaths.RoundUp(damage * _damageReduce);
 
-                    // check if give resurrect damage
-                    damage = BaseSingleton<LeaderSkillManager>.GetInstance().SelfResurrection(damage, re);
+                        // check if give resurrect damage
+                        damage = BaseSingleton<LeaderSkillManager>.GetInstance().SelfResurrection(damage, re);
 
-                    // check if give resurrect damage
-                    damage = BaseSingleton<PlayerBuffManager>.GetInstance().SelfResurrection(damage, re);
+                        // check if give resurrect damage
+                        damage = BaseSingleton<PlayerBuffManager>.GetInstance().SelfResurrection(damage, re);
+                    }
+
+                    damage += re.FixedDamage;
+
+                    BaseSingleton<TeamController>.GetInstance().Hp -= damage;
+                    e.damage = damage;
+
+                    OnEndEnemyHit(e);
+
+                    re.currentCd = re.NormalCd;
+                    BaseSingleton<Battle2DGui>.GetInstance().UpdateEnemyCd(re.PositionIndex, re.currentCd);
+
+                    attackCount++;
+
+                    BattleStatController.RecordEnemyAttackCount();
+                    BattleStatController.RecordPlayerDamageTaken(damage);
+
+                    BaseSingleton<TeamController>.GetInstance().UpdatePlayerHpUi(-damage, true, true);
                 }
-
-                damage += re.FixedDamage;
-
-                BaseSingleton<TeamController>.GetInstance().Hp -= damage;
-                e.damage = damage;
-
-                OnEndEnemyHit(e);
-
-                re.currentCd = re.NormalCd;
-                BaseSingleton<Battle2DGui>.GetInstance().UpdateEnemyCd(re.PositionIndex, re.currentCd);
-
-                attackCount += re.MultiHit;
-
-                BattleStatController.RecordEnemyAttackCount();
-                BattleStatController.RecordPlayerDamageTaken(damage);
-
-                BaseSingleton<TeamController>.GetInstance().UpdatePlayerHpUi(-damage, true, true);
             }
 
             // update enemy list

@@ -368,16 +368,19 @@ public class CombatTests : IDisposable
 		Assert.Equal(restored, TeamController.GetInstance().Hp);
 	}
 
-	// Job 16: in the enemy round an enemy whose cooldown runs out hits the team for its attack and starts its cooldown again; the others count down.
-	[Fact]
-	public void AnEnemyWhoseCooldownRunsOutHitsTheTeam()
+	// Job 16: in the enemy round an enemy whose cooldown runs out hits the team for its attack (a multi-hit enemy, skill category 45,
+	// as often as its skill says) and starts its cooldown again; the others count down.
+	[Theory]
+	[InlineData("7|1|1|0|0", 300)]
+	[InlineData("7|1|1|45|3", 900)]
+	public void AnEnemyWhoseCooldownRunsOutHitsTheTeam(string skill, int damage)
 	{
-		Team();
-		BattleEnemy ready = CombatRig.Enemy(1, AttributeType.Fire, 5000, 300, 0, 1);
+		Team(skill);
+		BattleEnemy ready = CombatRig.Enemy(1, AttributeType.Fire, 5000, 300, 0, 1, 7);
 		BattleEnemy waiting = CombatRig.Enemy(3, AttributeType.Fire, 5000, 300, 0, 3);
 		EnemyAttackController.GetInstance().StartEnemyRound();
 		TestEngine.Frames(5);
-		Assert.Equal(2000 - 300, TeamController.GetInstance().Hp);
+		Assert.Equal(2000 - damage, TeamController.GetInstance().Hp);
 		Assert.Equal(1, ready.currentCd);
 		Assert.Equal(2, waiting.currentCd);
 	}
