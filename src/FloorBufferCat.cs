@@ -1,5 +1,5 @@
 // Parsed by name from floor data.
 public enum FloorBufferCat
 {
-	Attribute, Race, LimitComboAttackRatio,
+	Attribute, Race, LimitComboAttackRatio, Series, Char,
 }

@@ -70,6 +70,9 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
                 buffType = isEnhance ? BuffType.RecoveryEnhance : BuffType.RecoveryReduce;
                 break;
         }
+        // 系列與角色的參數同為編號：以分類為首項區分
+        if (cat == FloorBufferCat.Series || cat == FloorBufferCat.Char)
+            param.Insert(0, cat);
         base.AddBuff(-1, 0, state, buffType, 1 + bufferPercent / 100f, -1, BuffTime.Permanent, string.Empty, false, param);
         _UpdateUi(-1);
     }
@@ -219,12 +222,12 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
     // 其他分類的樓層Buff以系列或角色的編號為參數（BattleController.AddFloorBuff 的呼叫）
     public float GetHpBuffFactorWithSeries(int series)
     {
-        return _Product(-1, b => _IsHpBuff(b) && _Contains(b, series));
+        return _Product(-1, b => _IsHpBuff(b) && _Contains(b, FloorBufferCat.Series, series));
     }
 
     public float GetHpBuffFactorWithChar(int monsterId)
     {
-        return _Product(-1, b => _IsHpBuff(b) && _Contains(b, monsterId));
+        return _Product(-1, b => _IsHpBuff(b) && _Contains(b, FloorBufferCat.Char, monsterId));
     }
 
     public float GetHpSelfBuffFactor(int teamIndex)
@@ -254,12 +257,12 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
 
     public float GetRecoverBuffFactorWithSeries(int series)
     {
-        return _Product(-1, b => _IsRecoverBuff(b) && _Contains(b, series));
+        return _Product(-1, b => _IsRecoverBuff(b) && _Contains(b, FloorBufferCat.Series, series));
     }
 
     public float GetRecoverBuffFactorWithChar(int monsterId)
     {
-        return _Product(-1, b => _IsRecoverBuff(b) && _Contains(b, monsterId));
+        return _Product(-1, b => _IsRecoverBuff(b) && _Contains(b, FloorBufferCat.Char, monsterId));
     }
 
     public float GetRecoverSelfBuffFactor(int teamIndex)
@@ -291,7 +294,7 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
     public float GetAttackBuffFactor(TeammateData teammate)
     {
         return _Product(-1, b => _IsAttackBuff(b) && (b.parameter == null || b.parameter.Count == 0 || _Contains(b, teammate.Attribute) ||
-            _Contains(b, teammate.Race) || _Contains(b, teammate.Card.monster.series) || _Contains(b, teammate.Card.monster.id)))
+            _Contains(b, teammate.Race) || _Contains(b, FloorBufferCat.Series, teammate.Card.monster.series) || _Contains(b, FloorBufferCat.Char, teammate.Card.monster.id)))
             * _Product(teammate.TeamIndex, b => b.buffType == BuffType.SelfAttackEnhance);
     }
 
@@ -359,6 +362,11 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
     private static bool _Contains(BaseBuff b, object value)
     {
         return b.parameter != null && b.parameter.Contains(value);
+    }
+
+    private static bool _Contains(BaseBuff b, FloorBufferCat cat, int id)
+    {
+        return _Contains(b, cat) && _Contains(b, id);
     }
 
     private float _Product(int idx, Predicate<BaseBuff> match, Func<BaseBuff, float> value = null)

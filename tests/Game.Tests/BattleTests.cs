@@ -398,6 +398,20 @@ public class BattleTests : IDisposable
 		Assert.True(YPData.userData.exp > exp);
 	}
 
+	// A floor's buffs (the server's floor data: category#type#percent#parameter) reach only the cards of their category: on floor 5 the
+	// cards of series 6 have double hp and the card of monster 6 half as much attack again (a series buff is no monster id).
+	[Fact]
+	public void AFloorsBuffsReachTheCardsOfTheirCategory()
+	{
+		BattleRig.ToFirstDrag(5, W, F, N, T, W, F, N, T, W, F);
+		PlayerBuffManager buffs = PlayerBuffManager.GetInstance();
+		List<TeammateData> team = new List<TeammateData>(TeamController.GetInstance().teamData.Values);
+		Assert.Contains(team, t => t.Card.monster.series == 6);
+		Assert.Contains(team, t => t.Card.monster.id == 6);
+		Assert.All(team, t => Assert.Equal(t.Card.monster.series == 6 ? 2f : 1f, buffs.GetHpBuffFactorWithSeries(t.Card.monster.series) * buffs.GetHpBuffFactorWithChar(t.Card.monster.id)));
+		Assert.All(team, t => Assert.Equal(t.Card.monster.id == 6 ? 1.5f : 1f, buffs.GetAttackBuffFactor(t)));
+	}
+
 	// The enemies at their last hp, a merge of the three lowest bricks, and the round played out.
 	static void KillTheWave()
 	{
