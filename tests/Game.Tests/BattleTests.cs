@@ -354,7 +354,8 @@ public class BattleTests : IDisposable
 		Assert.Equal(FSTower.TowerState.WaitDrag, BattleRig.Tower.state);
 	}
 
-	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team.
+	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team (floor 2's
+	// two slimes, 50 each).
 	[Fact]
 	public void ARoundEndsWithTheEnemiesCountingDownThenAttacking()
 	{
@@ -365,7 +366,7 @@ public class BattleTests : IDisposable
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(1, e.currentCd));
 		Assert.Equal(hp, TeamController.GetInstance().Hp);
 		PlayRound();
-		Assert.True(TeamController.GetInstance().Hp < hp);
+		Assert.Equal(hp - 2 * 50, TeamController.GetInstance().Hp);
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(2, e.currentCd));
 	}
 

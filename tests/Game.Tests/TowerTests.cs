@@ -75,7 +75,7 @@ public class TowerTests : IDisposable
 		Assert.Equal(count, MergeRule.MergeNumberOf(type));
 	}
 
-	// Job 12: a bomb brick counts down while the player drags and then explodes: it leaves the tower and hurts the team.
+	// Job 12: a bomb brick counts down while the player drags and then explodes: it leaves the tower and costs the team 2000 hp.
 	[Fact]
 	public void ABombExplodesWhileThePlayerDragsAndHurtsTheTeam()
 	{
@@ -83,11 +83,11 @@ public class TowerTests : IDisposable
 		int hp = TeamController.GetInstance().Hp;
 		BattleRig.DragOut(Brick(9));
 		Assert.True(TestEngine.RunUntil(() => !BattleRig.Tower.towerBlocks.Exists(b => b.property.type == BlockType.Bomb), 150));
-		Assert.True(TeamController.GetInstance().Hp < hp);
+		Assert.Equal(hp - 2000, TeamController.GetInstance().Hp);
 	}
 
 	// Job 12: two heal bricks that touch merge, once they have settled, into one heal brick with their energy; dragged out, it
-	// gives the team hp back.
+	// gives the team its recovery back once (the team's 850) at the end of the round.
 	[Fact]
 	public void TwoTouchingHealBricksMergeIntoOneThatHealsTheTeam()
 	{
@@ -98,7 +98,9 @@ public class TowerTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => Brick(2).property.type == BlockType.Heal && Brick(3).property.type == W && Brick(2).IsDragable(), 120));
 		Assert.Equal(1, Brick(2).healEnergy);
 		BattleRig.DragOut(Brick(2));
-		Assert.True(TestEngine.RunUntil(() => TeamController.GetInstance().Hp > hp, 300));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Dragging, 60));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.WaitDrag, 600));
+		Assert.Equal(hp + 850, TeamController.GetInstance().Hp);
 	}
 
 	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, and the wave has had its fever.
