@@ -103,15 +103,20 @@ public class TowerTests : IDisposable
 		Assert.Equal(hp + 850, TeamController.GetInstance().Hp);
 	}
 
-	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, and the wave has had its fever.
+	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, the wave has had its fever and
+	// the floor's fever skill acts (floor 3's skill 1 boosts the team by half: its hp and its maximum).
 	[Fact]
 	public void ADiamondMergeStartsTheFeverRound()
 	{
-		BattleRig.ToFirstDrag(2, W, BlockType.Diamond, F, BlockType.Diamond, BlockType.Diamond, N, T, W, F, N);
+		BattleRig.ToFirstDrag(3, W, BlockType.Diamond, F, BlockType.Diamond, BlockType.Diamond, N, T, W, F, N);
+		int hp = TeamController.GetInstance().TeamMaxHp;
 		BattleRig.DragOut(Brick(2));
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Fever && BattleRig.Tower.state == TowerState.Fever, 120));
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.state == TowerState.Dragging, 900));
 		Assert.Equal(BattleState.Dragging, BattleRig.Battle.state);
 		Assert.Equal(1, TowerFeverController.waveFeverCount);
+		Assert.True(TestEngine.RunUntil(() => TeamController.GetInstance().TeamMaxHp != hp, 30));
+		Assert.Equal(hp * 3 / 2, TeamController.GetInstance().TeamMaxHp);
+		Assert.Equal(hp * 3 / 2, TeamController.GetInstance().Hp);
 	}
 }
