@@ -480,6 +480,19 @@ public class APICallHelper
 		}, failCallback, true, true, true);
 	}
 
+	// A floor lost or given up: the server drops the battle (apiFloorFail) and the floor's saved files go, as at the floor's end.
+	public static void FloorFail(int floorId, string floorHash, Action<ReturnJSONData.UserSyncData> callback)
+	{
+		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		dictionary.Add("floorId", floorId);
+		dictionary.Add("floorHash", floorHash);
+		API.Request<ReturnJSONData.UserSyncData>(APIEntry.apiFloorFail, dictionary, API.Mode.FORCE_SLIENT, delegate(ReturnJSONData.UserSyncData rtnData)
+		{
+			Restore.GetInstance().ClearFloor();
+			callback(rtnData);
+		});
+	}
+
 	public static void UidSearch(string uid, Action<ReturnJSONData.UserSearchData> callback, Func<ReturnJSONData.BaseData, bool> failCallback)
 	{
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();

@@ -54,6 +54,11 @@ public static class BattleRig
 		Scene<MenuMainController>().enabled = false;
 		UnityEngine.Object.DontDestroyOnLoad(Scene<DialogManager>());
 		Scene<DialogManager>().maskCollider.gameObject.AddComponent<MHPlaySound>();
+		// the dialogs' closing fade, whose end lets the next dialog come
+		TweenAlpha fade = Scene<DialogManager>().closeTweenPlayer.gameObject.AddComponent<TweenAlpha>();
+		fade.duration = 0.1f;
+		fade.enabled = false;
+		EventDelegate.Add(Scene<DialogManager>().closeTweenPlayer.onFinished, Scene<DialogManager>().OnCloseCompleted);
 		Resources.Load<BaseDialog>("Dialogs/LoadingDialog").type = DialogType.LoadingDialog;
 		GameManager.GetInstance().LoadL2DPrefab();
 		GameManager.GetInstance().l2dPrefab.GetComponent<Live2DManager>().enabled = false;
@@ -443,6 +448,29 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => YPData.gameState == GameState.LoseBattle));
 		Assert.Equal(0, TeamController.GetInstance().Hp);
 		Assert.False(DialogManager.GetInstance().isShowing);
+	}
+
+	// Job 21: a floor given up from the pause menu, or lost, ends with the server (apiFloorFail): back on the menu the door's loading
+	// dialog closes and the floor's saved battle is gone, so the next start offers no resume.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AQuitOrLostFloorEndsWithTheServerAndIsNotResumed(bool quit)
+	{
+		BattleRig.Enter(2);
+		YPData.curFloorData.battleData.FloorLimit.turnLimit = 1;
+		BattleRig.PlayToFirstDrag(W, F, N, T, W, F, N, T, W, F);
+		if (quit)
+		{
+			PauseMenuController.GetInstance().OpenPauseMenu();
+			PauseMenuController.GetInstance().OpenConfirmQuitDialog("true");
+			DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
+		}
+		else
+			PlayRound();
+		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && DialogManager.GetInstance().IsShowingDialog(DialogTypeDetail.LoadingDialog)));
+		Assert.True(BattleRig.RunUntil(() => !DialogManager.GetInstance().isShowing));
+		Assert.False(Restore.GetInstance().haveUnclearedFloor);
 	}
 
 	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
