@@ -50,9 +50,10 @@ public static class BattleRig
 		_scene.Clear();
 		Resources.Load<GameObject>("Live2D/Live2DManager").AddComponent<Live2DManager>();
 		Build(false, typeof(LogForDontDestroy), typeof(GameManager));
-		Build(true, typeof(DialogManager), typeof(MenuMainController), typeof(StoryManager));
+		Build(true, typeof(DialogManager), typeof(MenuMainController), typeof(StoryManager), typeof(MarqueeMessage));
 		Scene<MenuMainController>().enabled = false;
 		UnityEngine.Object.DontDestroyOnLoad(Scene<DialogManager>());
+		UnityEngine.Object.DontDestroyOnLoad(Scene<MarqueeMessage>());
 		Scene<DialogManager>().maskCollider.gameObject.AddComponent<MHPlaySound>();
 		// the dialogs' closing fade, whose end lets the next dialog come
 		TweenAlpha fade = Scene<DialogManager>().closeTweenPlayer.gameObject.AddComponent<TweenAlpha>();
@@ -65,6 +66,7 @@ public static class BattleRig
 		AudioManager.GetInstance();
 		Prefab(Resources.Load<GameObject>("Prefabs/DoorToBattle/DoorToBattle"), typeof(DoorOperation));
 		Prefab(Resources.Load<GameObject>("Dialogs/SmallDialog"), typeof(SmallDialog));
+		Prefab(Resources.Load<GameObject>("Dialogs/NewCardDialogSP"), typeof(NewCardDialog));
 		Prefab(Resources.Load<TowerResources>("Tower/TowerResources").gameObject, null, _TowerResources);
 		foreach (int id in new[] { 1, 2, 3, 4, 6, 7, 9, 10, 12, 13, 138, 140 })
 			Prefab(Resources.Load<GameObject>("Monsters/" + id), typeof(MonsterPrefabData), m => m.gameObject.AddComponent<BoxCollider>());
@@ -390,17 +392,20 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 60));
 	}
 
-	// Job 23: the won battle ends through the door to the menu, which reports the floor to the server and plays the result.
+	// Job 23: the won battle ends through the door to the menu, which reports the floor to the server and plays the result; the slime
+	// card that floor 2's last wave drops comes in the result's new card display.
 	[Fact]
 	public void AWonFloorIsReportedAndTheResultPlays()
 	{
-		BattleRig.ToFirstDrag(4, W, F, N, T, W, F, N, T, W, F);
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
 		int exp = YPData.userData.exp;
 		KillTheWave();
 		KillTheWave();
-		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
-			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton));
-		Assert.Contains(4, YPData.floors.completedFloorIdList);
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<NewCardDialog>() != null));
+		BattleResultController result = MenuController.GetInstance().battleResultController;
+		Assert.True(BattleRig.RunUntil(() => result.State == BattleResultState.ShowButton));
+		Assert.Equal(1, result.cardButton[0].buttonData.card.monsterId);
+		Assert.Contains(2, YPData.floors.completedFloorIdList);
 		Assert.True(YPData.userData.exp > exp);
 	}
 
