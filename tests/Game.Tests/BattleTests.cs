@@ -50,10 +50,16 @@ public static class BattleRig
 		_scene.Clear();
 		Resources.Load<GameObject>("Live2D/Live2DManager").AddComponent<Live2DManager>();
 		Build(false, typeof(LogForDontDestroy), typeof(GameManager));
-		Build(true, typeof(DialogManager), typeof(MenuMainController), typeof(StoryManager));
+		Build(true, typeof(DialogManager), typeof(MenuMainController), typeof(StoryManager), typeof(MarqueeMessage));
 		Scene<MenuMainController>().enabled = false;
 		UnityEngine.Object.DontDestroyOnLoad(Scene<DialogManager>());
+		UnityEngine.Object.DontDestroyOnLoad(Scene<MarqueeMessage>());
 		Scene<DialogManager>().maskCollider.gameObject.AddComponent<MHPlaySound>();
+		// the dialogs' closing fade, whose end lets the next dialog come
+		TweenAlpha fade = Scene<DialogManager>().closeTweenPlayer.gameObject.AddComponent<TweenAlpha>();
+		fade.duration = 0.1f;
+		fade.enabled = false;
+		EventDelegate.Add(Scene<DialogManager>().closeTweenPlayer.onFinished, Scene<DialogManager>().OnCloseCompleted);
 		Resources.Load<BaseDialog>("Dialogs/LoadingDialog").type = DialogType.LoadingDialog;
 		GameManager.GetInstance().LoadL2DPrefab();
 		GameManager.GetInstance().l2dPrefab.GetComponent<Live2DManager>().enabled = false;
@@ -355,7 +361,8 @@ public class BattleTests : IDisposable
 		Assert.Equal(FSTower.TowerState.WaitDrag, BattleRig.Tower.state);
 	}
 
-	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team.
+	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team (floor 2's
+	// two slimes, 50 each).
 	[Fact]
 	public void ARoundEndsWithTheEnemiesCountingDownThenAttacking()
 	{
@@ -366,7 +373,7 @@ public class BattleTests : IDisposable
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(1, e.currentCd));
 		Assert.Equal(hp, TeamController.GetInstance().Hp);
 		PlayRound();
-		Assert.True(TeamController.GetInstance().Hp < hp);
+		Assert.Equal(hp - 2 * 50, TeamController.GetInstance().Hp);
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(2, e.currentCd));
 	}
 
@@ -386,7 +393,7 @@ public class BattleTests : IDisposable
 	}
 
 	// Job 23: the won battle ends through the door to the menu (on the result's page), which reports the floor to the server and
-	// plays the result with the card the floor dropped (issue 26).
+	// plays the result; the slime card that floor 2's last wave drops comes in the result's new card display.
 	[Fact]
 	public void AWonFloorIsReportedAndTheResultPlays()
 	{
@@ -394,14 +401,29 @@ public class BattleTests : IDisposable
 		int exp = YPData.userData.exp;
 		KillTheWave();
 		KillTheWave();
-		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
-			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton));
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<NewCardDialog>() != null));
+		BattleResultController result = MenuController.GetInstance().battleResultController;
+		Assert.True(BattleRig.RunUntil(() => result.State == BattleResultState.ShowButton));
+		Assert.Equal(1, result.cardButton[0].buttonData.card.monsterId);
 		Assert.Contains(2, YPData.floors.completedFloorIdList);
 		Assert.True(YPData.userData.exp > exp);
-		BattleResultController result = MenuController.GetInstance().battleResultController;
 		Assert.Equal(1, YPData.userData.cardDic[Assert.Single(result.resultRewardData.newCardIdList)].monsterId);
 		Assert.True(result.cardButton[0].gameObject.activeSelf);
 		Assert.Equal(MenuContent.Result2, MenuController.GetInstance().currentView);
+	}
+
+	// A floor's buffs (the server's floor data: category#type#percent#parameter) reach only the cards of their category: on floor 5 the
+	// cards of series 6 have double hp and the card of monster 6 half as much attack again (a series buff is no monster id).
+	[Fact]
+	public void AFloorsBuffsReachTheCardsOfTheirCategory()
+	{
+		BattleRig.ToFirstDrag(5, W, F, N, T, W, F, N, T, W, F);
+		PlayerBuffManager buffs = PlayerBuffManager.GetInstance();
+		List<TeammateData> team = new List<TeammateData>(TeamController.GetInstance().teamData.Values);
+		Assert.Contains(team, t => t.Card.monster.series == 6);
+		Assert.Contains(team, t => t.Card.monster.id == 6);
+		Assert.All(team, t => Assert.Equal(t.Card.monster.series == 6 ? 2f : 1f, buffs.GetHpBuffFactorWithSeries(t.Card.monster.series) * buffs.GetHpBuffFactorWithChar(t.Card.monster.id)));
+		Assert.All(team, t => Assert.Equal(t.Card.monster.id == 6 ? 1.5f : 1f, buffs.GetAttackBuffFactor(t)));
 	}
 
 	// The enemies at their last hp, a merge of the three lowest bricks, and the round played out.
@@ -434,6 +456,29 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => YPData.gameState == GameState.LoseBattle));
 		Assert.Equal(0, TeamController.GetInstance().Hp);
 		Assert.False(DialogManager.GetInstance().isShowing);
+	}
+
+	// Job 21: a floor given up from the pause menu, or lost, ends with the server (apiFloorFail): back on the menu the door's loading
+	// dialog closes and the floor's saved battle is gone, so the next start offers no resume.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AQuitOrLostFloorEndsWithTheServerAndIsNotResumed(bool quit)
+	{
+		BattleRig.Enter(2);
+		YPData.curFloorData.battleData.FloorLimit.turnLimit = 1;
+		BattleRig.PlayToFirstDrag(W, F, N, T, W, F, N, T, W, F);
+		if (quit)
+		{
+			PauseMenuController.GetInstance().OpenPauseMenu();
+			PauseMenuController.GetInstance().OpenConfirmQuitDialog("true");
+			DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
+		}
+		else
+			PlayRound();
+		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && DialogManager.GetInstance().IsShowingDialog(DialogTypeDetail.LoadingDialog)));
+		Assert.True(BattleRig.RunUntil(() => !DialogManager.GetInstance().isShowing));
+		Assert.False(Restore.GetInstance().haveUnclearedFloor);
 	}
 
 	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
