@@ -177,7 +177,7 @@ public static class BattleRig
 			Build(false, typeof(GameLoader));
 		else if (scene.name == "LoadingScene2")
 		{
-			Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager), typeof(MarqueeMessage));
+			Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager));
 			Scene<MenuMainController>().enabled = false;
 			new GameObject("OrthCamera", typeof(Camera));
 			Scene<MenuController>().goBattleResult.GetComponent<BattleResultController>().bottomPanel.gameObject.AddComponent<UIScrollView>();
