@@ -180,7 +180,7 @@ namespace Host
 		// Serialized object fields as a scene sets them: a child object (a model: mesh and renderer) with the component the field
 		// names (arrays and lists of ten, named by their index), the scene's singletons by reference; the game's own components
 		// are wired in turn, three levels down.
-		static void Wire(Component c, int depth)
+		public static void Wire(Component c, int depth)
 		{
 			WireFields(c, IsObject, f => f.Name == "spawnEnemyEffectList" ? 3 : 10,
 				(f, i, t) => i < 0 ? Make(c.transform, f.Name, t, depth, true) : Make(c.transform, i.ToString(), t, depth, false, f.Name));

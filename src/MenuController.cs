@@ -44,6 +44,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 	public GameObject goWorldMapCardButton;
 	public GameObject goBattleResult;
 	public BattleResultController battleResultController;
+	public EventBannerRoot eventBanner;
 
 	public Dictionary<int, UIAtlas> listViewMonsterIconDic = new Dictionary<int, UIAtlas>();
 	public Dictionary<int, UIAtlas> longMonsterIconDic = new Dictionary<int, UIAtlas>();
@@ -90,7 +91,9 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		bool isBattleOver = YPData.gameState == GameState.LoseBattle || YPData.gameState == GameState.QuitBattle;
 		if (YPData.gameState == GameState.WinBattle || (isBattleOver && YPData.IsCycleFloor()))
 		{
-			// back from a won (or endless) floor: the door opens on the result (StartBattleResultAnimation)
+			// back from a won (or endless) floor: the menu goes to the result's page (in before the floor's reply comes: the
+			// result's card buttons read the page) and the door opens on the result (StartBattleResultAnimation)
+			ShiftMiddleContent((int)MenuContent.Result2);
 			GameManager.GetInstance().EndGoToMainMenuTransition();
 		}
 		else if (isBattleOver)
@@ -239,8 +242,8 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			return;
 		}
 		// a page shown again with new data (e.g. the friend requests after an answer) is not recorded twice;
-		// the upgrade page's single material choice is a page of its own
-		bool isOtherPage = currentMCO != null && (currentMCO.content != nextMCO.content
+		// the upgrade page's single material choice is a page of its own; the battle result's page is not gone back to
+		bool isOtherPage = currentMCO != null && currentMCO.content != MenuContent.Result2 && (currentMCO.content != nextMCO.content
 			|| (nextMCO.content == MenuContent.Inventory3 && MenuSceneSingleton<InventoryController>.GetInstance().selectedMatIndex >= 0));
 		if (!_isBack && isOtherPage && nextMCO.content != MenuContent.Quest1)
 		{
@@ -336,7 +339,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		case MenuContent.Social9: title = "LABEL_FRIEND_CONFIRM"; hasGrid = true; sortType = SortType.LoginTime; break;
 		case MenuContent.FriendRequest: title = "LABEL_FDREQUEST"; break;
 		case MenuContent.MailBox: title = "LABEL_MAILBOX"; hasGrid = true; sortType = SortType.MailSendTime; break;
-		case MenuContent.RewardPage: title = "LABEL_REWARD"; break;
+		case MenuContent.RewardPage: title = "LABEL_REWARD"; hasGrid = true; break;
 		case MenuContent.SettingMenu1: title = "LABEL_G_SETTING"; hasGrid = true; break;
 		case MenuContent.SettingMenu2: title = "LABEL_SETTING"; break;
 		case MenuContent.Social6: title = "LABEL_CNGLANG"; hasGrid = true; break;
@@ -384,13 +387,14 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		{
 		case MenuContent.Quest1:
 			// the home page: the player's data and the helper card; at its first showing the news (and the day's first login's
-			// angel voice) come down
+			// angel voice) come down and the event banners start
 			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateUserData();
 			MenuSceneSingleton<MenuMainController>.GetInstance().ChangeHelperButton();
 			if (!_isHomeShown)
 			{
 				_isHomeShown = true;
 				MenuSceneSingleton<MenuMainController>.GetInstance().InvokeShowDialog();
+				eventBanner.CheckEvent();
 			}
 			goTopPanelHolder.SetActive(true);
 			// the server's news line runs over the home page
@@ -484,8 +488,11 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			break;
 		case MenuContent.Quest2:
 		case MenuContent.Quest3:
-		case MenuContent.Quest7:
-		case MenuContent.Quest5: MenuSceneSingleton<WorldMapController>.GetInstance().HideWorldMap(); break;
+		case MenuContent.Quest7: MenuSceneSingleton<WorldMapController>.GetInstance().HideWorldMap(); break;
+		case MenuContent.Quest5:
+			MenuSceneSingleton<WorldMapController>.GetInstance().HideWorldMap();
+			team.RemoveEmptyTeam();
+			break;
 		case MenuContent.Social1: social.QuitSocialPage(); break;
 		case MenuContent.MailBox: social.CloseMailList(); break;
 		case MenuContent.Social11: MenuSceneSingleton<UserProfolioController>.GetInstance().CloseUserProfolio(); break;
@@ -540,6 +547,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		case MenuContent.Social8: social.ShowFriendListViewAPI(); return true;
 		case MenuContent.Social9: social.ShowFriendConfirmListAPI(); return true;
 		case MenuContent.MailBox: social.GetMailListAPI(); return true;
+		case MenuContent.RewardPage: social.GetRewardListAPI(); return true;
 		case MenuContent.Social12: social.URLWalkthroughPageAPI(); return true;
 		case MenuContent.Social11: MenuSceneSingleton<UserProfolioController>.GetInstance().GetUserProfolioDataAPI(); return true;
 		case MenuContent.Social13: FriendShowcase.GetInstance().moveInAPI(); return true;

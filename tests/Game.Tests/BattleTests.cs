@@ -151,8 +151,14 @@ public static class BattleRig
 	static void _Menu()
 	{
 		SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "LoadingScene2") _MenuScene(); };
-		Host.BattleScene.Build(true, typeof(MenuMainController), typeof(StoryManager));
+		Host.BattleScene.Build(true, typeof(MenuMainController), typeof(StoryManager), typeof(MarqueeMessage));
 		Scene<MenuMainController>().enabled = false;
+		UnityEngine.Object.DontDestroyOnLoad(Scene<MarqueeMessage>());
+		GameObject sp = Resources.Load<GameObject>("Dialogs/NewCardDialogSP");
+		sp.SetActive(false);
+		sp.AddComponent<NewCardDialog>().type = DialogType.NewCardDialogSP;
+		Host.BattleScene.Wire(sp.GetComponent<NewCardDialog>(), 0);
+		sp.SetActive(true);
 	}
 	static void _MenuScene()
 	{
@@ -191,7 +197,8 @@ public class BattleTests : IDisposable
 		Assert.Equal(FSTower.TowerState.WaitDrag, BattleRig.Tower.state);
 	}
 
-	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team.
+	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team (floor 2's
+	// two slimes, 50 each).
 	[Fact]
 	public void ARoundEndsWithTheEnemiesCountingDownThenAttacking()
 	{
@@ -202,7 +209,7 @@ public class BattleTests : IDisposable
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(1, e.currentCd));
 		Assert.Equal(hp, TeamController.GetInstance().Hp);
 		PlayRound();
-		Assert.True(TeamController.GetInstance().Hp < hp);
+		Assert.Equal(hp - 2 * 50, TeamController.GetInstance().Hp);
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(2, e.currentCd));
 	}
 
@@ -218,21 +225,41 @@ public class BattleTests : IDisposable
 		KillTheWave();
 		Assert.Equal(BattleState.Gameover, BattleRig.Battle.state);
 		Assert.Equal(GameState.WinBattle, YPData.gameState);
-		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 60));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 90));
 	}
 
-	// Job 23: the won battle ends through the door to the menu, which reports the floor to the server and plays the result.
+	// Job 23: the won battle ends through the door to the menu (on the result's page), which reports the floor to the server and
+	// plays the result; the slime card that floor 2's last wave drops comes in the result's new card display.
 	[Fact]
 	public void AWonFloorIsReportedAndTheResultPlays()
 	{
-		BattleRig.ToFirstDrag(4, W, F, N, T, W, F, N, T, W, F);
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
 		int exp = YPData.userData.exp;
 		KillTheWave();
 		KillTheWave();
-		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
-			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton));
-		Assert.Contains(4, YPData.floors.completedFloorIdList);
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<NewCardDialog>() != null));
+		BattleResultController result = MenuController.GetInstance().battleResultController;
+		Assert.True(BattleRig.RunUntil(() => result.State == BattleResultState.ShowButton));
+		Assert.Equal(1, result.cardButton[0].buttonData.card.monsterId);
+		Assert.Contains(2, YPData.floors.completedFloorIdList);
 		Assert.True(YPData.userData.exp > exp);
+		Assert.Equal(1, YPData.userData.cardDic[Assert.Single(result.resultRewardData.newCardIdList)].monsterId);
+		Assert.True(result.cardButton[0].gameObject.activeSelf);
+		Assert.Equal(MenuContent.Result2, MenuController.GetInstance().currentView);
+	}
+
+	// A floor's buffs (the server's floor data: category#type#percent#parameter) reach only the cards of their category: on floor 5 the
+	// cards of series 6 have double hp and the card of monster 6 half as much attack again (a series buff is no monster id).
+	[Fact]
+	public void AFloorsBuffsReachTheCardsOfTheirCategory()
+	{
+		BattleRig.ToFirstDrag(5, W, F, N, T, W, F, N, T, W, F);
+		PlayerBuffManager buffs = PlayerBuffManager.GetInstance();
+		List<TeammateData> team = new List<TeammateData>(TeamController.GetInstance().teamData.Values);
+		Assert.Contains(team, t => t.Card.monster.series == 6);
+		Assert.Contains(team, t => t.Card.monster.id == 6);
+		Assert.All(team, t => Assert.Equal(t.Card.monster.series == 6 ? 2f : 1f, buffs.GetHpBuffFactorWithSeries(t.Card.monster.series) * buffs.GetHpBuffFactorWithChar(t.Card.monster.id)));
+		Assert.All(team, t => Assert.Equal(t.Card.monster.id == 6 ? 1.5f : 1f, buffs.GetAttackBuffFactor(t)));
 	}
 
 	// The enemies at their last hp, a merge of the three lowest bricks, and the round played out.
@@ -265,6 +292,29 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => YPData.gameState == GameState.LoseBattle));
 		Assert.Equal(0, TeamController.GetInstance().Hp);
 		Assert.False(DialogManager.GetInstance().isShowing);
+	}
+
+	// Job 21: a floor given up from the pause menu, or lost, ends with the server (apiFloorFail): back on the menu the door's loading
+	// dialog closes and the floor's saved battle is gone, so the next start offers no resume.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AQuitOrLostFloorEndsWithTheServerAndIsNotResumed(bool quit)
+	{
+		BattleRig.Enter(2);
+		YPData.curFloorData.battleData.FloorLimit.turnLimit = 1;
+		BattleRig.PlayToFirstDrag(W, F, N, T, W, F, N, T, W, F);
+		if (quit)
+		{
+			PauseMenuController.GetInstance().OpenPauseMenu();
+			PauseMenuController.GetInstance().OpenConfirmQuitDialog("true");
+			DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
+		}
+		else
+			PlayRound();
+		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && DialogManager.GetInstance().IsShowingDialog(DialogTypeDetail.LoadingDialog)));
+		Assert.True(BattleRig.RunUntil(() => !DialogManager.GetInstance().isShowing));
+		Assert.False(Restore.GetInstance().haveUnclearedFloor);
 	}
 
 	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again

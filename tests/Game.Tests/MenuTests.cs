@@ -65,6 +65,8 @@ public class MenuRig : IDisposable
 			// the assistant stays idle (its own area): it is there for the flags the menu reads
 			{ typeof(Live2DManager), c => ((Live2DManager)c).enabled = false },
 			{ typeof(AnnouncementDialog), c => { AnnouncementDialog a = (AnnouncementDialog)c; a.table.gameObject.AddComponent<UIWidget>(); a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>(); } },
+			// the event banner's page dots
+			{ typeof(EventBannerRoot), c => { EventBannerRoot e = (EventBannerRoot)c; for (int i = 0; i < e.balls.Length; i++) e.balls[i] = Child(e.ballGrid.transform, "Ball" + i).AddComponent<UISprite>(); } },
 		};
 		TestEngine.Fresh();
 		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
@@ -401,18 +403,22 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 8: a helper picked from the offered list goes with the team to the battle preview; "battle" enters the floor on the
-	// server with that helper and opens the door to the battle.
+	// Job 8: a helper picked from the offered list goes with the team to the battle preview (back from it leads to the list
+	// again, issue 26); "battle" enters the floor on the server with that helper and opens the door to the battle.
 	[Fact]
 	public void HelperChoiceAndPreviewEnterTheFloorWithTheHelper()
 	{
 		_rig.BuildMenu().OpenHelperChoice();
-		HelperOptionButton guide = VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(b => b.gameObject.activeSelf);
-		Assert.Equal("Guide", guide.buttonData.friendData.friendName);
-		guide.OnClick();
+		Func<HelperOptionButton> guide = () => VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(b => b.gameObject.activeSelf);
+		Assert.Equal("Guide", guide().buttonData.friendData.friendName);
+		MenuRig.Click(guide());
+		_rig.WaitPage(MenuContent.Quest5);
+		_rig.Get<MenuController>().BackAction(false);
+		_rig.WaitPage(MenuContent.Quest4);
+		MenuRig.Click(guide());
 		_rig.WaitPage(MenuContent.Quest5);
 		Assert.Equal(YPData.userData.currentTeam[0], _rig.Get<TeamEditController>().cardButtonList[0].buttonData.card.cardId);
-		_rig.Get<WorldMapController>().enterBattleBtn.OnClick();
+		MenuRig.Click(_rig.Get<WorldMapController>().enterBattleBtn);
 		Assert.True(MenuRig.Run(() => YPData.gameState == GameState.Battling), string.Join("\n", _rig.errors));
 		// the server entered floor 1 and sent the helper's card back as the sixth member
 		Assert.Equal(1, YPData.curFloorData.floorId);
@@ -438,6 +444,24 @@ public class MenuTests : IDisposable
 		Assert.Contains("The forest is waiting.", titles);
 		Assert.Contains("Double coins", titles);
 		Assert.DoesNotContain("Old event", titles);
+		_rig.NoErrors();
+	}
+
+	// Issue 26: entering the menu, the home page shows the banners of the login's main-menu events running now.
+	[Fact]
+	public void HomePageShowsTheRunningEventBanners()
+	{
+		long now = ServerTime.getCurrentTimeStamp();
+		string image = System.IO.Path.Combine(Application.persistentDataPath, "banner.png");
+		System.IO.File.WriteAllBytes(image, new byte[8]);
+		ReturnJSONData.LoginData.LoginDataNotification news = YPData.notifications;
+		news.loginAdsEvents = new[] { new ReturnJSONData.LoginData.LoginAdsEvent { type = ReturnJSONData.LoginData.LoginAdsType.MainMenu, title = "Spring event",
+			imageUrl = "file://" + image, startTimestamp = now - 3600, endTimestamp = now + 3600 } };
+		YPData.notifications = news;
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		EventBannerRoot banner = _rig.Get<MenuController>().eventBanner;
+		Assert.True(MenuRig.Run(() => banner.widget.gameObject.activeSelf && banner.banner.mainTexture != null));
+		Assert.Equal("Spring event", Assert.Single(banner.events).title);
 		_rig.NoErrors();
 	}
 
@@ -491,25 +515,32 @@ public class MenuTests : IDisposable
 		Assert.Equal(leader, YPData.userData.currentTeam[0]);
 	}
 
-	// Job 7 rule: the floor detail's "enter" goes on to the helper choice only with the stamina the floor takes and the
-	// stage's daily count not used up; otherwise it offers the stamina refill or says the count is used up.
+	// Job 7 rule (issue 26): a floor chosen from the list is entered only with the stamina it takes and the stage's daily count
+	// not used up: otherwise the preview's "battle" offers the stamina refill or says the count is used up, and nothing is entered.
 	[Theory]
-	[InlineData(21, false, "Quest4")]
 	[InlineData(2, false, "RestoreStaminaDialog")]
 	[InlineData(21, true, "CustomSimpleDialog")]
 	public void FloorEnterChecksStaminaAndDailyLimit(int stamina, bool dailyUsedUp, string outcome)
 	{
-		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		// the first floor cleared: the list's first floor is the second, which takes 3 stamina
+		FriendData[] helpers = _rig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		_rig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, 0, helpers[0], done));
+		_rig.Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		_rig.BuildMenu().OpenHelperChoice();
+		Assert.Equal(2, _rig.Get<WorldMapController>().selectFloorInfo.floorId);
+		MenuRig.Click(VerticalGridController.GetInstance().gridView.GetComponentsInChildren<HelperOptionButton>().First(b => b.gameObject.activeSelf));
+		_rig.WaitPage(MenuContent.Quest5);
 		YPData.userData.fillStaminaInSecond = (YPData.userData.maxStamina - stamina) * YPData.userData.rechargeStaminaInSecond;
-		ZoneLevelData stage = new ZoneLevelData { zoneLevelId = 1, stageType = dailyUsedUp ? StageType.DAILY_LIMIT : StageType.MAIN_STORY, dailyLimit = 1 };
-		YPData.userData.dailyPlayedStageIds[1] = 1;
-		FloorInfoRoot info = _rig.Get<WorldMapController>().floorInfo;
-		info.Show(YPData.floors.floorDic[2], stage);
-		info.enterButton.OnClick();
+		if (dailyUsedUp)
+		{
+			YPData.floors.zoneLevelDic[1].stageType = StageType.DAILY_LIMIT;
+			YPData.floors.zoneLevelDic[1].dailyLimit = 1;
+			YPData.userData.dailyPlayedStageIds[1] = 1;
+		}
+		MenuRig.Click(_rig.Get<WorldMapController>().enterBattleBtn);
 		MenuRig.Run(() => false, 30);
-		if (outcome == "Quest4")
-			Assert.Equal(MenuContent.Quest4, _rig.Get<MenuController>().currentView);
-		else
-			Assert.True(DialogManager.GetInstance().IsShowingDialog((DialogTypeDetail)Enum.Parse(typeof(DialogTypeDetail), outcome)));
+		Assert.True(DialogManager.GetInstance().IsShowingDialog((DialogTypeDetail)Enum.Parse(typeof(DialogTypeDetail), outcome)));
+		Assert.NotEqual(GameState.Battling, YPData.gameState);
+		Assert.Equal(MenuContent.Quest5, _rig.Get<MenuController>().currentView);
 	}
 }

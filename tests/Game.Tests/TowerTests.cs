@@ -76,7 +76,7 @@ public class TowerTests : IDisposable
 		Assert.Equal(count, MergeRule.MergeNumberOf(type));
 	}
 
-	// Job 12: a bomb brick counts down while the player drags and then explodes: it leaves the tower and hurts the team.
+	// Job 12: a bomb brick counts down while the player drags and then explodes: it leaves the tower and costs the team 2000 hp.
 	[Fact]
 	public void ABombExplodesWhileThePlayerDragsAndHurtsTheTeam()
 	{
@@ -84,11 +84,11 @@ public class TowerTests : IDisposable
 		int hp = TeamController.GetInstance().Hp;
 		BattleRig.DragOut(Brick(9));
 		Assert.True(TestEngine.RunUntil(() => !BattleRig.Tower.towerBlocks.Exists(b => b.property.type == BlockType.Bomb), 150));
-		Assert.True(TeamController.GetInstance().Hp < hp);
+		Assert.Equal(hp - 2000, TeamController.GetInstance().Hp);
 	}
 
 	// Job 12: two heal bricks that touch merge, once they have settled, into one heal brick with their energy; dragged out, it
-	// gives the team hp back.
+	// gives the team its recovery back once (the team's 850) at the end of the round.
 	[Fact]
 	public void TwoTouchingHealBricksMergeIntoOneThatHealsTheTeam()
 	{
@@ -99,18 +99,25 @@ public class TowerTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => Brick(2).property.type == BlockType.Heal && Brick(3).property.type == W && Brick(2).IsDragable(), 120));
 		Assert.Equal(1, Brick(2).healEnergy);
 		BattleRig.DragOut(Brick(2));
-		Assert.True(TestEngine.RunUntil(() => TeamController.GetInstance().Hp > hp, 300));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Dragging, 60));
+		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.WaitDrag, 600));
+		Assert.Equal(hp + 850, TeamController.GetInstance().Hp);
 	}
 
-	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, and the wave has had its fever.
+	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, the wave has had its fever and
+	// the floor's fever skill acts (floor 3's skill 1 boosts the team by half: its hp and its maximum).
 	[Fact]
 	public void ADiamondMergeStartsTheFeverRound()
 	{
-		BattleRig.ToFirstDrag(2, W, BlockType.Diamond, F, BlockType.Diamond, BlockType.Diamond, N, T, W, F, N);
+		BattleRig.ToFirstDrag(3, W, BlockType.Diamond, F, BlockType.Diamond, BlockType.Diamond, N, T, W, F, N);
+		int hp = TeamController.GetInstance().TeamMaxHp;
 		BattleRig.DragOut(Brick(2));
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.Fever && BattleRig.Tower.state == TowerState.Fever, 120));
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.state == TowerState.Dragging, 900));
 		Assert.Equal(BattleState.Dragging, BattleRig.Battle.state);
 		Assert.Equal(1, TowerFeverController.waveFeverCount);
+		Assert.True(TestEngine.RunUntil(() => TeamController.GetInstance().TeamMaxHp != hp, 30));
+		Assert.Equal(hp * 3 / 2, TeamController.GetInstance().TeamMaxHp);
+		Assert.Equal(hp * 3 / 2, TeamController.GetInstance().Hp);
 	}
 }
