@@ -66,7 +66,7 @@ namespace Host
 				typeof(AttackController), typeof(EnemyAttackController), typeof(BattleEnemyController), typeof(StageSceneController), typeof(CamPathController),
 				typeof(BattleTutorialController), typeof(UiTimer), typeof(CameraTweenAnimation), typeof(ConversationManager), typeof(PauseMenuController),
 				typeof(NextBlockUiManager), typeof(AttackEffectManager), typeof(DamageEffectManager), typeof(SkillCutInManager), typeof(EnemySkillUiManager),
-				typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(FSTower.Tower));
+				typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(QABattle), typeof(FSTower.Tower));
 			Get<FSTowerController>().towerCamera.transform.localPosition = new Vector3(0f, 2f, -8f);
 			Battle2DGui gui = Get<Battle2DGui>();
 			gui.transform.parent = new GameObject("UI Root").transform;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using FSTower;
-using FSTower.Blocks;
 using UnityEngine;
 using Xunit;
 
@@ -47,38 +46,19 @@ public static class CombatRig
 		YPData.curFloorData = floor;
 		AudioManager.GetInstance();
 
-		// The boot scene's GameManager (asleep: its start-up belongs to the boot), the tower's resources, then BattleInitScene's
-		// objects (the tower controller without its tower).
+		// The boot scene's GameManager (asleep: its start-up belongs to the boot).
 		if (GameManager.GetInstance() == null)
 		{
-			Build(typeof(LogForDontDestroy), typeof(GameManager));
+			Host.BattleScene.Build(false, typeof(LogForDontDestroy), typeof(GameManager));
 			GameManager.GetInstance().enabled = false;
 		}
-		Prefab(Resources.Load<TowerResources>("Tower/TowerResources"), r => r.blockModelPrefab = Parts<BlockModel>(r, typeof(BasicBlock),
-			typeof(UpgradedBlockCopper), typeof(UpgradedBlockSilver), typeof(UpgradedBlockGold), typeof(UpgradedBlockDiamond), typeof(HealBlock),
-			typeof(UniversalBlock), typeof(BasicBlock), typeof(BombBlock), typeof(CatBlock)));
+		// host's BattleInitScene on the first stage's scene; its tower is not entered (its own tests build it)
+		Host.BattleScene.LoadPrefabs();
 		TowerResources.CreateResource(null);
-		Build(typeof(AddressProtectedManager), typeof(BattleController), typeof(FSTowerController), typeof(Battle2DGui), typeof(TeamController),
-			typeof(AttackController), typeof(EnemyAttackController), typeof(BattleEnemyController), typeof(CameraTweenAnimation), typeof(PauseMenuController),
-			typeof(BattleTutorialController), typeof(AttackEffectManager), typeof(DamageEffectManager), typeof(SkillCutInManager), typeof(EnemySkillUiManager),
-			typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(UiTimer), typeof(QABattle), typeof(CamPathController));
-		// The scene sets three spawn effects, gives the interface's pooled prefabs their scripts and hides the panels that wait.
-		BattleEnemyController.GetInstance().spawnEnemyEffectList.RemoveRange(3, 7);
-		foreach (UILabel label in new[] { Battle2DGui.GetInstance().textPlayerHealText, Battle2DGui.GetInstance().textPlayerDamageText })
-		{
-			GameObject panel = new GameObject(label.name + "Panel");
-			panel.transform.SetParent(label.transform.parent, false);
-			label.transform.SetParent(panel.transform, false);
-			panel.SetActive(false);
-		}
-		foreach (GameObject effect in Battle2DGui.GetInstance().goChargeEffect)
-			Holds(effect, typeof(ChargeEffectScript));
-		Holds(Battle2DGui.GetInstance().goEnemyTargetUi, typeof(EnemyLockTargetScript));
-		GameObject information = Battle2DGui.GetInstance().goEnemyInformationPanel;
-		information.SetActive(false);
-		Wire(information.AddComponent<EnemyInformationPanel>(), 1);
-		information.GetComponent<EnemyInformationPanel>().goPanel.SetActive(false);
-		information.SetActive(true);
+		floor.battleData.SceneId = 1015;
+		YPData.floors.zoneLevelDic[0] = new ZoneLevelData();
+		ResourcesManager.GetInstance().battleSceneDic[1015] = Resources.Load<GameObject>("Scenes/Scene1015");
+		Host.BattleScene.BattleInitScene();
 		TestEngine.Frames(1);
 		// BattleController.OnEnter (its stage, camera path, tower and wave loading are not part of these tests): the battle's data,
 		// the first wave, the skill and buff managers, the team, the interface.
@@ -100,91 +80,6 @@ public static class CombatRig
 		RoundTimeController.GetInstance();
 		AttackController.GetInstance().StartBattleCalculation();
 		TestEngine.Frames(1);
-	}
-
-	// A scene's objects, each wired while asleep, then woken together; the tower controller without its tower.
-	static void Build(params Type[] types)
-	{
-		List<Component> roots = new List<Component>();
-		foreach (Type t in types)
-		{
-			GameObject go = new GameObject(t.Name);
-			go.SetActive(false);
-			Component c = go.AddComponent(t);
-			// The tower stands still: it has its camera and world but builds no bricks (its own tests build it).
-			FSTowerController tower = c as FSTowerController;
-			if (tower != null)
-			{
-				tower.isPreLoad = true;
-				tower.towerCamera = (Camera)Make(tower, "towerCamera", typeof(Camera), 2);
-				tower.towerWorld = (TowerWorld)Make(tower, "towerWorld", typeof(TowerWorld), 2);
-				tower.towerWorld.enabled = false;
-			}
-			else
-				Wire(c, 0);
-			roots.Add(c);
-		}
-		foreach (Component c in roots)
-			c.gameObject.SetActive(true);
-		if (FSTowerController.GetInstance() != null)
-			FSTowerController.GetInstance().enabled = false;
-	}
-
-	// A prefab the interface pools (made blank by the wiring) with the script it holds.
-	static void Holds(GameObject prefab, Type script)
-	{
-		prefab.SetActive(false);
-		Wire(prefab.AddComponent(script), 1);
-	}
-
-	static bool _prefabParts;
-	static int _parts;
-
-	static T Prefab<T>(T prefab, Action<T> setup) where T : Component
-	{
-		prefab.gameObject.SetActive(false);
-		_prefabParts = true;
-		setup(prefab);
-		Wire(prefab, 0);
-		_prefabParts = false;
-		prefab.gameObject.SetActive(true);
-		return prefab;
-	}
-
-	static T[] Parts<T>(Component owner, params Type[] types) where T : Component
-	{
-		return Array.ConvertAll(types, t => (T)Make(owner, t.Name, t, 0));
-	}
-
-	// Serialized object fields as a scene sets them: a child with the component the field names (arrays and lists of ten);
-	// the game's own components are wired in turn, two levels down.
-	static void Wire(Component c, int depth)
-	{
-		TestEngine.Wire(c, IsObject, f => 10, (f, i, t) => Make(c, i < 0 ? f.Name : f.Name + i, t, depth));
-	}
-
-	static bool IsObject(Type t)
-	{
-		return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract;
-	}
-
-	static object Make(Component owner, string name, Type t, int depth)
-	{
-		if (t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null)
-			return null;
-		// A prefab's parts are asset templates (out of the scene) until the game instantiates the prefab.
-		GameObject go = _prefabParts ? Resources.Load<GameObject>("CombatRig/" + (++_parts) + "/" + name) : new GameObject(name);
-		go.transform.SetParent(owner.transform, false);
-		if (t == typeof(GameObject))
-			return go;
-		Component part = t == typeof(Transform) ? go.transform : go.AddComponent(t);
-		if (part is MeshFilter)
-			((MeshFilter)part).sharedMesh = new Mesh();
-		if (part is FSTowerBlock)
-			((FSTowerBlock)part).isInPool = true;
-		if (depth < 2 && t.Assembly == typeof(BattleController).Assembly)
-			Wire(part, depth + 1);
-		return part;
 	}
 
 	static string[] With(string first, string[] rows)
@@ -232,7 +127,7 @@ public static class CombatRig
 		GameObject monster = new GameObject("Monster" + position);
 		monster.SetActive(false);
 		MonsterPrefabData prefab = monster.AddComponent<MonsterPrefabData>();
-		Wire(prefab, 0);
+		Host.BattleScene.Wire(prefab, 0);
 		BattleEnemy enemy = monster.AddComponent<BattleEnemy>();
 		enemy.InitWithData(new EnemyData(1, 1, 0, hp, atk, def, (int)attribute, cd, cd, skillId, position, 1, false, -1, false), prefab);
 		enemy = EnemySkillManager.GetInstance().UpdateEnemyData(enemy);

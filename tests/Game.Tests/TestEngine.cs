@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -51,34 +49,5 @@ public static class TestEngine
 	{
 		for (int i = 0; i < maxFrames && !done(); i++) PlayerLoop.Step(deltaTime);
 		return done();
-	}
-
-	// Serialized object fields of the game's scripts as a scene sets them: each empty array or list of parts (isPart) gets
-	// count(field) items, each empty part field one; make(field, index or -1 for a single part, type) gives the part.
-	public static void Wire(Component c, Func<Type, bool> isPart, Func<FieldInfo, int> count, Func<FieldInfo, int, Type, object> make)
-	{
-		for (Type t = c.GetType(); t.Assembly == typeof(BattleController).Assembly; t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly)
-					continue;
-				Type ft = f.FieldType;
-				object value = f.GetValue(c);
-				Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-				if (et != null && (value == null || ((IList)value).Count == 0))
-				{
-					int n = isPart(et) ? count(f) : 0;
-					IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
-					for (int i = 0; i < n; i++)
-					{
-						object item = make(f, i, et);
-						if (ft.IsArray) list[i] = item;
-						else list.Add(item);
-					}
-					f.SetValue(c, list);
-				}
-				else if (et == null && value == null && isPart(ft))
-					f.SetValue(c, make(f, -1, ft));
-			}
 	}
 }
