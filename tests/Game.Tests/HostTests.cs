@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using AntiCheatTools.CheatDetection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,25 +13,38 @@ public class HostTests : IDisposable
 	public HostTests()
 	{
 		TestEngine.Fresh();
-		// the game's static data outlives a test: a device that has not played yet
-		YPData.userData = new UserData();
-		YPData.userData.Init();
-		YPData.configData = null;
-		YPData.curFloorData = null;
-		// a Restore made while the last world was torn down outlives PlayerLoop.Reset with that world's save: drop it
-		UnityEngine.Object.DestroyImmediate(Restore.GetInstance().gameObject);
+		NewProcess();
 	}
 
 	public void Dispose()
 	{
 		if (_server != null)
 			_server.Dispose();
-		// host and the boot's managers hook static events that outlive the world: unhook them as their app would end
+		End();
+	}
+
+	// host and the game hook static events that outlive the world: unhook them as their app would end
+	private static void End()
+	{
 		SceneManager.sceneLoaded -= Host.Scenes.OnSceneLoaded;
 		if (BaseSingleton<LogManager>.GetInstance() != null)
 			BaseSingleton<LogManager>.GetInstance().gameObject.SetActive(false);
+		if (BaseSingleton<BattleController>.GetInstance() != null)
+			RoundTimeController.GetInstance().Destroy();
 		TestEngine.ClearStaticEvents(typeof(CheatDetector));
 		PlayerLoop.Reset();
+	}
+
+	// The game's static data outlives a test: a new process of the game on the device.
+	private static void NewProcess()
+	{
+		YPData.userData = new UserData();
+		YPData.userData.Init();
+		YPData.configData = null;
+		YPData.curFloorData = null;
+		YPData.curFriendData = null;
+		// a Restore made while the last world was torn down outlives PlayerLoop.Reset with that world's save: drop it
+		UnityEngine.Object.DestroyImmediate(Restore.GetInstance().gameObject);
 	}
 
 	private void StartServer()
@@ -48,6 +62,35 @@ public class HostTests : IDisposable
 		return GameObject.Find(name) != null;
 	}
 
+	// Plays on (in steps of ten frames) until done holds.
+	private static void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+			Play("--frames", "10");
+		Assert.True(done());
+	}
+
+	// The README's new player: the title tapped, a name typed, a first monster and the register dialog's confirm; then the tutorial
+	// floor up to the hint of the brick to drag.
+	private static void NewPlayerToTheFirstFloor()
+	{
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "120" }));
+		Play("--frames", "120", "--tap", "0", "--text", "10:NameInput=Tester", "--tap", "20:Starter2", "--tap", "30:ConfirmButton");
+		Until(() => Shown("goMask"));
+	}
+
+	// The tutorial's hint shows the brick to drag on that wave.
+	private static bool HintOnWave(int wave)
+	{
+		return BattleController.GetInstance() != null && BattleController.GetInstance().CurrentWave == wave && Shown("goMask");
+	}
+
+	private static string Battle()
+	{
+		return BattleController.GetInstance().CurrentWave + " " + TeamController.GetInstance().Hp + " "
+			+ string.Join(",", BattleEnemyController.GetInstance().waveEnemyDic.Values.Select(e => e.PositionIndex + ":" + e.Hp + ":" + e.currentCd));
+	}
+
 	[Fact]
 	public void BootFetchesTheConfigAndTheTitleWaitsForATap()
 	{
@@ -60,17 +103,41 @@ public class HostTests : IDisposable
 		Assert.True(Shown("TapToContinue"));
 	}
 
+	// The README's new player registers, plays the tutorial floor by dragging the bricks its hints show, and comes to the result
+	// on the menu.
 	[Fact]
-	public void ANewPlayerRegistersFromTheTitleAndGoesToTheFirstFloor()
+	public void ANewPlayerRegistersAndPlaysTheFirstFloorToTheMenu()
 	{
 		StartServer();
-		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "120" }));
-		Play("--frames", "120", "--tap", "0", "--text", "10:NameInput=Tester", "--tap", "20:Starter2", "--tap", "30:ConfirmButton");
-
-		Assert.False(string.IsNullOrEmpty(YPData.userData.uid));
+		NewPlayerToTheFirstFloor();
 		Assert.Equal("Tester", YPData.userData.displayName);
 		Assert.Equal(1, YPData.curFloorData.floorId);
-		Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+		Play("--frames", "30", "--drag", "0:goMask");
+		Until(() => HintOnWave(1));
+		Play("--frames", "30", "--drag", "0:goMask");
+		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
+			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
+		Assert.Contains(1, YPData.floors.completedFloorIdList);
+	}
+
+	// A run killed in the middle of the floor: the next run on its save offers to resume, and the dialog's confirm button brings the
+	// battle back as it was.
+	[Fact]
+	public void AFloorLeftInTheMiddleResumesAsItWasFromTheRestoreDialog()
+	{
+		StartServer();
+		NewPlayerToTheFirstFloor();
+		Play("--frames", "30", "--drag", "0:goMask");
+		Until(() => HintOnWave(1));
+		Play("--frames", "30");
+		string before = Battle();
+		End();
+		NewProcess();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "60" }));
+		Assert.Equal("LABEL_RESTORE", DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().titleLabel.text);
+		Play("--frames", "1", "--tap", "0:ConfirmButton");
+		Until(() => HintOnWave(1));
+		Assert.Equal(before, Battle());
 	}
 
 	[Fact]
