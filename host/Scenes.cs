@@ -7,48 +7,14 @@ namespace Host
 {
 	public static class Scenes
 	{
-		// Resources.Load of a prefab that is not on disk gives a blank template: the boot prefabs get their script on it.
-		static void LoadBootPrefabs()
+		// Resources.Load of a prefab that is not on disk gives a blank template: the boot prefabs get their script on it (the
+		// dialogs and the Live2D assistant as the menu scene has them).
+		public static void LoadBootPrefabs()
 		{
 			GameObject masking = Resources.Load<GameObject>("Prefabs/Masking");
 			if (masking.GetComponent<Masking>() != null) return; // ready already: the boot scene loads again on an app restart
 			masking.AddComponent<Masking>();
-
-			// the Live2D assistant, loaded by GameManager: its panels and the labels its Start and clock read
-			GameObject l2d = Resources.Load<GameObject>("Live2D/Live2DManager");
-			Live2DManager manager = l2d.AddComponent<Live2DManager>();
-			manager.webview = l2d.AddComponent<UniWebView>();
-			manager.content = Part(l2d, "Content");
-			manager.uIFront = Part(manager.content, "UIFront");
-			manager.EffectPanel = Part(manager.content, "EffectPanel").transform;
-			manager.commonPage = Part(manager.content, "CommonPage");
-			manager.commonPage.AddComponent<UIWidget>();
-			manager.topCommonTextBlock = Part(manager.commonPage, "TopTextBlock").AddComponent<UIWidget>();
-			manager.dateTimeLabel = Part(manager.commonPage, "DateTime").AddComponent<UILabel>();
-			manager.dvDateTime = Part(manager.commonPage, "DVDateTime").AddComponent<UILabel>();
-			manager.commRewardEn = Part(manager.commonPage, "RewardOn").AddComponent<UIWidget>();
-			manager.commRewardDis = Part(manager.commonPage, "RewardOff").AddComponent<UIWidget>();
-			manager.commRewardRemainTimeText = Part(manager.commonPage, "RewardTime").AddComponent<UILabel>();
-			manager.qnABottomButton = Part(manager.commonPage, "QnAButton");
-			manager.qnAPage = Part(manager.uIFront, "QnA");
-			manager.invRewardScrollPanel = Part(manager.content, "InvRewardScroll").AddComponent<UIPanel>();
-
-			// the boot's dialogs (register, restore, errors): title, message, background, chains, confirm and cancel
-			GameObject small = Resources.Load<GameObject>("Dialogs/SmallDialog");
-			SmallDialog dialog = small.AddComponent<SmallDialog>();
-			dialog.type = DialogType.SmallDialog;
-			dialog.titleLabel = Part(small, "Title").AddComponent<UILabel>();
-			dialog.messageLabel = Part(small, "Message").AddComponent<UILabel>();
-			dialog.background = Part(small, "Background").AddComponent<UISprite>();
-			dialog.chainTop = Part(small, "ChainTop").AddComponent<TweenPosition>();
-			dialog.chainBottom = Part(small, "ChainBottom").AddComponent<TweenPosition>();
-			dialog.chainTop.enabled = dialog.chainBottom.enabled = false;
-			dialog.confirmButton = Part(small, "ConfirmButton").AddComponent<UIButton>();
-			dialog.confirmButton.onClick.Add(new EventDelegate(dialog, "OnConfirmButtonClicked"));
-			dialog.confirmLabel = Part(dialog.confirmButton.gameObject, "Label").AddComponent<UILabel>();
-			dialog.cancelButton = Part(small, "CancelButton").AddComponent<UIButton>();
-			dialog.cancelButton.onClick.Add(new EventDelegate(dialog, "OnCancelButtonClicked"));
-			dialog.cancelLabel = Part(dialog.cancelButton.gameObject, "Label").AddComponent<UILabel>();
+			MenuScene.LoadDialogs();
 		}
 
 		// Scene "BootLoader": the persistent managers (GameManager with LanguageManager, CheatDetector, LogManager), the UI root with its camera, the title (shown by BootLoader), BootLoader.
@@ -71,6 +37,26 @@ namespace Host
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UICamera>();
 
+			LoadDialogLayer(root);
+
+			GameObject title = Child(root, "Title");
+			title.SetActive(false);
+			TitleUIController titleUI = title.AddComponent<TitleUIController>();
+			titleUI.splashes = new UIWidget[] { Child(title, "Splash").AddComponent<UISprite>() };
+			titleUI.splashes[0].gameObject.SetActive(false);
+			titleUI.goTitle = Child(title, "TitlePicture");
+			titleUI.tapLabel = Child(title, "TapToContinue").AddComponent<UILabel>();
+
+			GameObject boot = new GameObject("BootLoader");
+			boot.SetActive(false);
+			boot.AddComponent<BootLoader>().goTitleScreen = new GameObject[] { title };
+			boot.SetActive(true);
+		}
+
+		// The boot's dialog layer under the UI root: the DialogManager with its panel, the container (faded out on a close)
+		// and the mask.
+		public static DialogManager LoadDialogLayer(GameObject root)
+		{
 			GameObject dialogs = Child(root, "DialogManager");
 			dialogs.SetActive(false);
 			DialogManager dialogManager = dialogs.AddComponent<DialogManager>();
@@ -89,25 +75,14 @@ namespace Host
 			dialogManager.maskCollider = mask.AddComponent<BoxCollider>();
 			mask.AddComponent<MHPlaySound>();
 			dialogs.SetActive(true);
-
-			GameObject title = Child(root, "Title");
-			title.SetActive(false);
-			TitleUIController titleUI = title.AddComponent<TitleUIController>();
-			titleUI.splashes = new UIWidget[] { Child(title, "Splash").AddComponent<UISprite>() };
-			titleUI.splashes[0].gameObject.SetActive(false);
-			titleUI.goTitle = Child(title, "TitlePicture");
-			titleUI.tapLabel = Child(title, "TapToContinue").AddComponent<UILabel>();
-
-			GameObject boot = new GameObject("BootLoader");
-			boot.SetActive(false);
-			boot.AddComponent<BootLoader>().goTitleScreen = new GameObject[] { title };
-			boot.SetActive(true);
+			return dialogManager;
 		}
 
 		// Scene "LandingScene" (additive): the register panel with the name field and the first-monster buttons.
 		public static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "BootLoader") LoadBootScene();
+			if (scene.name == "LoadingScene2" || scene.name == "MenuScene") MenuScene.Load();
 			if (scene.name != "LandingScene") return;
 			GameObject landing = new GameObject("LandingScene");
 			landing.SetActive(false);
@@ -123,16 +98,6 @@ namespace Host
 				button.onPressSpriteArr = button.onUpSpriteArr = new string[0];
 			}
 			landing.SetActive(true);
-		}
-
-		static int _parts;
-
-		// A part of a prefab: a blank template too (outside the scene), so only the copies the game makes run.
-		static GameObject Part(GameObject parent, string name)
-		{
-			GameObject go = Resources.Load<GameObject>("(host)/" + ++_parts + "/" + name);
-			go.transform.parent = parent.transform;
-			return go;
 		}
 
 		static GameObject Child(GameObject parent, string name)

@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// The boot scene's objects the network code reaches (the dialog layer with its prefabs, an idle Live2D manager),
+// The boot scene's objects the network code reaches (host's dialog layer with its prefabs, an idle Live2D manager),
 // fresh game data, and a server on APIConfig's address: the stand-in or a scripted one.
 public class NetRig : IDisposable
 {
@@ -24,7 +24,11 @@ public class NetRig : IDisposable
 	{
 		TestEngine.Fresh();
 		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
-		BuildDialogLayer();
+		// the boot scene's dialog layer and prefabs, and the assistant there but idle (its Start builds its pages, which the
+		// network jobs do not show)
+		Host.Scenes.LoadBootPrefabs();
+		dialogs = Host.Scenes.LoadDialogLayer(new GameObject("UI Root"));
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Live2D/Live2DManager")).GetComponent<Live2DManager>().enabled = false;
 		YPData.Init();
 		YPData.userData = new UserData();
 		YPData.userData.Init();
@@ -94,62 +98,6 @@ public class NetRig : IDisposable
 	{
 		Assert.True(Run(() => Dialog != null && Dialog.confirmButton.isEnabled), "the dialog's button never came alive");
 		Dialog.OnConfirmButtonClicked();
-	}
-
-	private void BuildDialogLayer()
-	{
-		GameObject layer = new GameObject("DialogManager");
-		layer.SetActive(false);
-		dialogs = layer.AddComponent<DialogManager>();
-		dialogs.panel = layer.AddComponent<UIPanel>();
-		dialogs.container = Child(layer, "Container").AddComponent<UIWidget>();
-		dialogs.maskButton = Child(layer, "Mask").AddComponent<UIButton>();
-		dialogs.maskCollider = dialogs.maskButton.gameObject.AddComponent<BoxCollider>();
-		dialogs.maskButton.gameObject.AddComponent<MHPlaySound>();
-		dialogs.blockerCollider = Child(layer, "Blocker").AddComponent<BoxCollider>();
-		// The close fade, replayed from its start at each close; its end completes the close.
-		TweenAlpha fade = dialogs.container.gameObject.AddComponent<TweenAlpha>();
-		fade.duration = 0.05f;
-		fade.enabled = false;
-		dialogs.closeTweenPlayer = layer.AddComponent<UIPlayTween>();
-		dialogs.closeTweenPlayer.tweenTarget = fade.gameObject;
-		dialogs.closeTweenPlayer.resetOnPlay = true;
-		EventDelegate.Add(dialogs.closeTweenPlayer.onFinished, dialogs.OnCloseCompleted);
-		layer.SetActive(true);
-
-		// The assistant is there but idle (its Start builds its pages, which the network jobs do not show).
-		GameObject live2d = new GameObject("Live2DManager");
-		Live2DManager l2d = live2d.AddComponent<Live2DManager>();
-		l2d.enabled = false;
-		l2d.menuBlocker = Child(live2d, "MenuBlocker");
-
-		// The build's prefabs Resources/Dialogs/LoadingDialog and SmallDialog.
-		Prefab<BaseDialog>(DialogType.LoadingDialog);
-		SmallDialog small = Prefab<SmallDialog>(DialogType.SmallDialog);
-		small.titleLabel = Child(small.gameObject, "Title").AddComponent<UILabel>();
-		small.messageLabel = Child(small.gameObject, "Message").AddComponent<UILabel>();
-		small.cancelButton = Child(small.gameObject, "Cancel").AddComponent<UIButton>();
-		small.cancelLabel = Child(small.cancelButton.gameObject, "Label").AddComponent<UILabel>();
-		small.confirmButton = Child(small.gameObject, "Confirm").AddComponent<UIButton>();
-		small.confirmLabel = Child(small.confirmButton.gameObject, "Label").AddComponent<UILabel>();
-		small.background = Child(small.gameObject, "Background").AddComponent<UISprite>();
-		small.chainTop = Child(small.gameObject, "ChainTop").AddComponent<TweenPosition>();
-		small.chainBottom = Child(small.gameObject, "ChainBottom").AddComponent<TweenPosition>();
-		small.chainTop.enabled = small.chainBottom.enabled = false;
-	}
-
-	private static T Prefab<T>(DialogType type) where T : BaseDialog
-	{
-		T dialog = Resources.Load<GameObject>("Dialogs/" + type).AddComponent<T>();
-		dialog.type = type;
-		return dialog;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 }
 

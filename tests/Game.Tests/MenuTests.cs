@@ -6,73 +6,26 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The menu scene as its prefab holds it: the controllers with the objects their fields point at, a logged-in player
-// (the server stand-in in-process), and frames driven until a screen has done what its button asked.
+// The menu scene as host builds it, a logged-in player (the server stand-in in-process), and frames driven until a screen
+// has done what its button asked.
 public class MenuRig : IDisposable
 {
 	public readonly List<string> errors = new List<string>();
 	private readonly IDisposable _server;
-	private readonly Dictionary<Type, Component> _scene = new Dictionary<Type, Component>();
-	private GameObject _prefabs;
-	private UIAtlas _atlas;
-	// Fields that hold a prefab (kept out of the scene, as an asset is) besides those named so.
-	private static readonly string[] _prefabFields = { "announcementItem" };
-	// The component a prefab held in a GameObject field carries.
-	private static readonly Dictionary<string, Type> _prefabTypes = new Dictionary<string, Type>
-	{
-		{ "stageButtonPrefab", typeof(StageButton) }, { "newFloorBtnPrefab", typeof(NewFloorButton) }, { "limitItemPrefab", typeof(FloorInfoListItem) },
-		{ "videoItemPrefab", typeof(FloorInfoListVideo) }, { "cardButtonPrefab", typeof(CardButton) },
-	};
-	// How many objects the scene puts in a list or array field (none for those not named).
-	private static readonly Dictionary<string, int> _counts = new Dictionary<string, int>
-	{
-		{ "cardButtonHolderList", 5 }, { "monsterInfoArr", 5 }, { "editTeamCardList", 5 }, { "page1PartList", 1 }, { "uiSpriteArr", 1 },
-		{ "onPressSpriteArr", 1 }, { "onUpSpriteArr", 1 }, { "filterBtnList", 11 }, { "buttons", 6 }, { "buttonLabels", 6 },
-		{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 }, { "materialButtons", 5 }, { "statToggles", 3 }, { "statLabels", 3 },
-	};
-	// What a prefab has beyond its fields (children found by name or index).
-	private readonly Dictionary<Type, Action<Component>> _shapes;
-
-	// Parts of other areas that the menu only asks a flag or two of: their own objects are left unset.
-	private static readonly Type[] _shallow = { typeof(Live2DManager) };
+	private readonly GameObject _boot;
 
 	public MenuRig()
 	{
-		_shapes = new Dictionary<Type, Action<Component>>
-		{
-			{ typeof(AnnouncementItem), c => { AnnouncementItem a = (AnnouncementItem)c; Child(a.tail.transform, "Left").AddComponent<UISprite>(); Child(a.tail.transform, "Right").AddComponent<UISprite>(); a.moreClickArea.gameObject.AddComponent<UIWidget>(); a.headerBtn.gameObject.AddComponent<BoxCollider>(); } },
-			{ typeof(ObjectPoolHelper), c => { ObjectPoolHelper h = (ObjectPoolHelper)c; _Pool(h.normalOptionBtnPool, typeof(NormalOptionButton)); _Pool(h.cardBtnPool, typeof(CardButton));
-				_Pool(h.floorOptionBtnPool, typeof(FloorOptionButton2)); _Pool(h.helperOptionBtnPool, typeof(HelperOptionButton)); Child(_Pool(h.teamMiniIconPool, typeof(UISprite)).transform, "Race").AddComponent<UISprite>(); _Pool(h.lightCardBtnPool, typeof(LightCardButton)); } },
-			// the enhancement page's animation works on the page's own card, buttons and labels
-			{ typeof(InventoryController), c => { InventoryController i = (InventoryController)c; UpgradeAnimation a = i.upgradeAnimation;
-				a.selectCardBtn = i.selectCardButton; a.confirmBtn = i.confirmUpgradeBtn; a.cardBtnArr = i.updateMaterialBtnList.ToArray();
-				foreach (FieldInfo f in typeof(UpgradeAnimation).GetFields())
-				{
-					FieldInfo same = typeof(InventoryController).GetField(f.Name);
-					if (same != null && same.FieldType == f.FieldType && typeof(Component).IsAssignableFrom(f.FieldType))
-						f.SetValue(a, same.GetValue(i));
-				} } },
-			// the news line's ends
-			{ typeof(MarqueeMessage), c => { MarqueeMessage m = (MarqueeMessage)c; m.positionLeft.localPosition = new Vector3(-300f, 0f, 0f); m.positionRight.localPosition = new Vector3(300f, 0f, 0f); } },
-			// a button is a sprite with a collider
-			{ typeof(SimpleButton), c => { c.gameObject.AddComponent<UISprite>(); c.gameObject.AddComponent<BoxCollider>(); } },
-			{ typeof(MHScrollBar), c => c.gameObject.AddComponent<BoxCollider>() },
-			{ typeof(MHGridView), c => ((MHGridView)c).isUsePool = true },
-			// the dialogs' mask sound, and the closing fade whose end lets the next dialog come
-			{ typeof(DialogManager), c => { DialogManager d = (DialogManager)c; d.maskCollider.gameObject.AddComponent<MHPlaySound>();
-				TweenAlpha fade = d.closeTweenPlayer.gameObject.AddComponent<TweenAlpha>(); fade.duration = 0.1f; fade.enabled = false;
-				EventDelegate.Add(d.closeTweenPlayer.onFinished, d.OnCloseCompleted); } },
-			// the assistant stays idle (its own area): it is there for the flags the menu reads
-			{ typeof(Live2DManager), c => ((Live2DManager)c).enabled = false },
-			{ typeof(AnnouncementDialog), c => { AnnouncementDialog a = (AnnouncementDialog)c; a.table.gameObject.AddComponent<UIWidget>(); a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>(); } },
-		};
 		TestEngine.Fresh();
 		_server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
 		Application.logMessageReceived += _OnLog;
-		// what the boot scene leaves: the keeper of the lasting objects, the game manager, the dialogs, the assistant, the game's data
-		_prefabs = new GameObject("Prefabs");
-		_prefabs.SetActive(false);
-		Build("Boot", typeof(LogForDontDestroy), typeof(GameManager), typeof(DialogManager), typeof(Live2DManager), typeof(AudioManager), typeof(MarqueeMessage), typeof(MissionMessageManager));
+		// what the boot scene leaves: the keeper of the lasting objects, the sound, the boot's prefabs, its dialog layer (until
+		// the menu scene comes) and game manager (with the assistant), the game's data
+		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
+		AudioManager.GetInstance();
+		Host.Scenes.LoadBootPrefabs();
+		Host.Scenes.LoadDialogLayer(_boot = new GameObject("UI Root"));
+		new GameObject("GameManager").AddComponent<GameManager>();
 		YPData.Init();
 		YPData.gameState = GameState.Started;
 		YPData.curFloorData = null;
@@ -177,129 +130,23 @@ public class MenuRig : IDisposable
 
 	public T Get<T>() where T : Component
 	{
-		return (T)_scene[typeof(T)];
+		return Host.MenuScene.Get<T>();
 	}
 
-	// Builds the menu scene (inactive while its fields are set, as a loading scene is) and starts it.
+	// Builds host's menu scene in place of the boot's dialog layer (as loading the scene does): inactive while its fields are
+	// set, as a loading scene is, then started.
 	public MenuRig BuildMenu()
 	{
-		Prefab("Prefabs/Buttons/Button3", typeof(SimpleButton));
-		Build("MenuScene", typeof(MenuController), typeof(ObjectPoolHelper), typeof(CardGridController), typeof(VerticalGridController),
-			typeof(MenuMainController), typeof(TeamEditController), typeof(InventoryController), typeof(WorldMapController), typeof(FilterSortingController),
-			typeof(MonsterProfileController), typeof(CardView), typeof(SkillDialogController), typeof(AnnouncementDialog));
+		if (_boot != null)
+			UnityEngine.Object.DestroyImmediate(_boot);
+		Host.MenuScene.Load();
 		return this;
 	}
 
-	void Build(string name, params Type[] types)
-	{
-		GameObject root = new GameObject(name);
-		root.SetActive(false);
-		root.AddComponent<UIRoot>();
-		// the UI camera that delivers the taps
-		GameObject eye = Child(root.transform, "Camera");
-		UICamera.currentCamera = eye.AddComponent<Camera>();
-		eye.AddComponent<UICamera>();
-		foreach (Type t in types)
-		{
-			GameObject go = Child(root.transform, t.Name);
-			if (t == typeof(AnnouncementDialog))
-				Child(go.transform, "Frame").AddComponent<UIWidget>();
-			_scene[t] = go.AddComponent(t);
-		}
-		if (_scene.ContainsKey(typeof(MenuMainController)))
-			Get<MenuMainController>().dialog = Get<AnnouncementDialog>().gameObject;
-		foreach (Type t in types)
-			Wire(_scene[t], new List<Component>());
-		root.SetActive(true);
-	}
-
-	// Sets what the scene's inspector would: each object field gets an object of its type under the component.
-	// A component of the game's own is set in turn; one of a type already being set (up the chain) is that same one.
-	void Wire(Component c, List<Component> chain)
-	{
-		chain.Add(c);
-		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-					continue;
-				object value = f.GetValue(c);
-				Type ft = f.FieldType;
-				if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null))
-					continue;
-				Type element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-				if (element != null)
-				{
-					int count;
-					_counts.TryGetValue(f.Name, out count);
-					Array items = Array.CreateInstance(element, count);
-					for (int i = 0; i < count; i++)
-						items.SetValue(Make(c.transform, f.Name + i, element, chain), i);
-					f.SetValue(c, ft.IsArray ? items : Activator.CreateInstance(ft, items));
-				}
-				else
-				{
-					bool isPrefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || _prefabFields.Contains(f.Name);
-					// a grid's own children are its buttons: what its fields point at sits beside it
-					Transform parent = isPrefab ? _prefabs.transform : c is MHGridView ? c.transform.parent : c.transform;
-					Type prefabType;
-					object made = _prefabTypes.TryGetValue(f.Name, out prefabType) ? ((Component)Make(parent, f.Name, prefabType, chain)).gameObject : Make(parent, f.Name, ft, chain);
-					if (made != null)
-						f.SetValue(c, made);
-				}
-			}
-		}
-		chain.RemoveAt(chain.Count - 1);
-		Action<Component> shape;
-		for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			if (_shapes.TryGetValue(t, out shape))
-				shape(c);
-	}
-
-	object Make(Transform parent, string name, Type type, List<Component> chain)
-	{
-		Component shared;
-		if (_scene.TryGetValue(type, out shared))
-			return shared;
-		shared = chain.FirstOrDefault(type.IsInstanceOfType);
-		if (shared != null)
-			return shared;
-		if (type == typeof(GameObject))
-			return Child(parent, name);
-		if (type == typeof(Transform))
-			return Child(parent, name).transform;
-		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || (chain.Any(c => _shallow.Contains(c.GetType())) && type.Assembly == typeof(MenuController).Assembly))
-			return null;
-		Component made = Child(parent, name).AddComponent(type);
-		// sprites are cut from the menu's atlas
-		if (made is UISprite)
-			((UISprite)made).atlas = _atlas ?? (_atlas = Child(_prefabs.transform, "MenuAtlas").AddComponent<UIAtlas>());
-		if (type.Assembly == typeof(MenuController).Assembly || _shapes.ContainsKey(type))
-			Wire(made, chain);
-
-		return made;
-	}
-
-	// A prefab loaded from Resources: its template gets the component, set as the asset would be.
+	// A prefab loaded from Resources with its script, as host builds it.
 	public Component Prefab(string path, Type type)
 	{
-		Component c = Resources.Load<GameObject>(path).AddComponent(type);
-		Wire(c, new List<Component>());
-		return c;
-	}
-
-	// A pool of the menu's buttons: the prefab it copies from.
-	GameObject _Pool(GameObject pool, Type button)
-	{
-		return pool.AddComponent<ObjectPool>().prefab = ((Component)Make(_prefabs.transform, button.Name, button, new List<Component>())).gameObject;
-	}
-
-	public static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent);
-		return go;
+		return Host.MenuScene.wiring.Prefab(path, type);
 	}
 }
 
@@ -446,10 +293,9 @@ public class MenuTests : IDisposable
 	public void MissionCompleteIsToldOnTheHomePage()
 	{
 		YPData.userData.isDailyFirstLogin = false;
+		_rig.BuildMenu();
 		MissionMessageManager.GetInstance().AddMessage(new MissionMessage { missionId = 7, missionName = "Win a battle" });
-		MissionCompleteDialog dialog = (MissionCompleteDialog)_rig.Prefab("Dialogs/MissionCompleteDialog", typeof(MissionCompleteDialog));
-		dialog.type = DialogType.MissionCompleteDialog;
-		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		_rig.WaitPage(MenuContent.Quest1);
 		MissionCompleteDialog shown = DialogManager.GetInstance().GetCurrentDialog<MissionCompleteDialog>();
 		Assert.NotNull(shown);
 		Assert.Equal("Win a battle", shown.messageLabel.text);

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The scene and prefab objects the dialogs, social, shop, settings and Live2D screens read, the server stand-in and a
-// registered player: shared by LuckyDrawTests, SocialTests, Live2DTests and SettingsTests.
+// The menu scene of host (the dialogs, social, shop, settings and Live2D screens), the server stand-in and a registered
+// player: shared by LuckyDrawTests, SocialTests, Live2DTests and SettingsTests.
 public static class SocialRig
 {
 	// The exceptions the player loop caught and logged (scripts, coroutines) since Start, and every line logged.
 	public static readonly List<string> Errors = new List<string>();
 	public static readonly List<string> Logs = new List<string>();
+	private static GameObject _boot;
 
 	// A fresh world and a server stand-in with a newly registered, logged-in player; dispose to stop the server.
 	public static IDisposable Start()
@@ -27,9 +27,14 @@ public static class SocialRig
 				Errors.Add(text + "\n" + stack);
 		};
 		IDisposable server = GameServer.Server.Start(new Uri(APIConfig.serverUrl).Port);
-		// what the boot leaves: the keeper of the lasting objects, the sound, the game's data
+		// what the boot leaves: the keeper of the lasting objects, the sound, its prefabs and dialog layer (until the menu
+		// scene comes), the game manager (with the assistant), the game's data
 		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
 		AudioManager.GetInstance();
+		Host.Scenes.LoadBootPrefabs();
+		_boot = new GameObject("UI Root");
+		Host.Scenes.LoadDialogLayer(_boot);
+		new GameObject("GameManager").AddComponent<GameManager>();
 		YPData.Init();
 		Register("device-1");
 		return server;
@@ -96,310 +101,27 @@ public static class SocialRig
 
 	public static GameObject Child(GameObject parent, string name)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
+		return Host.Wiring.Child(parent, name);
 	}
-
-	private static readonly Dictionary<Type, Component> _scene = new Dictionary<Type, Component>();
 
 	public static T Get<T>() where T : Component
 	{
-		return (T)_scene[typeof(T)];
+		return Host.MenuScene.Get<T>();
 	}
 
-	// The menu scene with the given controllers (and the dialogs and the Live2D assistant every screen asks about), set up
-	// while inactive as a loading scene is, then started.
-	public static void Scene(params Type[] controllers)
+	// The menu scene as host builds it in place of the boot's dialog layer (as loading the scene does), set up while
+	// inactive as a loading scene is, then started.
+	public static void Scene()
 	{
-		_scene.Clear();
-		_prefabs = new GameObject("Prefabs");
-		_prefabs.SetActive(false);
-		GameObject root = new GameObject("MenuScene");
-		root.SetActive(false);
-		_scene[typeof(UIRoot)] = root.AddComponent<UIRoot>();
-		foreach (Type t in new[] { typeof(DialogManager), typeof(Live2DManager) }.Concat(controllers))
-			_scene[t] = Child(root, t.Name).AddComponent(t);
-		foreach (Component c in _scene.Values.ToList())
-			Fill(c);
-		DialogManager dm = Get<DialogManager>();
-		dm.maskCollider.gameObject.AddComponent<MHPlaySound>();
-		Tween(dm.closeTweenPlayer, dm, "OnCloseCompleted");
-		foreach (DialogType type in Enum.GetValues(typeof(DialogType)))
-		{
-			// the dialog's script (the loading dialog has none of its own)
-			Type script = typeof(DialogManager).Assembly.GetType(type.ToString());
-			if (script == null || !typeof(BaseDialog).IsAssignableFrom(script))
-				script = typeof(BaseDialog);
-			BaseDialog dialog = (BaseDialog)Prefab("Dialogs/" + type, script);
-			dialog.type = type;
-			Add<UIPanel>(dialog.gameObject, "Clip");
-			Tween(dialog.showTweenPlayer, dialog, "OnShowCompleted");
-		}
-		// the mail thread waits inactive as the root's last child (SocialController.ShowMailContent wakes it)
-		if (_scene.ContainsKey(typeof(MailContentController)))
-			Get<MailContentController>().gameObject.SetActive(false);
-		root.SetActive(true);
-	}
-
-	// Fields the prefab leaves empty (the code loads or finds what they point at).
-	private static readonly HashSet<string> _unset = new HashSet<string>
-	{
-		"Live2DManager.qnAPage", "Live2DManager.qaScript", "Live2DManager.topQuestionLabel", "Live2DManager.backButton",
-		"Live2DManager.qnAButtonPrefab", "Live2DManager.qnAScrollView", "Live2DManager.topTextScript", "L2DQnAQ.parentQ", "L2DQnAQ.follow",
-	};
-
-	// The child at the path under root, made as needed.
-	public static GameObject Path(GameObject root, string path)
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = root.transform.Find(name);
-			root = next != null ? next.gameObject : Child(root, name);
-		}
-		return root;
-	}
-
-	public static T Add<T>(GameObject root, string path) where T : Component
-	{
-		return Path(root, path).AddComponent<T>();
-	}
-
-	// The Live2D assistant's prefab: its pages under Content/UI, and the Q&A page's prefab (Resources Live2D/Live2DQnA,
-	// saved inactive; the page shows it when it opens).
-	static void ShapeLive2D(Live2DManager l2d)
-	{
-		l2d.gameObject.AddComponent<UIPanel>();
-		l2d.content = Path(l2d.gameObject, "Content");
-		GameObject ui = Path(l2d.content, "UI");
-		ui.AddComponent<UIRoot>();
-		l2d.uIFront = Path(ui, "Front");
-		l2d.commonPage = Path(ui, "Front/CommonPage");
-		l2d.commonPage.AddComponent<UIWidget>();
-		Path(l2d.commonPage, "BottomAnchor");
-		l2d.topCommonTextBlock = Add<UIWidget>(l2d.commonPage, "TopTextBoard");
-		GameObject board = l2d.topCommonTextBlock.gameObject;
-		board.AddComponent<L2DTopText>();
-		board.AddComponent<TweenPosition>().enabled = false;
-		Add<UIPanel>(board, "Text Area").gameObject.AddComponent<UIScrollView>();
-		l2d.topCommonText = Add<UILabel>(board, "Text Area/TextContents");
-		Add<UIScrollBar>(board, "ScrollBar/Scroll Bar").gameObject.AddComponent<UIWidget>();
-		Add<UISprite>(board, "Frame");
-		Add<UILabel>(board, "FB Share/Label");
-		Path(board, "FB Share").AddComponent<UIWidget>();
-		// what the pages' widgets hold besides (the components the code gets from them)
-		foreach (Component w in new Component[] { l2d.dailyBoardImage, l2d.topDVAnchor, l2d.invRewardItem, l2d.confirmOption })
-			w.gameObject.AddComponent<TweenAlpha>();
-		foreach (Component w in new Component[] { l2d.topDVAnchor, l2d.invItemUseAdjScrollnConfirm, l2d.invCombPreviewScrollnConfirm, l2d.confirmOption })
-			w.gameObject.AddComponent<UIPlayTween>();
-		foreach (Component w in new Component[] { l2d.invItemUseAdjPlus, l2d.invItemUseAdjMinus, l2d.invCombPreviewPlus, l2d.invCombPreviewMinus })
-			w.gameObject.AddComponent<MHPlaySound>();
-		l2d.invItemUseAdjSendButton.gameObject.AddComponent<UIButton>();
-		l2d.invCombPreviewCombineButton.gameObject.AddComponent<UIButton>();
-		l2d.invItemUseAdjSliderBar.gameObject.AddComponent<BoxCollider>();
-		l2d.invCombPreviewSliderBar.gameObject.AddComponent<BoxCollider>();
-		l2d.topCommonAnchor.gameObject.AddComponent<UIWidget>();
-		l2d.inventoryPage.AddComponent<UIWidget>();
-		l2d.RegularRewardPage.AddComponent<UIWidget>();
-		l2d.dailyVoiceMessage.gameObject.AddComponent<TypewriterEffect>();
-		L2DInvSmallItemContainer box = Prefab<L2DInvSmallItemContainer>();
-		box.smallItem.gameObject.AddComponent<UIWidget>();
-		box.smallItem.gameObject.AddComponent<TweenAlpha>();
-		box.smallItemQuantityFrame.gameObject.AddComponent<UIPlayTween>();
-		l2d.l2DRRSmallItemContainer = box.gameObject;
-		Add<UIWidget>(l2d.RegularRewardPage, "BoardContainer");
-		Add<UIWidget>(l2d.inventoryPage, "BottomItemContainer");
-		l2d.l2dStaticLabels = Enumerable.Range(0, 27).Select(i => Child(l2d.gameObject, "Label" + i).AddComponent<UILabel>()).ToArray();
-		// the angel's model: each motion moves PARAM_ARM_R from 0 to 1 in two frames, each expression sets PARAM_MOUTH_FORM
-		l2d.chatBot.mocFile = new TextAsset("moc");
-		l2d.chatBot.motionFiles = Enum.GetNames(typeof(L2DMotion)).Select(m => new TextAsset("$fps=30\nPARAM_ARM_R=0,1")).ToArray();
-		l2d.chatBot.expressionFiles = Enum.GetNames(typeof(L2DExpression)).Select((e, i) => new TextAsset("{\"params\":[{\"id\":\"PARAM_MOUTH_FORM\",\"val\":" + i + ",\"calc\":\"set\"}]}")).ToArray();
-
-		GameObject qna = Resources.Load<GameObject>("Live2D/Live2DQnA");
-		qna.transform.parent = _prefabs.transform;
-		qna.SetActive(false);
-		qna.AddComponent<UIWidget>();
-		L2DQnARoot root = qna.AddComponent<L2DQnARoot>();
-		GameObject page = Path(qna, "MiddleDialogueContainer/DialogueContainer");
-		page.AddComponent<UIWidget>();
-		Path(page, "Layer 0/Frame");
-		GameObject view = Path(page, "Layer 1/Scroll View");
-		view.AddComponent<UIPanel>();
-		view.AddComponent<UIScrollView>();
-		L2DQnACatalog catalog = Add<L2DQnACatalog>(view, "Catalog");
-		catalog.root = root;
-		Fill(catalog);
-		Add<UIWidget>(page, "Layer 1/Scroll Bar");
-		Fill(Add<SimpleButton>(page, "Layer 2/BackButton")).gameObject.AddComponent<UIWidget>().gameObject.AddComponent<UIButton>();
-		Add<UIWidget>(page, "Layer 2/Catalog");
-		Add<UILabel>(page, "Layer 2/Catalog/BackText");
-		Add<UILabel>(page, "Layer 2/TopQuestionLabel");
-		Add<UITexture>(page, "Layer 3/Fade Grouping/Answer Image");
-		Add<UISprite>(page, "Layer 3/Fade Grouping/Border");
-		Add<UITexture>(page, "Layer 3/Fade Grouping/Black");
-		Fill(Fill(Add<L2DQnAButton>(page, "QnAButtonPrefab/QnAButton")).gameObject.AddComponent<L2DQnAQ>());
-		root.qGroup = Add<UIWidget>(view, "Group").transform;
-		root.cGroup = Add<UIWidget>(page, "Layer 1/CatalogGroup").transform;
-		root.title = Add<UILabel>(page, "Layer 2/Title");
-		root.magGroup = Add<UIWidget>(page, "Layer 3/Fade Grouping/Magnifier");
-		root.imgMagnifier = Add<UISprite>(page, "Layer 3/Fade Grouping/Magnifier/Icon");
-		root.imgMagOutline = Add<UISprite>(page, "Layer 3/Fade Grouping/Magnifier/Outline");
-	}
-
-	// What a prefab or scene object holds besides its fields: arrays, children found by name, its model's data.
-	private static readonly Dictionary<Type, Action<Component>> _shapes = new Dictionary<Type, Action<Component>>
-	{
-		{ typeof(SimpleButton), c => ((SimpleButton)c).uiSpriteArr = new[] { Child(c.gameObject, "Sprite").AddComponent<UISprite>() } },
-		{ typeof(MenuController), c =>
-			{
-				((MenuController)c).titleMenu.AddComponent<UIPanel>();
-				GameObject tutorial = ((MenuController)c).tutorialHolder;
-				tutorial.AddComponent<UIWidget>();
-				Fill(tutorial.AddComponent<TutorialMask>());
-			}
-		},
-		{ typeof(MenuMainController), c => ((MenuMainController)c).dialog = Fill(Child(c.gameObject, "dialog").AddComponent<AnnouncementDialog>()).gameObject },
-		{ typeof(MHScrollBar), c => c.gameObject.AddComponent<BoxCollider>() },
-		// the filter panel's buttons: five elements, then the races
-		{ typeof(FilterSortingController), c => ((FilterSortingController)c).filterBtnList.AddRange(Enumerable.Range(0, 11).Select(i =>
-			{
-				SimpleButton b = Fill(Child(c.gameObject, "Filter" + i).AddComponent<SimpleButton>());
-				b.onPressSpriteArr = new string[1];
-				b.onUpSpriteArr = new string[1];
-				return b;
-			})) },
-		{ typeof(CardBackground), c => Child(((CardBackground)c).platform.gameObject, "Platform") },
-		// the opening animations take two seconds
-		{ typeof(LuckyDraw.LDTurnTable), c => ((LuckyDraw.LDTurnTable)c).self.AddComponent<Animation>().clip = new AnimationClip { name = "open", length = 2f } },
-		{ typeof(LuckyDraw.LDCamera), c => ((LuckyDraw.LDCamera)c).cameraAnimationClip1.length = ((LuckyDraw.LDCamera)c).cameraAnimationClip2.length = 2f },
-		{ typeof(SkeletonAnimation), c => c.gameObject.AddComponent<MeshRenderer>() },
-		{ typeof(L2DQnAQ), c => c.gameObject.AddComponent<UIWidget>() },
-		{ typeof(UIButton), c => c.gameObject.AddComponent<BoxCollider>() },
-		{ typeof(MeshFilter), c => ((MeshFilter)c).sharedMesh = new Mesh { vertices = new Vector3[4] } },
-		// the list grid takes its option and friend buttons from the pools
-		{ typeof(VerticalGridController), c => ((VerticalGridController)c).gridView.isUsePool = true },
-		{ typeof(ObjectPoolHelper), c =>
-			{
-				ObjectPoolHelper pools = (ObjectPoolHelper)c;
-				pools.normalOptionBtnPool.AddComponent<ObjectPool>().prefab = Prefab<NormalOptionButton>().gameObject;
-				pools.helperOptionBtnPool.AddComponent<ObjectPool>().prefab = Prefab<HelperOptionButton>().gameObject;
-			}
-		},
-		{ typeof(AnnouncementItem), c =>
-			{
-				AnnouncementItem a = (AnnouncementItem)c;
-				Child(a.tail.gameObject, "Left").AddComponent<UISprite>();
-				Child(a.tail.gameObject, "Right").AddComponent<UISprite>();
-				a.moreClickArea.gameObject.AddComponent<UIWidget>();
-				a.headerBtn.gameObject.AddComponent<BoxCollider>();
-			}
-		},
-		{ typeof(AnnouncementDialog), c =>
-			{
-				AnnouncementDialog a = (AnnouncementDialog)c;
-				Child(c.gameObject, "Frame").AddComponent<UIWidget>();
-				a.table.gameObject.AddComponent<UIWidget>();
-				a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>();
-				a.closeLabel.transform.parent = Add<UIButton>(c.gameObject, "CloseButton").transform;
-			}
-		},
-		{ typeof(Live2DManager), c => ShapeLive2D((Live2DManager)c) },
-	};
-
-	// What the scene's inspector sets: each empty object field gets an object of its type under the component (a component
-	// of the game's own is set in turn; one the scene has, or one up the chain, is that one).
-	public static T Fill<T>(T c) where T : Component
-	{
-		return Fill(c, new List<Component>());
-	}
-
-	static T Fill<T>(T c, List<Component> chain) where T : Component
-	{
-		chain.Add(c);
-		// a grid's children are its buttons: what its fields point at sits beside it
-		GameObject holder = c is MHGridView ? c.transform.parent.gameObject : c.gameObject;
-		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				Type ft = f.FieldType;
-				object value = f.GetValue(c);
-				if (f.IsInitOnly || f.Name.StartsWith("_") || _unset.Contains(t.Name + "." + f.Name) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null)))
-					continue;
-				if (ft.IsArray)
-				{
-					// an array of scene objects holds three; others are empty, as Unity serialises them
-					Type et = ft.GetElementType();
-					bool objects = et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et) && !et.IsAbstract;
-					Array items = Array.CreateInstance(et, objects ? 3 : 0);
-					for (int i = 0; i < items.Length; i++)
-						items.SetValue(et == typeof(GameObject) ? (object)Child(holder, f.Name + i) : Child(holder, f.Name + i).AddComponent(et), i);
-					f.SetValue(c, items);
-				}
-				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-					f.SetValue(c, Activator.CreateInstance(ft));
-				else if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract))
-				{
-					// a prefab field points at an asset, out of play
-					GameObject go = Child(_prefabs, f.Name);
-					f.SetValue(c, ft == typeof(GameObject) ? (object)go : Fill(go.AddComponent(ft), chain));
-				}
-				else if (ft == typeof(GameObject))
-					f.SetValue(c, Child(holder, f.Name));
-				else if (ft == typeof(Transform))
-					f.SetValue(c, Child(holder, f.Name).transform);
-				else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-					f.SetValue(c, Activator.CreateInstance(ft));
-				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
-				{
-					Component shared = _scene.Values.Concat(chain).FirstOrDefault(ft.IsInstanceOfType);
-					Component made = shared ?? Child(holder, f.Name).AddComponent(ft);
-					f.SetValue(c, made);
-					if (shared == null && ft.Assembly == typeof(DialogManager).Assembly)
-						Fill(made, chain);
-					else if (shared == null && _shapes.ContainsKey(ft))
-						_shapes[ft](made);
-				}
-			}
-		}
-		chain.RemoveAt(chain.Count - 1);
-		Action<Component> shape;
-		if (_shapes.TryGetValue(c.GetType(), out shape))
-			shape(c);
-		return c;
-	}
-
-	// The assets: prefabs kept out of play (under an inactive holder), as Resources or the inspector give them.
-	private static GameObject _prefabs;
-
-	// A prefab (Resources' template of the path) holding the script and what its fields point at.
-	public static Component Prefab(string path, Type script)
-	{
-		GameObject template = Resources.Load<GameObject>(path);
-		template.transform.parent = _prefabs.transform;
-		return Fill(template.AddComponent(script));
-	}
-
-	public static T Prefab<T>() where T : Component
-	{
-		return (T)Prefab("Prefabs/" + typeof(T).Name, typeof(T));
-	}
-
-	// A tween player whose group ends at once (as the scene's short tweens do) and then calls method on target.
-	static void Tween(UIPlayTween player, MonoBehaviour target, string method)
-	{
-		TweenAlpha tween = player.gameObject.AddComponent<TweenAlpha>();
-		tween.duration = 0.05f;
-		tween.enabled = false;
-		player.onFinished.Add(new EventDelegate(target, method));
+		if (_boot != null)
+			UnityEngine.Object.DestroyImmediate(_boot);
+		Host.MenuScene.Load();
 	}
 
 	// The menu scene with the screens of the social, shop and settings pages, on the home page.
 	public static MenuController Menu()
 	{
-		Scene(typeof(MenuController), typeof(MenuMainController), typeof(VerticalGridController), typeof(CardGridController), typeof(ObjectPoolHelper),
-			typeof(InventoryController), typeof(FilterSortingController), typeof(SocialController), typeof(FriendRequestManager), typeof(ShopController),
-			typeof(SettingMenuController), typeof(TeamEditController), typeof(MonsterProfileController), typeof(L2DMessage), typeof(MarqueeMessage), typeof(CardView), typeof(QACardView), typeof(ContactUsController), typeof(GameInfoController), typeof(MailContentController));
+		Scene();
 		MenuController menu = Get<MenuController>();
 		Until(() => menu.currentView == MenuContent.Quest1 && !menu.moveViewBlock.gameObject.activeSelf);
 		return menu;
@@ -413,27 +135,10 @@ public static class SocialRig
 		Until(() => menu.currentView == content && !menu.moveViewBlock.gameObject.activeSelf);
 	}
 
-	// The lucky draw's prefabs (Resources LuckyDraw/...).
+	// The lucky draw's prefabs (Resources LuckyDraw/...: host's menu scene has them).
 	public static void LuckyDraw()
 	{
-		Prefab("LuckyDraw/LuckyDrawScene", typeof(LuckyDraw.LuckyDrawManager));
-		Prefab("Scenes/Scene901", typeof(CardBackground));
-		// the ten brick models (LuckyDrawBrickType 0..9), quads
-		Resources.Load<LuckyDraw.LDBrickMeshes>("LuckyDraw/LDBrickMeshes").meshes.AddRange(Enumerable.Range(0, 10).Select(i => new Mesh { vertices = new Vector3[4], uv = new Vector2[4] }));
-		foreach (int monster in MonsterDB.GetMonsterDataDic().Keys)
-			Prefab("Monsters/" + monster, typeof(MonsterPrefabData));
-		foreach (string kind in new[] { "diamond", "friendPoint" })
-		{
-			Prefab("LuckyDraw/" + kind + "Camera", typeof(LuckyDraw.LDCamera));
-			Prefab("LuckyDraw/" + kind + "TurnTable", typeof(LuckyDraw.LDTurnTable));
-		}
-		Prefab("LuckyDraw/TurnTableBGParticle", typeof(LuckyDraw.LuckyDrawBGParticle));
-		Prefab("LuckyDraw/FP_trail", typeof(LuckyDraw.LuckyDrawFriendPointTrail));
-		Prefab("LuckyDraw/LDBrick", typeof(LuckyDraw.LDBrick));
-		Prefab("LuckyDraw/fpShowAllBricks", typeof(LuckyDraw.LuckyDrawFPShowAllBricks));
-		Prefab("LuckyDraw/fp10ShowAllBricks", typeof(LuckyDraw.LuckyDrawFPShowAllBricks));
-		Prefab("LuckyDraw/LuckyDrawCard", typeof(LuckyDraw.LDCard));
-		Prefab("LuckyDraw/LDDiamondMergedEffect", typeof(LuckyDraw.LDDiamondMergeEffect));
+		Host.MenuScene.LoadPrefabs();
 	}
 
 	public static T Current<T>() where T : BaseDialog
