@@ -78,7 +78,7 @@ namespace Host
 				BaseDialog d = (BaseDialog)c;
 				Wiring.Add<UIPanel>(c.gameObject, "Clip");
 				Tween(d.showTweenPlayer, d, "OnShowCompleted");
-				Taps(c, "confirmButton:OnConfirmButtonClicked", "cancelButton:OnCancelButtonClicked", "shareButton:OnShareButtonClicked");
+				Taps(c, "confirmButton:OnConfirmButtonClicked", "cancelButton:OnCancelButtonClicked", "shareButton:OnShareButtonClicked", "closeButton:OnCloseButtonClicked");
 			};
 			s[typeof(BagFullDialog)] = c => Taps(c, "bagButton:OnBagButtonClicked");
 			s[typeof(FriendRequestDialog)] = c => Taps(c, "requestButton:OnRequestButtonClicked");
@@ -86,7 +86,7 @@ namespace Host
 			s[typeof(RewardCardDialog)] = c => Taps(c, "confirmBtn:OnConfirmButtonClicked", "detailBtn:OnDetailButtonClicked", "shareBtn:OnShareButtonClicked",
 				"continueBtn:OnContinueButtonClicked", "moveOnButton:OnMoveOnButtonClicked", "drawAgainButton:DrawAgainButton", "backButton:BackPage");
 			s[typeof(NewCardDialog)] = c => Taps(c, "detailBtn:OnDetailButtonClicked", "shareBtn:OnShareButtonClicked", "continueBtn:OnContinueButtonClicked",
-				"moveOnButton:OnMoveOnButtonClicked");
+				"moveOnButton:OnMoveOnButtonClicked", "skipButton:OnSkipButtonClicked");
 			s[typeof(MenuController)] = c =>
 			{
 				MenuController menu = (MenuController)c;
@@ -100,7 +100,7 @@ namespace Host
 				}
 				Collider(Wiring.Add<UIButton>(menu.titleMenu, "BackButton")).onClick.Add(new EventDelegate(() => menu.BackAction(false)));
 			};
-			// the news panel (its frame first: the home page measures it) comes down over the home page
+			// the news panel (its frame first: the home page measures it; its close button holds its label) comes down over the home page
 			s[typeof(MenuMainController)] = c => ((MenuMainController)c).dialog = Get<AnnouncementDialog>().gameObject;
 			s[typeof(AnnouncementDialog)] = c =>
 			{
@@ -109,7 +109,7 @@ namespace Host
 				a.table.gameObject.AddComponent<UIWidget>();
 				a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>();
 				a.closeLabel.transform.parent = Wiring.Add<UIButton>(c.gameObject, "CloseButton").transform;
-				Taps(c, "btnNext:OnNextButtonClicked");
+				Taps(c, "closeButton:OnCloseButtonClicked", "btnNext:OnNextButtonClicked", "rewardButton:GoToReward", "friendRequestButton:GoToFriendRequest");
 			};
 			s[typeof(AnnouncementItem)] = c =>
 			{
@@ -120,12 +120,14 @@ namespace Host
 				Collider(a.headerBtn);
 				Taps(c, "likeButton:LikeBtnClick");
 			};
-			s[typeof(MailContentController)] = c => Taps(c, "sendButton:OnSendButtonClicked", "popup:ClosePopup");
-			s[typeof(CardView)] = c => Taps(c, "closeButton:CloseCardInfo", "chatBotButton:OnChatBotButtonClicked", "skillInfoButton:OnSkillInfoButtonClicked");
+			s[typeof(MailContentController)] = c => Taps(c, "sendButton:OnSendButtonClicked", "closeButton:CloseBtnClick", "popup:ClosePopup");
+			s[typeof(CardView)] = c => Taps(c, "closeButton:OnCloseButtonClicked", "cardInfoButton:OnSkillInfoButtonClicked", "playAttackButton:OnPlayAttackButtonClicked",
+				"chatBotButton:OnChatBotButtonClicked");
 			s[typeof(L2DMessage)] = c => Taps(c, "content:OnClicked");
+			s[typeof(L2DInvSmallItemContainer)] = c => Taps(c, ":OnItemClicked");
 			s[typeof(FriendRequestButtons)] = c => Taps(c, "groupAccept:OnClickLeft", "groupReject:OnClickRight");
-			s[typeof(TeamEditController)] = c => Taps(c, "selectMembersButton:SelectMembers");
-			// the filter panel's buttons: five elements, then the races
+			s[typeof(TeamEditController)] = c => Taps(c, "selectMembersButton:SelectMembers", "shiftInfoButton:ShiftInfo");
+			s[typeof(SocialController)] = c => Taps(c, "communityWebButton:ViewCommunityWeb");
 			s[typeof(CardBackground)] = c => Wiring.Child(((CardBackground)c).platform.gameObject, "Platform");
 			s[typeof(VerticalGridController)] = c => ((VerticalGridController)c).gridView.isUsePool = true;
 			s[typeof(ObjectPoolHelper)] = c =>
@@ -158,8 +160,9 @@ namespace Host
 			{
 				((MarqueeMessage)c).positionLeft.localPosition = new Vector3(-300f, 0f, 0f);
 				((MarqueeMessage)c).positionRight.localPosition = new Vector3(300f, 0f, 0f);
+				Taps(c, "closeButton:OnCloseButtonClicked");
 			};
-			// the lucky draw's opening animations take two seconds; its white flash is a sprite under the effect
+			// the lucky draw's opening animations take two seconds
 			s[typeof(LuckyDraw.LDTurnTable)] = c => ((LuckyDraw.LDTurnTable)c).self.AddComponent<Animation>().clip = new AnimationClip { name = "open", length = 2f };
 			s[typeof(LuckyDraw.LDCamera)] = c => ((LuckyDraw.LDCamera)c).cameraAnimationClip1.length = ((LuckyDraw.LDCamera)c).cameraAnimationClip2.length = 2f;
 			s[typeof(L2DQnAQ)] = c => c.gameObject.AddComponent<UIWidget>();
@@ -178,17 +181,21 @@ namespace Host
 		}
 
 		// Buttons the scene binds to the script's methods ("button:Method"): an NGUI click on the field's object (or on a child
-		// named so) calls the method; a method the script does not have is skipped.
+		// named so; "" the script's own) calls the method, a toggle's change does; a method the script does not have is skipped.
 		static void Taps(Component script, params string[] taps)
 		{
 			foreach (string tap in taps)
 			{
 				string[] p = tap.Split(':');
 				if (script.GetType().GetMethod(p[1], Type.EmptyTypes) == null) continue;
-				FieldInfo f = script.GetType().GetField(p[0]);
+				FieldInfo f = p[0].Length > 0 ? script.GetType().GetField(p[0]) : null;
 				object part = f != null ? f.GetValue(script) : null;
-				GameObject go = part is Component ? ((Component)part).gameObject : part as GameObject ?? Wiring.Child(script.gameObject, char.ToUpperInvariant(p[0][0]) + p[0].Substring(1));
-				Collider(go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick.Add(new EventDelegate((MonoBehaviour)script, p[1]));
+				GameObject go = p[0].Length == 0 ? script.gameObject : part is Component ? ((Component)part).gameObject : part as GameObject ?? Wiring.Child(script.gameObject, char.ToUpperInvariant(p[0][0]) + p[0].Substring(1));
+				EventDelegate call = new EventDelegate((MonoBehaviour)script, p[1]);
+				if (go.GetComponent<UIToggle>() != null)
+					go.GetComponent<UIToggle>().onChange.Add(call);
+				else
+					Collider(go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick.Add(call);
 			}
 		}
 
@@ -255,7 +262,9 @@ namespace Host
 			l2d.chatBot.mocFile = new TextAsset("moc");
 			l2d.chatBot.motionFiles = Enum.GetNames(typeof(L2DMotion)).Select(m => new TextAsset("$fps=30\nPARAM_ARM_R=0,1")).ToArray();
 			l2d.chatBot.expressionFiles = Enum.GetNames(typeof(L2DExpression)).Select((e, i) => new TextAsset("{\"params\":[{\"id\":\"PARAM_MOUTH_FORM\",\"val\":" + i + ",\"calc\":\"set\"}]}")).ToArray();
-			Taps(l2d, "commRewardEn:OnRewardButtonClicked", "invItemUseAdjSendButton:InvOnItemUseAdjSendClicked", "invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked");
+			Taps(l2d, "closeButton:OnCloseButtonClicked", "helpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
+				"getOption:RR_OnGetButtonClicked", "confirmOption:RR_OnConfirmButtonClicked", "invItemUseAdjSendButton:InvOnItemUseAdjSendClicked",
+				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked");
 
 			GameObject qna = Wiring.Asset("Live2D/Live2DQnA");
 			if (qna.GetComponent<L2DQnARoot>() != null) return;
@@ -329,6 +338,7 @@ namespace Host
 			wiring.Prefab<LuckyDraw.LuckyDrawFPShowAllBricks>("LuckyDraw/fp10ShowAllBricks");
 			wiring.Prefab<LuckyDraw.LDCard>("LuckyDraw/LuckyDrawCard");
 			wiring.Prefab<LuckyDraw.LDDiamondMergeEffect>("LuckyDraw/LDDiamondMergedEffect");
+			// the white flash: the effect moves its child to the tapped brick
 			Wiring.Child(Wiring.Asset("LuckyDraw/LDScreenWhiteEffect"), "Flash");
 		}
 

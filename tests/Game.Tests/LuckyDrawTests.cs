@@ -48,6 +48,13 @@ public class LuckyDrawTests : IDisposable
 		Assert.Contains(bricks.towerBricks, b => b.type != LuckyDrawBrickType.Gray);
 		Assert.True(CardView.GetInstance().isShowing);
 		Assert.Equal(drawn.monsterId, CardView.GetInstance().id);
+
+		// past the reveal: a white flash at the brick, the draw's end; the card view's close button leads back to the machines
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.Disable && CardView.GetInstance().closeButton.isEnabled);
+		UICamera.Click(CardView.GetInstance().closeButton.gameObject, Vector2.zero);
+		SocialRig.Until(() => !CardView.GetInstance().isShowing);
+		Assert.Equal(3, SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>().Length);
+		Assert.Null(SocialRig.Current<BaseDialog>());
 		SocialRig.NoErrors();
 	}
 
