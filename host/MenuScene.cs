@@ -180,8 +180,8 @@ namespace Host
 			return c;
 		}
 
-		// Buttons the scene binds to the script's methods ("button:Method"): an NGUI click on the field's object (or on a child
-		// named so; "" the script's own) calls the method, a toggle's change does; a method the script does not have is skipped.
+		// Buttons the scene binds to the script's methods ("button:Method"): an NGUI click on the field's object (or on the child
+		// at that path; "" the script's own) calls the method, a toggle's change does; a method the script does not have is skipped.
 		static void Taps(Component script, params string[] taps)
 		{
 			foreach (string tap in taps)
@@ -262,7 +262,7 @@ namespace Host
 			l2d.chatBot.mocFile = new TextAsset("moc");
 			l2d.chatBot.motionFiles = Enum.GetNames(typeof(L2DMotion)).Select(m => new TextAsset("$fps=30\nPARAM_ARM_R=0,1")).ToArray();
 			l2d.chatBot.expressionFiles = Enum.GetNames(typeof(L2DExpression)).Select((e, i) => new TextAsset("{\"params\":[{\"id\":\"PARAM_MOUTH_FORM\",\"val\":" + i + ",\"calc\":\"set\"}]}")).ToArray();
-			Taps(l2d, "closeButton:OnCloseButtonClicked", "helpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
+			Taps(l2d, "Content/CloseButton:OnCloseButtonClicked", "Content/HelpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
 				"getOption:RR_OnGetButtonClicked", "confirmOption:RR_OnConfirmButtonClicked", "invItemUseAdjSendButton:InvOnItemUseAdjSendClicked",
 				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked");
 
@@ -280,7 +280,8 @@ namespace Host
 			L2DQnACatalog catalog = Wiring.Add<L2DQnACatalog>(view, "Catalog");
 			catalog.root = root;
 			wiring.Wire(catalog);
-			Wiring.Add<UIWidget>(page, "Layer 1/Scroll Bar");
+			view.GetComponent<UIScrollView>().verticalScrollBar = Wiring.Add<UIScrollBar>(page, "Layer 1/Scroll Bar");
+			Wiring.Child(page, "Layer 1/Scroll Bar").AddComponent<UIWidget>();
 			wiring.Wire(Wiring.Add<SimpleButton>(page, "Layer 2/BackButton")).gameObject.AddComponent<UIWidget>().gameObject.AddComponent<UIButton>();
 			Wiring.Add<UIWidget>(page, "Layer 2/Catalog");
 			Wiring.Add<UILabel>(page, "Layer 2/Catalog/BackText");

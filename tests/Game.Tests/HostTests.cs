@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Threading;
 using AntiCheatTools.CheatDetection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -86,5 +88,47 @@ public class HostTests : IDisposable
 		Play("--frames", "75", "--tap", "0:ConfirmButton");
 		Assert.Equal("en_US", YPData.configData.defaultLang);
 		Assert.True(Shown("TapToContinue"));
+	}
+
+	// A player registered on this device (the save holds the account) whose app is then closed.
+	private static void Registered()
+	{
+		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
+		YPData.Init();
+		YPData.userData.loginType = "guest";
+		YPData.userData.loginToken = "host-tests";
+		ReturnJSONData.LoginData login = null;
+		APICallHelper.Register("Tester", 3, API.Mode.FORCE_SLIENT, r => login = r);
+		for (DateTime end = DateTime.Now.AddSeconds(20); login == null && DateTime.Now < end; Thread.Sleep(5))
+			PlayerLoop.Step(1f / 30f);
+		Assert.NotNull(login);
+		// the app is closed: a new start reads the account from the save (as the constructor's fresh device does)
+		PlayerLoop.Reset();
+		YPData.userData = new UserData();
+		YPData.userData.Init();
+		UnityEngine.Object.DestroyImmediate(Restore.GetInstance().gameObject);
+	}
+
+	// A registered player logs in from the title to the menu; the menu's buttons tapped by name open the card inventory (a
+	// card marked favourite there is saved when the player leaves it), the friends page (its friend list) and the lucky draw
+	// (a machine's draw), each page's call in the log.
+	[Fact]
+	public void ARegisteredPlayerLogsInAndOpensTheMenusPagesByTheirButtons()
+	{
+		StartServer();
+		Registered();
+		List<string> calls = new List<string>(), errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) =>
+		{
+			if (text.Contains("Start API: 'api/")) calls.Add(text.Substring(text.IndexOf("api/") + 4).Split('\'')[0]);
+			if (type == LogType.Exception) errors.Add(text + stack);
+		};
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "540", "--tap", "100",
+			"--tap", "160:InventoryButton", "--tap", "190:CardButton_1", "--tap", "220:FavorBtn", "--tap", "230:MonsterProfileController/CloseButton",
+			"--tap", "260:HomeButton", "--tap", "300:SocialButton", "--tap", "330:FriendBtn", "--tap", "360:NormalOptionButton_1",
+			"--tap", "400:SmallDialog(Clone)/ConfirmButton", "--tap", "430:DrawCardButton", "--tap", "460:DrawPanelPrefab(Clone)",
+			"--tap", "490:SmallDialog(Clone)/ConfirmButton" }));
+		Assert.Equal(new[] { "system/config", "user/login", "card/setTopFav", "friend/list", "draw/diamond" }, calls);
+		Assert.Empty(errors);
 	}
 }
