@@ -39,11 +39,11 @@ namespace Host
 		};
 
 		public static readonly Wiring wiring = new Wiring();
-		static UIAtlas _atlas;
 
 		static MenuScene()
 		{
-			wiring.count = f => _counts.ContainsKey(f.Name) ? _counts[f.Name] : f.FieldType.IsArray && (f.FieldType.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType.GetElementType())) ? 3 : 0;
+			Func<FieldInfo, int> three = wiring.count;
+			wiring.count = f => _counts.ContainsKey(f.Name) ? _counts[f.Name] : three(f);
 			// a singleton not in the scene is not a part: the scene's own (or the boot's) is the one
 			wiring.isPart = t => t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) == null;
 			wiring.isAsset = f => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name == "announcementItem";
@@ -57,9 +57,10 @@ namespace Host
 			wiring.scripts["limitItemPrefab"] = typeof(FloorInfoListItem);
 			wiring.scripts["videoItemPrefab"] = typeof(FloorInfoListVideo);
 			wiring.scripts["cardButtonPrefab"] = typeof(CardButton);
+			wiring.scripts["goBattleResult"] = typeof(BattleResultController);
 			Dictionary<Type, Action<Component>> s = wiring.shapes;
-			// sprites are cut from the menu's atlas; a button is hit by its collider; models have a mesh
-			s[typeof(UISprite)] = c => ((UISprite)c).atlas = _atlas != null ? _atlas : (_atlas = Resources.Load<UIAtlas>("(host)/MenuAtlas"));
+			// sprites are cut from the menu's atlas; a button (or a monster) is hit by its collider; models have a mesh
+			s[typeof(UISprite)] = c => ((UISprite)c).atlas = Resources.Load<UIAtlas>("(host)/MenuAtlas");
 			s[typeof(UIButton)] = c => Collider(c);
 			s[typeof(SimpleButton)] = c => { if (c.GetComponent<UISprite>() == null) c.gameObject.AddComponent<UISprite>(); Collider(c); };
 			s[typeof(MHScrollBar)] = c => Collider(c);
@@ -129,7 +130,6 @@ namespace Host
 			s[typeof(TeamEditController)] = c => Taps(c, "selectMembersButton:SelectMembers", "shiftInfoButton:ShiftInfo");
 			s[typeof(SocialController)] = c => Taps(c, "communityWebButton:ViewCommunityWeb");
 			s[typeof(CardBackground)] = c => Wiring.Child(((CardBackground)c).platform.gameObject, "Platform");
-			s[typeof(VerticalGridController)] = c => ((VerticalGridController)c).gridView.isUsePool = true;
 			s[typeof(ObjectPoolHelper)] = c =>
 			{
 				ObjectPoolHelper h = (ObjectPoolHelper)c;
@@ -166,6 +166,7 @@ namespace Host
 			s[typeof(LuckyDraw.LDTurnTable)] = c => ((LuckyDraw.LDTurnTable)c).self.AddComponent<Animation>().clip = new AnimationClip { name = "open", length = 2f };
 			s[typeof(LuckyDraw.LDCamera)] = c => ((LuckyDraw.LDCamera)c).cameraAnimationClip1.length = ((LuckyDraw.LDCamera)c).cameraAnimationClip2.length = 2f;
 			s[typeof(L2DQnAQ)] = c => c.gameObject.AddComponent<UIWidget>();
+			s[typeof(BattleResultController)] = c => ((BattleResultController)c).bottomPanel.gameObject.AddComponent<UIScrollView>();
 			s[typeof(Live2DManager)] = c => ShapeLive2D((Live2DManager)c);
 		}
 
@@ -343,8 +344,8 @@ namespace Host
 			Wiring.Child(Wiring.Asset("LuckyDraw/LDScreenWhiteEffect"), "Flash");
 		}
 
-		// Scene "LoadingScene2" / "MenuScene": the UI root with its camera and the menu's scripts, wired while inactive (as a
-		// loading scene is), then started.
+		// Scene "LoadingScene2" / "MenuScene": the UI root with its camera (the battle result finds it) and the menu's scripts,
+		// wired while inactive (as a loading scene is), then started.
 		public static void Load()
 		{
 			Scenes.LoadBootPrefabs();
@@ -353,7 +354,7 @@ namespace Host
 			GameObject root = new GameObject("UI Root");
 			root.SetActive(false);
 			wiring.scene.Add(root.AddComponent<UIRoot>());
-			GameObject camera = Wiring.Child(root, "Camera");
+			GameObject camera = Wiring.Child(root, "OrthCamera");
 			UICamera.currentCamera = camera.AddComponent<Camera>();
 			camera.AddComponent<UICamera>();
 			foreach (Type t in _scripts)
