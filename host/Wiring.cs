@@ -125,7 +125,7 @@ namespace Host
 					}
 					else if (et == null && (value == null || value is UnityEngine.Object && (UnityEngine.Object)value == null))
 					{
-						if (IsObject(ft) || ft == typeof(Transform))
+						if (IsObject(ft))
 							f.SetValue(c, Make(c, f, f.Name, ft, asset, chain, level));
 						else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
 							f.SetValue(c, Activator.CreateInstance(ft));
