@@ -28,6 +28,8 @@ namespace Host
 			{ "cardButtonHolderList", 5 }, { "monsterInfoArr", 5 }, { "editTeamCardList", 5 }, { "page1PartList", 1 }, { "uiSpriteArr", 1 },
 			{ "onPressSpriteArr", 1 }, { "onUpSpriteArr", 1 }, { "filterBtnList", 11 }, { "buttons", 6 }, { "buttonLabels", 6 },
 			{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 }, { "materialButtons", 5 }, { "statToggles", 3 }, { "statLabels", 3 },
+			{ "holderArr", 4 }, { "monsterIconHolderArr", 5 }, { "top5LeaderHolderArr", 5 }, { "top5HelperHolderArr", 5 }, { "top5usedLabelArr", 5 },
+			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).
