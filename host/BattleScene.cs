@@ -70,7 +70,7 @@ namespace Host
 			Get<FSTowerController>().towerCamera.transform.localPosition = new Vector3(0f, 2f, -8f);
 			Battle2DGui gui = Get<Battle2DGui>();
 			gui.transform.parent = new GameObject("UI Root").transform;
-			Scenes.DialogLayer(gui.transform.parent.gameObject);
+			Scenes.LoadDialogLayer(gui.transform.parent.gameObject);
 			gui.textBonus.text = "+0%";
 			// the hp bar's damage and heal numbers each sit in a panel of their own, hidden until shown
 			foreach (UILabel label in new[] { gui.textPlayerDamageText, gui.textPlayerHealText })

@@ -17,7 +17,7 @@ public static class BattleRig
 	static IDisposable _server;
 	public static readonly List<string> Errors = new List<string>();
 
-	// A fresh world with the server stand-in, the boot on its title and a registered player.
+	// A fresh world with the server stand-in and a registered player on the menu's home page.
 	public static void Start()
 	{
 		if (_server != null)
@@ -30,7 +30,9 @@ public static class BattleRig
 		YPData.userData.loginType = "guest";
 		YPData.userData.loginToken = "battle-tests";
 		Await<ReturnJSONData.LoginData>(done => APICallHelper.Register("Tester", 140, API.Mode.FORCE_SLIENT, done));
-		_Menu();
+		GameManager.GetInstance().StartGame();
+		Assert.True(RunUntil(() => MenuController.GetInstance() != null && MenuController.GetInstance().currentView == MenuContent.Quest1
+			&& MenuController.GetInstance().currrentState != MenuState.Animation));
 	}
 
 	// host's boot scene up to its title.
@@ -145,27 +147,6 @@ public static class BattleRig
 		}
 		Assert.NotNull(result);
 		return result;
-	}
-
-	// TEMP until host builds the menu: the menu's objects the way to battle and back reads.
-	static void _Menu()
-	{
-		SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "LoadingScene2") _MenuScene(); };
-		Host.BattleScene.Build(true, typeof(MenuMainController), typeof(StoryManager), typeof(MarqueeMessage));
-		Scene<MenuMainController>().enabled = false;
-		UnityEngine.Object.DontDestroyOnLoad(Scene<MarqueeMessage>());
-		GameObject sp = Resources.Load<GameObject>("Dialogs/NewCardDialogSP");
-		sp.SetActive(false);
-		sp.AddComponent<NewCardDialog>().type = DialogType.NewCardDialogSP;
-		Host.BattleScene.Wire(sp.GetComponent<NewCardDialog>(), 0);
-		sp.SetActive(true);
-	}
-	static void _MenuScene()
-	{
-		Host.BattleScene.Build(true, typeof(MenuController), typeof(WorldMapController), typeof(MenuMainController), typeof(MissionMessageManager));
-		Scene<MenuMainController>().enabled = false;
-		new GameObject("OrthCamera", typeof(Camera));
-		Scene<MenuController>().goBattleResult.GetComponent<BattleResultController>().bottomPanel.gameObject.AddComponent<UIScrollView>();
 	}
 }
 
