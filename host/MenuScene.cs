@@ -61,34 +61,33 @@ namespace Host
 			wiring.scripts["cardButtonPrefab"] = typeof(CardButton);
 			wiring.scripts["goBattleResult"] = typeof(BattleResultController);
 			Dictionary<Type, Action<Component>> s = wiring.shapes;
-			// sprites are cut from the menu's atlas; a button (or a monster) is hit by its collider; models have a mesh
+			// sprites are cut from the menu's atlas; a button is hit by its collider; models have a mesh
 			s[typeof(UISprite)] = c => ((UISprite)c).atlas = Resources.Load<UIAtlas>("(host)/MenuAtlas");
-			s[typeof(UIButton)] = c => Collider(c);
-			s[typeof(SimpleButton)] = c => { if (c.GetComponent<UISprite>() == null) c.gameObject.AddComponent<UISprite>(); Collider(c); };
-			s[typeof(MHScrollBar)] = c => Collider(c);
+			s[typeof(UIButton)] = c => Wiring.Collider(c);
+			s[typeof(SimpleButton)] = c => { if (c.GetComponent<UISprite>() == null) c.gameObject.AddComponent<UISprite>(); Wiring.Collider(c); };
+			s[typeof(MHScrollBar)] = c => Wiring.Collider(c);
 			s[typeof(MeshFilter)] = c => ((MeshFilter)c).sharedMesh = new Mesh { vertices = new Vector3[4] };
 			s[typeof(SkeletonAnimation)] = c => c.gameObject.AddComponent<MeshRenderer>();
-			s[typeof(MonsterPrefabData)] = c => c.gameObject.AddComponent<BoxCollider>();
 			s[typeof(MHGridView)] = c => ((MHGridView)c).isUsePool = true;
 			s[typeof(DialogManager)] = c =>
 			{
 				DialogManager d = (DialogManager)c;
 				d.maskCollider.gameObject.AddComponent<MHPlaySound>();
-				Tween(d.closeTweenPlayer, d, "OnCloseCompleted");
+				Wiring.Tween(d.closeTweenPlayer, d, "OnCloseCompleted");
 			};
 			s[typeof(BaseDialog)] = c =>
 			{
 				BaseDialog d = (BaseDialog)c;
 				Wiring.Add<UIPanel>(c.gameObject, "Clip");
-				Tween(d.showTweenPlayer, d, "OnShowCompleted");
-				Taps(c, "confirmButton:OnConfirmButtonClicked", "cancelButton:OnCancelButtonClicked", "shareButton:OnShareButtonClicked", "closeButton:OnCloseButtonClicked");
+				Wiring.Tween(d.showTweenPlayer, d, "OnShowCompleted");
+				Wiring.Taps(c, "confirmButton:OnConfirmButtonClicked", "cancelButton:OnCancelButtonClicked", "shareButton:OnShareButtonClicked", "closeButton:OnCloseButtonClicked");
 			};
-			s[typeof(BagFullDialog)] = c => Taps(c, "bagButton:OnBagButtonClicked");
-			s[typeof(FriendRequestDialog)] = c => Taps(c, "requestButton:OnRequestButtonClicked");
-			s[typeof(ThreeButtonDialog)] = c => Taps(c, "function1:OnFunctionBtn1Clicked", "function2:OnFunctionBtn2Clicked", "cancel:OnCancelBtnClicked");
-			s[typeof(RewardCardDialog)] = c => Taps(c, "confirmBtn:OnConfirmButtonClicked", "detailBtn:OnDetailButtonClicked", "shareBtn:OnShareButtonClicked",
+			s[typeof(BagFullDialog)] = c => Wiring.Taps(c, "bagButton:OnBagButtonClicked");
+			s[typeof(FriendRequestDialog)] = c => Wiring.Taps(c, "requestButton:OnRequestButtonClicked");
+			s[typeof(ThreeButtonDialog)] = c => Wiring.Taps(c, "function1:OnFunctionBtn1Clicked", "function2:OnFunctionBtn2Clicked", "cancel:OnCancelBtnClicked");
+			s[typeof(RewardCardDialog)] = c => Wiring.Taps(c, "confirmBtn:OnConfirmButtonClicked", "detailBtn:OnDetailButtonClicked", "shareBtn:OnShareButtonClicked",
 				"continueBtn:OnContinueButtonClicked", "moveOnButton:OnMoveOnButtonClicked", "drawAgainButton:DrawAgainButton", "backButton:BackPage");
-			s[typeof(NewCardDialog)] = c => Taps(c, "detailBtn:OnDetailButtonClicked", "shareBtn:OnShareButtonClicked", "continueBtn:OnContinueButtonClicked",
+			s[typeof(NewCardDialog)] = c => Wiring.Taps(c, "detailBtn:OnDetailButtonClicked", "shareBtn:OnShareButtonClicked", "continueBtn:OnContinueButtonClicked",
 				"moveOnButton:OnMoveOnButtonClicked", "skipButton:OnSkipButtonClicked");
 			s[typeof(MenuController)] = c =>
 			{
@@ -99,9 +98,9 @@ namespace Host
 				foreach (KeyValuePair<string, MenuContent> page in _pages)
 				{
 					MenuContent content = page.Value;
-					Collider(Wiring.Add<UIButton>(menu.goBottomHolder, page.Key)).onClick.Add(new EventDelegate(() => menu.ShiftMiddleContent(content)));
+					Wiring.Collider(Wiring.Add<UIButton>(menu.goBottomHolder, page.Key)).onClick.Add(new EventDelegate(() => menu.ShiftMiddleContent(content)));
 				}
-				Collider(Wiring.Add<UIButton>(menu.titleMenu, "BackButton")).onClick.Add(new EventDelegate(() => menu.BackAction(false)));
+				Wiring.Collider(Wiring.Add<UIButton>(menu.titleMenu, "BackButton")).onClick.Add(new EventDelegate(() => menu.BackAction(false)));
 			};
 			// the event banner's page dots
 			s[typeof(EventBannerRoot)] = c =>
@@ -119,7 +118,7 @@ namespace Host
 				a.table.gameObject.AddComponent<UIWidget>();
 				a.scrollViewSetterPanel.gameObject.AddComponent<UIScrollView>();
 				a.closeLabel.transform.parent = Wiring.Add<UIButton>(c.gameObject, "CloseButton").transform;
-				Taps(c, "closeButton:OnCloseButtonClicked", "btnNext:OnNextButtonClicked", "rewardButton:GoToReward", "friendRequestButton:GoToFriendRequest");
+				Wiring.Taps(c, "closeButton:OnCloseButtonClicked", "btnNext:OnNextButtonClicked", "rewardButton:GoToReward", "friendRequestButton:GoToFriendRequest");
 			};
 			s[typeof(AnnouncementItem)] = c =>
 			{
@@ -127,17 +126,17 @@ namespace Host
 				Wiring.Add<UISprite>(a.tail.gameObject, "Left");
 				Wiring.Add<UISprite>(a.tail.gameObject, "Right");
 				a.moreClickArea.gameObject.AddComponent<UIWidget>();
-				Collider(a.headerBtn);
-				Taps(c, "likeButton:LikeBtnClick");
+				Wiring.Collider(a.headerBtn);
+				Wiring.Taps(c, "likeButton:LikeBtnClick");
 			};
-			s[typeof(MailContentController)] = c => Taps(c, "sendButton:OnSendButtonClicked", "closeButton:CloseBtnClick", "popup:ClosePopup");
-			s[typeof(CardView)] = c => Taps(c, "closeButton:OnCloseButtonClicked", "cardInfoButton:OnSkillInfoButtonClicked", "playAttackButton:OnPlayAttackButtonClicked",
+			s[typeof(MailContentController)] = c => Wiring.Taps(c, "sendButton:OnSendButtonClicked", "closeButton:CloseBtnClick", "popup:ClosePopup");
+			s[typeof(CardView)] = c => Wiring.Taps(c, "closeButton:OnCloseButtonClicked", "cardInfoButton:OnSkillInfoButtonClicked", "playAttackButton:OnPlayAttackButtonClicked",
 				"chatBotButton:OnChatBotButtonClicked");
-			s[typeof(L2DMessage)] = c => Taps(c, "content:OnClicked");
-			s[typeof(L2DInvSmallItemContainer)] = c => Taps(c, ":OnItemClicked");
-			s[typeof(FriendRequestButtons)] = c => Taps(c, "groupAccept:OnClickLeft", "groupReject:OnClickRight");
-			s[typeof(TeamEditController)] = c => Taps(c, "selectMembersButton:SelectMembers", "shiftInfoButton:ShiftInfo");
-			s[typeof(SocialController)] = c => Taps(c, "communityWebButton:ViewCommunityWeb");
+			s[typeof(L2DMessage)] = c => Wiring.Taps(c, "content:OnClicked");
+			s[typeof(L2DInvSmallItemContainer)] = c => Wiring.Taps(c, ":OnItemClicked");
+			s[typeof(FriendRequestButtons)] = c => Wiring.Taps(c, "groupAccept:OnClickLeft", "groupReject:OnClickRight");
+			s[typeof(TeamEditController)] = c => Wiring.Taps(c, "selectMembersButton:SelectMembers", "shiftInfoButton:ShiftInfo");
+			s[typeof(SocialController)] = c => Wiring.Taps(c, "communityWebButton:ViewCommunityWeb");
 			s[typeof(CardBackground)] = c => Wiring.Child(((CardBackground)c).platform.gameObject, "Platform");
 			s[typeof(ObjectPoolHelper)] = c =>
 			{
@@ -169,7 +168,7 @@ namespace Host
 			{
 				((MarqueeMessage)c).positionLeft.localPosition = new Vector3(-300f, 0f, 0f);
 				((MarqueeMessage)c).positionRight.localPosition = new Vector3(300f, 0f, 0f);
-				Taps(c, "closeButton:OnCloseButtonClicked");
+				Wiring.Taps(c, "closeButton:OnCloseButtonClicked");
 			};
 			// the lucky draw's opening animations take two seconds
 			s[typeof(LuckyDraw.LDTurnTable)] = c => ((LuckyDraw.LDTurnTable)c).self.AddComponent<Animation>().clip = new AnimationClip { name = "open", length = 2f };
@@ -182,40 +181,6 @@ namespace Host
 		public static T Get<T>() where T : Component
 		{
 			return (T)wiring.scene.Find(c => c is T);
-		}
-
-		static T Collider<T>(T c) where T : Component
-		{
-			if (c.GetComponent<Collider>() == null) c.gameObject.AddComponent<BoxCollider>();
-			return c;
-		}
-
-		// Buttons the scene binds to the script's methods ("button:Method"): an NGUI click on the field's object (or on the child
-		// at that path; "" the script's own) calls the method, a toggle's change does; a method the script does not have is skipped.
-		static void Taps(Component script, params string[] taps)
-		{
-			foreach (string tap in taps)
-			{
-				string[] p = tap.Split(':');
-				if (script.GetType().GetMethod(p[1], Type.EmptyTypes) == null) continue;
-				FieldInfo f = p[0].Length > 0 ? script.GetType().GetField(p[0]) : null;
-				object part = f != null ? f.GetValue(script) : null;
-				GameObject go = p[0].Length == 0 ? script.gameObject : part is Component ? ((Component)part).gameObject : part as GameObject ?? Wiring.Child(script.gameObject, char.ToUpperInvariant(p[0][0]) + p[0].Substring(1));
-				EventDelegate call = new EventDelegate((MonoBehaviour)script, p[1]);
-				if (go.GetComponent<UIToggle>() != null)
-					go.GetComponent<UIToggle>().onChange.Add(call);
-				else
-					Collider(go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick.Add(call);
-			}
-		}
-
-		// A tween player whose group ends at once (as the scene's short tweens do) and then calls method on target.
-		static void Tween(UIPlayTween player, MonoBehaviour target, string method)
-		{
-			TweenAlpha tween = player.gameObject.AddComponent<TweenAlpha>();
-			tween.duration = 0.05f;
-			tween.enabled = false;
-			player.onFinished.Add(new EventDelegate(target, method));
 		}
 
 		// A pool of the menu's buttons: the prefab it copies from.
@@ -272,7 +237,7 @@ namespace Host
 			l2d.chatBot.mocFile = new TextAsset("moc");
 			l2d.chatBot.motionFiles = Enum.GetNames(typeof(L2DMotion)).Select(m => new TextAsset("$fps=30\nPARAM_ARM_R=0,1")).ToArray();
 			l2d.chatBot.expressionFiles = Enum.GetNames(typeof(L2DExpression)).Select((e, i) => new TextAsset("{\"params\":[{\"id\":\"PARAM_MOUTH_FORM\",\"val\":" + i + ",\"calc\":\"set\"}]}")).ToArray();
-			Taps(l2d, "Content/CloseButton:OnCloseButtonClicked", "Content/HelpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
+			Wiring.Taps(l2d, "Content/CloseButton:OnCloseButtonClicked", "Content/HelpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
 				"getOption:RR_OnGetButtonClicked", "confirmOption:RR_OnConfirmButtonClicked", "invItemUseAdjSendButton:InvOnItemUseAdjSendClicked",
 				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked");
 
@@ -335,8 +300,7 @@ namespace Host
 			List<Mesh> meshes = Resources.Load<LuckyDraw.LDBrickMeshes>("LuckyDraw/LDBrickMeshes").meshes;
 			if (meshes.Count == 0)
 				meshes.AddRange(Enumerable.Range(0, 10).Select(i => new Mesh { vertices = new Vector3[4], uv = new Vector2[4] }));
-			foreach (int monster in MonsterDB.GetMonsterDataDic().Keys)
-				wiring.Prefab<MonsterPrefabData>("Monsters/" + monster);
+			BattleScene.LoadMonsters();
 			foreach (string kind in new[] { "diamond", "friendPoint" })
 			{
 				wiring.Prefab<LuckyDraw.LDCamera>("LuckyDraw/" + kind + "Camera");

@@ -31,13 +31,16 @@ namespace Host
 		public readonly HashSet<string> unset = new HashSet<string>();
 		// the scene's scripts: a field of the scene of their type points at them
 		public readonly List<Component> scene = new List<Component>();
+		// a single field of the game's own type takes the part of that type made already in this build (made: cleared for each)
+		public bool shareParts;
+		public readonly List<Component> made = new List<Component>();
 
 		static readonly Assembly _game = typeof(GameManager).Assembly;
 		// the prefabs' objects (Resources templates, outside the scene: only the game's copies of them run)
 		static readonly HashSet<GameObject> _assets = new HashSet<GameObject>();
 		static int _made;
 
-		static bool IsObject(Type t)
+		public static bool IsObject(Type t)
 		{
 			return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract;
 		}
@@ -86,12 +89,19 @@ namespace Host
 		{
 			GameObject template = Asset(path);
 			Component c = template.GetComponent(script);
+			made.Clear();
 			return c != null ? c : Wire(template.AddComponent(script), true, new List<Component>(), 0);
 		}
 
 		public T Prefab<T>(string path) where T : Component
 		{
 			return (T)Prefab(path, typeof(T));
+		}
+
+		// A child of owner with the script (a model if the scene's parts are), wired as a field's part is.
+		public Component Part(Component owner, string name, Type script)
+		{
+			return (Component)Make(owner, null, name, script, IsAsset(owner.gameObject), new List<Component>(), 0);
 		}
 
 		// A scene object's script (or an asset's) wired; returns it.
@@ -113,7 +123,7 @@ namespace Host
 					Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 					if (et != null && (value == null || ((IList)value).Count == 0))
 					{
-						int n = count(f);
+						int n = IsObject(et) && !isPart(et) ? 0 : count(f);
 						IList items = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
 						for (int i = 0; i < n; i++)
 						{
@@ -126,7 +136,7 @@ namespace Host
 					else if (et == null && (value == null || value is UnityEngine.Object && (UnityEngine.Object)value == null))
 					{
 						if (IsObject(ft))
-							f.SetValue(c, Make(c, f, f.Name, ft, asset, chain, level));
+							f.SetValue(c, Make(c, f, f.Name, ft, asset, chain, level, true));
 						else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
 							f.SetValue(c, Activator.CreateInstance(ft));
 					}
@@ -143,14 +153,15 @@ namespace Host
 		}
 
 		// A field's part: the scene's script or one up the chain of that type, or a new child (an asset for an asset field).
-		object Make(Component owner, FieldInfo f, string name, Type t, bool asset, List<Component> chain, int level)
+		object Make(Component owner, FieldInfo f, string name, Type t, bool asset, List<Component> chain, int level, bool single = false)
 		{
 			if (t != typeof(GameObject) && t != typeof(Transform))
 			{
-				Component shared = (asset ? null : scene.Find(s => s != null && t.IsInstanceOfType(s))) ?? chain.Find(t.IsInstanceOfType);
+				Component shared = (asset ? null : scene.Find(s => s != null && t.IsInstanceOfType(s))) ?? chain.Find(t.IsInstanceOfType)
+					?? (shareParts && single ? made.Find(t.IsInstanceOfType) : null);
 				if (shared != null || !isPart(t)) return shared;
 			}
-			bool prefab = isAsset(f);
+			bool prefab = f != null && isAsset(f);
 			GameObject go = New(char.ToUpperInvariant(name[0]) + name.Substring(1), prefab ? null : place(owner), asset || prefab);
 			if (models)
 			{
@@ -158,7 +169,7 @@ namespace Host
 				go.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[24] };
 			}
 			Type script;
-			if (t == typeof(GameObject) && scripts.TryGetValue(f.Name, out script))
+			if (f != null && scripts.TryGetValue(f.Name, out script))
 				Part(go, script, asset || prefab, chain, level);
 			if (t == typeof(GameObject)) return go;
 			if (t == typeof(Transform)) return go.transform;
@@ -168,10 +179,46 @@ namespace Host
 		Component Part(GameObject go, Type t, bool asset, List<Component> chain, int level)
 		{
 			Component part = go.GetComponent(t) ?? go.AddComponent(t);
+			if (shareParts && t.Assembly == _game)
+				made.Add(part);
 			if (t.Assembly == _game && level + 1 < depth)
 				return Wire(part, asset, chain, level + 1);
 			Shape(part);
 			return part;
+		}
+
+		public static T Collider<T>(T c) where T : Component
+		{
+			if (c.GetComponent<Collider>() == null) c.gameObject.AddComponent<BoxCollider>();
+			return c;
+		}
+
+		// Buttons the scene binds to the script's methods ("button:Method"): an NGUI click on the field's object (or on the child
+		// at that path; "" the script's own) calls the method, a toggle's change does; a method the script does not have is skipped.
+		public static void Taps(Component script, params string[] taps)
+		{
+			foreach (string tap in taps)
+			{
+				string[] p = tap.Split(':');
+				if (script.GetType().GetMethod(p[1], Type.EmptyTypes) == null) continue;
+				FieldInfo f = p[0].Length > 0 ? script.GetType().GetField(p[0]) : null;
+				object part = f != null ? f.GetValue(script) : null;
+				GameObject go = p[0].Length == 0 ? script.gameObject : part is Component ? ((Component)part).gameObject : part as GameObject ?? Wiring.Child(script.gameObject, char.ToUpperInvariant(p[0][0]) + p[0].Substring(1));
+				EventDelegate call = new EventDelegate((MonoBehaviour)script, p[1]);
+				if (go.GetComponent<UIToggle>() != null)
+					go.GetComponent<UIToggle>().onChange.Add(call);
+				else
+					Collider(go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick.Add(call);
+			}
+		}
+
+		// A tween player whose group ends at once (as the scene's short tweens do) and then calls method on target.
+		public static void Tween(UIPlayTween player, MonoBehaviour target, string method)
+		{
+			TweenAlpha tween = player.gameObject.AddComponent<TweenAlpha>();
+			tween.duration = 0.05f;
+			tween.enabled = false;
+			player.onFinished.Add(new EventDelegate(target, method));
 		}
 	}
 }

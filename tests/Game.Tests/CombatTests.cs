@@ -49,8 +49,8 @@ public static class CombatRig
 		// The boot scene's GameManager (asleep: its start-up belongs to the boot).
 		if (GameManager.GetInstance() == null)
 		{
-			Host.BattleScene.Build(false, typeof(LogForDontDestroy), typeof(GameManager));
-			GameManager.GetInstance().enabled = false;
+			new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
+			new GameObject("GameManager").AddComponent<GameManager>().enabled = false;
 		}
 		// host's BattleInitScene on the first stage's scene; its tower is not entered (its own tests build it)
 		Host.BattleScene.LoadPrefabs();
@@ -124,10 +124,9 @@ public static class CombatRig
 	// An enemy of the wave as BattleEnemyController._SpawnEnemy sets it up on its monster prefab: its data, then its skill.
 	public static BattleEnemy Enemy(int position, AttributeType attribute, int hp, int atk, int def, int cd = 3, int skillId = 0)
 	{
-		GameObject monster = new GameObject("Monster" + position);
+		GameObject monster = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Monsters/1"));
 		monster.SetActive(false);
-		MonsterPrefabData prefab = monster.AddComponent<MonsterPrefabData>();
-		Host.BattleScene.Wire(prefab, 0);
+		MonsterPrefabData prefab = monster.GetComponent<MonsterPrefabData>();
 		BattleEnemy enemy = monster.AddComponent<BattleEnemy>();
 		enemy.InitWithData(new EnemyData(1, 1, 0, hp, atk, def, (int)attribute, cd, cd, skillId, position, 1, false, -1, false), prefab);
 		enemy = EnemySkillManager.GetInstance().UpdateEnemyData(enemy);
