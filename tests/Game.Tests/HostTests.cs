@@ -40,6 +40,7 @@ public class HostTests : IDisposable
 	// The game's static data outlives a test: a new process of the game on the device.
 	private static void NewProcess()
 	{
+		typeof(YPData).GetField("_inited", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		YPData.userData = new UserData();
 		YPData.userData.Init();
 		YPData.configData = null;
@@ -78,13 +79,13 @@ public class HostTests : IDisposable
 	{
 		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "120" }));
 		Play("--frames", "120", "--tap", "0", "--text", "10:NameInput=Tester", "--tap", "20:Starter2", "--tap", "30:ConfirmButton");
-		Until(() => Shown("goMask"));
+		Until(() => Shown("GoMask"));
 	}
 
 	// The tutorial's hint shows the brick to drag on that wave.
 	private static bool HintOnWave(int wave)
 	{
-		return BattleController.GetInstance() != null && BattleController.GetInstance().CurrentWave == wave && Shown("goMask");
+		return BattleController.GetInstance() != null && BattleController.GetInstance().CurrentWave == wave && Shown("GoMask");
 	}
 
 	private static string Battle()
@@ -114,9 +115,9 @@ public class HostTests : IDisposable
 		NewPlayerToTheFirstFloor();
 		Assert.Equal("Tester", YPData.userData.displayName);
 		Assert.Equal(1, YPData.curFloorData.floorId);
-		Play("--frames", "30", "--drag", "0:goMask");
+		Play("--frames", "30", "--drag", "0:GoMask");
 		Until(() => HintOnWave(1));
-		Play("--frames", "30", "--drag", "0:goMask");
+		Play("--frames", "30", "--drag", "0:GoMask");
 		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
 			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
 		Assert.Contains(1, YPData.floors.completedFloorIdList);
@@ -129,7 +130,7 @@ public class HostTests : IDisposable
 	{
 		StartServer();
 		NewPlayerToTheFirstFloor();
-		Play("--frames", "30", "--drag", "0:goMask");
+		Play("--frames", "30", "--drag", "0:GoMask");
 		Until(() => HintOnWave(1));
 		Play("--frames", "30");
 		string before = Battle();
