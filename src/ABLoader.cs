@@ -3,14 +3,8 @@ using System.IO;
 using LitJson;
 using UnityEngine;
 
-// The asset-bundle queue. The server's bundle list (name -> "hash|type|orgName", from apiBundleCheck) is kept on disk with
-// the config's hash; a list whose hash the config no longer gives is dropped. AddDownload queues a listed bundle whose file
-// is missing or has another hash than the list's, DownloadAll every such one; the AssetsBundleDownloader fetches the queue
-// from the config's bundle address.
-// With no list or no address nothing is queued or fetched and the callback comes at once.
 public class ABLoader : MonoBehaviour
 {
-	// A bundle's id is its orgName + type * MaxABOfSameType (ReturnJSONData.AssetBundleCheckData).
 	public static int MaxABOfSameType = 10000;
 
 	private static ABLoader _instance;
@@ -79,14 +73,12 @@ public class ABLoader : MonoBehaviour
 		_QueueMissing(parts => parts[1] == ((int)type).ToString() && parts[2] == orgName);
 	}
 
-	// Downloads every listed bundle that is missing or changed, then calls back.
 	public void DownloadAll(SimpleCallback callback)
 	{
 		_QueueMissing(parts => true);
 		StartDownload(callback);
 	}
 
-	// Asks the server for the bundle list and fetches the shared data bundles (CSV, Bytes, Texture) that are missing or changed.
 	public void UpdateAssetsBundle()
 	{
 		isLoading = true;

@@ -1,4 +1,3 @@
-// Used as a page index.
 public enum ANNOUNCEMENTTYPE
 {
 	SystemAnnouncement, CalculatedAnnouncement,

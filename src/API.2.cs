@@ -4,7 +4,6 @@ using UnityEngine;
 
 public partial class API
 {
-	// Sends one call (again, with the same body and phash, when isRetry) and hands the reply to APITimeOut/ResultReceive.
 	IEnumerator ProcessRequest<T>(APICall<T> apiCall, bool isRetry) where T : ReturnJSONData.BaseData
 	{
 		apiCall.callCount++;
@@ -16,7 +15,6 @@ public partial class API
 		WWW www;
 		if (apiCall.isPost)
 		{
-			// The login settings can switch the body crypto off ("DE").
 			bool usingRSA = apiCall.isEncrypt && !(YPData.globalSettings != null && YPData.globalSettings.disableEncry);
 			Dictionary<string, string> headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", usingRSA ? "application/octet-stream" : "application/json");

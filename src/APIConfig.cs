@@ -1,15 +1,11 @@
 using System;
 
-// Where the game server is and what each APIEntry calls: URL = serverUrl + "/" + category + suffix.
 public static class APIConfig
 {
-	// Set GAME_SERVER_URL to point a run at another server.
 	public static readonly string serverUrl = GetServerUrl();
 
-	// Shared with the server: signs phash (ptime + proxySecret + pstring) and versionKey.
 	public const string proxySecret = "f2ad119d5a3252cc0458d83b9821b9d2";
 
-	// api: enveloped replies with phash; chat: the chat bot; none: bare replies without envelope.
 	public enum Category
 	{
 		none,
@@ -78,7 +74,7 @@ public static class APIConfig
 		public static readonly EntryItem captchaData = new EntryItem(Category.api, "/data/captcha");
 
 		public static readonly EntryItem floorChooseHelper = new EntryItem(Category.api, "/floor/chooseHelper");
-		// The client keeps the phash of this call as lastphash: the link must contain "/floor/enter".
+		// API keeps this call's phash as lastphash: the link must hold "/floor/enter".
 		public static readonly EntryItem floorEnter = new EntryItem(Category.api, "/floor/enter");
 		public static readonly EntryItem floorComplete = new EntryItem(Category.api, "/floor/complete");
 		public static readonly EntryItem floorFail = new EntryItem(Category.api, "/floor/fail");
@@ -116,7 +112,6 @@ public static class APIConfig
 		public static readonly EntryItem mergeItem = new EntryItem(Category.api, "/item/merge");
 		public static readonly EntryItem itemUse = new EntryItem(Category.api, "/item/use");
 
-		// API.ChatRequest appends the chat version, the language and ChatPath.path: chat/v1/en_US/...
 		public static readonly EntryItem chat = new EntryItem(Category.chat, "/v");
 	}
 }

@@ -1,4 +1,3 @@
-// Local follow-ups of server calls: what the client shows or does once the server has answered.
 public class APIDummy
 {
 	private static APIDummy _instance;
@@ -12,7 +11,6 @@ public class APIDummy
 		return _instance;
 	}
 
-	// The friend request from the result screen / profile: success or fail callback once the server answers.
 	public void SendFriendRequest(string uid, string targetUid, SimpleCallback successCallback, SimpleCallback failCallback)
 	{
 		APICallHelper.FriendRequestSend(targetUid, delegate(ReturnJSONData.UserSyncData rtnData) {
@@ -21,12 +19,10 @@ public class APIDummy
 		}, delegate(ReturnJSONData.BaseData rtnData) {
 			if (failCallback != null)
 				failCallback.SendCallback();
-			// A refusal of the server ends here; a lost connection goes on to the retry dialog.
 			return rtnData != null;
 		});
 	}
 
-	// After the server refilled the stamina (user data already updated): tells the player, then goes on.
 	public static void RestoreStamina(bool isRestored, string title, string message, SimpleCallback callback)
 	{
 		if (title != null)
@@ -39,7 +35,6 @@ public class APIDummy
 		}
 	}
 
-	// Logs the stone count the battle starts with.
 	public static void ShowStoneCount()
 	{
 		Watchdog.Log("<color=#8181FEff>Stone: " + YPData.userData.stone + "</color>");

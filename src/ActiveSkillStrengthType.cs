@@ -1,4 +1,4 @@
-// Only cast from the server's number; no value is named in the code.
+// The server sends the number.
 public enum ActiveSkillStrengthType
 {
 }

@@ -1,6 +1,5 @@
 using MH;
 
-// Battle counters kept in scrambled cells; each subclass puts them at its own cell indexes, and AddressProtectedManager picks one layout per run.
 public abstract class AddressProtected
 {
     const int ADDRESS_COUNT = 60;
@@ -8,7 +7,6 @@ public abstract class AddressProtected
 
     protected MxByte4[] mxByte4 = new MxByte4[ADDRESS_COUNT];
 
-    // drop chance of each brick, indexed by (int)BlockType
     public protectedFloatArray blockDropRate = new protectedFloatArray(BLOCK_TYPE_COUNT);
 
     public float CurrentDragTime { get { return GetCurrentDragTime(); } set { SetCurrentDragTime(value); } }

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The amplify screen (Prefabs/Amplification/AmplificationUI, opened from a max-level card's profile): up to five material
-// cards give the card amplify points (AP, 5 AP = one AP level of a stat, up to monster.maxAP) for the stat the player picks;
-// confirmed through apiCardAmplify. A material box opens the menu's amplify page (Inventory9) to pick the materials.
 public class AmplificationUI : MonoBehaviour
 {
 	private static AmplificationUI _instance;
 
 	public CardButton targetButton;
 	public CardButton[] materialButtons;
-	// The stats to raise, in the order of the number sent as CardAmplificationType: hp, attack, recover.
+	// hp, attack, recover: the order of CardAmplificationType
 	public UIToggle[] statToggles;
 	public UILabel pointLabel;
 	public UILabel[] statLabels;
@@ -44,8 +41,6 @@ public class AmplificationUI : MonoBehaviour
 		}
 	}
 
-	// The card's monster names its materials (the server's lists): a card of a series of apSeriesList gives 1 AP, a
-	// monster of apDirectUpList a whole AP level.
 	public int GetAmplifyPoint(Card card)
 	{
 		if (_card.monster.apDirectUpList.Contains(card.monsterId))
@@ -55,7 +50,6 @@ public class AmplificationUI : MonoBehaviour
 		return _card.monster.apSeriesList.Contains(card.monster.series) ? 1 : 0;
 	}
 
-	// What the materials give, up to the AP the card can still take.
 	public int GetTotalAmplifyPoint(Card card, List<int> materialIdList)
 	{
 		int total = 0;
@@ -101,7 +95,6 @@ public class AmplificationUI : MonoBehaviour
 		_Refresh();
 	}
 
-	// To the menu's amplify page to pick the materials (it starts from an empty choice).
 	public void OnMaterialBoxClicked()
 	{
 		_Hide();

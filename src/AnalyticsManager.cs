@@ -1,4 +1,4 @@
-// The game's analytics (Flurry events): there is no analytics service on this platform, so each event is written to the log.
+// No analytics service on this platform: each event is logged.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-// NGUI fades and count-ups run by GameTools.DoAction, and the global blink that "new" tags and alternating labels follow:
-// every half cycle globalAlpha fades in, holds and fades out (beyond 0..1, callers clamp it), then globalBool flips and
-// globalAlphaDelegate is called; globalAlpha3 pulses and globalTweenValue goes 0..1..0 for colour tweens.
 public static class AnimationHelper
 {
 	public delegate void GlobalAlphaDelegate();
@@ -63,14 +60,12 @@ public static class AnimationHelper
 		_Play(label, duration, 0f, easeType, t => label.fontSize = Mathf.RoundToInt(Mathf.Lerp(from, to, t)), null);
 	}
 
-	// Shows prefix + text + suffix while the label's colour turns from one colour to the other.
 	public static void FadeColorLabel(MHLabel label, Color from, Color to, string text, float duration, string prefix, string suffix)
 	{
 		label.text = prefix + text + suffix;
 		_Play(label, duration, 0f, EaseType.linear, t => label.color = Color.Lerp(from, to, t), null);
 	}
 
-	// Counts the label from one value to the other in the given number of steps, one step every interval seconds.
 	public static void ChangeValueLabel(UILabel label, int from, int to, string prefix, string suffix, bool _1000Separter, int steps, float interval)
 	{
 		_Count(label, from, to, prefix, suffix, _1000Separter, steps, interval, 1);
@@ -86,7 +81,6 @@ public static class AnimationHelper
 			GameTools.DoAction(() => _Count(label, from, to, prefix, suffix, separator, steps, interval, i + 1), interval);
 	}
 
-	// The first step comes at once (after the delay), then one a frame.
 	private static void _Play(UnityEngine.Object target, float duration, float delay, EaseType easeType, Action<float> apply, SimpleCallback callback)
 	{
 		if (delay > 0f)
@@ -95,7 +89,7 @@ public static class AnimationHelper
 			_Step(target, duration, Time.time, easeType, apply, callback);
 	}
 
-	// Default easing is iTween's default, ease-out exponential.
+	// iTween's default ease, easeOutExpo
 	private static void _Step(UnityEngine.Object target, float duration, float start, EaseType easeType, Action<float> apply, SimpleCallback callback)
 	{
 		if (target == null)
@@ -108,7 +102,6 @@ public static class AnimationHelper
 			callback.SendCallback();
 	}
 
-	// Each frame while someone listens: calls globalAlphaDelegate when globalBool flips.
 	private static void _Blink(bool last)
 	{
 		_blink = GameTools.DoAction(() =>

@@ -1,6 +1,4 @@
-// Durations and delays of the game's animations, in seconds. The tuned values are not in the source: these are
-// chosen so that the sequences the callers build (charge = ChargeTime + ChargeHoldTime + ChargeEndTime, subtitle
-// = 0.2 s in + hold + 0.2 s out, ...) keep their order and run at a readable pace.
+// Seconds. The tuned values are not in the source.
 public static class AnimationTime
 {
 	public const float MenuTransitionFadeIn = 0.3f;

@@ -5,13 +5,11 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 
-// Code-integrity reports for the server: hashes of the game assembly's IL and the foreign assemblies loaded into the game.
 public static class AntiCheat
 {
 	private static byte[] _il;
 	private static uint? _ilCode;
 
-	// The IL of every method body of the game assembly, in metadata order.
 	private static byte[] GameIL
 	{
 		get
@@ -42,7 +40,6 @@ public static class AntiCheat
 		}
 	}
 
-	// The first four bytes of the MD5 of the game's IL.
 	public static uint iLCode
 	{
 		get
@@ -53,8 +50,6 @@ public static class AntiCheat
 		}
 	}
 
-	// part 0: the whole IL, 1: its first half, 2: its second half; salted with the request's ptime.
-	// type limits the hash to one class of the game (null: the whole assembly).
 	public static string GetILCode2(int part, string ptime, Type type)
 	{
 		byte[] il = GameIL;
@@ -79,13 +74,11 @@ public static class AntiCheat
 		return BitConverter.ToString(MD5.HashData(data)).Replace("-", string.Empty).ToLower();
 	}
 
-	// When the game comes back to the front: looks again at what has been loaded into it meanwhile.
 	public static void CheckAppList()
 	{
 		GetAppList();
 	}
 
-	// userData.AppList: the assemblies loaded into the game from outside its own folder and the runtime (injected code).
 	public static void GetAppList()
 	{
 		string appDir = Path.GetFullPath(AppContext.BaseDirectory);

@@ -5,8 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using UnityEngine;
 
-// Fetches asset bundles one after the other from the config's bundle address (each a zip unpacked into the bundles
-// folder); state shows the progress ("2/10") while it works.
 public class AssetsBundleDownloader : MonoBehaviour
 {
 	private static AssetsBundleDownloader _instance;
@@ -48,7 +46,7 @@ public class AssetsBundleDownloader : MonoBehaviour
 				Directory.CreateDirectory(folder);
 				using (ZipArchive zip = new ZipArchive(new MemoryStream(www.bytes)))
 					zip.ExtractToDirectory(folder, true);
-				// not the list's file: gone, so that the next check fetches it again
+				// not the listed file: the next check fetches it again
 				if (AssetsBundleHelper.FileHash(bundle.fileName) != bundle.hash)
 				{
 					Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + " does not hold the listed bundle");

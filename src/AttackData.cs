@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using AntiCheatTools.ProtectedTypes;
 using UnityEngine;
 
-// One teammate's attack of a round. A merge attack is Atk x A x B x C: A the ratios of the merges that charged it (each with its mark
-// bonus), B the combo and combo-chain bonus, C the leader, partner and eliminate-skill attack factors and the attack buffs (UpdateLeaderRatio). A skill,
-// fever or follow-up attack carries one value: a ratio of Atk, a fixed damage or, for gravity, a share of the enemy's hp.
-// The enemy takes it through the attribute matrix (GameUtils.PowerFactor), its skill's defence and its defence.
 public class AttackData
 {
 	public AttackAmount AttackAmount;
@@ -65,7 +61,6 @@ public class AttackData
 		_AssignSpecial(teammate, attackAmount, SpecialAttackType.FeverSkillAttack, SkillMagnitudeType.Fixed, damage);
 	}
 
-	// A follow-up strikes with the fever effects (AttackController.DoFollowUpAttackAnimation).
 	public void AssignFollowUpAttack(TeammateData teammate, AttackAmount attackAmount, float ratio)
 	{
 		_AssignSpecial(teammate, attackAmount, SpecialAttackType.FeverSkillAttack, SkillMagnitudeType.Ratio, ratio);
@@ -125,8 +120,6 @@ public class AttackData
 		return _teammate == null ? 0 : GameMaths.RoundUp(_Atk(_teammate) * GetAttackRatioAfterCombo());
 	}
 
-	// The damage of a skill, fever or follow-up attack before the enemy; a gravity attack has none of its own (the share of the
-	// target's hp it takes is in GetFinalAttackDamageSpecialAttack), and hpRatio, the target's hp ratio, is not used by the others.
 	public float GetAttackDamage(float hpRatio = 1f)
 	{
 		float value = GetAttackRatio();
@@ -151,7 +144,6 @@ public class AttackData
 		return _DamageToEnemy(GameMaths.RoundUp(GetAttackDamage()), enemy);
 	}
 
-	// The teammate's attack with its fixed self boost (PlayerBuffManager).
 	static float _Atk(TeammateData teammate)
 	{
 		return teammate.Atk + BaseSingleton<PlayerBuffManager>.GetInstance().GetFixedAttackSelfBuffFactor(teammate.TeamIndex);
@@ -162,8 +154,6 @@ public class AttackData
 		return attackType == AttackType.Gravity || _magnitudeType == SkillMagnitudeType.Gravity;
 	}
 
-	// Attribute matrix, then the enemy skill's defence (which may block or absorb), then the enemy's defence (at least 1 is dealt).
-	// Fixed and gravity damage skip the matrix and the defence; a follow-up skips the defence on an enemy under its hp condition.
 	int _DamageToEnemy(int damage, BattleEnemy enemy)
 	{
 		bool isPure = attackType == AttackType.Fixed || _IsGravity();

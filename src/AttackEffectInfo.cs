@@ -1,8 +1,6 @@
-// What the attack effects need of one hit: who strikes (charIdx, 6 = the hp icon, -1 = an enemy), the enemy and its hp, the damage
-// and the kind of attack.
 public class AttackEffectInfo
 {
-	public int charIdx;
+	public int charIdx; // 6: the hp icon, -1: an enemy
 	public int monsterIdx;
 	public int monsterHp;
 	public int monsterMaxHp;

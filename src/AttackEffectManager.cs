@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The attack's flying effect from the attacker to the enemy (or from an enemy to the team's hp bar, charIdx -1): one prefab per
-// attribute (Water..Nihility, the last for other hits), the multitude one with MultitudeAttackEffectScript. On arrival the hit
-// shows its damage effect and Battle2DGui.CharAttackHit takes over. Of a round's multitude hits the first attacker's effect shows
-// in full and the next ones add their parts (showMultitudeOwner, showMultitudePart; BattleController resets them).
 public class AttackEffectManager : MonoBehaviour
 {
 	public GameObject[] attackEffects;
@@ -61,7 +57,6 @@ public class AttackEffectManager : MonoBehaviour
 		StartCoroutine(_Fly(effect, Mathf.Max(1, numOfAttack), attackInfo, from, to, callback));
 	}
 
-	// Several hits on one enemy land apart from each other.
 	IEnumerator _Fly(GameObject effect, int numOfAttack, AttackEffectInfo attackInfo, Vector3 from, Vector3 to, SimpleCallback callback)
 	{
 		if (numOfAttack > 1)

@@ -1,11 +1,10 @@
 using AntiCheatTools.ProtectedTypes;
 
-// The share of an attribute a brick charges (GameUtils' brick table); duration counts the rounds of a shared brick, -1 for ever.
 public class AttributeRatio
 {
 	public AttributeType attributeType;
 	public floatProtected ratio;
-	public int duration;
+	public int duration; // rounds, -1 for ever
 
 	public AttributeRatio(AttributeType attributeType, float ratio, int duration = -1)
 	{

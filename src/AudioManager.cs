@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The game's sound: one music channel (BGMusic tracks, loop, fade in/out, lowering under the Live2D voice) and a ring of
-// effect channels. Clips come from Resources/Sound/<BGM|UI|Battle|Live2D|Voice>/<name>; a battle's music is the track the
-// floor data names, preloaded into ResourcesManager's music cache. A volume of 0 mutes the effects.
 public class AudioManager : BaseSingleton<AudioManager>
 {
 	private const int SFX_CHANNELS = 8;
@@ -24,7 +21,6 @@ public class AudioManager : BaseSingleton<AudioManager>
 	private float _fade = 1f, _fadeTarget = 1f, _fadeSpeed;
 	private float _lower = 1f, _lowerTarget = 1f, _lowerSpeed;
 
-	// Creates the manager (kept across scenes) on first use.
 	public static new AudioManager GetInstance()
 	{
 		if (BaseSingleton<AudioManager>.GetInstance() == null)
@@ -45,7 +41,6 @@ public class AudioManager : BaseSingleton<AudioManager>
 			_sfx[i] = gameObject.AddComponent<AudioSource>();
 	}
 
-	// The music's volume now: the setting times the fade and the lowering.
 	public float musicVolume
 	{
 		get { return bgmVolume * _fade * _lower; }
@@ -75,7 +70,6 @@ public class AudioManager : BaseSingleton<AudioManager>
 		ResourcesManager.GetInstance().bgmDic[music] = _LoadMusic(music.ToString());
 	}
 
-	// The floor's own tracks become the battle and boss music.
 	public void PreloadBattleMusic(string bgmName, string bossBgmName)
 	{
 		Dictionary<BGMusic, AudioClip> dic = ResourcesManager.GetInstance().bgmDic;
@@ -83,7 +77,6 @@ public class AudioManager : BaseSingleton<AudioManager>
 		dic[BGMusic.BATTLE_BOSS] = _LoadMusic(string.IsNullOrEmpty(bossBgmName) ? BGMusic.BATTLE_BOSS.ToString() : bossBgmName);
 	}
 
-	// Fades the music out over fadeTime seconds (0: at once) and stops it.
 	public void StopMusic(float fadeTime)
 	{
 		if (fadeTime > 0f && _isPlaying)
@@ -124,7 +117,6 @@ public class AudioManager : BaseSingleton<AudioManager>
 	public void PlaySfx(SFXBattle sfx) { _PlaySfx("Battle/" + sfx); }
 	public void PlaySfx(SFXLive2D sfx) { _PlaySfx("Live2D/" + sfx); }
 
-	// The character's voice line for an expression.
 	public void GetLive2DSfxAudioClip(L2DExpression expression, Action<AudioClip> callback)
 	{
 		callback(_GetClip("Voice/" + expression));
@@ -179,7 +171,7 @@ public class AudioManager : BaseSingleton<AudioManager>
 		source.Play();
 	}
 
-	// Music is kept only in ResourcesManager.bgmDic, so that its release there frees it.
+	// not kept in _clips: ResourcesManager.bgmDic releases it
 	private static AudioClip _LoadMusic(string name)
 	{
 		return Resources.Load<AudioClip>("Sound/BGM/" + name);

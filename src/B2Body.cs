@@ -3,7 +3,6 @@ using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics;
 using UnityEngine;
 
-// A body of the tower's physics world (Phy), in the engine's units: positions as Vector2, angles in degrees.
 public class B2Body
 {
     public Body body;
@@ -88,14 +87,12 @@ public class B2Body
         set { body.Restitution = value; }
     }
 
-    // Stops every motion; the body sleeps unless awake is set.
     public void ResetPhysics(bool awake)
     {
         body.ResetDynamics();
         body.Awake = awake;
     }
 
-    // The same shapes again with another density and surface.
     public void ReimportShape(float density, float friction, float restitution)
     {
         List<Shape> shapes = new List<Shape>();
@@ -107,7 +104,6 @@ public class B2Body
         AttachShapes(shapes, friction, restitution);
     }
 
-    // One box of width x height in place of the shapes.
     public void ReimportShape(float width, float height, float density, float friction, float restitution)
     {
         foreach (Fixture f in body.FixtureList.ToArray())

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FarseerPhysics.Collision.Shapes;
 
-// The shapes of a body and the surface values its fixtures get (B2Body.Create).
 public class B2Shape
 {
     List<Shape> _shapes = new List<Shape>();

@@ -1,4 +1,3 @@
-// The "bag full" dialog (BagFullDialog): the card count against the bag size, a way to the inventory and one to a bigger bag.
 public class BagFullDialogData : BaseDialogData
 {
 	public BagFullDialogData()

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using AntiCheatTools.ProtectedTypes;
 using UnityEngine;
 
-// An enemy in battle, added by BattleEnemyController on the monster prefab (or, for a multi-part monster, on its part's hit point)
-// and fed from EnemyData: hp, attack, defence, attribute, cooldown, the changes its skill (EnemySkillManager) makes for its attack,
-// the player's lock on it, its Spine animations, and its death with the drop it leaves.
 public class BattleEnemy : MonoBehaviour
 {
 	public EnemyData enemyData;
@@ -47,7 +44,6 @@ public class BattleEnemy : MonoBehaviour
 		_def = data.Def;
 		_currentCd = data.InitCd;
 		_lootPosition = data.PositionIndex;
-		// Parts of one monster are keyed 1000 * (position + 1) + position + part (BattleEnemyController, AttackController).
 		_positionIndex = data.Type == EnemyType.Normal || data.PositionIndex >= 1000 ? data.PositionIndex : 1000 * (data.PositionIndex + 1) + data.PositionIndex + data.SubEnemyIndex;
 		goMainMonster = prefab.gameObject;
 		if (data.Type == EnemyType.Normal)
@@ -86,13 +82,11 @@ public class BattleEnemy : MonoBehaviour
 	public bool IsBoss { get { return enemyData.IsBoss; } }
 	public Vector3 StagePosition { get { return enemyData.StagePosition; } }
 
-	// The enemy attacks this enemy round (its cooldown is about to run out); its skill acts while it lives.
 	public bool IsPerformActionEnemyAttack { get { return !_isDead && _currentCd <= 1; } }
 	public bool IsPerformActionEnemySkill { get { return !_isDead; } }
 	#endregion
 
 	#region Target
-	// The player's lock: the locked enemy is the first target of single attacks (AttackController.targetPosList).
 	public void ToggleEnemyTargetUi()
 	{
 		AttackController attack = BaseSingleton<AttackController>.GetInstance();
@@ -117,7 +111,6 @@ public class BattleEnemy : MonoBehaviour
 		gui.StartCoroutine(gui.ToggleEnemyTargetUi(_positionIndex, isTargeted && !_isDead));
 	}
 
-	// The player's finger on the enemy (NGUI's touch events): held, its information shows until released.
 	void OnPress(bool isPressed)
 	{
 		if (isPressed)
@@ -126,7 +119,6 @@ public class BattleEnemy : MonoBehaviour
 			BaseSingleton<Battle2DGui>.GetInstance().HideEnemyInformationPanel();
 	}
 
-	// A tap on the enemy locks it as the target (or releases the lock).
 	void OnClick()
 	{
 		ToggleEnemyTargetUi();
@@ -156,7 +148,6 @@ public class BattleEnemy : MonoBehaviour
 		StartCoroutine(_PlayAttack(callback));
 	}
 
-	// The hit lands half way through the attack clip.
 	IEnumerator _PlayAttack(SimpleCallback callback)
 	{
 		Spine.Animation clip = _GetAnimationClip(EnemyAnimation.attack);
@@ -218,7 +209,6 @@ public class BattleEnemy : MonoBehaviour
 	#endregion
 
 	#region Dead
-	// Called once the hp is gone: the enemy leaves the fight at once, then fades out and leaves its drop.
 	public void StartDeadAnimation()
 	{
 		_isDead = true;

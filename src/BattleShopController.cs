@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The battle's diamond shop, opened from the game-over screen when the player lacks diamonds to revive: the server's
-// diamond products (apiUserDiamondList) that the store offers (YPData.productDataArr). Closing it goes back to the revive dialog.
 public class BattleShopController : MonoBehaviour
 {
 	private static BattleShopController _instance;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-// The battle's statistics that FloorComplete sends: one log per turn (bricks, combo, chain, damage, control time), one record per
-// wave, the damage records of the attacks, the team of each wave, the monsters killed and the conversation choices. Restore keeps
-// them over a resume (Save*/Load* under its keys). A turn counts when its attack has been made (AddBattleTurnStat).
 public static class BattleStatController
 {
 	const string FILE = "Parse5";
@@ -75,7 +72,6 @@ public static class BattleStatController
 		_Wave.TurnUsed++;
 	}
 
-	// The turn's attack: its damage, combo and chains; the highest and average figures run over all turns so far.
 	public static void AddBattleTurnStat(int damage, int combo, int chain, int maxChain)
 	{
 		BattleStatLog log = _Turn;
@@ -129,7 +125,6 @@ public static class BattleStatController
 		_damageRecordList.Add(new MonsterDamageRecord { TeamIndex = teamIndex, CharAtk = charAtk, A = a, B = b, C = c, AtkRatio = atkRatio });
 	}
 
-	// The hit's real damage over the attack: it completes the teammate's first record still without one.
 	public static void AddFinalDamageRecord(int teamIndex, float finalAtkRatio)
 	{
 		MonsterDamageRecord record = _damageRecordList.FirstOrDefault(r => r.TeamIndex == teamIndex && r.FinalAtkRatio == -99999f);
@@ -137,7 +132,6 @@ public static class BattleStatController
 			record.FinalAtkRatio = finalAtkRatio;
 	}
 
-	// A record whose ratio is not the product of its factors was changed in memory: the user is marked as the speed checks do.
 	public static void VerifyDamage()
 	{
 		if (_damageRecordList.Any(r => System.Math.Abs(r.A * r.B * r.C - r.AtkRatio) > 0.01f * System.Math.Max(1f, r.AtkRatio)))
@@ -149,7 +143,6 @@ public static class BattleStatController
 		_battleStat.CoinAcquired += coin;
 	}
 
-	// The caller passes the battle's item count so far.
 	public static void AddItem(int itemCount)
 	{
 		_battleStat.ItemAcquired = itemCount;

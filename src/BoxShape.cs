@@ -3,7 +3,6 @@ using UnityEngine;
 
 public static class BoxShape
 {
-    // size is the full width and height of the box, offset its centre in the body.
     public static Shape Create(float density = 0f, Vector2 size = default(Vector2), Vector2 offset = default(Vector2))
     {
         PolygonShape shape = new PolygonShape(density);

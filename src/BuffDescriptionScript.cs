@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// On a buff icon of the team's buff bar (PlayerBuffUiManager.goBuffUi): holding the icon shows the buff's description.
 public class BuffDescriptionScript : MonoBehaviour
 {
     public GameObject goDescription;

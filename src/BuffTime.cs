@@ -1,4 +1,4 @@
-// Round is 0 (PlayerBuffUiManager); skill params from the server carry the number.
+// Skill params from the server carry the number.
 public enum BuffTime
 {
 	Round, Time, Permanent,

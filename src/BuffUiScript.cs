@@ -2,8 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// One buff icon: in the team's buff bar (PlayerBuffUiManager.buffUiScript) or on a teammate's icon (self buffs).
-// Shows the buff's icon and what is left of it; a new buff first shows its description for a moment.
 public class BuffUiScript : MonoBehaviour
 {
     public UIWidget widget;
@@ -12,12 +10,11 @@ public class BuffUiScript : MonoBehaviour
     public UIWidget widgetNewBuff;
     public UILabel textNewBuff;
 
-    // read by BuffDescriptionScript when the icon is held
     public string description { get; private set; }
 
     private GoTween _newBuffTween;
 
-    // teammateIndex: -1 for the team's buffs, else the teammate the self buff is on.
+    // teammateIndex -1: the team's buffs
     public void SetBuff(int teammateIndex, BaseBuff buff)
     {
         spriteIcon.spriteName = (buff.isFromEnemy ? "enemyskillicon" : "bufficon") + buff.iconId;

@@ -1,8 +1,5 @@
 using FSTower;
 
-/// <summary>
-/// 加速：方塊落下加速 parameter[0]，合成時間比例 parameter[1]。
-/// </summary>
 public class Buff_Acceleration : BaseBuff
 {
     public Buff_Acceleration()

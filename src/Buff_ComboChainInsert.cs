@@ -1,8 +1,5 @@
 using FSTower;
 
-/// <summary>
-/// 連鎖數每到 magnitude 的倍數時插入 parameter[0] 的方塊，最多 maxDropAmount 個。
-/// </summary>
 public class Buff_ComboChainInsert : BaseBuff
 {
     public int maxDropAmount = 99;

@@ -1,6 +1,3 @@
-/// <summary>
-/// 死亡倒數：顯示剩餘回合，歸零時隊伍死亡。
-/// </summary>
 public class Buff_DeathCountDown : BaseBuff
 {
     public Buff_DeathCountDown()

@@ -1,8 +1,5 @@
 using FSTower;
 
-/// <summary>
-/// 指定方塊合成時升兩級。parameter[0] 為可重複套用的方塊數上限（0 不限），其後為目標方塊。
-/// </summary>
 public class Buff_DoubleUpgrade : BaseBuff
 {
     public Buff_DoubleUpgrade()

@@ -1,8 +1,5 @@
 using FSTower;
 
-/// <summary>
-/// 方塊落下加速 magnitude 倍。
-/// </summary>
 public class Buff_DropAcceleration : BaseBuff
 {
     public Buff_DropAcceleration()

@@ -1,6 +1,3 @@
-/// <summary>
-/// 提高 parameter[0] 方塊的出現機率 magnitude。
-/// </summary>
 public class Buff_DropIncrease : BaseBuff
 {
     public Buff_DropIncrease()

@@ -1,8 +1,5 @@
 using FSTower;
 
-/// <summary>
-/// 合成時間比例改為 magnitude。
-/// </summary>
 public class Buff_MergeAcceleration : BaseBuff
 {
     public Buff_MergeAcceleration()

@@ -1,6 +1,3 @@
-/// <summary>
-/// 生命值不低於最大值的 magnitude 比例時，受到致命傷害會以 1 點生命存活（每場一次）。
-/// </summary>
 public class Buff_SelfResurrection : BaseBuff
 {
     public Buff_SelfResurrection()

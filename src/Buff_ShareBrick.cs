@@ -1,6 +1,3 @@
-/// <summary>
-/// 方塊效果分享：parameter 中的方塊也算作 parameter 中的屬性，比例 magnitude。
-/// </summary>
 public class Buff_ShareBrick : BaseBuff
 {
     public Buff_ShareBrick()

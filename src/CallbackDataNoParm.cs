@@ -1,4 +1,3 @@
-// The parameterless callback that SimpleCallback sends (ParamType.None).
 public class CallbackDataNoParm
 {
 	private System.Action _action;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
-// Moves the scene camera along the stage's camera paths between the wave positions (StageSceneController and the scene's path
-// clips, each with its start and end pose). The camera is a child of this rig; CameraTweenAnimation moves it within the rig.
 public class CamPathController : BaseStageController<CamPathController>
 {
 	public Camera sceneCamera;
@@ -17,14 +15,12 @@ public class CamPathController : BaseStageController<CamPathController>
 		sceneCamera.fieldOfView = BaseSingleton<StageSceneController>.GetInstance().currentScene.fov;
 	}
 
-	// Before the first wave's path plays: the camera waits at its start.
 	public void SetCamPathStartPoint(string fromStage, string toStage)
 	{
 		BaseSingleton<StageSceneController>.GetInstance().GetCamPathStartPoint(fromStage, toStage, out _position, out _rotation);
 		SetCameraFocusNow();
 	}
 
-	// A resumed battle: the camera is where the path ends.
 	public void SetCamPathEndPoint(string fromStage, string toStage)
 	{
 		BaseSingleton<StageSceneController>.GetInstance().GetCamPathEndPoint(fromStage, toStage, out _position, out _rotation);
@@ -42,7 +38,6 @@ public class CamPathController : BaseStageController<CamPathController>
 		StartCoroutine(_PlayCamPath(fromStage, toStage, callback));
 	}
 
-	// The scene's options play one after the other, each after its delay, with the scene's hooks at start, half way and end.
 	IEnumerator _PlayCamPath(string fromStage, string toStage, SimpleCallback callback)
 	{
 		StageSceneController stage = BaseSingleton<StageSceneController>.GetInstance();
@@ -81,7 +76,6 @@ public class CamPathController : BaseStageController<CamPathController>
 			callback.SendCallback();
 	}
 
-	// The clip named "...ST<from>...-<to>..." (StageSceneBase's naming).
 	int _FindCamPath(StageSceneBase scene, string fromStage, string toStage)
 	{
 		Regex fromReg = new Regex(".*ST" + fromStage + ".*");

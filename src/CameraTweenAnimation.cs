@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The battle camera's own moves on top of the camera path: the pull toward the enemy an attack is aimed at, the lean of the attack
-// phase, the chase forward at the end of an attack, the punch of a hit and shakes. They are offsets on the camera's local position
-// (CamPathController moves its parent); isTotalPause holds the camera still (camera paths, fever, rendered backgrounds).
 public class CameraTweenAnimation : MonoBehaviour
 {
 	public float focusRatio = 0.15f;
@@ -66,7 +63,6 @@ public class CameraTweenAnimation : MonoBehaviour
 		transform.localPosition = _basePosition + _offset + shake + Vector3.back * punchDistance * _punch;
 	}
 
-	// Pulls the camera toward a point of the scene (the enemy every attack of the round is aimed at).
 	public void SetFocus(Vector3 worldPosition)
 	{
 		Vector3 local = transform.parent != null ? transform.parent.InverseTransformPoint(worldPosition) : worldPosition;
@@ -79,7 +75,6 @@ public class CameraTweenAnimation : MonoBehaviour
 		_phase = Vector3.zero;
 	}
 
-	// The attack phase leans the camera by a share of the screen (x, y); zero when nothing attacks.
 	public void AttackPhaseAnimation(Vector2 lean)
 	{
 		_phase = new Vector3(lean.x, lean.y, 0f) * phaseDistance;

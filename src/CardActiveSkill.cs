@@ -3,7 +3,7 @@ using AntiCheatTools.ProtectedTypes;
 [System.Serializable]
 public class CardActiveSkill
 {
-	// Stands for a "null" group of the server's param string, so the skill managers can skip it.
+	// a "null" group of the server's param string
 	public const float NULL_VALUE = -9999f;
 
 	private intProtected _skillId = 0;
@@ -58,7 +58,7 @@ public class CardActiveSkill
 		get { return _param; }
 	}
 
-	// Strength factors per ActiveSkillStrengthType: [base, per level].
+	// [base, per level] per ActiveSkillStrengthType
 	public floatProtected[][] factor {
 		get { return _factor; }
 	}

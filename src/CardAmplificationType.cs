@@ -1,4 +1,4 @@
-// Only sent to the server as a number; no value is named in the code.
+// Sent to the server as a number.
 public enum CardAmplificationType
 {
 }

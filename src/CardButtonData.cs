@@ -1,7 +1,5 @@
-// What a CardButton shows: a card (or an empty/remove slot) and its state in the current list.
 public class CardButtonData
 {
-	// Handbook state of the card's monster.
 	public enum Collection
 	{
 		Unknown, Found, Appeared, Collected,
@@ -13,7 +11,6 @@ public class CardButtonData
 	public bool isContainsTeam;
 	public bool isNewCard;
 	public bool isUsing;
-	// Part of the browsable inventory list (the card view pages through these).
 	public bool isList;
 	public SimpleCallback callback;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The card grid of the middle content (inventory, team members, upgrade, sell, amplify, handbook, helper):
-// a tapped card goes to the page that is shown.
 public class CardGridController : GridControllerBase
 {
 	private static CardGridController _instance;
@@ -68,7 +66,6 @@ public class CardGridController : GridControllerBase
 		}
 	}
 
-	// The chosen card becomes the player's helper (apiUserHelperSet), then the menu goes back to the home page.
 	void _SetHelper(Card card)
 	{
 		System.Collections.Generic.Dictionary<string, object> param = new System.Collections.Generic.Dictionary<string, object>();
@@ -82,7 +79,6 @@ public class CardGridController : GridControllerBase
 		}, null);
 	}
 
-	// The exp/skill/merge-up arrows of the shown cards stop bouncing (before the grid is sorted again).
 	public void StopCardTweening()
 	{
 		for (int i = 0; i < gridView.cardButtonList.Count; i++)

@@ -3,8 +3,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// A teammate's portrait in the battle HUD (Battle2DGui.charIcon; the object is named by its team index).
-// Shows the charge multiplier and the damage before the attack, the skill-ready and cast effects and the bind effects.
 public class CharIconScript : MonoBehaviour
 {
     const float _moveUpOffset = 20f;
@@ -36,7 +34,6 @@ public class CharIconScript : MonoBehaviour
         goSkillReady.SetActive(false);
     }
 
-    // Press and hold shows the teammate's information (Battle2DGui waits before showing it), a tap casts the skill.
     private void OnPress(bool isPressed)
     {
         if (isPressed)
@@ -54,7 +51,6 @@ public class CharIconScript : MonoBehaviour
         BaseSingleton<Battle2DGui>.GetInstance().ActivateCharSkill(gameObject);
     }
 
-    // Before the attack: the ratio ("x1.5") while charging; with isFinal the damage, counting up from orgAttack.
     public void ShowCharAttackUi(int orgAttack, float finalAttack, AttributeType attribute, AttackType attackType, AttackAmount attackAmount, bool isFinal)
     {
         Color color = BaseSingleton<Battle2DGui>.GetInstance().GetAttributeColor(attribute, attackType);

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The teammate information shown while a character icon is held (Battle2DGui.ShowCharInformation / HideCharInformation).
 public class CharInformationPanel : MonoBehaviour
 {
     public UIWidget widgetPanel;
@@ -45,7 +44,6 @@ public class CharInformationPanel : MonoBehaviour
             {
                 textSkillName[i].text = card.activeSkillList[i].name;
                 textSkillDescription[i].text = card.ActiveSkillDescription(i);
-                // Rounds left until the skill is ready (TeamController: ready once CurrentSkillCD reaches SkillCD).
                 textSkillCd[i].text = Mathf.Max(0, teammate.SkillCD(i) - teammate.CurrentSkillCD) + "/" + teammate.SkillCD(i);
             }
         }

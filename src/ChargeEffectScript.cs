@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// A pooled charge particle (Battle2DGui.ShowChargeEffect, ShowHealEffect, ShowBuffEffect...): bursts out of a merge
-// along dir, is drawn to its target and lands there at the end of its flight time; the callback runs on landing and
-// the effect goes back to its pool (0-4 the attributes, 5 heal, 6 buff) once its trail has faded.
 public class ChargeEffectScript : MonoBehaviour
 {
     private int _type;
@@ -18,7 +15,7 @@ public class ChargeEffectScript : MonoBehaviour
     private bool _isArrived;
     private SimpleCallback _callback;
 
-    // speed: of the burst; homing: pull towards the target; drag (< 0) slows the burst; duration: flight time.
+    // drag < 0 slows the burst
     public void Init(int type, Vector3 start, Vector3 end, Vector3 dir, float speed, float homing, float drag, float duration, int count, float endDelay, SimpleCallback callback)
     {
         _type = type;
@@ -34,11 +31,9 @@ public class ChargeEffectScript : MonoBehaviour
         _time = 0f;
         _isArrived = false;
         transform.position = start;
-        // more bricks in the merge, a bigger trail
         transform.localScale = Vector3.one * Mathf.Clamp(0.5f + 0.25f * count, 0.5f, 2f);
     }
 
-    // The same flight towards a moving target (a brick of the tower); followTarget keeps reading its position.
     public void Init(int type, Vector3 start, Transform target, Vector3 dir, float speed, float homing, float drag, float duration, int count, float endDelay, bool followTarget, SimpleCallback callback)
     {
         Init(type, start, target.position, dir, speed, homing, drag, duration, count, endDelay, callback);

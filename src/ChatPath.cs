@@ -1,4 +1,3 @@
-// The tail of a chat bot address (API.ChatRequest puts "chat/v1/<language>" before it).
 public class ChatPath
 {
 	public string path;
@@ -8,7 +7,6 @@ public class ChatPath
 		this.path = path;
 	}
 
-	// "/suggest/<view>" and, when a team is given, "/<monsterId>,<monsterId>...".
 	public static ChatPath GetSuggestPath(ChatType.View view, int[] teamMonsterIds)
 	{
 		string path = "/suggest/" + view.ToString().ToLower();

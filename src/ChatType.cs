@@ -1,7 +1,5 @@
-// The chat bot's view of the game: the screen, stage type and zone a question comes from.
 public static class ChatType
 {
-	// A screen of the game; its name is also the key of its help pages.
 	public class View
 	{
 		public static readonly View Main = new View(0, "Main");
@@ -31,7 +29,6 @@ public static class ChatType
 			this.name = name;
 		}
 
-		// The screen's number (the analytics log where the assistant was opened).
 		public int GetzoneID()
 		{
 			return _zoneId;
@@ -49,7 +46,6 @@ public static class ChatType
 		TESTING, TUTORIAL, UNLIMITED, UNLOCK_BY_CONDITION, UNLOCK_PER_DAY, URGENT, WEEKDAY, WEEKEND, WEEKLY, DAILY_LIMIT,
 	}
 
-	// Zone ids 0..6.
 	public enum ZoneType
 	{
 		FIRE, WATER, WIND, THUNDER, DOOR, STORY, URGENT,

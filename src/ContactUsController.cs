@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The contact form (MenuContent.ContactUs2): SocialController picks a question ("1.1"...) with its type and shifts to the page.
-// The player leaves an email and a message; Send reports it (apiContactUsReport) and goes back.
-// Texts: LABEL_CONTACT_US_TITLE_<id> and LABEL_CONTACT_US_CONTENT_<id>.
 public class ContactUsController : MonoBehaviour
 {
 	private static ContactUsController _instance;
@@ -53,7 +50,6 @@ public class ContactUsController : MonoBehaviour
 		messageInput.value = string.Empty;
 	}
 
-	// The form shows while the menu shows its page.
 	void Update()
 	{
 		bool isShow = MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent.ContactUs2;

@@ -2,11 +2,7 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 
-// The story talk of a floor at the start (timing 0) or the end (timing 1) of a wave, from the floor's script (FloorData.Script).
-// The script's layout is not in the source; it is read as a JSON list of
-// {"wave": 0, "timing": 0, "lines": [{"name": "...", "text": "...", "choices": ["...", "..."]}]}.
-// A tap shows the next line; a line with choices waits for one, which BattleStatController keeps for FloorComplete. At the end the
-// battle goes on as BattleController does when a wave has no talk.
+// The script's layout is not in the source.
 public class ConversationManager : MonoBehaviour
 {
 	public GameObject goRoot;
@@ -60,7 +56,6 @@ public class ConversationManager : MonoBehaviour
 		_NextLine();
 	}
 
-	// NGUI's tap on the talk.
 	void OnClick()
 	{
 		if (!_isWaitingChoice)

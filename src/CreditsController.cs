@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The credits page (MenuContent.Credits): the credits text (LABEL_CREDITS_CONTENT) rolls up from the bottom and starts over.
 public class CreditsController : MonoBehaviour
 {
 	private static CreditsController _instance;
@@ -42,7 +41,6 @@ public class CreditsController : MonoBehaviour
 		creditsLabel.transform.localPosition = new Vector3(0f, -panel.height * 0.5f, 0f);
 	}
 
-	// The roll shows while the menu shows its page.
 	void Update()
 	{
 		bool isShow = MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent.Credits;

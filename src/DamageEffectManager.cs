@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The hit effect on an enemy: one prefab per attribute (Water..Nihility), the last one for fixed, gravity and unaligned hits; a
-// multitude hit and a big hit play it larger.
 public class DamageEffectManager : MonoBehaviour
 {
 	public GameObject[] damageEffects;

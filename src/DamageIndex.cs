@@ -1,7 +1,5 @@
 using AntiCheatTools.ProtectedTypes;
 
-// One hit of an attack: the enemy it lands on (its position index), the damage the attacker shows, the damage the enemy takes
-// and, once AttackController.AdjustAttackDamageDisplay has run, the enemy's hp ratio left after the hit for the hp bar.
 public class DamageIndex
 {
 	public int index;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Developer overlay: keeps the battle loading times (ms) the loader and the battle GUI record.
+// Battle loading times, in ms.
 public class DebugConsole : MonoBehaviour
 {
 	private static DebugConsole _instance;

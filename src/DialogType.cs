@@ -1,4 +1,3 @@
-// Names are the prefab names under Resources/Dialogs/.
 public enum DialogType
 {
 	SmallDialog, SmallIconDialog, SmallInputDialog, ThreeButtonDialog, LoadingDialog, DownloadDialog,

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using FSTower;
 
-/// <summary>
-/// 消除技能：一次合成至少 count 個 fromBlock 時，依機率插入對應的 toBlock。
-/// </summary>
 public class ELS_BrickInsertCountConditional : BaseEliminateSkill
 {
     private AntiCheatTools.ProtectedTypes.intProtected _count;

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// Runs a routine on a helper component of a GameObject (removed when the routine ends), and stops the helpers
-// (EasyCoroutine and EasyTimer) of a GameObject and, if asked, of its children.
 public class EasyCoroutine : MonoBehaviour
 {
 	private IEnumerator _routine;

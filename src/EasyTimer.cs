@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-// A tween clock on a GameObject: runs percentage 0..1 over a duration (after a delay, from a start percentage, some times
-// over) and calls back on start, every frame and at the end. Built as External(go).SetDuration(..).SetOnProcess(..).Call().
 public class EasyTimer : MonoBehaviour
 {
 	private const float DEFAULT_DURATION = 0.2f;
@@ -22,7 +20,6 @@ public class EasyTimer : MonoBehaviour
 	public float percentage { get; private set; }
 	public bool isFinish { get; private set; }
 
-	// autoDestroy: a new timer, removed at its end. Otherwise the host keeps one timer, stopped and reused by the next call.
 	public static EasyTimer External(GameObject host, bool autoDestroy = true)
 	{
 		EasyTimer timer = autoDestroy ? null : host.GetComponent<EasyTimer>();

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-// Typewriter for a label: shows the label and one more character of the text at a time (NGUI [..] tags come in whole) and
-// calls back after each step; IsFinish is set on the last one. The full text stays in original. It types in Update, so a
-// label under a page not shown yet is typed once the page shows, and disabling the effect stops it.
 public class EasyTypeEffect : MonoBehaviour
 {
 	private const float CHARS_PER_SECOND = 30f;
@@ -17,7 +14,7 @@ public class EasyTypeEffect : MonoBehaviour
 	private float _shown;
 	private Action<EasyTypeEffect> _onProcess;
 
-	// speed: characters per second (NaN: the default speed).
+	// speed: characters per second (NaN: the default)
 	public static void ByFadeIn(UILabel label, string text, float speed = float.NaN, Action<EasyTypeEffect> onProcess = null)
 	{
 		EasyTypeEffect effect = label.GetComponent<EasyTypeEffect>();
@@ -60,7 +57,6 @@ public class EasyTypeEffect : MonoBehaviour
 			_onProcess(this);
 	}
 
-	// Length of the NGUI markup tag ("[FF0000]", "[-]", "[b]", "[url=..]") that starts at index, or 0.
 	private int _TagLength(int index)
 	{
 		if (original[index] != '[')

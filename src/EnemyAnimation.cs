@@ -1,4 +1,3 @@
-// Names are the Spine animation names.
 public enum EnemyAnimation
 {
 	idle, idle_A, idle_B, attack,

@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// 敵人身上的Buff，以 waveEnemyDic 的索引（敵人位置）區分。
-/// </summary>
+// 索引為敵人位置（waveEnemyDic 的鍵）
 public class EnemyBuffManager : BaseBuffManager<EnemyBuffManager>
 {
     public EnemyBuffManager() : base() { }
 
-    /// <summary>
-    /// 主動技能對所有存活敵人加上Buff，參數為施放技能的Id。
-    /// </summary>
     public void AddBuff(int iconId, BuffState state, BuffType type, float magnitude, int duration, BuffTime timeType, int skillId)
     {
         foreach (KeyValuePair<int, BattleEnemy> enemy in BaseSingleton<BattleEnemyController>.GetInstance().waveEnemyDic)
@@ -21,25 +16,16 @@ public class EnemyBuffManager : BaseBuffManager<EnemyBuffManager>
         }
     }
 
-    /// <summary>
-    /// 攻擊力倍率
-    /// </summary>
     public float GetAttackBuffFactor(int pos)
     {
         return _Product(pos, BuffState.AttackEnhance, BuffState.AttackReduce);
     }
 
-    /// <summary>
-    /// 防禦力倍率（破防）
-    /// </summary>
     public float GetGuardBuffFactor(int pos)
     {
         return _Product(pos, BuffState.GuardBreak);
     }
 
-    /// <summary>
-    /// 回合結束：以回合計算的Buff減少持續時間，歸零時結束並移除。
-    /// </summary>
     public override void EndRound()
     {
         base.EndRound();
@@ -64,9 +50,6 @@ public class EnemyBuffManager : BaseBuffManager<EnemyBuffManager>
         }
     }
 
-    /// <summary>
-    /// 換波時位置由新的敵人使用，舊敵人的Buff全部移除。
-    /// </summary>
     public override void NextWave()
     {
         base.NextWave();

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// An enemy of a wave as the floor data gives it (APIReturnProcessHelper.FloorEnter, StageManager's test floors); BattleEnemy
-// runs it in battle. subIndex -1 is a whole monster, 0 the body of a multi-part monster and 1.. its parts.
 public class EnemyData
 {
 	public int Id;
@@ -103,7 +101,6 @@ public class EnemyData
 		get { return SubEnemyIndex < 0 ? EnemyType.Normal : (SubEnemyIndex == 0 ? EnemyType.Parent : EnemyType.Child); }
 	}
 
-	// Names as the other skills' texts (CardLeaderSkill: "LeaderSkillName_" + id).
 	public string SkillName
 	{
 		get { return LM.Text("EnemySkillName_" + SkillId, TranslationTable.MCSV); }

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The enemy information shown while an enemy is held (Battle2DGui.ShowEnemyInformationPanel): name, attribute,
-// countdown and skill of the enemy at a position of the wave.
 public class EnemyInformationPanel : MonoBehaviour
 {
     public GameObject goPanel;
@@ -35,7 +33,6 @@ public class EnemyInformationPanel : MonoBehaviour
         }
     }
 
-    // The panel opens at the height of the enemy, in the middle of the screen.
     public void Show(int posPt)
     {
         BattleEnemy enemy;

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The pooled lock-on mark over the enemy the player targets (Battle2DGui.ToggleEnemyTargetUi): closes in when
-// the target is chosen, opens and returns to the pool when it is released.
 public class EnemyLockTargetScript : MonoBehaviour
 {
     public UIWidget widget;

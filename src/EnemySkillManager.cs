@@ -6,16 +6,10 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
     private const string SAVE_KEY = "qa#";
     private const string PARAM_KEY = "cs#";
 
-    /// <summary>
-    /// 敵人技能資料（伺服器資料，以Id為鍵）
-    /// </summary>
     public static Dictionary<int, EnemySkillData> skillParams = new Dictionary<int, EnemySkillData>();
 
     public EnemySkillManager() : base() { }
 
-    /// <summary>
-    /// 存下技能資料（與其雜湊同在 Parse4，以明文數值存放），登入未重送時由此讀回。
-    /// </summary>
     public static void SaveData(string key)
     {
         List<JSONData.EnemySkillData> list = new List<JSONData.EnemySkillData>();
@@ -40,7 +34,6 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
     {
     }
 
-    // The enemies' phases wait out what their skills return (one skill after the other), then the battle moves on.
     public override void EnemyFirstStrike()
     {
         StartCoroutine(_RunThen(skill => skill.OnEnemyFirstStrike(), BattleState.EnemyFirstStrike, BattleState.EnemySkill));
@@ -75,9 +68,6 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         }
     }
 
-    /// <summary>
-    /// 敵人出場時建立它的技能，並讓技能修正敵人資料。
-    /// </summary>
     public BattleEnemy UpdateEnemyData(BattleEnemy enemy)
     {
         BaseEnemySkill skill = CreateSkill(enemy);
@@ -86,10 +76,7 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         return skill.OnUpdateEnemyData();
     }
 
-    /// <summary>
-    /// 分類號碼的對照表不在原始碼中：依 ES_*.cs 再 FS_Get.cs 的類別次序編號（0 或未知為無技能），
-    /// 參數依各建構子的次序，缺少的選用參數取建構子的預設值。
-    /// </summary>
+    // 分類號碼的對照表不在原始碼中：依 ES_*.cs 再 FS_Get.cs 的類別次序編號。
     private BaseEnemySkill CreateSkill(BattleEnemy enemy)
     {
         if (skillParams.Count == 0)
@@ -180,9 +167,6 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         return result;
     }
 
-    /// <summary>
-    /// 是否還有存活的敵人使用同一個技能
-    /// </summary>
     public bool CheckSameSkill(int id)
     {
         for (int i = 0; i < _currentSkillList.Count; i++)
@@ -220,9 +204,6 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         }
     }
 
-    /// <summary>
-    /// 接關時讀回各技能的參數（技能已在敵人出場時建立）。
-    /// </summary>
     public void LoadParameter()
     {
         for (int i = 0; i < _currentSkillList.Count; i++)
@@ -241,9 +222,6 @@ public class EnemySkillManager : BaseSkillManager<EnemySkillManager>
         }
     }
 
-    /// <summary>
-    /// 回合結束時移除到期的技能與已死亡敵人的技能。
-    /// </summary>
     protected override void RemoveSkills()
     {
         base.RemoveSkills();

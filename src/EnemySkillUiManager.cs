@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Puts the enemy's skill icon on its ui (EnemyUiScript); an enemy without a skill shows none. Icon sprites are named like the fever
-// ones ("fevericon" + id in PlayerBuffUiManager).
 public class EnemySkillUiManager : MonoBehaviour
 {
 	private static EnemySkillUiManager _instance;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The pooled HP bar, countdown and skill icon over an enemy (Battle2DGui.InitEnemyUi); follows the enemy's HP anchor.
 public class EnemyUiScript : MonoBehaviour
 {
     public UIWidget widget;
@@ -50,7 +49,6 @@ public class EnemyUiScript : MonoBehaviour
         goAlert.SetActive(cd <= 1);
     }
 
-    // The warning shows when the enemy attacks at the end of this round (EnemyAttackController.IsContainEnemyAttack: cd <= 1).
     public void UpdateAlert()
     {
         BattleEnemy enemy;
@@ -60,7 +58,6 @@ public class EnemyUiScript : MonoBehaviour
         }
     }
 
-    // hp: the remaining ratio; the damage bar follows it down when animated.
     public void UpdateEnemyHP(float hp, bool isAnimate)
     {
         hp = Mathf.Clamp01(hp);

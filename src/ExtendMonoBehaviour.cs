@@ -4,7 +4,6 @@ using UnityEngine;
 
 public static class ExtendMonoBehaviour
 {
-	// Starts the coroutine only on a live, active behaviour (Unity refuses inactive ones with an error); null otherwise.
 	public static Coroutine SaftyCoroutine(this MonoBehaviour mono, IEnumerator routine)
 	{
 		if (mono == null || !mono.gameObject.activeInHierarchy)
@@ -12,7 +11,6 @@ public static class ExtendMonoBehaviour
 		return mono.StartCoroutine(routine);
 	}
 
-	// The same, building the routine only when it can run.
 	public static Coroutine SaftyCoroutine(this MonoBehaviour mono, Func<IEnumerator> routine)
 	{
 		if (mono == null || !mono.gameObject.activeInHierarchy)

@@ -7,7 +7,6 @@ public static class ExtendTransform
 		transform.gameObject.SetActive(active);
 	}
 
-	// The descendant reached by the child names in turn, or null.
 	public static Transform PathChild(this Transform transform, params string[] path)
 	{
 		for (int i = 0; i < path.Length && transform != null; i++)

@@ -1,12 +1,10 @@
 public static class ExtendUILabel
 {
-	// Lines the label prints now.
 	public static int LineCount(UILabel label)
 	{
 		return label.processedText.Split('\n').Length;
 	}
 
-	// Sets text, cut short and ended with ellipsis where it would take more than maxLines lines at the label's width.
 	public static void TrimLine(UILabel label, string text, int maxLines, string ellipsis)
 	{
 		string shown = text;
@@ -15,7 +13,6 @@ public static class ExtendUILabel
 		label.text = shown;
 	}
 
-	// Lines text takes at the label's width, however high the label is.
 	private static int _Lines(UILabel label, string text)
 	{
 		string wrapped;

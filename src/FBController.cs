@@ -1,4 +1,4 @@
-// Facebook sign-in and Graph API calls: there is no Facebook app on this platform (Facebook.Unity stand-in), so nobody is signed in and every request fails.
+// No Facebook app on this platform: nobody is signed in and every request fails.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ public class FBController : MonoBehaviour
 
 	private static FBController _instance;
 
-	// Friends' profile pictures by Facebook user id; downloadCompleteDelegate is called when one arrives.
 	public Dictionary<string, Texture2D> profilePicDic = new Dictionary<string, Texture2D>();
 	public Action downloadCompleteDelegate;
 
@@ -39,7 +38,6 @@ public class FBController : MonoBehaviour
 		_instance = this;
 	}
 
-	// Sign-in answers on a later frame, as the SDK does: here always with an error (no app id to sign in with).
 	public void Login(Action onComplete, Action<string> onError, Action onCancel)
 	{
 		UnityEngine.Debug.Log("FBController.Login: " + NOT_AVAILABLE + " (app id '" + FB.AppId + "')");

@@ -1,4 +1,4 @@
-// Shows a Facebook friend's profile picture on this object's UITexture once FBController has it (never on this platform: nobody is signed in to download it).
+// Nobody is signed in to Facebook here, so no picture comes.
 using UnityEngine;
 
 public class FBIconDownloader : MonoBehaviour

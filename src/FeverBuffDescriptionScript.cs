@@ -2,7 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// On the fever buff icon (Battle2DGui.widgetFeverBuffUi): holding it shows what the floor's fever skill does.
 public class FeverBuffDescriptionScript : MonoBehaviour
 {
     public UIWidget widgetDescription;
@@ -14,7 +13,7 @@ public class FeverBuffDescriptionScript : MonoBehaviour
     {
         if (isPressed)
         {
-            // The fever buffs carry no text; the key follows the other skills' ("ActiveSkillDescription_" + id ...).
+            // no text in the source: the key follows the other skills'
             textDescription.text = LM.Text("FeverSkillDescription_" + BaseSingleton<TeamController>.GetInstance().feverSkillId, TranslationTable.MCSV);
             _Stop();
             DescriptionAlpha = 0f;
@@ -42,7 +41,6 @@ public class FeverBuffDescriptionScript : MonoBehaviour
         });
     }
 
-    // A description left open from the last round closes when the next one starts.
     public void OnStartRound()
     {
         HideDescription(true);

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// On the tower ground's fever mode effect (TowerGround.feverModeEffect): a burst on each merge during the fever.
 public class FeverEffect : MonoBehaviour
 {
     public GameObject goOneShot;

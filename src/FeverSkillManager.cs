@@ -3,21 +3,12 @@ using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
 public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
 {
-    /// <summary>
-    /// 狂熱技能資料（伺服器資料，以Id為鍵）
-    /// </summary>
     public static Dictionary<int, FeverSkillData> skillParams = new Dictionary<int, FeverSkillData>();
 
-    /// <summary>
-    /// 狂熱技能是否會留下Buff（不留Buff的技能在回合開始時清除）
-    /// </summary>
     public bool containBuff = true;
 
     public FeverSkillManager() : base() { }
 
-    /// <summary>
-    /// 存下技能資料（與其雜湊同在 Parse4，以明文數值存放），登入未重送時由此讀回。
-    /// </summary>
     public static void SaveData(string key)
     {
         List<JSONData.FeverSkillData> list = new List<JSONData.FeverSkillData>();
@@ -29,10 +20,7 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
         Restore.GetInstance().SaveData("Parse4");
     }
 
-    /// <summary>
-    /// 依樓層的狂熱技能Id建立技能。分類號碼的對照表不在原始碼中，
-    /// 依 Skills.cs 中 FS_* 類別的次序編號（0 或未知為無技能），參數依各建構子的次序。
-    /// </summary>
+    // 分類號碼的對照表不在原始碼中：依 Skills.cs 中 FS_* 類別的次序編號。
     public BaseFeverSkill CreateSkill(int id)
     {
         if (skillParams.Count == 0)
@@ -95,9 +83,6 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
         return _currentSkillList.Count > 0 ? ((BaseFeverSkill)_currentSkillList[0]).iconId : 0;
     }
 
-    /// <summary>
-    /// 狂熱防禦Buff累積的減傷比例
-    /// </summary>
     public float GetDefenseBuff()
     {
         float buff = 0;
@@ -108,9 +93,6 @@ public class FeverSkillManager : BaseSkillManager<FeverSkillManager>
         return buff;
     }
 
-    /// <summary>
-    /// 狂熱Buff結束後，累積的防禦加成歸零。
-    /// </summary>
     public override void StartRound()
     {
         base.StartRound();

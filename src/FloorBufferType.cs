@@ -1,4 +1,4 @@
-// Parsed by name from floor data; no value is named in the code (names follow BuffState.FloorBuff*).
+// Parsed by name from floor data.
 public enum FloorBufferType
 {
 	Attack, Hp, Recover,

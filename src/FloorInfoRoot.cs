@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-// The floor detail panel over the floor list: name, stamina, rounds, limits and videos of the floor,
-// its leaderboard; "enter" checks stamina and daily limit and goes on to the helper choice.
 public class FloorInfoRoot : MonoBehaviour
 {
 	public UIWidget frame;
@@ -101,7 +99,6 @@ public class FloorInfoRoot : MonoBehaviour
 		}
 	}
 
-	// Enough stamina, the daily count not used up and the required item held: on to the helper choice.
 	void Enter()
 	{
 		if (!CanEnter(floorData, _zoneLevelData))
@@ -113,8 +110,6 @@ public class FloorInfoRoot : MonoBehaviour
 		MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(MenuContent.Quest4);
 	}
 
-	// The checks of "enter" (also those of the battle preview's button): false, with the dialog that says why, when the
-	// player lacks the stamina (the refill is offered), the stage's daily count is used up or the required item is short.
 	public static bool CanEnter(FloorData floorData, ZoneLevelData zoneLevelData)
 	{
 		if (YPData.userData.stamina < floorData.stamina)

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// After a battle with a stranger's helper: offers the friend request dialog for that player (YPData.curFriendData).
-// The holder (the content behind the dialog) slides out while the dialog shows; the dialog's buttons bring it back in.
 public class FriendRequestManager : MonoBehaviour
 {
 	private static FriendRequestManager _instance;
@@ -33,7 +31,6 @@ public class FriendRequestManager : MonoBehaviour
 		}
 	}
 
-	// needToSave: the helper is remembered as the last one offered (UserData.lastFriendId).
 	public void ReceiveFriendData(string name, string lv, string status, int lastLogin, Card card, bool needToSave)
 	{
 		string uid = YPData.curFriendData.friendId;

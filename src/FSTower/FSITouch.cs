@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace FSTower
 {
-    // Something in the tower a finger can find (detech), drag and let go.
     public interface FSITouch
     {
         bool IsDetechable();

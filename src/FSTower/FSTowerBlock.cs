@@ -7,9 +7,6 @@ using UnityEngine;
 
 namespace FSTower
 {
-    // The physics and logic side of one brick, beside its Block (the looks) on the same object: its body in the
-    // tower's world, its property, touch and drag, falling, removal, and the tower event it holds (currentEventId).
-    // Position2D and Degree are in the block holder's space, where the tower stands on x = 0.
     public class FSTowerBlock : MonoBehaviour, FSITouch
     {
         const float REMOVE_MOVE_SPEED = 10f;
@@ -20,9 +17,7 @@ namespace FSTower
         const float MAX_DRAG_SPEED = 20f;
         const float BOMB_MOVE_SPEED = 6f;
 
-        // Set by the controller while the bricks slide back under the tower's centre (merging, fading in).
         public static bool IsMoveToCenter;
-        // Set while the solid-tower skill runs: the bricks keep their column and do not turn.
         public static bool SolidTower;
 
         public Block baseBlock;
@@ -68,7 +63,6 @@ namespace FSTower
             IsEnablePhysics = false;
         }
 
-        // Back to the pool: the next GetBlock starts from a clean brick.
         public void ResetBlock()
         {
             StopAllCoroutines();
@@ -107,7 +101,7 @@ namespace FSTower
 
         #region Properties
 
-        public Vector2 Position2D
+        public Vector2 Position2D // in the block holder's space (the tower on x = 0)
         {
             get { return body.Position; }
             set
@@ -137,7 +131,6 @@ namespace FSTower
             }
         }
 
-        // Times the box's own rotational inertia.
         public float InertiaScale
         {
             get { return _inertiaScale; }
@@ -155,7 +148,6 @@ namespace FSTower
             set { body.Enabled = value; }
         }
 
-        // The tutorial holds every brick but the one to drag.
         public bool FreezeMovement
         {
             get { return _freezeMovement; }
@@ -195,7 +187,6 @@ namespace FSTower
             }
         }
 
-        // Merges this brick still needs before a merge removes it; a bomb shows it as its level.
         public int currentNeedMergeCount
         {
             get { return property.currentNeedMergeCount; }
@@ -242,7 +233,6 @@ namespace FSTower
             get { return !isGoingToRemove && property.StatusEffectState != (int)TowerBlockProperty.BombState.Exploding; }
         }
 
-        // A heal brick merges once its countdown (started when it landed) is over.
         public bool isCurrentStatusCanMerge
         {
             get { return isCurrentStatusCanConnect && !(FSTowerSettings.IsBlockType(property, BlockType.Heal) && property.StatusCountDown > 0f); }
@@ -293,8 +283,6 @@ namespace FSTower
             body.Awake = true;
         }
 
-        // Lets the brick drop: immediately at the highest drop speed; isInsert for a brick just dropped into the tower,
-        // which holds a SpawnBlock event until it lands.
         public void Falling(bool immediately = false, bool isInsert = false)
         {
             didStable = false;
@@ -328,7 +316,6 @@ namespace FSTower
             body.LinearVelocity = v;
         }
 
-        // Pushed sideways by the bomb above it, less the farther it is, every other brick the other way.
         public void StartBombMove(int bombIndex)
         {
             SetTowerEvent(TowerEventType.Exploding);
@@ -353,7 +340,6 @@ namespace FSTower
             body.LinearVelocity = v;
         }
 
-        // RebuildLocator pulls the brick to its place in a straight tower; meanwhile it passes through the others.
         public Vector2 StartRebuildProccess()
         {
             body.body.IsSensor = true;
@@ -450,7 +436,6 @@ namespace FSTower
             _TurnModel(body.Angle);
         }
 
-        // The brick's transform follows its body: x, y and the angle in degrees.
         private void _PlaceModel(Vector2 p)
         {
             Vector3 pos = transform.localPosition;
@@ -491,7 +476,6 @@ namespace FSTower
 
         #region Touch
 
-        // Free again: out of any merge (the merge code clears its node, then enables the brick).
         public void EnableDrag()
         {
             _isDragEnable = true;
@@ -522,7 +506,6 @@ namespace FSTower
             return _isDragging;
         }
 
-        // The brick follows the finger sideways, held at its height.
         public void OnTouchDown(Vector2 worldpos)
         {
             _isDragging = true;
@@ -534,7 +517,6 @@ namespace FSTower
             baseBlock.OnTouchDown(worldpos);
         }
 
-        // Pulled out of the tower fast enough, the brick leaves it at once.
         public void OnTouchMove(Vector2 worldpos, Vector2 speed)
         {
             if (!_isDragging)
@@ -551,7 +533,6 @@ namespace FSTower
             }
         }
 
-        // Let go out of the tower, the brick leaves it; otherwise it drops back.
         public void OnTouchUp(Vector2 worldpos, Vector2 speed, bool isForce = false)
         {
             if (!_isDragging)
@@ -579,7 +560,6 @@ namespace FSTower
             baseBlock.OnTouchUp(worldpos, speed, isForce);
         }
 
-        // A heal brick dragged out gives the team its hp back (AttackController.AssignHealByDrag).
         private void RemoveByDrag(Vector2 worldpos, Vector2 speed)
         {
             EndDrag(worldpos, speed, false);
@@ -601,7 +581,6 @@ namespace FSTower
             _tower.blockHandler.ReadyToRemove(this, isMerge, isRemoveOnly);
         }
 
-        // Out of play: no drag, no physics, no pending tower event.
         private void _Detach()
         {
             isGoingToRemove = true;
@@ -619,8 +598,6 @@ namespace FSTower
             }
         }
 
-        // A single brick leaves the tower (dragged out, or cleared at the end of the preload): it flies off towards
-        // removeDirection, then the controller removes it; it counts as the player's removal unless preloading.
         public IEnumerator RemoveMove(int speedRatio)
         {
             LeaveTower(false, false);
@@ -639,7 +616,6 @@ namespace FSTower
             _tower.RemoveBlock(this, isPreload);
         }
 
-        // Removed by the game (bomb, skill, fever, off the screen); isRemoveOnly: no attack and no single-remove event.
         public void OnBlockRemove(bool isMerge, bool isSkipEffect, bool isRemoveOnly = false)
         {
             if (isGoingToRemove)
@@ -654,7 +630,6 @@ namespace FSTower
             baseBlock.OnRemove(() => _tower.RemoveBlock(this, isRemoveOnly), isMerge);
         }
 
-        // Removed by a merge: shrinks (or fades out, changeColor) while the bricks above already drop.
         public void OnMergeRemove(bool changeColor)
         {
             LeaveTower();
@@ -668,7 +643,6 @@ namespace FSTower
             }
         }
 
-        // The old brick of a change; the handler has taken it out of the tower already.
         public void OnChangeBlockRemove(bool isSlow)
         {
             _Detach();
@@ -682,7 +656,6 @@ namespace FSTower
             }
         }
 
-        // The new brick of a change grows in its place, holding a Transforming event until it has.
         public void OnChangeBlockCreate(bool enablePhysics, bool isSlow)
         {
             SetTowerEvent(TowerEventType.Transforming);

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace FSTower
 {
-    // The effect on an upgraded brick when the fever ends (FSTowerController.FeverEffectCo); pooled by TowerResources.
     public class FeverSideEffect : MonoBehaviour
     {
         private MH.MGameObjectPool belongsPool;

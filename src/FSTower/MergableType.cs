@@ -2,7 +2,7 @@ namespace FSTower
 {
     public enum MergableType
     {
-        // Mergable is what the tutorial sets to give its locked bricks back to the merge rule, which merges Normal ones
+        // Mergable (the tutorial's) is Normal, which the merge rule merges
         Normal, Unconnectable, Mergable = Normal,
     }
 }

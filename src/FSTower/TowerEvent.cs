@@ -1,6 +1,5 @@
 namespace FSTower
 {
-    // A pending operation of the tower (FSTowerController.AddTowerEvent); the round ends only once they are gone.
     public class TowerEvent
     {
         public int id;

@@ -64,7 +64,6 @@ namespace AntiCheatTools.ProtectedTypes
 			}
 		}
 
-		// XORs the 96-bit mantissa with the key's; sign and scale stay as they are
 		static decimal CalcDecimal(decimal value, decimal key)
 		{
 			int[] v = decimal.GetBits(value);

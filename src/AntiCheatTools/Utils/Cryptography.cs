@@ -26,7 +26,6 @@ namespace AntiCheatTools.Utils
 			}
 		}
 
-		// key and IV are cut from the SHA512 of the password, as long as the algorithm wants them
 		static SymmetricAlgorithm Create(CryptographyType cryptographyType)
 		{
 			SymmetricAlgorithm algorithm;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace FSTower.Effect
 {
-    // The effect where a single brick leaves the tower; pooled by TowerResources, back in the pool after duration.
     public abstract class AbstractSingleRemoveEffect : MonoBehaviour
     {
         private MH.MGameObjectPool belongsPool;

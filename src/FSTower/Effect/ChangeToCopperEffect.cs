@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace FSTower.Effect
 {
-    // On the upgraded merge effect: played where a brick turns into another one; the effect goes back to its pool after duration.
     public class ChangeToCopperEffect : MonoBehaviour
     {
         public float duration = 0.8f;
