@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The game guide's article page (MenuContent._subInfoDepth2): SocialController picks an entry ("1.1", "2.3.1"...) and
-// shifts to the page. Title and text are the localisation keys LABEL_GAMEINFO_TITLE_<id> and LABEL_GAMEINFO_CONTENT_<id>.
 public class GameInfoController : MonoBehaviour
 {
 	private static GameInfoController _instance;
@@ -39,7 +37,6 @@ public class GameInfoController : MonoBehaviour
 		scrollView.ResetPosition();
 	}
 
-	// The article shows while the menu shows its page.
 	void Update()
 	{
 		bool isShow = MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent._subInfoDepth2;

@@ -3,17 +3,15 @@ using UnityEngine;
 
 public static class GameMaths
 {
-	// The UI is laid out for 640 x 1136 (portrait); the content grows along the screen's longer side.
 	private const float DESIGN_WIDTH = 640f;
 	private const float DESIGN_HEIGHT = 1136f;
-	// BattleMonsterIconManager keeps four monster icon atlases; each holds the icons of 100 monster ids.
 	private const int MONSTERS_PER_SPRITE_SHEET = 100;
 	private const int MERGE_COIN_PER_LEVEL = 100;
 
 	private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0);
 	private static float _ratioOfTerence = 1f;
 
-	// Ceiling, after dropping float noise (0.3f * 100 is 30, not 31).
+	// after dropping float noise: 0.3f * 100 is 30, not 31
 	public static int RoundUp(float value)
 	{
 		return (int)Math.Ceiling(Math.Round(value, 4));
@@ -88,13 +86,11 @@ public static class GameMaths
 		return (end - start) * Mathf.Sqrt(1f - t * t) + start;
 	}
 
-	// Screen width over height (portrait: 0.5625 for 9:16, 0.75 for 3:4).
 	public static float GetRealResolutionRatio()
 	{
 		return (float)Screen.width / Screen.height;
 	}
 
-	// The UI content size in UI units: 640 wide and taller on narrow screens, 1136 high and wider on broad ones.
 	public static Vector3 GetContentWidthAndHeight()
 	{
 		float ratio = GetRealResolutionRatio();
@@ -108,7 +104,6 @@ public static class GameMaths
 		return new Vector2(Screen.width, Screen.height);
 	}
 
-	// Screen pixels per UI unit across the content width, taken once at boot.
 	public static void CalcRatioOfTerence()
 	{
 		_ratioOfTerence = Screen.width / GetContentWidthAndHeight().x;
@@ -139,7 +134,7 @@ public static class GameMaths
 		return monster.baseEvolveCoin;
 	}
 
-	// Coins for each material card merged into card; the price is not in the source, it grows with the card's level.
+	// not in the source: grows with the card's level
 	public static int MergeCoin(Card card)
 	{
 		return MERGE_COIN_PER_LEVEL * card.level;

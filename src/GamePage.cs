@@ -1,5 +1,3 @@
-// Inventory pages opened by number through MenuController.ShiftMiddleContent: each is the MenuContent
-// number of its page (the team page, the upgrade material choice, the sell page, the handbook).
 public class GamePage
 {
 	public const int TeamPage = (int)MenuContent.Team1;

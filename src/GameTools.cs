@@ -14,7 +14,6 @@ public static class GameTools
 		return new Vector3(x, y, z);
 	}
 
-	// One value for all three axes (V3(0), V3(1.4f) scale).
 	public static Vector3 V3(float v)
 	{
 		return new Vector3(v, v, v);
@@ -25,7 +24,6 @@ public static class GameTools
 		return new Vector2(x, y);
 	}
 
-	// The action runs on a CoroutineHelper of its own that survives scene loads (returned: it lives until the action ran).
 	public static CoroutineHelper DoAction(Action action, float duration = 0f)
 	{
 		GameObject go = new GameObject("CoroutineHelper");
@@ -51,8 +49,6 @@ public static class GameTools
 		action();
 	}
 
-	// Instantiates prefab under parent on the parent's layer; the prefab's local position, rotation and scale are
-	// kept when keepLocalTransform is set, otherwise reset (NGUI's AddChild).
 	public static GameObject AddChild(GameObject parent, GameObject prefab, bool keepLocalTransform = false)
 	{
 		GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
@@ -68,13 +64,11 @@ public static class GameTools
 		return go;
 	}
 
-	// The same for UI objects laid out by a RectTransform.
 	public static GameObject AddChildRect(GameObject parent, GameObject prefab, bool keepLocalTransform = false)
 	{
 		return AddChild(parent, prefab, keepLocalTransform);
 	}
 
-	// An existing object moved under parent as AddChild places a new one (a brick taken back from its pool).
 	public static void AddExistingObjChild(GameObject parent, GameObject child)
 	{
 		Transform t = child.transform;
@@ -100,7 +94,7 @@ public static class GameTools
 			p.sortingOrder = sortingOrder;
 	}
 
-	// The device status bar is never shown (YPData.Setting.isShowStatusBar always reads false), so it takes no height.
+	// isShowStatusBar always reads false
 	public static int GetStatusBarHeight()
 	{
 		return 0;
@@ -123,7 +117,6 @@ public static class GameTools
 		});
 	}
 
-	// "#rrggbb" or "#rrggbbaa".
 	public static Color ColorFromHex(string hex)
 	{
 		hex = hex.TrimStart('#');
@@ -136,14 +129,14 @@ public static class GameTools
 		return ServerTime.getCurrentTimeStamp();
 	}
 
-	// start and end are timestamps already moved into the player's time zone, so "now" is moved the same way.
+	// start and end are already in the player's time zone
 	public static bool CheckWithInDateTime(long start, long end)
 	{
 		long now = ServerTime.getCurrentTimeStamp(ServerTime.LocalTimezone * 60L * 60L);
 		return now >= start && now < end;
 	}
 
-	// Materials loaded from asset bundles carry a copy of their shader: point them back at the shader of that name.
+	// bundle materials carry a copy of their shader
 	public static void ApplyShader(Material material)
 	{
 		material.shader = Shader.Find(material.shader.name);

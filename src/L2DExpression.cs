@@ -1,4 +1,4 @@
-// Live2D behaviour data carries the number; the count bounds the data's index.
+// Live2D behaviour data carries the number.
 public enum L2DExpression
 {
 	Angel_confused, Angel_smile, Angel_happy, Angel_ecstatic, Angel_sad, Angel_worry, Angel_yawn,

@@ -1,6 +1,5 @@
 using System;
 
-// Reads back a stage name stored with L2DIntStage.ToString() (PlayerPrefs "LIVE2DINTSTAGE").
 public static class L2DIntStageConverter
 {
 	public static bool TryParse(string value, out L2DIntStage stage)

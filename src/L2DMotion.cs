@@ -1,4 +1,4 @@
-// Live2D behaviour data carries the number; the count bounds the data's index.
+// Live2D behaviour data carries the number.
 public enum L2DMotion
 {
 	Finger_Pointing, Idle_A, Head_Right, Idle_B, Idle_C, Hand_front_Breast, Hand_on_Breast_A,

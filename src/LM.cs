@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-// The game's text lookup. A table is a CSV under Resources/Localization/<table> whose first row is
-// "KEY,en_US,zh_HK,zh_TW,zh_CN"; the column of LanguageManager.currentLanguage is read. A missing key gives the key itself.
 public static class LM
 {
 	private static readonly Dictionary<TranslationTable, Dictionary<string, string>> _tables = new Dictionary<TranslationTable, Dictionary<string, string>>();
@@ -14,8 +12,6 @@ public static class LM
 		return key != null && _GetTable(table).TryGetValue(key, out text) ? text : key;
 	}
 
-	// A key the table lacks falls back to the text given for the player's language (cn: simplified Chinese, else zh);
-	// the three-text form takes the Chinese text first.
 	public static string Text(string key, string zh, string en)
 	{
 		return Text(key, en, zh, null, TranslationTable.MCSV);
@@ -34,7 +30,6 @@ public static class LM
 		}
 	}
 
-	// Drops the loaded tables; the next lookup reads them again in the current language.
 	internal static void Reload()
 	{
 		_tables.Clear();
@@ -62,7 +57,6 @@ public static class LM
 		return dic;
 	}
 
-	// RFC 4180: commas split fields, quoted fields may hold commas, line breaks and doubled quotes.
 	private static List<List<string>> _ParseCSV(string text)
 	{
 		List<List<string>> rows = new List<List<string>>();

@@ -1,4 +1,3 @@
-// Keys of the string table the inventory screens read (the key is its own name).
 public static class LMConst
 {
 	public const string CHRDIALOG_ATK = "CHRDIALOG_ATK";

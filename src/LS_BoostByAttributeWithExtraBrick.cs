@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using FSTower;
 using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 指定屬性的隊員攻擊力乘以 attackFactor；一次合成至少 brickCount 個指定方塊時，
-/// 依機率 chance 追加一個 extraBrick，每回合最多 maxAmount 個。
-/// </summary>
 public class LS_BoostByAttributeWithExtraBrick : BaseLeaderSkill
 {
     private List<AttributeType> _attribute;

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FSTower;
 
-/// <summary>
-/// 同 LS_BoostByAttributeWithExtraBrick，但追加的是把塔上一個基本方塊升級成 extraBrick。
-/// </summary>
 public class LS_BoostByAttributeWithExtraUpgrade : LS_BoostByAttributeWithExtraBrick
 {
     public LS_BoostByAttributeWithExtraUpgrade(List<AttributeType> attribute, float attackFactor, List<BlockType> block, int brickCount, BlockType extraBrick, float chance, int maxAmount)

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 指定屬性隊員的生命、攻擊、回復乘以各自倍率；合成回復方塊時，敵人技能結束後
-/// 額外回復隊長回復力的 healFactor 倍。
-/// </summary>
 public class LS_BoostByAttributeWithHealBrick : BaseLeaderSkill
 {
     private List<AttributeType> _attribute;

@@ -1,9 +1,6 @@
 using FSTower;
 using AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 每次合成額外增加 combo 次 Combo（狂熱時間不生效）。
-/// </summary>
 public class LS_BoostByCombo : BaseLeaderSkill
 {
     intProtected _combo;

@@ -3,9 +3,6 @@ using FSTower;
 using UnityEngine;
 using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 連鎖數達 chain 時，指定屬性隊員攻擊力為 attackFactor，每多一連鎖加 attackFactorStep，上限 attackFactorMax。
-/// </summary>
 public class LS_BoostByComboChain : BaseLeaderSkill
 {
     private List<AttributeType> _attribute;

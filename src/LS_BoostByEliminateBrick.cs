@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 本回合每消除一個指定方塊，全隊攻擊力加 attackFactorStep，上限 attackFactorMax。
-/// </summary>
 public class LS_BoostByEliminateBrick : BaseLeaderSkill
 {
     List<BlockType> _block;

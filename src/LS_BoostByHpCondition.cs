@@ -1,8 +1,5 @@
 using AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 隊伍生命值比例在 hpRatio 以上（isAbove）或以下時，全隊攻擊力乘以 attackFactor。
-/// </summary>
 public class LS_BoostByHpCondition : BaseLeaderSkill
 {
     floatProtected _hpRatio;

@@ -1,9 +1,6 @@
 using AntiCheatTools.ProtectedTypes;
 using System.Collections.Generic;
 
-/// <summary>
-/// 全隊生命減少 hpFactor，指定屬性（未指定則全隊）攻擊力乘以 attackFactor。
-/// </summary>
 public class LS_BoostByHpReduction : BaseLeaderSkill
 {
     floatProtected _attackFactor;

@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ProtectedTypes = AntiCheatTools.ProtectedTypes;
 
-/// <summary>
-/// 全隊生命乘以 hpFactor；一回合合成的指定屬性種類達 amount 種時，全隊攻擊力為
-/// attackFactor，每多一種加 attackFactorStep，上限 attackFactorMax。
-/// （參數次序取自 LeaderSkillManager 的呼叫：屬性表、四個倍率、種類數。）
-/// </summary>
 public class LS_BoostByMultipleAttribute : BaseLeaderSkill
 {
     private List<AttributeType> _attribute;

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The landing scene after the title's "tap to continue": a player with an account on this device logs in
-// (apiLogin), a new one gives a name and picks a first monster and registers (apiRegister); then the shared
-// asset bundles are brought up to date and the game goes on to the menu (GameManager.StartGame), or for a
-// new player into the tutorial floor.
 public class LandingSceneController : MonoBehaviour
 {
 	private static LandingSceneController _instance;
@@ -12,7 +8,6 @@ public class LandingSceneController : MonoBehaviour
 	public GameObject goRegister;
 	public UIInput nameInput;
 	public SimpleButton[] starterButtons;
-	// Monster ids of the first monsters offered, one for each starter button (set on the scene).
 	public int[] starterMonsterIds;
 
 	private bool _isNewPlayer;
@@ -113,7 +108,6 @@ public class LandingSceneController : MonoBehaviour
 		}
 		if (_isNewPlayer)
 		{
-			// a new player's first battle: the tutorial floor with the lent helper (apiFloorEnter for registration)
 			APICallHelper.FloorEnterForReg(delegate(ReturnJSONData.FloorEnterReturnData rtnData)
 			{
 				DialogManager.GetInstance().KillAllDialogs();

@@ -2,7 +2,6 @@ using System.Collections;
 using MH;
 using UnityEngine;
 
-// The player's language: the saved choice at start, the switch from the settings menu, the reload of the string tables.
 public class LanguageManager : MonoBehaviour
 {
 	private static LanguageManager _instance;
@@ -28,7 +27,6 @@ public class LanguageManager : MonoBehaviour
 			currentLanguage = getUserLanguage(GameUtils.curLangSetting);
 	}
 
-	// "en_US", "zh_HK", "zh_TW", "zh_CN" (or a "gb" code for simplified Chinese); anything else is English.
 	public static UserLanguage getUserLanguage(string code)
 	{
 		UserLanguage language;
@@ -37,7 +35,6 @@ public class LanguageManager : MonoBehaviour
 		return code != null && code.ToLower().StartsWith("gb") ? UserLanguage.zh_CN : UserLanguage.en_US;
 	}
 
-	// Switches the texts now and tells the server, whose answer stores the choice in the preferences.
 	public void ChangeLanguage(UserLanguage language)
 	{
 		GameUtils.curLangSetting = YPData.userData.languageInUse = language.ToString();

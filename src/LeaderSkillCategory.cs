@@ -1,5 +1,4 @@
-// The server sends the number; the order is that of LeaderSkillManager's switch, from 1 (CardLeaderSkill.GetTeamRankScore's cases:
-// 1, 2, 30 race skills, 3, 15, 18, 19, 28, 29, 31 attribute skills, 4 both, 9 by the team's attributes); 0 is no skill.
+// The server sends the number.
 public enum LeaderSkillCategory
 {
 	BOOST_BY_RACE = 1, BOOST_BY_RACE_AMOUNT, BOOST_BY_ATTRIBUTE, BOOST_BY_ATTRIBUTE_RACE,

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The members the other parts of Live2DManager call: the instance, the page swap of Show(), the fades and the room of
-// the top text board, and the angel's tutorial step.
 public partial class Live2DManager : MonoBehaviour
 {
     public static Live2DManager GetInstance()
@@ -23,7 +21,6 @@ public partial class Live2DManager : MonoBehaviour
         }
     }
 
-    // The call of the angel: the home screen's angel icon smiles and the call sound plays, while SwapPage loads the page.
     void AnimateIn()
     {
         BaseSingleton<AudioManager>.GetInstance().PlaySfx(SFXLive2D.GoToL2D);
@@ -33,7 +30,6 @@ public partial class Live2DManager : MonoBehaviour
         }
     }
 
-    // From the menu to the Live2D page: a common page is remembered for the next visit (read back in _Show), then loaded.
     void SwapPage()
     {
         if (intStage == L2DIntStage.QnA || intStage == L2DIntStage.ItemSystem || intStage == L2DIntStage.RegularReward)
@@ -43,7 +39,6 @@ public partial class Live2DManager : MonoBehaviour
         StartCoroutine(_StartProcess(intStage));
     }
 
-    // The think bubble stops at once.
     void ThinkingOff()
     {
         if (_coBubble != null)
@@ -57,7 +52,6 @@ public partial class Live2DManager : MonoBehaviour
         thinkBubble.Clear();
     }
 
-    // The message waiting for the common page (set in _Show) is said once, unless the page already says something.
     void TryTopText()
     {
         YPData.LiveZ live = YPData.getLiveZ();
@@ -73,7 +67,6 @@ public partial class Live2DManager : MonoBehaviour
         live.LiveMessage = string.Empty;
     }
 
-    // The widget comes in from its place plus the offset while its alpha goes up, then the callback.
     void FadeWidget(UIWidget widget, Vector3 offset, float delay, SimpleCallback callback)
     {
         Vector3 posTo = widget.transform.localPosition;
@@ -112,7 +105,6 @@ public partial class Live2DManager : MonoBehaviour
         topCommonTextBlock.alpha = alphaTo;
     }
 
-    // The text board goes back to its place (the tutorial moves it) and takes the given height.
     void SetTopCommeTextHeight(float height)
     {
         topCommonTextBlock.transform.localPosition = topTextBlockPosition;
@@ -134,7 +126,6 @@ public partial class Live2DManager : MonoBehaviour
         return _TopTextRoomAbove(inventoryPage.transform.PathComponent<UIWidget>("BottomItemContainer"));
     }
 
-    // The room of the text board on a page: from the board's top edge, at its place, down to the top of the page's content.
     float _TopTextRoomAbove(UIRect content)
     {
         Transform board = topCommonTextBlock.transform;
@@ -143,8 +134,6 @@ public partial class Live2DManager : MonoBehaviour
         return top - contentTop;
     }
 
-    // The angel's step of the menu tutorial: under the dark mask she greets the player on the text board, and the mask's
-    // hole shows the one button to press, which ends the step and closes the page.
     void _GoTutorial()
     {
         _ActiveLoadingIcon(false);

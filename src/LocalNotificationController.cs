@@ -1,4 +1,4 @@
-// Local notifications: there is no notification service on this platform, so the scheduled notifications are kept in a list.
+// No notification service on this platform: the notifications are kept in a list.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,14 +23,12 @@ public class LocalNotificationController
 		return _instance;
 	}
 
-	// A notification replaces the one scheduled under the same id (1 full stamina, 2 three days away, 3+ urgent floors, server ids).
 	public void RegNotification(int id, string text, DateTime fireDate)
 	{
 		notifications.RemoveAll(n => n.id == id);
 		notifications.Add(new Notification { id = id, text = text, fireDate = fireDate });
 	}
 
-	// The text is the label's translation with the arguments put in its {0}, {1}...
 	public void RegNotificationLabel(int id, string label, DateTime fireDate, params object[] args)
 	{
 		RegNotification(id, string.Format(LM.Text(label, TranslationTable.MCSV), args), fireDate);
@@ -41,7 +39,6 @@ public class LocalNotificationController
 		notifications.Clear();
 	}
 
-	// Login has registered its set: they are kept in firing order.
 	public void OnRegNotification()
 	{
 		notifications.Sort((a, b) => a.fireDate.CompareTo(b.fireDate));

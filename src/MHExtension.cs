@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-// Overloads take T[] / List<T> / Dictionary<K,V> (not IEnumerable<T>) so that they win over System.Linq's in files that import it.
+// T[] / List<T> / Dictionary overloads, to win over System.Linq's
 public static class MHExtension
 {
 	public static List<T> ToList<T>(this T[] array)
@@ -43,7 +43,6 @@ public static class MHExtension
 			action(list[i], i);
 	}
 
-	// Over a copy of the pairs, so the action may change the dictionary.
 	public static void ForEach<K, V>(this Dictionary<K, V> dic, Action<K, V> action)
 	{
 		foreach (KeyValuePair<K, V> pair in new List<KeyValuePair<K, V>>(dic))
@@ -109,19 +108,16 @@ public static class MHExtension
 		return result;
 	}
 
-	// Skill parameters: protected in the game, plain where they are stored (a null row stays null).
 	public static float[][] ToFloats(this AntiCheatTools.ProtectedTypes.floatProtected[][] values)
 	{
 		return Array.ConvertAll(values, row => row == null ? null : Array.ConvertAll(row, v => (float)v));
 	}
 
-	// Lower-case hex MD5 of the UTF-8 text.
 	public static string ToMD5(this string text)
 	{
 		return AntiCheatTools.Utils.Hash.GetHash(text, AntiCheatTools.Utils.HashType.MD5);
 	}
 
-	// 1..3999 in Roman numerals: 4 -> "IV".
 	public static string ToRoman(this int number)
 	{
 		int[] values = { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };

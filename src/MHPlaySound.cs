@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Plays a UI sound when its button is clicked (NGUI sends OnClick); a Custom trigger leaves the sound to the code.
 public class MHPlaySound : MonoBehaviour
 {
 	public enum Trigger { OnClick, Custom }

@@ -1,17 +1,14 @@
 using UnityEngine;
 
-// The menus' thin scroll bar: a thumb (foreground) on a track (background) that follows its scroll view.
 public class MHScrollBar : MonoBehaviour
 {
 	public UIScrollView scrollView;
 	public UISprite foreground;
 	public UISprite background;
-	// The short bar (the Live2D daily voice box): the thumb may get smaller.
 	public bool isSmaller;
 
 	public Collider collider { get { return GetComponent<Collider>(); } }
 
-	// The content changed: the thumb is sized again and put back at the top.
 	public void Reinit()
 	{
 		scrollView.InvalidateBounds();
@@ -26,7 +23,6 @@ public class MHScrollBar : MonoBehaviour
 		_Layout(scrollable > 0f ? Mathf.Clamp01((b.max.y - (clip.y + clip.w * 0.5f)) / scrollable) : 0f);
 	}
 
-	// progress: 0 the top of the content is shown, 1 its bottom.
 	void _Layout(float progress)
 	{
 		float content = scrollView.bounds.size.y;

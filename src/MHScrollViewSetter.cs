@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// Sets up a menu scroll view: its clip height in the menu's middle area, and its scroll bars
-// (NGUI's UIScrollBar, faded in and out, and the MHScrollBar beside it).
 public class MHScrollViewSetter : MonoBehaviour
 {
 	public UIScrollView scrollView;
@@ -10,16 +8,13 @@ public class MHScrollViewSetter : MonoBehaviour
 	public UIScrollBar scrollBar;
 	public MHScrollBar mhScrollBar;
 	public MHGridView gridView;
-	// Height of a row of bottom buttons kept below the view (SetHeight's index counts them).
 	public float bottomRowHeight = 90f;
-	// The bar stays shown; otherwise it fades out once the view has stopped moving for a second.
 	public bool isAlwaysSB;
 	public bool isFading;
 
 	const float FadeTime = 0.3f;
 	float _idleTime;
 
-	// The view fills the menu's middle area less rowCount rows of bottom buttons.
 	public void SetHeight(int rowCount)
 	{
 		float height = Mathf.Max(0f, MenuSceneSingleton<MenuController>.GetInstance().remainHeight - rowCount * bottomRowHeight);
@@ -80,7 +75,6 @@ public class MHScrollViewSetter : MonoBehaviour
 		_MoveTo(0f);
 	}
 
-	// Scrolls the card grid to the line that holds the card (item is a Card).
 	public void MoveToItem(object item)
 	{
 		Card card = (Card)item;

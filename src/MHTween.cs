@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// iTween-style tweens over GoKit: TableSet5 (a local move) and TableSet7 (a scale) build the table that Do plays on a
-// GameObject's transform; Do calls onUpdate every frame of the tween (through an MHTweenObject) and onComplete at its end.
 public static class MHTween
 {
 	public static Hashtable TableSet5(Vector3 position, float time, bool ignoreTimeScale, GoEaseType easeType, SimpleCallback onComplete = null)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Attached by MHTween.Do: calls the tween's update callback every frame while the tween runs, then removes itself.
 public class MHTweenObject : MonoBehaviour
 {
 	private GoTween _tween;

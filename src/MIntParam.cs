@@ -1,4 +1,3 @@
-// An int kept XOR-masked in memory like the protected ints; a struct, so copied cards keep their own values.
 [System.Serializable]
 public struct MIntParam
 {

@@ -1,4 +1,4 @@
-// Flags of YPData.curMachineSettings (device properties from the config); 4 is the low-fps flag FSBlockMergeHandler tests.
+// Flags the config sends.
 public enum MachineSettings
 {
     EHT_LowFPS = 4,

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The mail thread with one player (or the system): the messages as chat bubbles (MailContentDialog) in a table,
-// an input to send a new one (SocialController.SendMail; none for system mail) and a full-screen view of a sent picture.
 public class MailContentController : MenuSceneSingleton<MailContentController>
 {
 	public UIPanel scrollViewPanel;
@@ -15,7 +13,6 @@ public class MailContentController : MenuSceneSingleton<MailContentController>
 	public UIInput input;
 	public GameObject popup;
 	public UITexture popupImage;
-	// Pictures first come as thumbnails; a tap downloads the full one.
 	public bool imagePreviewMode = true;
 
 	private bool _isSystemMail;
@@ -47,7 +44,6 @@ public class MailContentController : MenuSceneSingleton<MailContentController>
 		NGUITools.DestroyChildren(table.transform);
 		for (int i = 0; i < mailContentList.Count; i++)
 		{
-			// A date head above the first message of each day.
 			bool isNewDay = i == 0 || mailContentList[i].date.Date != mailContentList[i - 1].date.Date;
 			AddContent(mailContentList[i]).ShowDate(isNewDay);
 		}
@@ -62,7 +58,6 @@ public class MailContentController : MenuSceneSingleton<MailContentController>
 		return dialog;
 	}
 
-	// The newest message shows (when the thread is taller than the view).
 	public void ScrollToBottom()
 	{
 		table.Reposition();
@@ -84,7 +79,6 @@ public class MailContentController : MenuSceneSingleton<MailContentController>
 		MenuSceneSingleton<SocialController>.GetInstance().SendMail(text);
 	}
 
-	// A tapped picture opens full screen, fitted to the container.
 	public void HandlePopup(UITexture image)
 	{
 		if (image.mainTexture == null)

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The full-screen black mask of scene changes: fades the mask's widget (or panel) out and removes it, or fades it in and keeps it.
 public class Masking : MonoBehaviour
 {
 	public void dark2Clear(float duration)

@@ -1,6 +1,3 @@
-// The number is what MenuController.ShiftMiddleContent(int) receives; the callers' literals fix
-// 0, 1, 2, 7, 8, 12, 14, 19, 22, 23, 26, 28, 30, 33, 34, 35, 41, 43, 45-49, 51, 52, 54, 55.
-// 56 (the event zone opened by ArthurEntrance) has no name in the code.
 public enum MenuContent
 {
 	None = -1,

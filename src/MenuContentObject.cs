@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// One page record of MenuController: what the middle content shows and how it came there
-// (kept in the back list so that BackAction can go back to it).
 public class MenuContentObject
 {
 	public MenuContent content;

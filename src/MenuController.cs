@@ -4,21 +4,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using MH;
 
-// The menu scene's navigator: ShiftMiddleContent(n) swaps the middle content to the MenuContent page n.
-// A shift runs in three parts: part 1 moves the shown page out and lets it save its changes (it then calls
-// MoveInViewPart2), part 2 lets the next page load its data (it then calls MoveInViewPart3), part 3 shows it.
-// Pages without such a call go on at once. The pages passed through are kept for BackAction.
 public class MenuController : MenuSceneSingleton<MenuController>
 {
-	// currrentState is a MenuState (MonsterProfileController waits while it is MenuState.Animation, a page moving;
-	// MirrorArthur waits for State.FLOOR_MAP).
 	public class State
 	{
 		public const MenuState MENU = MenuState.MENU;
 		public const MenuState FLOOR_MAP = MenuState.FLOOR_MAP;
 	}
 
-	// The card-draw page that RewardCardDialog goes back to.
 	public class MiddleBackgroundType
 	{
 		public const int GetCard = (int)MenuContent.DrawCard1;
@@ -86,13 +79,11 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		_LoadMonsterIcons();
 		isStatusBarShow = YPData.setting != null && YPData.setting.isShowStatusBar;
 		topBoundHeight = isStatusBarShow ? GameTools.GetStatusBarHeight() : 0f;
-		// the middle content's height: the screen less the status bar, the top panel and the bottom menu
 		remainHeight = container.height - topBoundHeight - topBar.height - bottomBar.height;
 		bool isBattleOver = YPData.gameState == GameState.LoseBattle || YPData.gameState == GameState.QuitBattle;
 		if (YPData.gameState == GameState.WinBattle || (isBattleOver && YPData.IsCycleFloor()))
 		{
-			// back from a won (or endless) floor: the menu goes to the result's page (in before the floor's reply comes: the
-			// result's card buttons read the page) and the door opens on the result (StartBattleResultAnimation)
+			// in before the floor's reply: the result's card buttons read the page
 			ShiftMiddleContent((int)MenuContent.Result2);
 			GameManager.GetInstance().EndGoToMainMenuTransition();
 		}
@@ -106,8 +97,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		}
 	}
 
-	// The menu's monster icon atlases (list, long and floor views, and the plain ones of ResourcesManager), one a sprite sheet
-	// up to the last known monster or floor icon: the buttons take them by sheet.
 	void _LoadMonsterIcons()
 	{
 		int last = 0;
@@ -153,7 +142,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		StartCoroutine(_MoveOutCurrentView());
 	}
 
-	// Back to the page before (the home page when there is none). isForce goes back even while a dialog blocks it.
 	public void BackAction(bool isForce)
 	{
 		if (_isMoving || _isBlocked || (_isBackBlocked && !isForce))
@@ -193,7 +181,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		_isMoving = true;
 		currrentState = MenuState.Animation;
 		moveViewBlock.gameObject.SetActive(true);
-		// the caller sets nextMCO.title and moveInAction after ShiftMiddleContent returns
+		// the caller sets nextMCO's title and moveInAction meanwhile
 		yield return null;
 		if (currentMCO != null)
 		{
@@ -221,7 +209,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		MoveInViewPart2();
 	}
 
-	// The shown page has saved its changes: the next page loads its data.
 	public void MoveInViewPart2()
 	{
 		if (!_isMoving || nextMCO == null)
@@ -234,15 +221,13 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		}
 	}
 
-	// The next page has its data: it becomes the current page and moves in.
 	public void MoveInViewPart3()
 	{
 		if (!_isMoving || nextMCO == null)
 		{
 			return;
 		}
-		// a page shown again with new data (e.g. the friend requests after an answer) is not recorded twice;
-		// the upgrade page's single material choice is a page of its own; the battle result's page is not gone back to
+		// a page shown again is not recorded twice; the result's page is not gone back to
 		bool isOtherPage = currentMCO != null && currentMCO.content != MenuContent.Result2 && (currentMCO.content != nextMCO.content
 			|| (nextMCO.content == MenuContent.Inventory3 && MenuSceneSingleton<InventoryController>.GetInstance().selectedMatIndex >= 0));
 		if (!_isBack && isOtherPage && nextMCO.content != MenuContent.Quest1)
@@ -267,7 +252,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 			currentMCO.moveInAction.SendCallback();
 		}
 		GridControllerBase grid = _GridOf(currentMCO);
-		// a card page's cards are shown in its sort order (and the filter's choice); a list page's buttons get its data
 		if (grid != null && currentMCO.type == ViewType.CardGrid)
 		{
 			grid.Refresh();
@@ -293,7 +277,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		_isBack = false;
 		moveViewBlock.gameObject.SetActive(false);
 		currrentState = currentView == MenuContent.Quest2 || currentView == MenuContent.Quest3 || (int)currentView == ArthurEventZone ? State.FLOOR_MAP : State.MENU;
-		// the missions completed meanwhile are told on the main pages
 		MissionMessageManager missions = MissionMessageManager.GetInstance();
 		if (missions != null && missions.CanShowMessage(currentView))
 		{
@@ -307,7 +290,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		}
 	}
 
-	// The event zone opened by ArthurEntrance (no name in MenuContent).
 	const int ArthurEventZone = 56;
 
 	MenuContentObject _CreateMCO(MenuContent content)
@@ -376,7 +358,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		return VerticalGridController.GetInstance();
 	}
 
-	// What a page shows when it comes in.
 	void _PageShow(MenuContent content)
 	{
 		TeamEditController team = MenuSceneSingleton<TeamEditController>.GetInstance();
@@ -386,8 +367,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		switch (content)
 		{
 		case MenuContent.Quest1:
-			// the home page: the player's data and the helper card; at its first showing the news (and the day's first login's
-			// angel voice) come down and the event banners start
 			MenuSceneSingleton<MenuMainController>.GetInstance().UpdateUserData();
 			MenuSceneSingleton<MenuMainController>.GetInstance().ChangeHelperButton();
 			if (!_isHomeShown)
@@ -397,7 +376,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 				eventBanner.CheckEvent();
 			}
 			goTopPanelHolder.SetActive(true);
-			// the server's news line runs over the home page
 			if (BaseSingleton<MarqueeMessage>.GetInstance() != null && !BaseSingleton<MarqueeMessage>.GetInstance().isShow)
 			{
 				BaseSingleton<MarqueeMessage>.GetInstance().ShowMessage();
@@ -459,7 +437,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		}
 	}
 
-	// What a page takes down when it goes out.
 	void _PageHide(MenuContent content)
 	{
 		TeamEditController team = MenuSceneSingleton<TeamEditController>.GetInstance();
@@ -516,7 +493,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		}
 	}
 
-	// The leaving page's save call; true when it calls MoveInViewPart2 itself.
+	// true: the page calls MoveInViewPart2 itself
 	bool _PageOutAPI(MenuContent content)
 	{
 		switch (content)
@@ -537,7 +514,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		return false;
 	}
 
-	// The coming page's load call; true when it calls MoveInViewPart3 itself.
+	// true: the page calls MoveInViewPart3 itself
 	bool _PageInAPI(MenuContent content)
 	{
 		SocialController social = MenuSceneSingleton<SocialController>.GetInstance();
@@ -555,7 +532,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		return false;
 	}
 
-	// The friend search: a player id is asked for, searched (apiUserSearch) and shown in the friend request dialog.
 	void _ShowUidSearch()
 	{
 		DialogManager.GetInstance().ShowInputDialogTwoButtons(LM.Text("LABEL_FDREQUEST", TranslationTable.MCSV), LM.Text("LABEL_FDREQUEST", TranslationTable.MCSV), string.Empty, delegate(string uid)
@@ -583,7 +559,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		goTopPanelHolder.SetActive(isActive && currentView == MenuContent.Quest1);
 	}
 
-	// Live2D's assistant takes the screen: the menu takes no input meanwhile.
 	public void BlockMenuController(bool isBlock)
 	{
 		_isBlocked = isBlock;
@@ -629,7 +604,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		}
 	}
 
-	// The team's cost is over what the player may field.
 	public bool CheckOvercost()
 	{
 		int cost = 0;
@@ -667,7 +641,6 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		Debug.Log("MenuController.DummyShare");
 	}
 
-	// Back from a won (or endless) battle: the floor is reported (apiFloorComplete) and the result screen plays.
 	public void StartBattleResultAnimation()
 	{
 		goBattleResult.SetActive(true);

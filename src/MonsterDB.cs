@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using AntiCheatTools.ProtectedTypes;
 
-// The monster master data and the skill tables it points to. Login fills them (APIReturnProcessHelper) and
-// stores them in Restore, so that a login that sends no change (same hash) or a resumed battle reads them back:
-// monsters through Monster.SaveData in Parse1, skills as plain records in Parse4.
 public static class MonsterDB
 {
 	[Serializable]
@@ -38,7 +35,6 @@ public static class MonsterDB
 		return monster;
 	}
 
-	// Every monster id, ascending (the handbook order).
 	public static List<int> monsterIdList
 	{
 		get
@@ -70,7 +66,6 @@ public static class MonsterDB
 
 	#region Monsters
 
-	// Monster.SaveData under key + "[i]", the count under key + "da#".
 	public static void SaveData(string key)
 	{
 		int idx = 0;
@@ -83,7 +78,6 @@ public static class MonsterDB
 		Restore.GetInstance().SaveData("Parse1");
 	}
 
-	// isAsync: spreads the work over frames (login keeps its screen alive meanwhile).
 	public static IEnumerator LoadMonstersData(string key, bool isAsync)
 	{
 		isLoadingData = true;
@@ -211,8 +205,6 @@ public static class MonsterDB
 			eliminateSkills[r.head[0]] = new CardEliminateSkill(r.head[0], r.head[1], r.head[2], r.head[3], r.head[4], r.head[5], r.param);
 	}
 
-	// The fever skills FeverSkillManager.SaveData("qf#") stored in Parse4 (ObjectSerializer text of a JSONData.FeverSkillData list),
-	// taken in as the login takes them.
 	public static void LoadFeverSkillsData()
 	{
 		List<JSONData.FeverSkillData> saved = ObjectSerializer.DeserializeObject<List<JSONData.FeverSkillData>>(Restore.GetInstance().LoadData<string>("Parse4", "qf#", null));
@@ -220,7 +212,7 @@ public static class MonsterDB
 			APIReturnProcessHelper.FeverSkillsData(new ReturnJSONData.FeverSkillsData { feverSkills = saved.ToArray() });
 	}
 
-	// Protected values are masked with per-run keys, so they are stored as plain floats.
+	// plain floats: the protected ones are masked with per-run keys
 	private static void SaveSkills(string key, List<SkillRecord> list)
 	{
 		Restore.GetInstance().AddData("Parse4", key, ObjectSerializer.SerializeObject(list), false);

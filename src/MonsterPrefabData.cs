@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Sits on every monster prefab: its animation, anchor points and how the screens place it (set on the prefab).
 public class MonsterPrefabData : MonoBehaviour
 {
 	public SkeletonAnimation skeletonAnimation;
@@ -9,7 +8,6 @@ public class MonsterPrefabData : MonoBehaviour
 	public GameObject goHitPoint;
 	public GameObject goLockPoint;
 	public GameObject goHPUIPoint;
-	// Extra targets of a multi-part monster.
 	public List<GameObject> subHitPointList = new List<GameObject>();
 	public List<GameObject> subLockPointList = new List<GameObject>();
 	public List<GameObject> subHPUIList = new List<GameObject>();
@@ -17,7 +15,7 @@ public class MonsterPrefabData : MonoBehaviour
 	public float cardViewScaling = 1f;
 	public Vector3 cardViewPosition;
 	public Vector3 cardViewRotation;
-	// Shadow texture scale [0] and offset [1] in the card view.
+	// [0] shadow scale, [1] offset
 	public List<Vector2> cardviewShadowOffset = new List<Vector2>();
 	public Vector3 cardShadowPos;
 

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace LuckyDraw
 {
-    // The result page of a draw of several cards (MenuContent.DrawCardEndResult): the card icons of the last result stay
-    // under its grid until the next draw of several cards needs the page again.
     public class LuckyDrawResultPanel : MonoBehaviour
     {
         private static LuckyDrawResultPanel _instance;

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace MH
 {
-	// An MGameObjectPool whose copies do not share their materials (and shaders) with the prefab or each other,
-	// so that one copy's fading does not fade the others.
 	public class MGameObjectNSShaderPool : MGameObjectPool
 	{
 		public MGameObjectNSShaderPool(int capacity, GameObject prefab, Transform parent)

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace MH
 {
-	// Copies of one prefab under parent: inactive while pooled, active once acquired; more are made when all are in use.
 	public class MGameObjectPool : MObjectPool<GameObject>
 	{
 		private GameObject _prefab;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace MH
 {
-	// A pool of reusable objects. capacity objects are made by _FillUpPool (or on demand). When every object is in use,
-	// AcquireObject makes a new one if noAutoRelease is set; otherwise it takes back the object acquired longest ago.
 	public class MObjectPool<T>
 	{
 		protected class ObjectList : List<T>

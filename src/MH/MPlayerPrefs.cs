@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace MH
 {
-	// Typed PlayerPrefs: int, float and bool (as 0/1) keep their own slots, everything else is stored as a string.
 	public static class MPlayerPrefs
 	{
 		public static void SavePref<T>(string key, T value)
@@ -23,7 +22,7 @@ namespace MH
 
 		public static T LoadPref<T>(string key, T defaultValue = default(T))
 		{
-			// a missing string reads as "" (PlayerPrefs.GetString's default): callers compare it with string.Empty
+			// a missing string reads "", as PlayerPrefs.GetString
 			if (!PlayerPrefs.HasKey(key))
 				return defaultValue == null && typeof(T) == typeof(string) ? (T)(object)string.Empty : defaultValue;
 			object v;

@@ -2,7 +2,7 @@ using System;
 
 namespace MH
 {
-	// One protected 4-byte cell: the value is bit-rotated and its bytes kept out of order, so a memory scanner never sees it as written.
+	// rotated, bytes out of order: a memory scanner never sees the value
 	public struct MxByte4
 	{
 		private byte _b0;
