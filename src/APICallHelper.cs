@@ -480,7 +480,6 @@ public class APICallHelper
 		}, failCallback, true, true, true);
 	}
 
-	// A floor lost or given up: the server drops the battle (apiFloorFail) and the floor's saved files go, as at the floor's end.
 	public static void FloorFail(int floorId, string floorHash, Action<ReturnJSONData.UserSyncData> callback)
 	{
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();

@@ -681,7 +681,6 @@ public partial class AnnouncementDialog : MonoBehaviour
         }
     }
 
-    // Downloads each banner or content picture once, keeps it in dictAnnouncementContentImages and hands it to the items waiting for it.
     private IEnumerator DownloadImage(List<AnnouncementItem> allItem, List<string> needDown)
     {
         foreach (string url in needDown)

@@ -2439,7 +2439,6 @@ public class AttackController : BaseStageController<AttackController>
 	}
 #endregion
 
-	// A skill cast this round (ActiveSkillManager): who cast it and its type, for the cut-in choice; kept over a resume.
 	[Serializable]
 	public class ActiveSkillData
 	{

@@ -97,7 +97,6 @@ public class EnemyAttackController : BaseStageController<EnemyAttackController> 
                     attackLength += re.MultiHit;
                 }
 
-                // each hit of a multi-hit enemy goes through the same buffs and defence
                 for (int hit = 0; hit < re.MultiHit; hit++) {
                     int damage;
 

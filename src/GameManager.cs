@@ -422,7 +422,6 @@ public class GameManager : MonoBehaviour {
 				Watchdog.Log("<color=#00fefeff>end open door: " + Watchdog.ReadTimer("EndBattle") + " ms ***</color>");
 				if (YPData.gameState != GameState.WinBattle && !YPData.IsCycleFloor()) {
 					ResourcesManager.GetInstance().SwitchTextureReleaseBattle(true);
-					// a lost or quit floor ends with the server; the door's loading dialog waits for it
 					APICallHelper.FloorFail(YPData.curFloorData.floorId, YPData.curFloorData.floorHash, (rtnData) => DialogManager.GetInstance().CloseDialog());
 				}
 			}));

@@ -218,7 +218,6 @@ public class L2DTopText : MonoBehaviour {
 		_counter ++;
 	}
 
-	// The board's slide-in tween, back at its start and ready to play.
 	public TweenPosition ResetTextPositionTween()
 	{
 		TweenPosition tween = GetComponent<TweenPosition>();

@@ -117,7 +117,7 @@ public class ObjectPoolHelper : MenuSceneSingleton<ObjectPoolHelper>
         }
     }
 
-    // ObjectType.dNewCardIcon: the decompose dialog's monster icons are LightCardButtons, from the light card pool (5).
+    // the light card pool (5): the decompose dialog's LightCardButtons
     public GameObject GetObject(ObjectType type, GameObject parent, bool isZeroPos = true) { return GetObject(5, parent, isZeroPos); }
     public void ReturnObject(GameObject obj, ObjectType type, bool isZeroPos = true) { ReturnObject(obj, 5, isZeroPos); }
 }

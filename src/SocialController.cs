@@ -813,7 +813,6 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 		CheckRewardIsEmpty();
 	}
 
-	// The reward page's data (apiUserRewardList): the gifts of the reward box and the missions, each a row.
 	public void GetRewardListAPI()
 	{
 		API.Request<ReturnJSONData.RewardListData>(APIEntry.apiUserRewardList, null, delegate(ReturnJSONData.RewardListData rtnData)
@@ -841,8 +840,6 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 		});
 	}
 
-	// A row of the reward page for a prize of the server's type (1 stones, 2 coins, 3 cards, 9 several kinds: the reward
-	// dialog checks the inventory's room for the last two; the rest count as coins there); a tap claims it.
 	OptionData _RewardRow(RewardData reward, int prizeType, int prizeValue)
 	{
 		reward.amount = prizeValue;
@@ -856,7 +853,6 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 		{
 			DialogManager.GetInstance().ShowGetRewardDialog(row, row.iconSpriteName, PublicString.ToCommaString(reward.amount), null, delegate(ReturnJSONData.RewardClaimData rtnData, OptionData claimed, SimpleCallback unblock)
 			{
-				// a claimed mission stays (as obtained); a claimed gift leaves the box
 				if (reward.category == RewardCategory.MissionReward)
 				{
 					reward.isClaimed = true;
@@ -874,7 +870,6 @@ public class SocialController : MenuSceneSingleton<SocialController> {
 		return row;
 	}
 
-	// The gifts, then the missions.
 	void _ShowRewardRows()
 	{
 		optionDataList = new List<OptionData>(_normalRewardDataList);

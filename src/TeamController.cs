@@ -294,7 +294,6 @@ public class TeamController : BaseStageController<TeamController>
         _oldHp = Hp;
     }
 
-    // After the enemy round: once the last hit has shown, the bar settles on the hp left and comes back in full view.
     public System.Collections.IEnumerator _UpdatePlayerHpUiFade()
     {
         yield return new WaitForSeconds(AnimationTime.EndEnemyAttackDurationHaveAttack);

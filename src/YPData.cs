@@ -969,7 +969,6 @@ public class YPData
     
     public static RenderTexture bossCaptureScreen;
 
-    // The assistant's top message and page, shared by the Live2D screens.
     public class LiveZ { public string LiveMessage; public Live2DState LiveState; }
     private static LiveZ _liveZ = new LiveZ();
     public static LiveZ getLiveZ() { return _liveZ; }
