@@ -1,4 +1,3 @@
-// Pool index of ObjectPoolHelper.GetObject (1 is the card button pool).
 public enum ObjectPoolSet
 {
 	CardButton = 1,

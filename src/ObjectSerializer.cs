@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
-// Saves objects the way a binary formatter would (every non-[NonSerialized] field, no constructor run on load), as JSON text.
+// As a BinaryFormatter saves (the fields, no constructor run on load), in JSON text.
 public static class ObjectSerializer
 {
 	private static readonly JsonSerializerSettings _settings = new JsonSerializerSettings
@@ -88,7 +88,7 @@ public static class ObjectSerializer
 		}
 	}
 
-	// A value in an object slot keeps its exact type (a boxed int comes back as an int, not a long).
+	// keeps a boxed value's type: an int comes back as an int, not a long
 	private class BoxConverter : JsonConverter
 	{
 		public override bool CanConvert(Type objectType)

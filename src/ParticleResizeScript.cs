@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// On an enemy's power effect (BattleEnemyController): reSize scales the effect's particles to the enemy's size
-// (the hit point's height / 30).
 public class ParticleResizeScript : MonoBehaviour
 {
     private ParticleSystem[] _particles;

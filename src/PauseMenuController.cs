@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The battle's pause menu: it stops the battle's clock, shows what the floor has dropped so far (card grades and items, also kept
-// over a resume) and leads to quitting; the Live2D view can open over it.
 public class PauseMenuController : MonoBehaviour
 {
 	public GameObject goPausePanel;
@@ -33,7 +31,6 @@ public class PauseMenuController : MonoBehaviour
 		_instance = null;
 	}
 
-	// The drops are already there on a resume (BattleController.OnEnter): only the menu is set up.
 	public void Init()
 	{
 		goPausePanel.SetActive(false);
@@ -41,7 +38,6 @@ public class PauseMenuController : MonoBehaviour
 		screenShot.gameObject.SetActive(false);
 	}
 
-	// The pause button.
 	public void OpenPauseMenu()
 	{
 		BaseSingleton<BattleController>.GetInstance().isGamePause = true;
@@ -58,7 +54,6 @@ public class PauseMenuController : MonoBehaviour
 		goPausePanel.SetActive(true);
 	}
 
-	// The resume button.
 	public void ClosePauseMenu()
 	{
 		goPausePanel.SetActive(false);
@@ -66,7 +61,7 @@ public class PauseMenuController : MonoBehaviour
 		BaseSingleton<BattleController>.GetInstance().isGamePause = false;
 	}
 
-	// "true" from the pause menu, "false" from the game-over dialog (cancelling goes back to it).
+	// "true": from the pause menu, "false": from the game-over dialog
 	public void OpenConfirmQuitDialog(string isPauseMenu)
 	{
 		bool fromPauseMenu = bool.Parse(isPauseMenu);
@@ -86,7 +81,6 @@ public class PauseMenuController : MonoBehaviour
 		BaseSingleton<BattleController>.GetInstance().QuitBattle(isPauseMenu);
 	}
 
-	// The Live2D view opened from the pause menu has closed: the menu is back.
 	public void HideLive2D()
 	{
 		goPausePanel.SetActive(true);

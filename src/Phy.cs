@@ -3,8 +3,6 @@ using FarseerPhysics.Dynamics.Joints;
 using Microsoft.Xna.Framework;
 using UnityEngine;
 
-// The tower's physics world. GetWorld() makes it on first use, on a hidden object of the scene, so a new battle
-// gets a new world; while started, it is stepped every fixed frame.
 public class Phy : MonoBehaviour
 {
     const float MAX_STEP = 0.01f;
@@ -12,7 +10,6 @@ public class Phy : MonoBehaviour
     static Phy _instance;
     static bool _isRunning;
 
-    // Set while a bomb pushes the bricks: FSTowerBlock leaves their motion alone.
     public static bool BombMode;
 
     public World world;
@@ -38,7 +35,6 @@ public class Phy : MonoBehaviour
         _isRunning = false;
     }
 
-    // Steps the world dt seconds, in steps of at most MAX_STEP.
     public static void RunPhysics(float dt)
     {
         World w = GetWorld().world;
@@ -50,7 +46,6 @@ public class Phy : MonoBehaviour
         }
     }
 
-    // A spring from the locator's body to the block's body; RebuildLocator shortens it to pull the block home.
     public static DistanceJoint CreateRebuildJoint(B2Body locator, B2Body block)
     {
         DistanceJoint joint = new DistanceJoint(locator.body, block.body, FVector2.Zero, FVector2.Zero);

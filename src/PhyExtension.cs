@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using UnityEngine;
 
-// Conversions between the engine's vectors and the physics world's vectors.
 public static class PhyExtension
 {
     public static FVector2 ToFV2(this Vector2 v)

@@ -1,21 +1,18 @@
 using FarseerPhysics;
 using UnityEngine;
 
-// The game's knobs over the physics solver: setting one passes it on to the solver at once.
 public static class PhySettings
 {
     static Vector2 _gravity = new Vector2(0f, -3.5f);
 
     static PhySettings()
     {
-        // The tower's values. LuckyDrawPhysic sets 0.9 for its draw and puts 0.5 back when it is done; bricks that
-        // touch lose sideways speed, so the bricks above one pulled out drop straight instead of riding along.
+        // the bricks above one pulled out drop straight; LuckyDrawPhysic sets 0.9 for its draw
         Settings.IslandUpVerticalFactor = 0.5f;
         Settings.IslandUpHorizontalFactor = 0.8f;
         Settings.IslandDownHorizontalFactor = 0.8f;
     }
 
-    // Read by Phy before every step.
     public static Vector2 Gravity
     {
         get { return _gravity; }

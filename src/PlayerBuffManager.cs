@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using FSTower;
 
-/// <summary>
-/// 玩家方的Buff。索引 -1 為全隊Buff，0~5 為隊員自身的Buff。
-/// </summary>
+// 索引 -1 為全隊Buff，0~5 為隊員自身的Buff
 public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
 {
     public PlayerBuffManager() : base() { }
 
-    /// <summary>
-    /// 主動技能產生的Buff
-    /// </summary>
     public BaseBuff AddActiveSkillBuff(int idx, int iconId, BuffState state, BuffType type, float magnitude, float duration, BuffTime timeType, string description, List<object> parameter = null, bool isFeverBuff = false)
     {
         BaseBuff buff = base.AddBuff(idx, iconId, state, type, magnitude, duration, timeType, description, false, parameter, isFeverBuff);
@@ -19,9 +14,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return buff;
     }
 
-    /// <summary>
-    /// 敵人技能產生的Buff，敘述取自擁有該技能的敵人。
-    /// </summary>
     public BaseBuff AddEnemySkillBuff(int idx, int iconId, BuffState state, BuffType type, float magnitude, int duration, BuffTime timeType, int skillId, List<object> parameter = null, bool isFeverBuff = false)
     {
         string description = string.Empty;
@@ -37,9 +29,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return buff;
     }
 
-    /// <summary>
-    /// 狂熱技能產生的Buff
-    /// </summary>
     public BaseBuff AddBuff(int idx, int iconId, BuffState state, BuffType type, float magnitude, float duration, BuffTime timeType, string description = "", bool isFromEnemy = false, List<object> parameter = null)
     {
         BaseBuff buff = base.AddBuff(idx, iconId, state, type, magnitude, duration, timeType, description, isFromEnemy, parameter, true);
@@ -47,9 +36,7 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return buff;
     }
 
-    /// <summary>
-    /// 樓層Buff：bufferPercent 為百分比（負值為減益），整場有效。
-    /// </summary>
+    // bufferPercent 為百分比，負值為減益
     public void AddFloorBuff(float bufferPercent, FloorBufferCat cat, FloorBufferType type, List<object> param)
     {
         bool isEnhance = bufferPercent >= 0;
@@ -119,9 +106,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         _UpdateUi(posPt);
     }
 
-    /// <summary>
-    /// 移除所有Buff（敵人的驅散技能）
-    /// </summary>
     public void RemoveBuffs()
     {
         foreach (int key in new List<int>(_currentBuff.Keys))
@@ -135,9 +119,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         }
     }
 
-    /// <summary>
-    /// 回合結束：以回合計算的Buff減少持續時間，歸零時結束並移除。持續時間為-1者不變。
-    /// </summary>
     public override void EndRound()
     {
         base.EndRound();
@@ -163,9 +144,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         }
     }
 
-    /// <summary>
-    /// 敵人技能結束後，自動回復類Buff把回復量交給隊伍。
-    /// </summary>
     public override void EnemySkillEnd()
     {
         base.EnemySkillEnd();
@@ -219,7 +197,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return _Product(-1, b => _IsHpBuff(b) && _Contains(b, attribute));
     }
 
-    // 其他分類的樓層Buff以系列或角色的編號為參數（BattleController.AddFloorBuff 的呼叫）
     public float GetHpBuffFactorWithSeries(int series)
     {
         return _Product(-1, b => _IsHpBuff(b) && _Contains(b, FloorBufferCat.Series, series));
@@ -275,9 +252,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return _Sum(teamIndex, b => b.buffType == BuffType.SelfFixedRecEnhance || b.buffType == BuffType.SelfFixedParameterEnhance);
     }
 
-    /// <summary>
-    /// 受到傷害的倍率：每個防禦Buff減少 magnitude 比例的傷害。
-    /// </summary>
     public float GetDefenseBuffFactor()
     {
         float factor = 1f;
@@ -288,9 +262,6 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
         return Math.Max(0f, factor);
     }
 
-    /// <summary>
-    /// 隊員的攻擊倍率（AttackData.UpdateLeaderRatio）：全隊的攻擊增減（無參數，或參數含其屬性、種族、系列、角色）乘上其自身的攻擊強化。
-    /// </summary>
     public float GetAttackBuffFactor(TeammateData teammate)
     {
         return _Product(-1, b => _IsAttackBuff(b) && (b.parameter == null || b.parameter.Count == 0 || _Contains(b, teammate.Attribute) ||
@@ -298,17 +269,11 @@ public class PlayerBuffManager : BaseBuffManager<PlayerBuffManager>
             * _Product(teammate.TeamIndex, b => b.buffType == BuffType.SelfAttackEnhance);
     }
 
-    /// <summary>
-    /// 隊員自身攻擊力的固定加值（AttackData 的攻擊力）。
-    /// </summary>
     public float GetFixedAttackSelfBuffFactor(int teamIndex)
     {
         return _Sum(teamIndex, b => b.buffType == BuffType.SelfFixedAttackEnhance);
     }
 
-    /// <summary>
-    /// 拖曳時間的加時（RoundTimeController.InitCurrentDragTime；Buff_BonusTime 結束時先把 magnitude 歸零再重算）。
-    /// </summary>
     public float GetBonusDragTime()
     {
         float time = 0;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
-// Colour tables shared by the UI, the battle and the tower. Per-attribute tables follow AttributeType
-// (Water, Fire, Wind, Thunder, Nihility, then 5 = white, for heal and neutral text).
+// Per-attribute tables follow AttributeType.
 public static class PublicColor
 {
 	public static readonly Color DefaultColor = Color.white;
@@ -49,7 +48,7 @@ public static class PublicColor
 		new Color32(255, 255, 255, 255), new Color32(255, 200, 80, 255), new Color32(255, 90, 60, 255),
 	};
 
-	// By BlockType: Water, Fire, Wind, Thunder, Bronze, Silver, Gold, then 7 for Diamond and every other brick.
+	// by BlockType; 7 for Diamond and every other brick
 	public static readonly Color32[] towerBlockShineColor =
 	{
 		new Color32(80, 170, 255, 255), new Color32(255, 90, 60, 255), new Color32(90, 220, 90, 255),

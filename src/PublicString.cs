@@ -1,10 +1,7 @@
 using System.Globalization;
 
-// Shared UI strings: number strings without allocation, and the sprite names that follow AttributeType
-// (Water, Fire, Wind, Thunder, Nihility: GameUtils.GetAttributeSpriteName).
 public static class PublicString
 {
-	// "0".."1999": levels, stars and monster ids (the icon sprites are named by monster id).
 	public static readonly string[] intStringArr = _Numbers(2000);
 
 	public static readonly string[] elementIconFrameString = _Elements("frame_{0}");
@@ -13,7 +10,6 @@ public static class PublicString
 	public static readonly string[] elementIconLvString = _Elements("lv_{0}");
 	public static readonly string[] elementSpriteString = _Elements("dimaond_{0}");
 
-	// Favourite and top, favourite, top.
 	public static readonly string[] cardButtonSymbolString = { "icon_favor_top", "icon_favor", "icon_top" };
 
 	public const string icon_empty_for_galley = "icon_empty_for_galley";
@@ -28,7 +24,6 @@ public static class PublicString
 		get { return LM.Text("LABEL_SELECT", TranslationTable.MCSV); }
 	}
 
-	// 1234567 -> "1,234,567"
 	public static string ToCommaString(int value)
 	{
 		return value.ToString("#,0", CultureInfo.InvariantCulture);

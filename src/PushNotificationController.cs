@@ -1,4 +1,4 @@
-// Remote (push) notifications: there is no push service on this platform, so the registration is only tried once and logged.
+// No push service on this platform: the registration is only logged.
 using UnityEngine;
 
 public class PushNotificationController
@@ -14,7 +14,6 @@ public class PushNotificationController
 		return _instance;
 	}
 
-	// Asks once (after the first level up) for permission and a device token.
 	public void TryInit()
 	{
 		if (_isTried)

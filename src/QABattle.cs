@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The battle's help button: it steps aside while a skill effect plays and comes back after the given time.
 public class QABattle : MonoBehaviour
 {
 	public GameObject goRoot;

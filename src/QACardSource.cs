@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// One icon line of a help entry (QAContent): the icon of a card, buff or skill and its short name.
 public class QACardSource : MonoBehaviour
 {
 	[SerializeField] private UIWidget mainContainer;
@@ -27,7 +26,6 @@ public class QACardSource : MonoBehaviour
 			cardButton.InitIconOnly(new CardButtonData(new Card(MonsterDB.GetMonsterDataDic(_data.id))));
 			return;
 		}
-		// Sprite names by kind: fever buffs as the battle's buff bar names them ("fevericon" + id), the others alike.
 		switch (_data.iconType)
 		{
 		case QAIconContentData.IconType.FeverBuff: icon.spriteName = "fevericon" + _data.id; break;

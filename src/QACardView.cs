@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-// The help button of the card view: it shows while a card with active skills is open and opens the card skill help
-// (QADialogCardViewSkill). onOpen runs first (the card view closes its share dialog then).
 public class QACardView : MonoBehaviour
 {
 	private static QACardView _instance;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Base of the help (Q&A) pop-ups: a body between a top and a bottom frame over a background;
-// the body is clipped to at most maxHeight and scrolls when it is taller.
 public class QADialog : MonoBehaviour
 {
 	[SerializeField] protected UIPanel panel;
@@ -15,7 +13,6 @@ public class QADialog : MonoBehaviour
 
 	private bool _isShown;
 
-	// Hidden until Show.
 	protected virtual void Start()
 	{
 		if (!_isShown)
@@ -36,7 +33,6 @@ public class QADialog : MonoBehaviour
 		AnimationHelper.FadeUIPanel(panel, panel.alpha, 0f, AnimationTime.MenuTransitionFadeOut, 0f, EaseType.Default, GameTools.CreateCallback(() => Destroy(gameObject)));
 	}
 
-	// The dialog's panels draw from sortingOrder up, in hierarchy order.
 	public void SetupSortingOrder(int sortingOrder)
 	{
 		UIPanel[] panels = GetComponentsInChildren<UIPanel>(true);
@@ -46,8 +42,6 @@ public class QADialog : MonoBehaviour
 		}
 	}
 
-	// fitContent: the body takes the content's height (up to maxHeight) and the background follows;
-	// resetPosition: the body shows its top. The scroll bar shows only when the content is taller than the body.
 	public void CheckNeedScrollBar(bool fitContent, bool resetPosition)
 	{
 		float contentHeight = NGUIMath.CalculateRelativeWidgetBounds(scrollView.transform).size.y;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Crypto = System.Security.Cryptography;
 
-// The API's body crypto: requests are encrypted with the server's public key, replies decrypted with
-// the client's own private key (RSA-OAEP-SHA1, block by block). The server holds the other two halves.
 public static class RSA
 {
 	private const string SERVER_PUBLIC_KEY = @"-----BEGIN PUBLIC KEY-----
@@ -68,7 +66,7 @@ Ul4rZ2VYuezd0cpGefAQMB0=
 		return result.ToArray();
 	}
 
-	// null when the reply is plain text (not whole blocks, or a JSON object that does not decrypt): the caller keeps it.
+	// null: a plain-text reply, which the caller keeps
 	public static string Decrypt(byte[] data)
 	{
 		if (_clientKey == null)

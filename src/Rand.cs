@@ -1,8 +1,6 @@
 using System;
 
-// The battle's random numbers: separate seeded streams (channels), so that one system drawing more numbers does not
-// shift another's. Their state goes into the battle's restore file at each save point (SaveSeeds); Restore.GoToBattle
-// reads it back (LoadSeeds), so a resumed battle draws the same numbers as the interrupted one.
+// Seeded channels, saved with the battle (SaveSeeds) so that a resume draws the same numbers.
 public static class Rand
 {
 	public const int NORMAL = 0;	// channels 1 and 2 are used by number in the tower code
@@ -47,13 +45,11 @@ public static class Rand
 		return x;
 	}
 
-	// [0, 1)
 	public static float Value(int channel = NORMAL)
 	{
 		return (Next(channel) >> 8) * (1f / 16777216f);
 	}
 
-	// [min, max)
 	public static float Range(float min, float max, int channel = NORMAL)
 	{
 		return min + (max - min) * Value(channel);

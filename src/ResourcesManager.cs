@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The assets the screens and the battle ask for, cached by id, from Resources: Monsters/<id>, MonsterIcons/MonsterIcon<sheet>,
-// Scenes/Scene<id>, Atlas/SceneAtlas, Atlas/<NGUI|UGUI>/<id>, Textures/<name>, Live2D/ChatBot/*, Tower/*,
-// Prefabs/Buttons/Button<n>. A monster or scene whose asset bundle the ABLoader lists is downloaded first. The texture groups
-// release the menu's textures for the battle and the battle's for the menu.
 public class ResourcesManager : MonoBehaviour
 {
 	private static ResourcesManager _instance;
@@ -40,7 +36,6 @@ public class ResourcesManager : MonoBehaviour
 
 	#region Monsters
 
-	// Queues the monsters' bundles that are missing; unless isOnlyAdd, downloads the queue (monsterId -1: the queue only).
 	public IEnumerator MakeSureMonsterPrefabIsReady(int monsterId, bool isOnlyAdd = false, bool isShowLoading = false)
 	{
 		return MakeSureMonsterPrefabIsReady(new List<int> { monsterId }, isOnlyAdd, isShowLoading);
@@ -111,7 +106,6 @@ public class ResourcesManager : MonoBehaviour
 
 	#region Scenes, textures, buttons
 
-	// Queues the scene's bundle (if listed and missing or changed) and waits for the download.
 	public IEnumerator MakeSureBattleSceneIsReady(int sceneId)
 	{
 		if (!battleSceneDic.ContainsKey(sceneId))
@@ -190,7 +184,6 @@ public class ResourcesManager : MonoBehaviour
 
 	#region Texture groups and clearing
 
-	// Entering the battle releases the menu's textures; leaving it (false) loads them again.
 	public void SwitchTextureGroup(bool isEnteringBattle)
 	{
 		_Switch(() => {
@@ -199,7 +192,6 @@ public class ResourcesManager : MonoBehaviour
 		});
 	}
 
-	// After a new login every cached texture goes; reload brings the menu's back.
 	public void SwitchTextureGroup2(bool reload)
 	{
 		_Switch(() => {
@@ -215,7 +207,6 @@ public class ResourcesManager : MonoBehaviour
 		SwitchTextureGroup(true);
 	}
 
-	// After a battle its scenes, icons and music go; backToMenu loads the menu's textures again.
 	public void SwitchTextureReleaseBattle(bool backToMenu)
 	{
 		_Switch(() => {

@@ -6,11 +6,6 @@ using System.Linq;
 using FSTower;
 using UnityEngine;
 
-// The crash-resume store and its flow. Data sits in files "Parse0".."Parse8" under persistentDataPath/Restore as key/value
-// strings (enums as numbers): Parse0 user data, Parse1 monsters, Parse2 cards, Parse3 the team's cards, Parse4 skill hashes,
-// Parse5 the running battle, Parse6 the battle's marks, Parse7 items. AddData(.., isSave) writes the file at the end of
-// the frame, SaveData at once. EnterFloor stores what GameLoader needs to resume the floor; SaveFloorStatus the battle
-// state the controllers read back; a floor not cleared (Parse6 on disk) is offered for resume at the next start.
 public class Restore : MonoBehaviour
 {
 	public static char[] LIST_SEPARATOR = { ',' };
@@ -73,7 +68,6 @@ public class Restore : MonoBehaviour
 			_dirty.Add(file);
 	}
 
-	// A missing key gives defaultValue, or the type's default when it is null.
 	public T LoadData<T>(string file, string key, object defaultValue = null)
 	{
 		string text;
@@ -111,7 +105,6 @@ public class Restore : MonoBehaviour
 		return (_files.TryGetValue(file, out data) && data.Count > 0) || File.Exists(_Path(file));
 	}
 
-	// One file, or every file when none is named.
 	public void DeleteData(string file = null)
 	{
 		if (file == null)
@@ -155,7 +148,6 @@ public class Restore : MonoBehaviour
 
 	#region Flow
 
-	// At start: a floor entered and not cleared is offered for resume; continuing sets isRunRestore, giving up clears it.
 	public void LoadGame()
 	{
 		if (!haveUnclearedFloor)
@@ -174,7 +166,6 @@ public class Restore : MonoBehaviour
 		}));
 	}
 
-	// The player goes into a floor: the user data, the floor and the team are stored for a resume.
 	public void EnterFloor()
 	{
 		Watchdog.SetTimer("GoToBattle");
@@ -192,7 +183,6 @@ public class Restore : MonoBehaviour
 		haveUnclearedFloor = true;
 	}
 
-	// Resume: into the battle through the loading scene, whose GameLoader reads the stored floor, team and battle.
 	public void GoToBattle()
 	{
 		Watchdog.SetTimer("GoToBattle");
@@ -201,13 +191,11 @@ public class Restore : MonoBehaviour
 		GameManager.LoadScene("LoadingScene");
 	}
 
-	// The battle has left its restore state: from now on it runs as a new one.
 	public void RestoreFinish()
 	{
 		isRunRestore = false;
 	}
 
-	// The floor is over (cleared, or given up): its battle data goes.
 	public void ClearFloor()
 	{
 		DeleteData(BATTLE_FILE);
@@ -217,14 +205,12 @@ public class Restore : MonoBehaviour
 		restoredTime = 0;
 	}
 
-	// A new drag round: the "dragging started" mark goes off.
 	public void ResetDrag()
 	{
 		AddData(MARK_FILE, "db#", false);
 		SaveData(MARK_FILE);
 	}
 
-	// Frees the monster file from memory (written out first); the next read loads it again.
 	public void ClearMonsterDic()
 	{
 		if (_dirty.Contains(MONSTER_FILE))
@@ -232,8 +218,6 @@ public class Restore : MonoBehaviour
 		_files.Remove(MONSTER_FILE);
 	}
 
-	// The running battle, under the keys BattleController, TeamController, BattleEnemyController, FSTowerController and
-	// the skill managers read back (the buffs under "cl#" and "cm#" for LoadTeamdataStatus).
 	public void SaveFloorStatus()
 	{
 		BattleController battle = BaseSingleton<BattleController>.GetInstance();
@@ -264,7 +248,6 @@ public class Restore : MonoBehaviour
 		BaseSingleton<EnemyBuffManager>.GetInstance().SaveData("cm#");
 	}
 
-	// The battle statistics, under the keys GameLoader loads them from.
 	public void SaveBattleStat() { BattleStatController.SaveBattleStat("cw#"); }
 	public void SaveBattleTurnStat() { BattleStatController.SaveBattleTurnStat("cp#"); }
 	public void SaveBattleWaveStat() { BattleStatController.SaveBattleWaveStat("cq#"); }
@@ -272,14 +255,12 @@ public class Restore : MonoBehaviour
 	public void SaveTeamStat() { BattleStatController.SaveTeamStat("caf#"); }
 	public void SaveKilledMonster() { BattleStatController.SaveKilledMonster("cz#"); }
 
-	// The team's and the enemies' buffs as SaveFloorStatus stored them (BaseBuffManager.SaveData's layout).
 	public void LoadTeamdataStatus()
 	{
 		_LoadBuffs(BaseSingleton<PlayerBuffManager>.GetInstance(), "cl#");
 		_LoadBuffs(BaseSingleton<EnemyBuffManager>.GetInstance(), "cm#");
 	}
 
-	// "type#teamIndex#skillCD" per teammate for GameLoader, the cards under "ci#na#[i]" (count "ci#na#da#") in Parse3.
 	private void _SaveTeam()
 	{
 		List<string> team = new List<string>();

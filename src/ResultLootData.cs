@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-// What a cleared floor gave, for the result screen.
 public class ResultLootData
 {
 	public int coin;

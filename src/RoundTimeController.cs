@@ -1,10 +1,7 @@
 using AntiCheatTools.ProtectedTypes;
 using UnityEngine;
 
-// The round clock, its values kept in AddressProtected. Each round (WaitDragEvent) the drag time starts from the basic time with
-// the leader skills' and buffs' changes (or an enemy's fixed time); merges and eliminate skills add time, until the round's control
-// time reaches its limit. The diamond's fever runs on its own clock. It also follows the running eliminate skill's duration.
-// The base figures are not in the source: 5 s to drag, 20 s of control at most, 10 s of fever.
+// The base times (s) are not in the source.
 public class RoundTimeController
 {
 	const float BASIC_DRAG_TIME = 5f;
@@ -66,7 +63,6 @@ public class RoundTimeController
 		_Data.MaxMergeTime = BasicMaxDragTime;
 	}
 
-	// A new round waits for the drag: the clock starts over.
 	public void WaitDrag()
 	{
 		isPaused = false;
@@ -82,7 +78,6 @@ public class RoundTimeController
 		}
 	}
 
-	// An enemy sets the drag time (ES_TimerReduce) until ResetDragTime.
 	public void SetCurrentDragTime(float time)
 	{
 		_fixedDragTime = time;
@@ -107,7 +102,6 @@ public class RoundTimeController
 		isPaused = pause;
 	}
 
-	// Every frame of the drag (and of the fever): the control time used this round.
 	public void CountDragTime()
 	{
 		if (!isPaused)
@@ -137,14 +131,11 @@ public class RoundTimeController
 		_Data.CurrentFeverTime = 0f;
 	}
 
-	// Room left under the control-time limit for more time (the fever's diamonds always add).
 	public bool CheckMergeBonusTime()
 	{
 		return BaseSingleton<BattleController>.GetInstance().IsInFeverMode || TotalDragTime + CurrentDragTime < BasicMaxDragTime;
 	}
 
-	// Time from a merge or an eliminate skill: in the fever it goes to the fever clock, otherwise to the drag time up to the limit.
-	// An eliminate skill's duration is what is left of the running one or its own, whichever is longer; a diamond extends it.
 	public EliminateSkillTime TowerAddDragTime(int id, EliminateSkillTime skillTime, bool isMerge, bool isEliminateSkill, BlockType block, int eliminateSkillBuff)
 	{
 		float add = skillTime.timeToAdd;

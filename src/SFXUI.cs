@@ -1,4 +1,4 @@
-// LD_MergeBrick1..4 are consecutive: the lucky draw plays LD_MergeBrick1 + step (step 0..3).
+// LD_MergeBrick1..4 stay consecutive: the lucky draw adds its step to LD_MergeBrick1.
 public enum SFXUI
 {
 	Click, CountNumber, Cancel, FlipHeroSound, missionCompleteEffect, RewardCardChargeSound,

@@ -1,6 +1,5 @@
 using System;
 
-// The player's own row under the floor leaderboard; a tap scrolls the board to the player's rank (onClick).
 public class SelfDataBox : UserRankBox
 {
 	public event Action onClick;

@@ -1,8 +1,5 @@
 using System;
 
-// The server's clock: setTimeStampByServer pins the server's unix time (seconds) to the game's running clock
-// (Time.realtimeSinceStartup) at that moment, and "now" runs on from there with that clock, whatever the device's date.
-// ServerUtcNow is the server's time of the last sync. LocalTimezone is the player's zone in hours, as the server sends it.
 public static class ServerTime
 {
 	private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -73,7 +70,6 @@ public static class ServerTime
 		return string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
 	}
 
-	// isRemaining false: the seconds have passed (last online ... ago); true: the seconds are still to come.
 	public static string getRemainingTimeInString(long seconds, bool isRemaining)
 	{
 		if (isRemaining)

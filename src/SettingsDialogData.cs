@@ -1,4 +1,3 @@
-// The settings dialog (SettingsDialog) takes no data.
 public class SettingsDialogData : BaseDialogData
 {
 	public SettingsDialogData()

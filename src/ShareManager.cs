@@ -1,4 +1,4 @@
-// Sharing to Facebook: there is no Facebook app on this platform, so each share request is written to the log and nothing is posted.
+// No Facebook app on this platform: share requests are logged, nothing is posted.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,13 +54,11 @@ public class ShareManager : MonoBehaviour
 		_Share(location, "challenge " + YPData.curFloorData.stageName + " complete without diamonds", picture);
 	}
 
-	// The screen is read at the end of the frame (nothing is drawn here, so the picture is blank).
 	public void CaptureCurrentScreen(Action<Texture2D> callback)
 	{
 		StartCoroutine(_Capture(callback));
 	}
 
-	// The battle's screen after the boss falls, kept for sharing.
 	public void CaptureCurrentScreenBattle()
 	{
 		StartCoroutine(_Capture(picture => _battleCapture = picture));

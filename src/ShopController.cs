@@ -2,13 +2,8 @@ using System.Collections.Generic;
 using LuckyDraw;
 using UnityEngine;
 
-// The shop: the card-draw page (MenuContent.DrawCard1/2) lists the lucky draw machines of the login data
-// (YPData.luckydrawMachine) that are open now; a machine's button asks DialogManager's confirm dialog for its currency
-// (diamond, friend point or item), the dialog calls the draw, and the cards come back to OnDrawCardServerCallFinish,
-// which plays the 3D lucky draw (LuckyDrawManager). The diamond page (ShowDiamondShop) lists the store's products.
 public class ShopController : MenuSceneSingleton<ShopController>
 {
-	// The machine a draw (and RewardCardDialog's "draw again") is made on.
 	public class SummonData
 	{
 		public int id;
@@ -115,7 +110,6 @@ public class ShopController : MenuSceneSingleton<ShopController>
 		}
 	}
 
-	// The draw's cards are in: they join the player's cards and the lucky draw plays them out.
 	public void OnDrawCardServerCallFinish(Card[] cards, LuckyDrawType type)
 	{
 		_lastCards = cards;
@@ -134,7 +128,6 @@ public class ShopController : MenuSceneSingleton<ShopController>
 		LuckyDrawManager.LoadInstance().StartLuckyDraw(settings);
 	}
 
-	// The lucky draw covers the screen.
 	public void HideUI()
 	{
 		content.SetActive(false);
@@ -146,7 +139,6 @@ public class ShopController : MenuSceneSingleton<ShopController>
 		NGUITools.DestroyChildren(panelGrid.transform);
 	}
 
-	// The lucky draw is over: the page comes back, and a draw of several cards shows them all.
 	public void EndDrawCard()
 	{
 		InitSummonPageData();
@@ -157,7 +149,6 @@ public class ShopController : MenuSceneSingleton<ShopController>
 		_lastCards = new Card[0];
 	}
 
-	// The diamond page (MenuContent.Shop2): the store's products; a tap asks to confirm the purchase.
 	public void ShowDiamondShop()
 	{
 		List<OptionData> options = new List<OptionData>();
@@ -182,8 +173,7 @@ public class ShopController : MenuSceneSingleton<ShopController>
 		}
 	}
 
-	// Buying diamonds (menu and battle shop). IAPManager offers no purchase call: its store is unpaid, so the player
-	// is told the purchase failed and nothing is bought.
+	// IAPManager's store is unpaid: the purchase fails
 	public static void PurchaseProduct(IAPProductData product, SimpleCallback callback)
 	{
 		DialogManager.GetInstance().CloseDialog();

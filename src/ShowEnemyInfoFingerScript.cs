@@ -2,14 +2,11 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The hint finger that taps on an enemy with a skill while the player waits (Battle2DGui.ShowEnemyInfoFinger),
-// showing that holding an enemy opens its information. Destroys itself when done.
 public class ShowEnemyInfoFingerScript : MonoBehaviour
 {
     public UIWidget widget;
     public Transform tFinger;
 
-    // position: the enemy's hit point in the scene.
     public void StartAnimation(Transform parent, Vector3 position)
     {
         transform.SetParent(parent, false);

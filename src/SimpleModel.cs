@@ -6,11 +6,6 @@ using live2d;
 using live2d.framework;
 using UnityEngine;
 
-/// <summary>
-/// The angel of the Live2D page (Live2DManager.chatBot): loads the model, plays its motions (Live2D .mtn text) and
-/// expressions (Live2D .exp.json), blinks, breathes, looks at the touch and moves the mouth with its voice.
-/// motionFiles and expressionFiles are in the order of L2DMotion and L2DExpression.
-/// </summary>
 [RequireComponent(typeof(AudioSource))]
 public class SimpleModel : MonoBehaviour
 {
@@ -19,8 +14,8 @@ public class SimpleModel : MonoBehaviour
     public TextAsset mocFile;
     public TextAsset physicsFile;
     public Texture2D[] textureFiles;
-    public TextAsset[] motionFiles;
-    public TextAsset[] expressionFiles;
+    public TextAsset[] motionFiles; // in L2DMotion order
+    public TextAsset[] expressionFiles; // in L2DExpression order
 
     private class Motion
     {
@@ -49,8 +44,6 @@ public class SimpleModel : MonoBehaviour
     private float[] _wave = new float[256];
     private Motion _motion;
     private Expression _expression;
-    // The pose the motions leave, put back at the start of each frame (what is added on top starts again from it),
-    // and each parameter's value before anything moved it.
     private Dictionary<string, float> _pose = new Dictionary<string, float>();
     private Dictionary<string, float> _defaults = new Dictionary<string, float>();
 
@@ -66,7 +59,6 @@ public class SimpleModel : MonoBehaviour
         }
     }
 
-    // The voice: a new clip plays at once.
     public AudioClip audioClip
     {
         get { return audioSource.clip; }
@@ -139,7 +131,6 @@ public class SimpleModel : MonoBehaviour
         _model.draw();
     }
 
-    // Without immediate the motion blends in from the pose over FADE_TIME.
     public void PlayMotion(L2DMotion motion, bool immediate = false)
     {
         _motion = new Motion();
@@ -176,7 +167,6 @@ public class SimpleModel : MonoBehaviour
         }
     }
 
-    // The expression fades out.
     public void StopExpression()
     {
         if (_expression != null)
@@ -185,7 +175,6 @@ public class SimpleModel : MonoBehaviour
         }
     }
 
-    // The expression is gone at once and the parameters it moved are back at their defaults.
     public void ResetExpressionParam()
     {
         if (_expression == null)
@@ -202,7 +191,6 @@ public class SimpleModel : MonoBehaviour
         _expression = null;
     }
 
-    // The arms go back to their rest pose; the motion holding them ends.
     public void SetArmToDefault()
     {
         _motion = null;
@@ -257,7 +245,6 @@ public class SimpleModel : MonoBehaviour
         }
     }
 
-    // add: the value is added; mult: the parameter is multiplied by it; set: the parameter goes to it.
     void _UpdateExpression()
     {
         if (_expression == null)
@@ -288,7 +275,6 @@ public class SimpleModel : MonoBehaviour
         }
     }
 
-    // The parameter's value now; the first time, it is kept as its default and joins the pose.
     float _Param(string id)
     {
         float value = _model.getParamFloat(id);

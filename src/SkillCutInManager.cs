@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The cut-in before the round's biggest active-skill hit (AttackController picks the teammate): the teammate's monster comes on
-// screen in its attack pose, then the attack goes on.
 public class SkillCutInManager : MonoBehaviour
 {
 	public GameObject goCutInHolder;

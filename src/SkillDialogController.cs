@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-// A dialog that slides up over the menu: the leader card's skills (team edit), the finite cycle event's terms,
-// or an input to change the player's name or status message (account page).
 public class SkillDialogController : MenuSceneSingleton<SkillDialogController>
 {
 	public Transform holder;
@@ -15,7 +13,6 @@ public class SkillDialogController : MenuSceneSingleton<SkillDialogController>
 	public SimpleButton closeButton;
 	public float outDistance = 1200f;
 
-	// The dialog is shown (slid in).
 	public bool isSlow;
 
 	private Vector3 _inPosition;
@@ -61,7 +58,7 @@ public class SkillDialogController : MenuSceneSingleton<SkillDialogController>
 		_Show(LM.Text("LABEL_SKILLINFO", TranslationTable.MCSV), sb.ToString().TrimEnd(), null);
 	}
 
-	// mode 0: what the event's floors take (the item, how many the player has, the time left); mode 1: the event is still locked.
+	// mode 1: the event is still locked
 	public void ShowFiniteCycle(ZoneLevelData data, int mode)
 	{
 		string text;
@@ -113,7 +110,6 @@ public class SkillDialogController : MenuSceneSingleton<SkillDialogController>
 		Move(InOrOut.Out);
 	}
 
-	// confirm: the input's OK button (null: no input).
 	void _Show(string title, string text, SimpleCallback confirm)
 	{
 		titleLabel.text = title;

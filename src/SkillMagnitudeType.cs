@@ -1,4 +1,4 @@
-// The server sends the number (Ratio 0, Fixed 1 per ActiveSkillManager); the codenames are skill type ids.
+// The server sends the number.
 public enum SkillMagnitudeType
 {
 	Ratio, Fixed, MaxRatio, Gravity, Accel, Concuss, CosmicSword, CursedArrow, Doom, GeminigLust,

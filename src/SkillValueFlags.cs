@@ -1,4 +1,3 @@
-// Bit i of an active skill's first param marks param i + 1 as strengthened (Card.GetParams).
 [System.Flags]
 public enum SkillValueFlags
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Plays a sprite sheet on its renderer's material: the texture is cut in columns x rows frames, shown at framesPerSecond.
 public class SpriteSheetAnimator : MonoBehaviour
 {
 	public int columns = 4;
@@ -30,7 +29,6 @@ public class SpriteSheetAnimator : MonoBehaviour
 			}
 			frame %= count;
 		}
-		// Frames run from the top-left cell, left to right, then down.
 		_renderer.material.SetTextureOffset("_MainTex", new Vector2((frame % columns) / (float)columns, 1f - (frame / columns + 1) / (float)rows));
 	}
 }

@@ -1,4 +1,4 @@
-// The server sends the number; 0 skips no brick.
+// The server sends the number.
 public enum StageBrickType
 {
 	NoWater = 1, NoFire, NoWind, NoThunder, NoHeart, NoSpecial,

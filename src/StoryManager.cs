@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// A floor's story picture (Resources "Story/<storyId>"), shown before the battle (showOrder 0, then the door
-// to the battle) or after it (showOrder 1, then the result's exit), for showTime seconds or until tapped.
 public class StoryManager : MonoBehaviour
 {
 	private static StoryManager _instance;
@@ -40,7 +38,7 @@ public class StoryManager : MonoBehaviour
 		}
 	}
 
-	// showPosition: 0 centre, 1 top, 2 bottom of the screen. bgm: 0 keeps the music, n > 0 plays BGMusic n.
+	// showPosition: 0 centre, 1 top, 2 bottom; bgm 0 keeps the music
 	public void InitStory(string storyId, int showOrder, int showPosition, float showTime, int bgm, SimpleCallback callback, SimpleCallback callback2)
 	{
 		StopAllCoroutines();
@@ -68,7 +66,6 @@ public class StoryManager : MonoBehaviour
 		}
 		if (showOrder == 0)
 		{
-			// the door closes over the story; it is put away (Pause) once the door is up
 			GameManager.GetInstance().ShowDoor(callback, callback2);
 			yield break;
 		}
@@ -85,7 +82,6 @@ public class StoryManager : MonoBehaviour
 		}
 	}
 
-	// Puts the story away (the door to the battle now covers the screen).
 	public void Pause()
 	{
 		StopAllCoroutines();

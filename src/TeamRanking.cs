@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
-// Grades a team (position -> cardId). The server sends no table; the grade comes from the data the cards hold:
-// the leader skill's fit (CardLeaderSkill.GetTeamRankScore, 2 points a fitting member) plus up to 2 points a
-// member for its level, 0..20 points spread over F..S.
+// The server sends no grade table: this one is the project's.
 public static class TeamRanking
 {
 	public static Rank CalculateTeam(Dictionary<int, int> team)

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The pooled "+Ns" of a merge or eliminate skill's bonus time (Battle2DGui.ShowTimeBonusUi): pops up where the
-// bonus came from, then Move() flies it to the round timer, where the callback adds the effect and returns it.
 public class TimeBonusUiScript : MonoBehaviour
 {
     public UILabel timeText;
@@ -53,7 +51,6 @@ public class TimeBonusUiScript : MonoBehaviour
         }
     }
 
-    // returned to the pool before it arrived (FSTowerVisualHandler.RemoveTimeBonusUI with forceRemove)
     private void OnDisable()
     {
         _Stop();

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The boot scene's title: the splash logos one after another, then the title picture; once the landing scene
-// is loaded (ReadyToStart) a blinking "tap to continue" waits for a tap that starts the landing (login).
 public class TitleUIController : MonoBehaviour
 {
 	private static TitleUIController _instance;

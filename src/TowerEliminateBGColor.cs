@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The tower background's colour while an eliminate skill runs: TowerGround shows it when the skill effect has opened
-// and hides it when the effect closes.
 public class TowerEliminateBGColor : MonoBehaviour
 {
     static TowerEliminateBGColor _instance;

@@ -1,4 +1,3 @@
-// Keys of the string table the settings menu reads (the key is its own name).
 public static class TranslationDataKeys
 {
 	public const string DIALOG_DL_AUTO = "DIALOG_DL_AUTO";

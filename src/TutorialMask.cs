@@ -1,11 +1,9 @@
 using UnityEngine;
 
-// The tutorial's dark mask with a see-through "Selection" hole over the part to press.
 public class TutorialMask : MonoBehaviour
 {
 	public Transform selection;
 
-	// Moves the hole off the screen: the whole screen is masked and nothing is pointed at.
 	public void SetOutside()
 	{
 		if (selection == null)

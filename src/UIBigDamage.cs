@@ -2,8 +2,6 @@ using UnityEngine;
 
 using GoEase = GoEaseType;
 
-// The banner for a round's total damage of a million or more (AttackController, Battle2DGui.ShowBigDamage);
-// the label shows the millions. Open answers false while a banner is still up, so the attack does not wait for it.
 public class UIBigDamage : MonoBehaviour
 {
     public UIWidget widget;

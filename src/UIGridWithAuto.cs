@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// UIGrid with the game's layouts: rows centred on the grid's x (HorizontalCustom: maxPerLine a row, TwoPerLine: two a row),
-// and Vertical, which stacks the children downwards by their own heights (the help dialogs' entries differ in height).
 public class UIGridWithAuto : UIGrid
 {
 	public new enum Arrangement
@@ -11,7 +9,6 @@ public class UIGridWithAuto : UIGrid
 	}
 
 	public new Arrangement arrangement = Arrangement.HorizontalCustom;
-	// The children slide to their places instead of jumping there.
 	public bool animateSmoothly;
 
 	public override void Reposition()

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The battle's timer bar: the drag (or fever) time left, the cover over it between drags, the running eliminate skill's bar and icons,
-// the time-stop look and the flash of added time. RoundTimeController and the skills drive it.
 public class UiTimer : MonoBehaviour
 {
 	public UIWidget timerWidget;
@@ -76,7 +74,6 @@ public class UiTimer : MonoBehaviour
 		goCover.SetActive(true);
 	}
 
-	// The player is hit: the timer shakes.
 	public void ShakeCover()
 	{
 		StopCoroutine("_ShakeCo");
@@ -110,7 +107,6 @@ public class UiTimer : MonoBehaviour
 		eliminateTimerBar.fillAmount = Mathf.Clamp01(ratio);
 	}
 
-	// One icon (its sprite by icon id) or, with isAll, every icon on or off.
 	public void SetSkillIconActive(int index, bool isActive, int iconId, bool isAll)
 	{
 		for (int i = 0; i < skillIcons.Length; i++)

@@ -1,14 +1,11 @@
 using UnityEngine;
 
-// On the card upgrade animation's 3D camera (Prefabs/UpgradeEffAni/3DCamera): tints and fades the monster being upgraded
-// (through the upgrade shader's _Color and _Alpha) and shows a dark mask over the scene.
 public class UpgradeEffectStarter : MonoBehaviour
 {
 	public Renderer mask;
 
 	private Material _monsterMaterial;
 
-	// The monster's material is set up (ModifyShader has run).
 	public bool IsReady()
 	{
 		return _monsterMaterial != null;

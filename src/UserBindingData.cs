@@ -1,4 +1,3 @@
-// The social account the player's login is bound to.
 public class UserBindingData
 {
 	public enum Type

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MH;
 
-// The signed-in player: account, currencies, stamina, cards and teams, collections and the anti-cheat figures
-// sent with a floor. The server's user block fills it (APIReturnProcessHelper.UserDetailData + SetUserData);
-// the account is kept in MPlayerPrefs, a snapshot for resuming a battle in Restore (Parse0, cards in Parse2).
 public class UserData
 {
 	private const int TEAM_POSITIONS = 5;
@@ -22,7 +19,7 @@ public class UserData
 	public string loginToken = string.Empty;
 	public string serverUniqueKey = string.Empty;
 	public string curPHash = string.Empty;
-	// phash of the last floor enter, sent with every call until the next login.
+	// the last floor enter's phash, sent until the next login
 	public string lastPHash = string.Empty;
 	public string languageInUse = string.Empty;
 	public string defaultLanguage = string.Empty;
@@ -47,7 +44,7 @@ public class UserData
 	public int totalDiamondDrawCard;
 
 	public int maxStamina;
-	// Seconds until the stamina is full (counted down by GameManager); negative: that much over the max.
+	// seconds to a full stamina; negative: that much over the max
 	public int fillStaminaInSecond;
 	public int rechargeStaminaInSecond = 600;
 
@@ -63,7 +60,6 @@ public class UserData
 		}
 	}
 
-	// Total exp at which the next level starts.
 	public int nextLvExp
 	{
 		get { return UserLevelManager.GetLevelData(lv).nextLvExpSumUp; }
@@ -91,7 +87,7 @@ public class UserData
 	public int maxInventorySize;
 	public List<int> newCardList = new List<int>();
 
-	// position (0 leader .. 4) -> cardId, one dictionary a team.
+	// position (0 leader .. 4) -> cardId
 	public List<Dictionary<int, int>> teamList = new List<Dictionary<int, int>>();
 	public int currentTeamIndex;
 	public int maxTeamSize;
@@ -133,7 +129,6 @@ public class UserData
 		}
 	}
 
-	// The server's teamList: "cardId,cardId,cardId,cardId,cardId|..." (0 for an empty position).
 	public string TeamListStr()
 	{
 		List<string> teams = new List<string>();
@@ -173,7 +168,6 @@ public class UserData
 	public int newReward;
 	public int newMissionReward;
 
-	// A monster the player has had a card of (its assets are already on the device).
 	public bool isOwnMonsterId(int monsterId)
 	{
 		if (collectedMonsterIds.Contains(monsterId))
@@ -226,7 +220,6 @@ public class UserData
 	public string[] hpAPTeamCache;
 	public string[] recAPTeamCache;
 
-	// Position in the card caches of the card saved with this idx.
 	public int GetIdxFromCardCache(int idx)
 	{
 		return Array.IndexOf(idxCardCache, idx.ToString());
@@ -236,7 +229,6 @@ public class UserData
 
 	#region MPlayerPrefs
 
-	// The account and team choice kept on the device.
 	public void Init()
 	{
 		uid = MPlayerPrefs.LoadPref<string>("uid", string.Empty);
@@ -263,7 +255,6 @@ public class UserData
 		MPlayerPrefs.SavePref<string>("bindingEmail", binding.email);
 	}
 
-	// Forgets the account on this device (the next start signs in anew).
 	public void ClearMPlayerPref()
 	{
 		foreach (string key in new string[] { "uid", "session", "loginType", "loginToken", "serverUniqueKey", "bindingName", "bindingEmail", "UserData-lastPHash", "UserData-newCardList" })
@@ -280,7 +271,6 @@ public class UserData
 		MPlayerPrefs.SavePref<string>("UserData-newCardList", string.Join("|", newCardList.ConvertAll(id => id.ToString()).ToArray()));
 	}
 
-	// Keeps each new card once, and only the cards still owned.
 	public void RebuildNewCardList()
 	{
 		List<int> list = new List<int>();
@@ -295,7 +285,6 @@ public class UserData
 
 	#endregion
 
-	// What the user block has and UserDetailData does not set.
 	public void SetUserData(JSONData.UserDataDetail data)
 	{
 		lv = data.level;
@@ -334,7 +323,6 @@ public class UserData
 		if (itemData != null)
 			itemData.SaveData("Parse0", key + "uw#");
 
-		// The cards under key + "[i]", their count under key + "da#".
 		restore.DeleteData("Parse2");
 		int idx = 0;
 		foreach (Card card in cardDic.Values)
@@ -399,7 +387,6 @@ public class UserData
 		return new List<string>(text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)).ConvertAll(int.Parse);
 	}
 
-	// Reads the cards SaveData stored (the monster data first), then lets the restore flow go on.
 	public IEnumerator LoadCard(string key)
 	{
 		if (MonsterDB.GetMonsterDataDic().Count == 0 && !MonsterDB.isLoadingData)
@@ -434,7 +421,6 @@ public class UserData
 		Restore.GetInstance().isCardLoading = false;
 	}
 
-	// The team cards Restore saved in Parse3 for a resumed battle, for Card.LoadData("Parse3", ...).
 	public void LoadTeamToCache(string key)
 	{
 		monsterTeamCache = LoadList("Parse3", key, "oa#");
@@ -449,7 +435,6 @@ public class UserData
 		recAPTeamCache = LoadList("Parse3", key, "oj#");
 	}
 
-	// One field of every card Card.SaveData stored under key + "[i]" (count under key + "da#").
 	private static string[] LoadList(string file, string key, string field)
 	{
 		Restore restore = Restore.GetInstance();

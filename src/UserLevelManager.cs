@@ -1,18 +1,14 @@
 using System.Collections.Generic;
 
-// The player's level table. The server sends level and exp but no table; this project's curve
-// (the server stand-in uses the same): level n needs 100 * n exp to reach level n + 1.
+// The server sends no level table; the server stand-in uses this curve too.
 public static class UserLevelManager
 {
 	public class LevelData
 	{
 		public int level;
-		// Total exp at which this level starts.
 		public int sumUpExp;
-		// Exp from this level to the next.
 		public int nextLvExp;
 
-		// Total exp at which the next level starts.
 		public int nextLvExpSumUp
 		{
 			get { return sumUpExp + nextLvExp; }
@@ -46,7 +42,6 @@ public static class UserLevelManager
 		return levelDataDic.TryGetValue(level, out data) ? data : levelDataDic[1];
 	}
 
-	// The signed-in player's level.
 	public static LevelData userLevel
 	{
 		get { return GetLevelData(YPData.userData.lv); }

@@ -1,4 +1,3 @@
-// The profile page's figures, flattened from the portfolio reply (ReturnJSONData.UserPortfolioData).
 public class UserPortfolioData
 {
 	public string uid;
@@ -21,7 +20,6 @@ public class UserPortfolioData
 	public int highestDamage;
 	public int highestCombo;
 	public int highestChain;
-	// The main story: the last floor reached and the floors cleared of all its floors.
 	public string lastFloorName = string.Empty;
 	public int completedFloorCount;
 	public int totalFloorCount;

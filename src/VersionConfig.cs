@@ -1,6 +1,4 @@
-// The client's build. VERSION is a number: the API sends it as "0.00" and signs it (versionKey), restore data made by
-// another version is dropped (BootLoader), and ReturnJSONData compares it with 1.1. 2.2 is the release the source's
-// comments name (v2.2.A).
+// 2.2: the release the source's comments name (v2.2.A).
 public static class VersionConfig
 {
 	public const double VERSION = 2.2;

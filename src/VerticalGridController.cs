@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The list grid of the middle content (option lists, friends, helpers, mails).
 public class VerticalGridController : GridControllerBase
 {
 	private static VerticalGridController _instance;

@@ -1,4 +1,4 @@
-// Recording the battle on video for sharing: not available on this platform, so recording never starts (isRec stays false).
+// Not available on this platform: recording never starts.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,7 +24,6 @@ public class VideoRecording
 	{
 	}
 
-	// The stage and floor names would go with the video.
 	public void StopRecording(Dictionary<string, object> metadata)
 	{
 		isRec = false;

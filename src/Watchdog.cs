@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 
-// Log gate and named stopwatches. A timer that was never set counts from the first use of Watchdog (the app launch).
 public static class Watchdog
 {
 	private static readonly Stopwatch _clock = Stopwatch.StartNew();
@@ -22,7 +21,7 @@ public static class Watchdog
 		_timers[name] = _clock.Elapsed.TotalMilliseconds;
 	}
 
-	// Milliseconds since SetTimer(name); keep false restarts the timer after reading it.
+	// ms since SetTimer(name); keep false restarts the timer
 	public static double ReadTimer(string name, bool keep = true)
 	{
 		double start;
@@ -33,7 +32,6 @@ public static class Watchdog
 		return ms;
 	}
 
-	// Reads the timer, then sets it to read restartAt milliseconds from now on.
 	public static double ReadTimer(string name, int restartAt)
 	{
 		double ms = ReadTimer(name);

@@ -1,4 +1,4 @@
-// The in-game web page window (prefab "WebView/Web") over UniWebView: the UniWebView stand-in shows no page, so only the window's state is kept.
+// The UniWebView stand-in shows no page: only the window's state is kept.
 using System;
 using UnityEngine;
 
@@ -10,7 +10,6 @@ public class WebViewRoot : MonoBehaviour
 
 	private Action _closeCallback;
 
-	// Facebook and Instagram web links open in their apps (as the pairs of GameManager.allExtLink); other links stay as they are.
 	public static string GetAppLink(string url)
 	{
 		Uri uri;
@@ -46,7 +45,6 @@ public class WebViewRoot : MonoBehaviour
 		webView.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
 	}
 
-	// The window's close button (and the web view's own close request).
 	public void Close()
 	{
 		isShowing = false;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The quest side of the menu: the stages of a zone (Quest2), the floors of a stage (Quest3, Quest7),
-// the floor detail (floorInfo), the helper choice (Quest4), the battle preview (Quest5) and the way into
-// the battle (apiFloorEnter, then the door to the loading scene).
 public class WorldMapController : MenuSceneSingleton<WorldMapController>
 {
 	public MirrorArthur eventArthur;
@@ -22,7 +19,6 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 	public FloorData selectFloorInfo;
 	public string selectedFriendId = string.Empty;
 	public Dictionary<int, ReturnJSONData.LoginData.StageBonusEvent> bonusStageDic = new Dictionary<int, ReturnJSONData.LoginData.StageBonusEvent>();
-	// The player has cleared the first stage of zone 1: the weekly, challenge and one-off stages are shown.
 	public bool passStart;
 
 	private List<HelperButtonData> _helperList = new List<HelperButtonData>();
@@ -56,7 +52,6 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 		}
 	}
 
-	// The stage chosen on the map: its floors.
 	public void LoadSelectedSubZone()
 	{
 		MenuSceneSingleton<MenuController>.GetInstance().ShiftMiddleContent(MenuContent.Quest3);
@@ -70,7 +65,6 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 		}
 	}
 
-	// Quest2: a button for each open stage of the current zone, with the zone's bonus events.
 	public void ShowWorldMap()
 	{
 		ZoneData zone = YPData.floors.zoneList.Find(z => z.zoneId == currentZoneId);
@@ -110,7 +104,6 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 			&& stage.stageType != StageType.CHALLENGE && stage.stageType != StageType.ONE_OFF);
 	}
 
-	// Quest3/Quest7: the open floors of the current stage in the list grid.
 	public void ShowFloorList()
 	{
 		List<FloorData> floors = new List<FloorData>();
@@ -141,7 +134,6 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 		}
 	}
 
-	// Quest4, part 2: the helpers offered for this floor (apiFloorChooseHelper).
 	public void ChooseHelperAPI()
 	{
 		APICallHelper.ChooseHelper(delegate(FriendData[] helpers)
@@ -167,15 +159,12 @@ public class WorldMapController : MenuSceneSingleton<WorldMapController>
 		VerticalGridController.GetInstance().gridView.Refresh(true);
 	}
 
-	// Quest5: the team with the chosen helper, and the button into the battle.
 	public void ShowBattlePreview()
 	{
 		goBattlePreview.SetActive(true);
 		enterBattleBtn.enabled = true;
 	}
 
-	// The floor is entered with the current team and helper (apiFloorEnter); the door then takes the game to the battle.
-	// The floor detail's checks hold here too (a floor chosen from the list comes without them).
 	public void EnterBattle()
 	{
 		if (MenuSceneSingleton<MenuController>.GetInstance().CheckOvercost())

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-// A zone of the world map (ids 0..8) and its stages.
 [System.Serializable]
 public class ZoneData
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-// A stage of a zone (the server's stage data) and its floors.
 [System.Serializable]
 public class ZoneLevelData
 {
@@ -19,7 +18,6 @@ public class ZoneLevelData
 	public int typeValue;
 	public List<FloorData> floorList = new List<FloorData>();
 
-	// Closed, hidden-by-server and testing stages (except for testers) are not shown.
 	public bool isEnable
 	{
 		get
@@ -30,7 +28,6 @@ public class ZoneLevelData
 		}
 	}
 
-	// Locked stage types wait for the server to unlock them; any stage waits for its previous stage to be cleared.
 	public bool isLocked
 	{
 		get
@@ -47,7 +44,7 @@ public class ZoneLevelData
 		get { return !YPData.floors.completedStageIdList.Contains(zoneLevelId); }
 	}
 
-	// startDate/endDate are server timestamps, 0 for none.
+	// server timestamps, 0 for none
 	public bool isInTimeRange()
 	{
 		long now = ServerTime.getCurrentTimeStamp();

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Piece
 {
-	// Tells the reward dialogs which page the player claims from: the reward (bonus) page of the menu
-	// (MenuContent.RewardPage) is RewardView.BonusPage; elsewhere there is none (null).
 	public class RewardManager : MonoBehaviour
 	{
 		private static RewardManager _instance;
