@@ -45,7 +45,7 @@ public static class AntiCheat
 		get
 		{
 			if (_ilCode == null)
-				_ilCode = BitConverter.ToUInt32(MD5.HashData(GameIL), 0);
+				_ilCode = BitConverter.ToUInt32(MD5.Create().ComputeHash(GameIL), 0);
 			return _ilCode.Value;
 		}
 	}
@@ -71,7 +71,7 @@ public static class AntiCheat
 		byte[] data = new byte[length + salt.Length];
 		Buffer.BlockCopy(il, start, data, 0, length);
 		Buffer.BlockCopy(salt, 0, data, length, salt.Length);
-		return BitConverter.ToString(MD5.HashData(data)).Replace("-", string.Empty).ToLower();
+		return BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", string.Empty).ToLower();
 	}
 
 	public static void CheckAppList()
@@ -81,7 +81,7 @@ public static class AntiCheat
 
 	public static void GetAppList()
 	{
-		string appDir = Path.GetFullPath(AppContext.BaseDirectory);
+		string appDir = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory);
 		string runtimeDir = Path.GetFullPath(Path.GetDirectoryName(typeof(object).Assembly.Location));
 		StringBuilder list = new StringBuilder();
 		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())

@@ -45,7 +45,15 @@ public class AssetsBundleDownloader : MonoBehaviour
 				string folder = Path.GetDirectoryName(bundle.fileName);
 				Directory.CreateDirectory(folder);
 				using (ZipArchive zip = new ZipArchive(new MemoryStream(www.bytes)))
-					zip.ExtractToDirectory(folder, true);
+				{
+					foreach (ZipArchiveEntry entry in zip.Entries)
+					{
+						string path = Path.Combine(folder, entry.FullName);
+						Directory.CreateDirectory(Path.GetDirectoryName(path));
+						if (entry.Name.Length > 0)
+							entry.ExtractToFile(path, true);
+					}
+				}
 				// not the listed file: the next check fetches it again
 				if (AssetsBundleHelper.FileHash(bundle.fileName) != bundle.hash)
 				{

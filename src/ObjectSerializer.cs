@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -54,7 +54,7 @@ public static class ObjectSerializer
 			JsonObjectContract contract = base.CreateObjectContract(objectType);
 			if (IsGameType(objectType) && !objectType.IsAbstract)
 			{
-				contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+				contract.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
 				contract.DefaultCreatorNonPublic = false;
 			}
 			return contract;

@@ -96,7 +96,8 @@ public class Restore : MonoBehaviour
 				writer.Write(pair.Value);
 			}
 		}
-		File.Move(path + ".tmp", path, true);
+		File.Delete(path);
+		File.Move(path + ".tmp", path);
 	}
 
 	public bool IsExist(string file)

@@ -27,12 +27,12 @@ namespace MH
 
 		public float getFloat()
 		{
-			return BitConverter.Int32BitsToSingle(getInt());
+			return BitConverter.ToSingle(BitConverter.GetBytes(getInt()), 0);
 		}
 
 		public void setFloat(float val)
 		{
-			setInt(BitConverter.SingleToInt32Bits(val));
+			setInt(BitConverter.ToInt32(BitConverter.GetBytes(val), 0));
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 		static boolProtected()
 		{
-			System.Security.Cryptography.RandomNumberGenerator.Fill(KEYS);
+			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(KEYS);
 		}
 
 		private void CheckFakeChange(byte key)

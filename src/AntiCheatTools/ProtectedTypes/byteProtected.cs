@@ -25,7 +25,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 		static byteProtected()
 		{
-			System.Security.Cryptography.RandomNumberGenerator.Fill(System.Runtime.InteropServices.MemoryMarshal.AsBytes(KEYS.AsSpan()));
+			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(KEYS);
 		}
 
 		private void CheckFakeChange(byte key)

@@ -26,7 +26,9 @@ namespace AntiCheatTools.ProtectedTypes
 		static decimalProtected()
 		{
 			int[] bits = new int[3 * KEYS.Length];
-			System.Security.Cryptography.RandomNumberGenerator.Fill(System.Runtime.InteropServices.MemoryMarshal.AsBytes(bits.AsSpan()));
+			byte[] randomBytes = new byte[bits.Length * sizeof(int)];
+			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(randomBytes);
+			Buffer.BlockCopy(randomBytes, 0, bits, 0, randomBytes.Length);
 			for (int i = 0; i < KEYS.Length; i++)
 			{
 				KEYS[i] = new decimal(bits[i * 3], bits[i * 3 + 1], bits[i * 3 + 2], false, 0);

@@ -25,7 +25,9 @@ namespace AntiCheatTools.ProtectedTypes
 
 		static ulongProtected()
 		{
-			System.Security.Cryptography.RandomNumberGenerator.Fill(System.Runtime.InteropServices.MemoryMarshal.AsBytes(KEYS.AsSpan()));
+			byte[] randomBytes = new byte[KEYS.Length * sizeof(ulong)];
+			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(randomBytes);
+			Buffer.BlockCopy(randomBytes, 0, KEYS, 0, randomBytes.Length);
 		}
 
 		private void CheckFakeChange(ulong key)

@@ -36,9 +36,13 @@ namespace AntiCheatTools.Utils
 			case CryptographyType.Rijndael: algorithm = Aes.Create(); break;
 			default: algorithm = TripleDES.Create(); break;
 			}
-			byte[] hash = SHA512.HashData(Encoding.UTF8.GetBytes(PASSWORD));
-			algorithm.Key = hash.AsSpan(0, algorithm.KeySize / 8).ToArray();
-			algorithm.IV = hash.AsSpan(hash.Length - algorithm.BlockSize / 8).ToArray();
+			byte[] hash = SHA512.Create().ComputeHash(Encoding.UTF8.GetBytes(PASSWORD));
+			byte[] key = new byte[algorithm.KeySize / 8];
+			byte[] iv = new byte[algorithm.BlockSize / 8];
+			Array.Copy(hash, key, key.Length);
+			Array.Copy(hash, hash.Length - iv.Length, iv, 0, iv.Length);
+			algorithm.Key = key;
+			algorithm.IV = iv;
 			return algorithm;
 		}
 	}
