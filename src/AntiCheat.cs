@@ -5,13 +5,11 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 
-// Code-integrity reports for the server: hashes of the game assembly's IL and the foreign assemblies loaded into the game.
 public static class AntiCheat
 {
 	private static byte[] _il;
 	private static uint? _ilCode;
 
-	// The IL of every method body of the game assembly, in metadata order.
 	private static byte[] GameIL
 	{
 		get
@@ -42,19 +40,16 @@ public static class AntiCheat
 		}
 	}
 
-	// The first four bytes of the MD5 of the game's IL.
 	public static uint iLCode
 	{
 		get
 		{
 			if (_ilCode == null)
-				_ilCode = BitConverter.ToUInt32(MD5.HashData(GameIL), 0);
+				_ilCode = BitConverter.ToUInt32(MD5.Create().ComputeHash(GameIL), 0);
 			return _ilCode.Value;
 		}
 	}
 
-	// part 0: the whole IL, 1: its first half, 2: its second half; salted with the request's ptime.
-	// type limits the hash to one class of the game (null: the whole assembly).
 	public static string GetILCode2(int part, string ptime, Type type)
 	{
 		byte[] il = GameIL;
@@ -76,19 +71,17 @@ public static class AntiCheat
 		byte[] data = new byte[length + salt.Length];
 		Buffer.BlockCopy(il, start, data, 0, length);
 		Buffer.BlockCopy(salt, 0, data, length, salt.Length);
-		return BitConverter.ToString(MD5.HashData(data)).Replace("-", string.Empty).ToLower();
+		return BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", string.Empty).ToLower();
 	}
 
-	// When the game comes back to the front: looks again at what has been loaded into it meanwhile.
 	public static void CheckAppList()
 	{
 		GetAppList();
 	}
 
-	// userData.AppList: the assemblies loaded into the game from outside its own folder and the runtime (injected code).
 	public static void GetAppList()
 	{
-		string appDir = Path.GetFullPath(AppContext.BaseDirectory);
+		string appDir = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory);
 		string runtimeDir = Path.GetFullPath(Path.GetDirectoryName(typeof(object).Assembly.Location));
 		StringBuilder list = new StringBuilder();
 		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())

@@ -5,8 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using UnityEngine;
 
-// Fetches asset bundles one after the other from the config's bundle address (each a zip unpacked into the bundles
-// folder); state shows the progress ("2/10") while it works.
 public class AssetsBundleDownloader : MonoBehaviour
 {
 	private static AssetsBundleDownloader _instance;
@@ -47,8 +45,16 @@ public class AssetsBundleDownloader : MonoBehaviour
 				string folder = Path.GetDirectoryName(bundle.fileName);
 				Directory.CreateDirectory(folder);
 				using (ZipArchive zip = new ZipArchive(new MemoryStream(www.bytes)))
-					zip.ExtractToDirectory(folder, true);
-				// not the list's file: gone, so that the next check fetches it again
+				{
+					foreach (ZipArchiveEntry entry in zip.Entries)
+					{
+						string path = Path.Combine(folder, entry.FullName);
+						Directory.CreateDirectory(Path.GetDirectoryName(path));
+						if (entry.Name.Length > 0)
+							entry.ExtractToFile(path, true);
+					}
+				}
+				// not the listed file: the next check fetches it again
 				if (AssetsBundleHelper.FileHash(bundle.fileName) != bundle.hash)
 				{
 					Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + " does not hold the listed bundle");

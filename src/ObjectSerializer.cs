@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
-// Saves objects the way a binary formatter would (every non-[NonSerialized] field, no constructor run on load), as JSON text.
+// As a BinaryFormatter saves (the fields, no constructor run on load), in JSON text.
 public static class ObjectSerializer
 {
 	private static readonly JsonSerializerSettings _settings = new JsonSerializerSettings
@@ -54,7 +54,7 @@ public static class ObjectSerializer
 			JsonObjectContract contract = base.CreateObjectContract(objectType);
 			if (IsGameType(objectType) && !objectType.IsAbstract)
 			{
-				contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+				contract.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
 				contract.DefaultCreatorNonPublic = false;
 			}
 			return contract;
@@ -88,7 +88,7 @@ public static class ObjectSerializer
 		}
 	}
 
-	// A value in an object slot keeps its exact type (a boxed int comes back as an int, not a long).
+	// keeps a boxed value's type: an int comes back as an int, not a long
 	private class BoxConverter : JsonConverter
 	{
 		public override bool CanConvert(Type objectType)
