@@ -19,7 +19,7 @@ namespace Host
 			typeof(MonsterProfileController), typeof(CardView), typeof(QACardView), typeof(SkillDialogController), typeof(TeamEditController),
 			typeof(ShopController), typeof(SocialController), typeof(FriendRequestManager), typeof(FriendShowcase), typeof(MailContentController),
 			typeof(SettingMenuController), typeof(GameInfoController), typeof(ContactUsController), typeof(UserProfolioController), typeof(CreditsController),
-			typeof(Piece.RewardManager), typeof(MissionMessageManager), typeof(MarqueeMessage), typeof(L2DMessage), typeof(StoryManager),
+			typeof(Piece.RewardManager), typeof(MissionMessageManager), typeof(MarqueeMessage), typeof(L2DMessage), typeof(StoryManager), typeof(LuckyDraw.LuckyDrawResultPanel),
 		};
 
 		// How many objects the scene puts in an array or list field (arrays of objects not named: three; lists: none).
@@ -29,7 +29,7 @@ namespace Host
 			{ "onPressSpriteArr", 1 }, { "onUpSpriteArr", 1 }, { "filterBtnList", 11 }, { "buttons", 6 }, { "buttonLabels", 6 },
 			{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 }, { "materialButtons", 5 }, { "statToggles", 3 }, { "statLabels", 3 },
 			{ "holderArr", 4 }, { "monsterIconHolderArr", 5 }, { "top5LeaderHolderArr", 5 }, { "top5HelperHolderArr", 5 }, { "top5usedLabelArr", 5 },
-			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 },
+			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).

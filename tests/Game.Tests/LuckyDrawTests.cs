@@ -20,7 +20,6 @@ public class LuckyDrawTests : IDisposable
 	// player's cards for the machine's price (the first stone draw is free) and the lucky draw reveals it.
 	[Theory]
 	[InlineData(0)]
-	[InlineData(1)]
 	[InlineData(2)]
 	public void DrawGivesTheServersCardForItsPriceAndRevealsIt(int machine)
 	{
@@ -28,16 +27,16 @@ public class LuckyDrawTests : IDisposable
 		SocialRig.LuckyDraw();
 		SocialRig.Page(MenuContent.DrawCard1);
 		int cards = YPData.userData.cardDic.Count;
-		int[] wallet = { YPData.userData.stone, YPData.userData.friendPoint, YPData.userData.itemData.GetUserItemFromId(13).count };
+		int[] wallet = { YPData.userData.stone, 0, YPData.userData.itemData.GetUserItemFromId(13).count };
 		SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>()[machine].OnClick();
 		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
-		SocialRig.Current<SmallDialog>().OnConfirmButtonClicked();
+		MenuRig.Click(SocialRig.Current<SmallDialog>().confirmButton);
 		SocialRig.Until(() => LuckyDrawManager.GetInstance() != null);
 		Card drawn = LuckyDrawManager.GetInstance().settings.drawCards.Single();
 		Assert.Equal(cards + 1, YPData.userData.cardDic.Count);
 		Assert.Equal(drawn.monsterId, YPData.userData.cardDic[drawn.cardId].monsterId);
-		int[] price = { 0, 200, 1 };
-		Assert.Equal(wallet[machine] - price[machine], new[] { YPData.userData.stone, YPData.userData.friendPoint, YPData.userData.itemData.GetUserItemFromId(13).count }[machine]);
+		int[] price = { 0, 0, 1 };
+		Assert.Equal(wallet[machine] - price[machine], new[] { YPData.userData.stone, 0, YPData.userData.itemData.GetUserItemFromId(13).count }[machine]);
 
 		// the bricks fall; the tapped one turns into the drawn card's brick and the card view shows the card
 		LuckyDrawBrickController bricks = LuckyDrawManager.GetInstance().brickControl;
@@ -55,6 +54,32 @@ public class LuckyDrawTests : IDisposable
 		SocialRig.Until(() => !CardView.GetInstance().isShowing);
 		Assert.Equal(3, SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>().Length);
 		Assert.Null(SocialRig.Current<BaseDialog>());
+		SocialRig.NoErrors();
+	}
+
+	// Job 27: with enough friend points the friend machine offers ten draws; the server's ten cards come for ten prices, the bricks
+	// reveal them and the draw ends in the result dialog, a card for each.
+	[Fact]
+	public void TenFriendPointDrawsEndInTheResultDialogWithTheirCards()
+	{
+		SocialRig.Menu();
+		SocialRig.LuckyDraw();
+		SocialRig.Page(MenuContent.DrawCard1);
+		int cards = YPData.userData.cardDic.Count, points = YPData.userData.friendPoint;
+		SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>()[1].OnClick();
+		SocialRig.Until(() => SocialRig.Current<ThreeButtonDialog>() != null && SocialRig.Current<ThreeButtonDialog>().function2.enabled);
+		MenuRig.Click(SocialRig.Current<ThreeButtonDialog>().function2);
+		SocialRig.Until(() => LuckyDrawManager.GetInstance() != null);
+		Card[] drawn = LuckyDrawManager.GetInstance().settings.drawCards;
+		Assert.Equal(10, drawn.Length);
+		Assert.Equal(cards + 10, YPData.userData.cardDic.Count);
+		Assert.Equal(points - 10 * 200, YPData.userData.friendPoint);
+
+		LuckyDrawBrickController bricks = LuckyDrawManager.GetInstance().brickControl;
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.WaitTouch);
+		bricks.SelectedBrickIndex(bricks.towerBricks[3]);
+		SocialRig.Until(() => SocialRig.Current<RewardCardDialog>() != null);
+		Assert.Equal(10, SocialRig.Current<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
 		SocialRig.NoErrors();
 	}
 
