@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
@@ -14,6 +15,7 @@ public static class ObjectSerializer
 		ContractResolver = new FieldResolver(),
 		TypeNameHandling = TypeNameHandling.Auto,
 		PreserveReferencesHandling = PreserveReferencesHandling.Objects,
+		Converters = { new ProtectedConverter() },
 	};
 
 	public static string SerializeObject(object obj)
@@ -118,6 +120,35 @@ public static class ObjectSerializer
 				return null;
 			JObject o = JObject.Load(reader);
 			return o["v"].ToObject(Type.GetType((string)o["t"], true), serializer);
+		}
+	}
+
+	// a protected value (AntiCheatTools) is kept as its plain value: its keys are drawn anew in each run of the game
+	private class ProtectedConverter : JsonConverter
+	{
+		public override bool CanConvert(Type objectType)
+		{
+			return objectType.Namespace == typeof(AntiCheatTools.ProtectedTypes.intProtected).Namespace && _Cast(objectType, true) != null;
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+			MethodInfo cast = _Cast(value.GetType(), true);
+			serializer.Serialize(writer, cast.Invoke(null, new[] { value }), cast.ReturnType);
+		}
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			MethodInfo cast = _Cast(objectType, false);
+			return cast.Invoke(null, new[] { serializer.Deserialize(reader, cast.GetParameters()[0].ParameterType) });
+		}
+
+		// the implicit cast from the protected type to its plain one, or back
+		private static MethodInfo _Cast(Type type, bool toPlain)
+		{
+			return type.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "op_Implicit"
+				&& (toPlain ? m.GetParameters()[0].ParameterType : m.ReturnType) == type
+				&& (toPlain ? m.ReturnType : m.GetParameters()[0].ParameterType).Namespace != type.Namespace);
 		}
 	}
 }

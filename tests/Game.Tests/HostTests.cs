@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using AntiCheatTools.CheatDetection;
@@ -58,6 +60,25 @@ public class HostTests : IDisposable
 	private static int Play(params string[] args)
 	{
 		return Host.Program.Play(Host.Options.Parse(args));
+	}
+
+	// A start of host in a process of its own, as after the app was killed, until it prints the line wanted.
+	private static bool RunUntil(string wanted, IEnumerable<string> args)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+		foreach (string arg in args)
+			start.ArgumentList.Add(arg);
+		using (Process run = Process.Start(start))
+		{
+			for (string line; (line = run.StandardOutput.ReadLine()) != null;)
+				if (line.Contains(wanted))
+				{
+					run.Kill();
+					return true;
+				}
+			return false;
+		}
 	}
 
 	private static bool Shown(string name)
@@ -123,8 +144,8 @@ public class HostTests : IDisposable
 		Assert.Contains(1, YPData.floors.completedFloorIdList);
 	}
 
-	// A run killed in the middle of the floor: the next run on its save offers to resume, and the dialog's confirm button brings the
-	// battle back as it was.
+	// A run killed in the middle of the floor: the next run on its save offers to resume, the dialog's confirm button brings the
+	// battle back as it was, and the floor plays on from there to its end.
 	[Fact]
 	public void AFloorLeftInTheMiddleResumesAsItWasFromTheRestoreDialog()
 	{
@@ -141,6 +162,11 @@ public class HostTests : IDisposable
 		Play("--frames", "1", "--tap", "0:ConfirmButton");
 		Until(() => HintOnWave(1));
 		Assert.Equal(before, Battle());
+
+		// killed again: a new process draws new keys for the protected values, and the floor goes on from the save to its end
+		End();
+		Assert.True(RunUntil("api/floor/complete", new[] { "--seconds", "80", "--tap", "60:ConfirmButton" }
+			.Concat(Enumerable.Range(2, 30).SelectMany(i => new[] { "--drag", i * 60 + ":GoMask" }))));
 	}
 
 	[Fact]
