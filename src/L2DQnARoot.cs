@@ -503,7 +503,7 @@ public class L2DQnARoot : MonoBehaviour {
 		show = false;
 		
 		if (fbShare != null) {
-			fbShare.GetComponentInChildren<UILabel>().text = LM.Text("LABEL_SHARE", TranslationTable.MCSV);
+			fbShare.GetComponentInChildren<UILabel>(true).text = LM.Text("LABEL_SHARE", TranslationTable.MCSV);
 			fbShare.SetAnchor(textBoard.transform.PathChild("Frame"));
 			fbShare.leftAnchor.Set(1.0f, -95.0f);
 			fbShare.rightAnchor.Set(1.0f, -15.0f);

@@ -157,6 +157,12 @@ public class Restore : MonoBehaviour
 	{
 		if (!haveUnclearedFloor)
 			return;
+		// BootLoader resumes only a battle saved by this version (dg#): a floor entered but never saved is not offered
+		if (LoadData<double>(MARK_FILE, "dg#") != VersionConfig.VERSION)
+		{
+			ClearFloor();
+			return;
+		}
 		isRestoreDialogShowing = true;
 		DialogManager.GetInstance().ShowRestoreDialog(GameTools.CreateCallback(() => {
 			isRunRestore = true;

@@ -169,6 +169,28 @@ public class HostTests : IDisposable
 			.Concat(Enumerable.Range(2, 30).SelectMany(i => new[] { "--drag", i * 60 + ":GoMask" }))));
 	}
 
+	// A run killed after the floor's enter and before its battle was first saved: the next start shows the title, not the restore
+	// question, and so does the start after it.
+	[Fact]
+	public void AFloorEnteredButNeverSavedIsNotOfferedAtTheNextStarts()
+	{
+		StartServer();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "120" }));
+		Play("--frames", "31", "--tap", "0", "--text", "10:NameInput=Tester", "--tap", "20:Starter2", "--tap", "30:ConfirmButton");
+		for (int i = 0; i < 600 && !Restore.GetInstance().haveUnclearedFloor; i++)
+			Play("--frames", "1");
+		Assert.True(Restore.GetInstance().haveUnclearedFloor);
+		Assert.False(Restore.GetInstance().isInitBattle);
+		for (int start = 0; start < 2; start++)
+		{
+			End();
+			NewProcess();
+			Host.Program.Run(Host.Options.Parse(new[] { "--frames", "90" }));
+			Assert.Null(DialogManager.GetInstance().GetCurrentDialog<SmallDialog>());
+			Assert.True(Shown("TapToContinue"));
+		}
+	}
+
 	[Fact]
 	public void WithoutTheServerTheConfigCallOffersARetryThatGoesOnOnceItAnswers()
 	{

@@ -100,15 +100,21 @@ public class Live2DTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 32: the Q&A page asks the server for the questions of the screen under it (the home page) and lists them.
+	// Job 32: the Q&A page asks the server for the questions of the screen under it (the home page) and lists them; a question
+	// tapped shows its answer on the text board, and so does the next one.
 	[Fact]
-	public void QnAListsTheServersQuestionsOfTheScreen()
+	public void QnAListsTheServersQuestionsOfTheScreenAndAnswersThemInARow()
 	{
 		Live2DManager l2d = Open("QnA");
 		Assert.True(l2d.qnAPage.activeSelf);
 		SocialRig.Until(() => l2d.qnABtnDict.Count > 0);
 		Assert.False(l2d.qaAPIerror);
 		Assert.Equal(new[] { "How does stamina come back?", "How do bricks merge?", "Where do I find new monsters?" }, l2d.qnABtnDict.Values.Select(b => b.uiLabel.text));
+		foreach (string answer in new[] { "One point comes back every ten minutes, and all of it at a new level.", "Summon them with magic stones, friend points or rune coins." })
+		{
+			UICamera.Click(l2d.qnABtnDict.Values.ElementAt(answer.StartsWith("One") ? 0 : 2).gameObject, Vector2.zero);
+			SocialRig.Until(() => l2d.topCommonText.text == answer);
+		}
 		SocialRig.NoErrors();
 	}
 
