@@ -89,7 +89,8 @@ public static class BattleRig
 		GameManager.GetInstance().StartGoToBattleTransition(GameTools.CreateCallback(() => GameManager.LoadScene("LoadingScene")));
 	}
 
-	// Enters the floor and plays up to the first drag; the tower's first bricks from the bottom up are the given ones.
+	// Enters the floor and plays up to the first drag; the given bricks are the tower's first from the bottom up, then the ones that
+	// drop in as bricks leave it (the rest are random).
 	public static void ToFirstDrag(int floorId, params BlockType[] bricks)
 	{
 		Enter(floorId);
@@ -183,7 +184,7 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void ARoundEndsWithTheEnemiesCountingDownThenAttacking()
 	{
-		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F, N, T);
 		int hp = TeamController.GetInstance().Hp;
 		PlayRound();
 		Assert.Equal(1, BattleStatController.GetTotalTurns());

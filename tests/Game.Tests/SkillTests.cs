@@ -224,12 +224,13 @@ public class SkillBattleTests : IDisposable
 	}
 
 	// Job 18: a bronze brick dragged out to the right starts the helper's eliminate skill (server data: a heal of 20% of the team's
-	// recovery for every merge while it lasts); the bricks that fall together merge (and the new ones may), and the team heals by
+	// recovery for every merge while it lasts); the bricks that fall together merge, and the team heals by
 	// as many shares at the end of the attack.
 	[Fact]
 	public void ABronzeBrickDraggedOutStartsTheHelpersEliminateSkill()
 	{
-		BattleRig.ToFirstDrag(2, BlockType.Water, BlockType.Bronze, BlockType.Water, BlockType.Water, BlockType.Fire, BlockType.Wind, BlockType.Thunder, BlockType.Fire, BlockType.Wind, BlockType.Thunder);
+		BattleRig.ToFirstDrag(2, BlockType.Water, BlockType.Bronze, BlockType.Water, BlockType.Water, BlockType.Fire, BlockType.Wind, BlockType.Thunder, BlockType.Fire, BlockType.Wind, BlockType.Thunder,
+			BlockType.Wind, BlockType.Water, BlockType.Fire);
 		TeamController.GetInstance().Hp = 100;
 		int heal = GameMaths.RoundUp(TeamController.GetInstance().RecoverValue * 0.2f);
 		BattleRig.DragOut(BattleRig.Tower.towerBlocks[1]);

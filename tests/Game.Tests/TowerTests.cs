@@ -4,7 +4,8 @@ using FSTower;
 using UnityEngine;
 using Xunit;
 
-// The tower of the battle (jobs 12, 13, 14) in the battle the game runs, played with touches; the bricks from the bottom up.
+// The tower of the battle (jobs 12, 13, 14) in the battle the game runs, played with touches; the bricks from the bottom up, then
+// the ones that drop in.
 [Collection("GameServer")]
 public class TowerTests : IDisposable
 {
@@ -42,7 +43,7 @@ public class TowerTests : IDisposable
 	[Fact]
 	public void ThreeTouchingBricksOfOneColourMergeIntoAnUpgradedBrick()
 	{
-		BattleRig.ToFirstDrag(2, W, F, W, W, F, N, T, N, T, F);
+		BattleRig.ToFirstDrag(2, W, F, W, W, F, N, T, N, T, F, N, T, W);
 		BattleRig.DragOut(Brick(1));
 		BlockType[] merged = { BlockType.Bronze, F, N, T, N, T, F };
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Tower.towerBlocks.Count >= 7 && BattleRig.Tower.towerBlocks.Take(7).Select(b => b.property.type).SequenceEqual(merged), 150));
@@ -80,7 +81,7 @@ public class TowerTests : IDisposable
 	[Fact]
 	public void ABombExplodesWhileThePlayerDragsAndHurtsTheTeam()
 	{
-		BattleRig.ToFirstDrag(2, W, F, N, T, BlockType.Bomb, W, F, N, T, W);
+		BattleRig.ToFirstDrag(2, W, F, N, T, BlockType.Bomb, W, F, N, T, W, N, W);
 		int hp = TeamController.GetInstance().Hp;
 		BattleRig.DragOut(Brick(9));
 		Assert.True(TestEngine.RunUntil(() => !BattleRig.Tower.towerBlocks.Exists(b => b.property.type == BlockType.Bomb), 150));
@@ -92,7 +93,7 @@ public class TowerTests : IDisposable
 	[Fact]
 	public void TwoTouchingHealBricksMergeIntoOneThatHealsTheTeam()
 	{
-		BattleRig.ToFirstDrag(2, W, F, BlockType.Heal, T, BlockType.Heal, W, F, N, T, W);
+		BattleRig.ToFirstDrag(2, W, F, BlockType.Heal, T, BlockType.Heal, W, F, N, T, W, F, N, T);
 		TeamController.GetInstance().Hp = TeamController.GetInstance().TeamMaxHp / 2;
 		int hp = TeamController.GetInstance().Hp;
 		BattleRig.DragOut(Brick(3));
