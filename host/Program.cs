@@ -111,8 +111,9 @@ namespace Host
 		}
 
 		static readonly Dictionary<UILabel, string> _shown = new Dictionary<UILabel, string>();
+		static readonly Dictionary<UITexture, Texture> _pictures = new Dictionary<UITexture, Texture>();
 
-		// Each active label whose text is new or changed: "[screen] <GameObject>: <text>".
+		// Each active label whose text is new or changed: "[screen] <GameObject>: <text>"; each picture newly shown: its size.
 		static void PrintScreen()
 		{
 			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
@@ -121,6 +122,13 @@ namespace Host
 				if (!label.gameObject.activeInHierarchy || string.IsNullOrEmpty(label.text) || _shown.TryGetValue(label, out text) && text == label.text) continue;
 				_shown[label] = label.text;
 				Console.WriteLine("[screen] " + label.name + ": " + label.text.Replace("\n", " "));
+			}
+			foreach (UITexture picture in UnityEngine.Object.FindObjectsOfType<UITexture>())
+			{
+				Texture shown;
+				if (!picture.gameObject.activeInHierarchy || picture.mainTexture == null || _pictures.TryGetValue(picture, out shown) && shown == picture.mainTexture) continue;
+				_pictures[picture] = picture.mainTexture;
+				Console.WriteLine("[screen] " + picture.name + ": a picture of " + picture.mainTexture.width + "x" + picture.mainTexture.height);
 			}
 		}
 

@@ -55,13 +55,21 @@ namespace GameServer
 			JToken battle = _data["battles"][floorId.ToString()];
 			if (!_data.floors.TryGetValue(floorId, out f) || battle == null)
 				throw Fail(1, "There is no such floor.");
-			int previous = _data.floors.Keys.Where(id => id < floorId).DefaultIfEmpty(0).Max();
-			if (previous != 0 && !u.completedFloors.Contains(previous))
+			// the floor before it in its stage, or before a stage's first floor the stage that opens it, is cleared
+			int previous = _data.StageFloors(f.stageId).Select(s => s.id).Where(id => id < floorId).DefaultIfEmpty(0).Max(), stage = _data.stagePrevious[f.stageId];
+			if (previous != 0 ? !u.completedFloors.Contains(previous) : stage != 0 && !u.completedStages.Contains(stage))
 				throw Fail(2, "Clear the floor before this one first.");
 			Regen(u);
-			if (u.stamina < f.stamina)
+			// a stage bonus event of half stamina (type 1) halves it, rounded up, as the game shows it
+			int stamina = Current("stageBonusEvent", 0).Any(e => e[2] == f.stageId.ToString() && e[3] == "1") ? (f.stamina + 1) / 2 : f.stamina;
+			if (u.stamina < stamina)
 				throw Fail(3, "Not enough stamina.");
-			u.stamina -= f.stamina;
+			u.stamina -= stamina;
+			List<int> team = Ids(u.teamList.Split('|')[I(r, "team")]);
+			foreach (int monsterId in team.Where(id => id != 0).Select(id => u.cards[id].monsterId))
+				u.used[monsterId] = u.used.GetValueOrDefault(monsterId) + 1;
+			if (team.Count > 0 && team[0] != 0)
+				u.leaders[u.cards[team[0]].monsterId] = u.leaders.GetValueOrDefault(u.cards[team[0]].monsterId) + 1;
 			string helperUid = S(r, "helperUid");
 			CardState helper = HelperOf(helperUid);
 			u.battle = new BattleEntry { floorId = floorId, hash = Guid.NewGuid().ToString("N"), helperUid = helper != null ? helperUid : null, helperIsFriend = u.friends.Contains(helperUid), start = Now };

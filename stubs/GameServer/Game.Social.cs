@@ -44,17 +44,22 @@ namespace GameServer
 			};
 		}
 
-		// A player's profile (UserPortfolioData, FriendPortfolioData): the first team, the monsters collected, the floors cleared.
+		// The five monsters most often in the floors entered, with the times: monsterId#times|...
+		private static string Top5(Dictionary<int, int> times)
+		{
+			return string.Join("|", times.OrderByDescending(m => m.Value).ThenBy(m => m.Key).Take(5).Select(m => m.Key + "#" + m.Value));
+		}
+
+		// A player's profile (UserPortfolioData, FriendPortfolioData): the monsters most used in floors, the monsters collected, the floors cleared.
 		private JObject Portfolio(JObject r, User u)
 		{
 			User t = r["targetUid"] == null ? u : Other(r, "targetUid", u);
-			List<CardState> team = Ids(t.teamList.Split('|')[0]).Where(id => id != 0).Select(id => t.cards[id]).ToList();
 			int last = t.completedFloors.DefaultIfEmpty(0).Max();
 			JObject data = new JObject
 			{
 				["uid"] = t.uid, ["name"] = t.name, ["statusCaption"] = t.caption, ["level"] = t.level, ["fbuid"] = "", ["loginCount"] = t.loginCount,
 				["unlockCard"] = t.collected.Count + "|" + _data.monsters.Count, ["mainStoryProgress"] = last == 0 ? "" : last + "|" + 100 * t.completedFloors.Count / _data.floors.Count,
-				["top5UsedMonsterId"] = string.Join("|", team.Select(c => c.cardId + "#" + c.monsterId)), ["top5LeaderMonsterId"] = team[0].cardId + "#" + team[0].monsterId,
+				["top5UsedMonsterId"] = Top5(t.used), ["top5LeaderMonsterId"] = Top5(t.leaders),
 				["top5UsedHelperMonsterId"] = "", ["topUsedFriendUId"] = "",
 			};
 			return UserReply(u, data);

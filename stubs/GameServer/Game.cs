@@ -16,6 +16,8 @@ namespace GameServer
 		private int _nextUid = 100001;
 		private int _nextCardId = 1;
 		private int _nextRewardId = 1;
+		// The stand-in's own address (it serves the pictures of gamedata.json there).
+		public string url = "";
 
 		public Game(GameData data)
 		{
@@ -56,6 +58,19 @@ namespace GameServer
 		private static List<int> Ids(string list)
 		{
 			return list.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+		}
+
+		// The rows of an event list of gamedata.json whose time range (unix seconds, fields start and start + 1) holds now.
+		private IEnumerable<string[]> Current(string key, int start)
+		{
+			return _data[key].Select(e => ((string)e).Split('|')).Where(e => long.Parse(e[start]) <= Now && Now < long.Parse(e[start + 1]));
+		}
+
+		// A picture of gamedata.json by its path (null: none).
+		public byte[] Picture(string path)
+		{
+			JToken picture = _data["pictures"][path];
+			return picture == null ? null : Convert.FromBase64String((string)picture);
 		}
 
 		private int Setting(string key)
@@ -189,6 +204,9 @@ namespace GameServer
 			{
 				["isNewUser"] = isNew, ["dailyFirstLogin"] = firstToday, ["userReport"] = true, ["luckydrawEvent"] = _data["luckydrawEvent"].DeepClone(),
 				["nextRegularRewardTime"] = u.nextRegularReward, ["nextRegularRewardCount"] = u.regularRewardCount,
+				["loginAdsEvent"] = new JArray(Current("loginAdsEvent", 0).Select(e => { e[5] = url + e[5]; return string.Join("|", e); })),
+				["stageBonusEvent"] = new JArray(Current("stageBonusEvent", 0).Select(e => string.Join("|", e))),
+				["urgentStage"] = new JArray(Current("urgentStage", 1).Select(e => string.Join("|", e))),
 			};
 			if (u.rewards.Count > 0)
 				data["rewardMessage"] = "There are " + u.rewards.Count + " gifts in your reward box.";
@@ -201,6 +219,7 @@ namespace GameServer
 			}
 			JObject reply = UserBlock(u, data);
 			reply["settings"] = _data["settings"].DeepClone();
+			reply["dropdownMessages"] = new JArray(Current("dropdownMessages", 1).Select(e => string.Join("|", e)));
 			return reply;
 		}
 

@@ -1,4 +1,5 @@
-// Stand-in for the game's server, the wire side: POST <url>/<category>/<group>/<name>, RSA-OAEP-SHA1 bodies, the reply envelope.
+// Stand-in for the game's server, the wire side: POST <url>/<category>/<group>/<name>, RSA-OAEP-SHA1 bodies, the reply envelope;
+// GET <url>/<path> of a picture of gamedata.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,6 +79,7 @@ Zyq4qYNGcrNm+aWZJN2gvCcrRReA1Tn2FzX+AaP2Rh74B6Bu2s/O7dnV9Xiu6YDA
 		private Server(int port, Game game)
 		{
 			_game = game;
+			_game.url = "http://127.0.0.1:" + port + "/";
 			_serverKey.ImportFromPem(SERVER_PRIVATE_KEY);
 			_clientKey.ImportFromPem(CLIENT_PUBLIC_KEY);
 			_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -119,6 +121,14 @@ Zyq4qYNGcrNm+aWZJN2gvCcrRReA1Tn2FzX+AaP2Rh74B6Bu2s/O7dnV9Xiu6YDA
 
 		private void Answer(HttpListenerContext context)
 		{
+			if (context.Request.HttpMethod == "GET")
+			{
+				byte[] picture = _game.Picture(context.Request.Url.AbsolutePath.TrimStart('/'));
+				context.Response.StatusCode = picture == null ? 404 : 200;
+				context.Response.OutputStream.Write(picture ?? new byte[0]);
+				context.Response.Close();
+				return;
+			}
 			try
 			{
 				MemoryStream body = new MemoryStream();

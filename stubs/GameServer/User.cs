@@ -58,5 +58,7 @@ namespace GameServer
 		public Dictionary<string, List<MailEntry>> mail = new Dictionary<string, List<MailEntry>>();
 		public Dictionary<string, int> unread = new Dictionary<string, int>();
 		public BattleEntry battle;
+		// How often each monster went into a floor in the team, and as its leader: monster id -> floor enters.
+		public Dictionary<int, int> used = new Dictionary<int, int>(), leaders = new Dictionary<int, int>();
 	}
 }

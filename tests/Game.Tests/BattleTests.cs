@@ -299,14 +299,14 @@ public class BattleTests : IDisposable
 	}
 
 	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
-	// with the team's hp full.
+	// with the team's hp full. Floor 7's three golems beat the new player's team in a few rounds (issue 34).
 	[Fact]
 	public void AFallenTeamRevivesForMagicStones()
 	{
-		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		BattleRig.ToFirstDrag(7, W, F, N, T, W, F, N, T, W, F);
 		int stones = YPData.userData.stone;
-		BattleRig.Enemies.ForEach(e => { e.Atk = 1000000; e.currentCd = 1; });
-		BattleRig.DragOut(BattleRig.Tower.towerBlocks[9]);
+		for (int round = 0; round < 5 && BattleRig.Battle.state != BattleState.Gameover; round++)
+			PlayRound();
 		Assert.True(TestEngine.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<SmallDialog>() != null));
 		Assert.Equal(BattleState.Gameover, BattleRig.Battle.state);
 		DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 [CollectionDefinition("GameServer", DisableParallelization = true)]
@@ -45,5 +47,23 @@ public class GameServerTests : IDisposable
 		Assert.Equal(20, end.gainExp);
 		Assert.Equal(20, YPData.userData.exp);
 		Assert.Contains(1, YPData.floors.completedFloorIdList);
+	}
+
+	// Issue 34: the profile's top fives count the monsters of the team at each floor enter (the leaders apart), the most used
+	// first, each as its monster id and the times.
+	[Fact]
+	public void TheProfilesTopFivesCountTheTeamsOfTheFloorsEntered()
+	{
+		_rig.LoggedIn();
+		// the first team: Aqua Knight 3 twice, Flame Knight 6, Wind Archer 9, Thunder Mage 12; then 9 leading 6, and 9 alone
+		Dictionary<int, int> team = YPData.userData.teamList[0];
+		string teams = string.Join(",", Enumerable.Range(0, 5).Select(p => team[p])) + "|" + team[3] + "," + team[2] + ",0,0,0|" + team[3] + ",0,0,0,0";
+		Await<ReturnJSONData.UserSyncData>(done => API.Request(APIEntry.apiUserTeamSave, new Dictionary<string, object> { { "teamList", teams } }, done));
+		FriendData[] helpers = Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		foreach (int index in new[] { 0, 1, 1, 2 })
+			Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(1, index, helpers[0], done));
+		ReturnJSONData.UserPortfolioData profile = Await<ReturnJSONData.UserPortfolioData>(done => APICallHelper.GetProfolioData(YPData.userData.uid, done));
+		Assert.Equal(new[] { new[] { 9, 4 }, new[] { 6, 3 }, new[] { 3, 2 }, new[] { 12, 1 } }, profile.top5UsedMonster);
+		Assert.Equal(new[] { new[] { 9, 3 }, new[] { 3, 1 } }, profile.top5LeaderMonster);
 	}
 }

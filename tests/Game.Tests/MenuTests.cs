@@ -236,7 +236,7 @@ public class MenuTests : IDisposable
 		menu.ShiftMiddleContent(MenuContent.Quest2);
 		_rig.WaitPage(MenuContent.Quest2);
 		StageButton[] stages = map.stageGrid.GetComponentsInChildren<StageButton>();
-		Assert.Equal(new[] { "Green Forest", "Old Ruins" }, stages.Select(b => b.stageTypeLabel.text));
+		Assert.Equal(new[] { "Green Forest", "Old Ruins", "Golem Raid" }, stages.Select(b => b.stageTypeLabel.text));
 		stages[0].OnClick();
 		_rig.WaitPage(MenuContent.Quest3);
 		FloorOptionButton2[] floors = VerticalGridController.GetInstance().gridView.GetComponentsInChildren<FloorOptionButton2>();
@@ -306,6 +306,21 @@ public class MenuTests : IDisposable
 		EventBannerRoot banner = _rig.Get<MenuController>().eventBanner;
 		Assert.True(MenuRig.Run(() => banner.widget.gameObject.activeSelf && banner.banner.mainTexture != null));
 		Assert.Equal("Spring event", Assert.Single(banner.events).title);
+		_rig.NoErrors();
+	}
+
+	// Issue 34: the login's events of gamedata.json whose time holds now show on the home page: the banner with the server's
+	// picture, and the news line's message.
+	[Fact]
+	public void HomePageShowsTheServersBannerAndNewsLine()
+	{
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		EventBannerRoot banner = _rig.Get<MenuController>().eventBanner;
+		MarqueeMessage marquee = BaseSingleton<MarqueeMessage>.GetInstance();
+		Assert.True(MenuRig.Run(() => banner.widget.gameObject.activeSelf && banner.banner.mainTexture != null));
+		Assert.Equal("The Old Ruins", Assert.Single(banner.events).title);
+		Assert.Equal(320, banner.banner.mainTexture.width);
+		Assert.True(MenuRig.Run(() => marquee.messageLabel.text == "Half stamina in the Old Ruins, and golems raid the forest!"));
 		_rig.NoErrors();
 	}
 
