@@ -20,6 +20,7 @@ namespace Host
 			typeof(ShopController), typeof(SocialController), typeof(FriendRequestManager), typeof(FriendShowcase), typeof(MailContentController),
 			typeof(SettingMenuController), typeof(GameInfoController), typeof(ContactUsController), typeof(UserProfolioController), typeof(CreditsController),
 			typeof(Piece.RewardManager), typeof(MissionMessageManager), typeof(MarqueeMessage), typeof(L2DMessage), typeof(StoryManager), typeof(LuckyDraw.LuckyDrawResultPanel),
+			typeof(FloorLeaderboard),
 		};
 
 		// How many objects the scene puts in an array or list field (arrays of objects not named: three; lists: none).
@@ -29,7 +30,8 @@ namespace Host
 			{ "onPressSpriteArr", 1 }, { "onUpSpriteArr", 1 }, { "filterBtnList", 11 }, { "buttons", 6 }, { "buttonLabels", 6 },
 			{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 }, { "materialButtons", 5 }, { "statToggles", 3 }, { "statLabels", 3 },
 			{ "holderArr", 4 }, { "monsterIconHolderArr", 5 }, { "top5LeaderHolderArr", 5 }, { "top5HelperHolderArr", 5 }, { "top5usedLabelArr", 5 },
-			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 },
+			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 }, { "showRing", 8 }, { "stages", 0 },
+			{ "sptMonsterIcons", 6 }, { "sptMonsterIconFrames", 6 }, { "sptEmptyIcons", 6 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).
@@ -48,11 +50,11 @@ namespace Host
 			wiring.count = f => _counts.ContainsKey(f.Name) ? _counts[f.Name] : three(f);
 			// a singleton not in the scene is not a part: the scene's own (or the boot's) is the one
 			wiring.isPart = t => t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) == null;
-			wiring.isAsset = f => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name == "announcementItem";
+			wiring.isAsset = f => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name == "announcementItem" || f.Name == "pfStage";
 			// a grid's own children are its buttons: what its fields point at sits beside it
 			wiring.place = c => c is MHGridView ? c.transform.parent : c.transform;
 			foreach (string field in new[] { "Live2DManager.qnAPage", "Live2DManager.qaScript", "Live2DManager.topQuestionLabel", "Live2DManager.backButton", "Live2DManager.qnAButtonPrefab",
-				"Live2DManager.qnAScrollView", "Live2DManager.topTextScript", "L2DQnAQ.parentQ", "L2DQnAQ.follow", "MenuMainController.dialog" })
+				"Live2DManager.qnAScrollView", "Live2DManager.topTextScript", "L2DQnAQ.parentQ", "L2DQnAQ.follow", "MenuMainController.dialog", "ArthurStage.arthur" })
 				wiring.unset.Add(field);
 			wiring.scripts["stageButtonPrefab"] = typeof(StageButton);
 			wiring.scripts["newFloorBtnPrefab"] = typeof(NewFloorButton);
@@ -60,6 +62,7 @@ namespace Host
 			wiring.scripts["videoItemPrefab"] = typeof(FloorInfoListVideo);
 			wiring.scripts["cardButtonPrefab"] = typeof(CardButton);
 			wiring.scripts["goBattleResult"] = typeof(BattleResultController);
+			wiring.scripts["pfStage"] = typeof(ArthurStage);
 			Dictionary<Type, Action<Component>> s = wiring.shapes;
 			// sprites are cut from the menu's atlas; a button is hit by its collider; models have a mesh
 			s[typeof(UISprite)] = c => ((UISprite)c).atlas = Resources.Load<UIAtlas>("(host)/MenuAtlas");
@@ -175,12 +178,42 @@ namespace Host
 			s[typeof(LuckyDraw.LDCamera)] = c => ((LuckyDraw.LDCamera)c).cameraAnimationClip1.length = ((LuckyDraw.LDCamera)c).cameraAnimationClip2.length = 2f;
 			s[typeof(L2DQnAQ)] = c => c.gameObject.AddComponent<UIWidget>();
 			s[typeof(BattleResultController)] = c => ((BattleResultController)c).bottomPanel.gameObject.AddComponent<UIScrollView>();
+			// the event world: its entrance on the world map; the mirror's floor list scrolls by its bar; a floor's info and the
+			// leaderboard show their parts in their frame and panel
+			s[typeof(WorldMapController)] = c => Wiring.Collider(Wiring.Add<ArthurEntrance>(((WorldMapController)c).goWorldMap, "ArthurEntrance"));
+			s[typeof(MirrorArthur)] = c =>
+			{
+				MirrorArthur m = (MirrorArthur)c;
+				m.viewer.gameObject.AddComponent<UIPanel>();
+				m.viewer.verticalScrollBar = m.scroll;
+				m.scroll.backgroundWidget = Wiring.Add<UISprite>(m.scroll.gameObject, "Background");
+				m.scroll.foregroundWidget = Wiring.Add<UISprite>(m.scroll.gameObject, "Foreground");
+			};
+			s[typeof(NewFloorButton)] = c => { c.gameObject.AddComponent<UIDragScrollView>(); ((NewFloorButton)c).btnMask.AddComponent<UISprite>(); };
+			s[typeof(FloorInfoRoot)] = c => Under(c, ((FloorInfoRoot)c).frame);
+			// the leaderboard's scroll view is its panel's; its rows wrap in it
+			s[typeof(FloorLeaderboard)] = c =>
+			{
+				Func<string, FieldInfo> field = n => typeof(FloorLeaderboard).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance);
+				UIScrollView view = (UIScrollView)field("scrollView").GetValue(c);
+				Transform rows = ((Component)field("wrapContent").GetValue(c)).transform;
+				field("scrollViewPanel").SetValue(c, view.gameObject.AddComponent<UIPanel>());
+				rows.SetParent(view.transform, false);
+				Under(c, (UIPanel)field("panel").GetValue(c));
+			};
 			s[typeof(Live2DManager)] = c => ShapeLive2D((Live2DManager)c);
 		}
 
 		public static T Get<T>() where T : Component
 		{
 			return (T)wiring.scene.Find(c => c is T);
+		}
+
+		// The script's parts hang in its holder (shown and hidden with it).
+		static void Under(Component c, Component holder)
+		{
+			foreach (Transform part in Enumerable.Range(0, c.transform.childCount).Select(c.transform.GetChild).ToList())
+				if (part != holder.transform) part.SetParent(holder.transform, false);
 		}
 
 		// A pool of the menu's buttons: the prefab it copies from.

@@ -55,7 +55,8 @@ namespace GameServer
 			JToken battle = _data["battles"][floorId.ToString()];
 			if (!_data.floors.TryGetValue(floorId, out f) || battle == null)
 				throw Fail(1, "There is no such floor.");
-			int previous = _data.floors.Keys.Where(id => id < floorId).DefaultIfEmpty(0).Max();
+			// the floor before it in its stage, or the last of the stage it follows (a stage that follows none starts open)
+			int previous = _data.StageFloors(f.stageId).Concat(_data.StageFloors(_data.stagePrevious[f.stageId])).Select(s => s.id).Where(id => id < floorId).DefaultIfEmpty(0).Max();
 			if (previous != 0 && !u.completedFloors.Contains(previous))
 				throw Fail(2, "Clear the floor before this one first.");
 			Regen(u);

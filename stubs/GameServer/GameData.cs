@@ -60,6 +60,8 @@ namespace GameServer
 		public Dictionary<int, MonsterRow> monsters = new Dictionary<int, MonsterRow>();
 		public Dictionary<int, FloorRow> floors = new Dictionary<int, FloorRow>();
 		public Dictionary<int, int> stageZone = new Dictionary<int, int>();
+		// the stage each stage follows (0: none)
+		public Dictionary<int, int> stagePrevious = new Dictionary<int, int>();
 		public Dictionary<int, MachineRow> machines = new Dictionary<int, MachineRow>();
 		public Dictionary<int, ItemRow> items = new Dictionary<int, ItemRow>();
 		// The login's hash of each master list (the client keeps them and sends them back).
@@ -107,7 +109,10 @@ namespace GameServer
 				monsters[m.id] = m;
 			}
 			foreach (string[] r in Rows("stages"))
+			{
 				stageZone[int.Parse(r[0])] = int.Parse(r[1]);
+				stagePrevious[int.Parse(r[0])] = int.Parse(r[5]);
+			}
 			foreach (string[] r in Rows("floors"))
 			{
 				int[] v = Ints(r, 0, 1, 9, 10, 11, 12, 14, 15, 16);

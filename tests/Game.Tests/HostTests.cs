@@ -223,4 +223,33 @@ public class HostTests : IDisposable
 		Assert.Equal(new[] { "system/config", "user/login", "card/setTopFav", "friend/list", "draw/diamond" }, calls);
 		Assert.Empty(errors);
 	}
+
+	// The event world: on the world map the event entrance opens the mirror (page 56), its floor's button the floor's info; the
+	// info's leaderboard button shows the floor's ranking (the player's own clear of it, played on the server beforehand), its
+	// enter button leads through the helper choice and the battle preview into the floor's battle.
+	[Fact]
+	public void TheEventEntranceOpensTheMirrorsFloorItsLeaderboardAndItsBattle()
+	{
+		StartServer();
+		Registered();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "200", "--tap", "100", "--tap", "160:QuestButton" }));
+		ReturnJSONData.BaseData cleared = null;
+		APICallHelper.ChooseHelper(h => APICallHelper.FloorEnter(80, 0, h[0],
+			e => APICallHelper.FloorComplete(80, YPData.curFloorData.floorHash, YPData.curTeamData, c => cleared = c)));
+		Until(() => cleared != null);
+
+		Play("--frames", "60", "--tap", "0:ArthurEntrance", "--tap", "40:NewFloorBtnPrefab(Clone)");
+		FloorInfoRoot info = MenuSceneSingleton<WorldMapController>.GetInstance().eventArthur.floorInfo;
+		Assert.True(info.isShow);
+		Assert.Equal("Knight in the Mirror", info.floorNameLabel.text);
+		Assert.Equal("Mirror of Arthur", info.stageNameLabel.text);
+		Play("--frames", "60", "--tap", "0:EventArthur/FloorInfo/Frame/LeaderboardButton");
+		Assert.True(FloorLeaderboard.GetInstance().isShowed);
+		Assert.Equal("Tester", GameObject.Find("SelfDataBox/LblName").GetComponent<UILabel>().text);
+
+		Play("--frames", "150", "--tap", "30:EventArthur/FloorInfo/Frame/EnterButton", "--tap", "90:HelperOptionButton_0", "--tap", "140:EnterBattleBtn");
+		Until(() => BattleController.GetInstance() != null && Shown("TextHp"));
+		Assert.Equal(80, YPData.curFloorData.floorId);
+		Assert.Equal(8, YPData.curFloorData.zoneId);
+	}
 }
