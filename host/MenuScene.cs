@@ -29,7 +29,8 @@ namespace Host
 			{ "onPressSpriteArr", 1 }, { "onUpSpriteArr", 1 }, { "filterBtnList", 11 }, { "buttons", 6 }, { "buttonLabels", 6 },
 			{ "updateMaterialBtnList", 5 }, { "miniIconArr", 5 }, { "materialButtons", 5 }, { "statToggles", 3 }, { "statLabels", 3 },
 			{ "holderArr", 4 }, { "monsterIconHolderArr", 5 }, { "top5LeaderHolderArr", 5 }, { "top5HelperHolderArr", 5 }, { "top5usedLabelArr", 5 },
-			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 },
+			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 }, { "evolMaterialHolderList", 5 },
+			{ "mainFireBallArr", 5 }, { "emptyIconArr", 5 }, { "onCardEffectArr", 5 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).
@@ -101,6 +102,11 @@ namespace Host
 					Wiring.Collider(Wiring.Add<UIButton>(menu.goBottomHolder, page.Key)).onClick.Add(new EventDelegate(() => menu.ShiftMiddleContent(content)));
 				}
 				Wiring.Collider(Wiring.Add<UIButton>(menu.titleMenu, "BackButton")).onClick.Add(new EventDelegate(() => menu.BackAction(false)));
+				// the title's function button (its label the sort) opens the sorts and filters, the inventory's set (0); the guide button the assistant
+				UIButton function = Wiring.Collider(Wiring.Add<UIButton>(menu.titleMenu, "FunctionButton"));
+				menu.functionButtonLabel.transform.parent = function.transform;
+				function.onClick.Add(new EventDelegate(() => Get<FilterSortingController>().Show(0)));
+				menu.guiderButton.Init(GameTools.CreateCallback(() => Live2DManager.GetInstance().Show()));
 			};
 			// the event banner's page dots
 			s[typeof(EventBannerRoot)] = c =>
@@ -162,6 +168,10 @@ namespace Host
 					if (same != null && same.FieldType == f.FieldType && typeof(Component).IsAssignableFrom(f.FieldType))
 						f.SetValue(a, same.GetValue(i));
 				}
+				// each result's words play their animation; the evolve button's label blinks its warning
+				foreach (GameObject w in a.completeWordings)
+					Wiring.Add<Animator>(w, "Wording");
+				i.confirmEvolBtn.uiLabel = (UILabel)wiring.Part(i.confirmEvolBtn, "MhLabel", typeof(MHLabel));
 			};
 			// the news line's ends
 			s[typeof(MarqueeMessage)] = c =>
@@ -176,6 +186,8 @@ namespace Host
 			s[typeof(L2DQnAQ)] = c => c.gameObject.AddComponent<UIWidget>();
 			s[typeof(BattleResultController)] = c => ((BattleResultController)c).bottomPanel.gameObject.AddComponent<UIScrollView>();
 			s[typeof(Live2DManager)] = c => ShapeLive2D((Live2DManager)c);
+			// the enhancement's 3D camera: its mask darkens the card
+			s[typeof(UpgradeEffectStarter)] = c => (((UpgradeEffectStarter)c).mask = Wiring.Add<MeshRenderer>(c.gameObject, "Mask")).material = new Material((Shader)null);
 		}
 
 		public static T Get<T>() where T : Component
@@ -199,6 +211,7 @@ namespace Host
 			l2d.uIFront = Wiring.Child(ui, "Front");
 			l2d.commonPage = Wiring.Child(ui, "Front/CommonPage");
 			l2d.commonPage.AddComponent<UIWidget>();
+			l2d.commInventoryButton.transform.SetParent(l2d.commonPage.transform, false);
 			Wiring.Child(l2d.commonPage, "BottomAnchor");
 			l2d.topCommonTextBlock = Wiring.Add<UIWidget>(l2d.commonPage, "TopTextBoard");
 			GameObject board = l2d.topCommonTextBlock.gameObject;
@@ -215,6 +228,10 @@ namespace Host
 				w.gameObject.AddComponent<TweenAlpha>();
 			foreach (Component w in new Component[] { l2d.topDVAnchor, l2d.invItemUseAdjScrollnConfirm, l2d.invCombPreviewScrollnConfirm, l2d.confirmOption })
 				w.gameObject.AddComponent<UIPlayTween>();
+			// the potion's give/confirm panel turns, then takes touches again; the gift flies with the item's icon
+			Wiring.Tween(l2d.invItemUseAdjScrollnConfirm.GetComponent<UIPlayTween>(), l2d, "InvItemUseAdjBoxColliderEnable");
+			GameObject gift = Wiring.Child(Wiring.Asset("Live2D/Effect/Live2D_Gift"), "Icon");
+			if (gift.GetComponent<UISprite>() == null) gift.AddComponent<UISprite>();
 			foreach (Component w in new Component[] { l2d.invItemUseAdjPlus, l2d.invItemUseAdjMinus, l2d.invCombPreviewPlus, l2d.invCombPreviewMinus })
 				w.gameObject.AddComponent<MHPlaySound>();
 			l2d.invItemUseAdjSendButton.gameObject.AddComponent<UIButton>();
@@ -239,7 +256,7 @@ namespace Host
 			l2d.chatBot.expressionFiles = Enum.GetNames(typeof(L2DExpression)).Select((e, i) => new TextAsset("{\"params\":[{\"id\":\"PARAM_MOUTH_FORM\",\"val\":" + i + ",\"calc\":\"set\"}]}")).ToArray();
 			Wiring.Taps(l2d, "Content/CloseButton:OnCloseButtonClicked", "Content/HelpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
 				"getOption:RR_OnGetButtonClicked", "confirmOption:RR_OnConfirmButtonClicked", "invItemUseAdjSendButton:InvOnItemUseAdjSendClicked",
-				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked");
+				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked", "commInventoryButton:OnInventoryButtonClicked", "invItemUseAdjBoxColliderConfirm:InvOnItemUseAdjConfirmClicked");
 
 			GameObject qna = Wiring.Asset("Live2D/Live2DQnA");
 			if (qna.GetComponent<L2DQnARoot>() != null) return;
@@ -294,6 +311,10 @@ namespace Host
 		{
 			wiring.Prefab<SimpleButton>("Prefabs/Buttons/Button3");
 			wiring.Prefab<AmplificationUI>("Prefabs/Amplification/AmplificationUI");
+			wiring.Prefab<UpgradeEffectStarter>("Prefabs/UpgradeEffAni/3DCamera");
+			// the enhancement's effects: the front flash's three words, the exp bar's glow and its tip
+			foreach (string part in new[] { "UI_part3_C_Front/0", "UI_part3_C_Front/1", "UI_part3_C_Front/2", "UI_part5_bar/0", "UI_part5_bar/1" })
+				Wiring.Child(Wiring.Asset("Prefabs/UpgradeEffAni/" + part.Split('/')[0]), part.Split('/')[1]);
 			wiring.Prefab<LuckyDraw.LuckyDrawManager>("LuckyDraw/LuckyDrawScene");
 			wiring.Prefab<CardBackground>("Scenes/Scene901");
 			// the ten brick models (LuckyDrawBrickType 0..9), quads

@@ -185,7 +185,7 @@ public class HostTests : IDisposable
 	}
 
 	// A player registered on this device (the save holds the account) whose app is then closed.
-	private static void Registered()
+	private static void Registered(Action played = null)
 	{
 		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
 		YPData.Init();
@@ -196,6 +196,7 @@ public class HostTests : IDisposable
 		for (DateTime end = DateTime.Now.AddSeconds(20); login == null && DateTime.Now < end; Thread.Sleep(5))
 			PlayerLoop.Step(1f / 30f);
 		Assert.NotNull(login);
+		if (played != null) played();
 		// the app is closed: a new start reads the account from the save
 		PlayerLoop.Reset();
 		NewProcess();
@@ -221,6 +222,85 @@ public class HostTests : IDisposable
 			"--tap", "400:SmallDialog(Clone)/ConfirmButton", "--tap", "430:DrawCardButton", "--tap", "460:DrawPanelPrefab(Clone)",
 			"--tap", "490:SmallDialog(Clone)/ConfirmButton" }));
 		Assert.Equal(new[] { "system/config", "user/login", "card/setTopFav", "friend/list", "draw/diamond" }, calls);
+		Assert.Empty(errors);
+	}
+
+	// The exceptions the game logs from here on.
+	private static List<string> Exceptions()
+	{
+		List<string> errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) =>
+		{
+			if (type == LogType.Exception) errors.Add(text + stack);
+		};
+		return errors;
+	}
+
+	// The README's enhancement: a card drawn at the lucky draw is merged into the first card from its profile's enhance button;
+	// the server's merge raises the card's level and the page's animation plays to its end.
+	[Fact]
+	public void AnEnhancedCardRisesInLevelAndItsAnimationPlaysToTheEnd()
+	{
+		StartServer();
+		Registered();
+		List<string> errors = Exceptions();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "250", "--tap", "100",
+			"--tap", "160:DrawCardButton", "--tap", "190:DrawPanelPrefab(Clone)", "--tap", "220:SmallDialog(Clone)/ConfirmButton" }));
+		Until(() => CardView.GetInstance().closeButton.isEnabled);
+		Play("--frames", "420", "--tap", "180:CardView/CloseButton", "--tap", "240:InventoryButton", "--tap", "280:CardButton_0", "--tap", "310:Buttons1",
+			"--tap", "360:CardButton_10", "--tap", "390:ConfirmUpgradeBtn");
+		InventoryController inventory = InventoryController.GetInstance();
+		Until(() => YPData.userData.cardDic[1].level > 1 && inventory.confirmUpgradeBtn.uiLabel.text == "LABEL_CONTINUE");
+		Assert.Equal(5, YPData.userData.cardDic.Count);
+		Assert.Empty(errors);
+	}
+
+	// The README's evolution: the profile's evolve button opens the evolve page with the card, what it becomes and its materials.
+	[Fact]
+	public void TheEvolveButtonOpensTheEvolvePage()
+	{
+		StartServer();
+		Registered();
+		List<string> errors = Exceptions();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "280", "--tap", "100", "--tap", "160:InventoryButton", "--tap", "190:CardButton_0", "--tap", "220:Buttons2" }));
+		InventoryController inventory = InventoryController.GetInstance();
+		Assert.Equal(MenuContent.Inventory4, MenuController.GetInstance().currentView);
+		Assert.Equal("[B0B0B0]No.4[-] MonsterName_4", inventory.cardBNameLabel.text);
+		Assert.Equal(5, inventory.evolMaterialBtnList.Count);
+		Assert.Empty(errors);
+	}
+
+	// The README's sort and filter: the inventory's function button opens them; the fire filter leaves the fire card, whose
+	// profile the first card button then opens.
+	[Fact]
+	public void TheInventorysFunctionButtonOpensTheSortsAndAFilter()
+	{
+		StartServer();
+		Registered();
+		List<string> errors = Exceptions();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "340", "--tap", "100", "--tap", "160:InventoryButton", "--tap", "200:FunctionButton",
+			"--tap", "230:ChangeFilterBtn", "--tap", "250:FilterBtnList1", "--tap", "280:FilterSortingController/ConfirmBtn", "--tap", "310:CardButton_0" }));
+		Assert.Equal(9, FilterSortingController.GetInstance().sortBtnDic.Count);
+		Assert.Equal(new[] { AttributeType.Fire }, CardGridController.GetInstance().gridView.gridCardList.Select(c => c.card.attribute));
+		Assert.Equal(6, InventoryController.GetInstance().selectedCard.monsterId);
+		Assert.Empty(errors);
+	}
+
+	// The README's assistant: a player who spent stamina on the second floor opens the assistant by the guide button, her item
+	// page by her inventory button, and gives her a stamina potion: the server's item/use restores the stamina.
+	[Fact]
+	public void TheAssistantsItemPageGivesAStaminaPotion()
+	{
+		StartServer();
+		Registered();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "150", "--tap", "100" }));
+		SocialRig.ClearFirstFloor(true);
+		int stamina = YPData.userData.stamina;
+		List<string> errors = Exceptions();
+		Play("--frames", "240", "--tap", "0:GuiderButton", "--tap", "90:CommInventoryButton", "--tap", "150:L2DInvSmallItemContainer(Clone)",
+			"--tap", "180:InvItemUseAdjSendButton", "--tap", "210:InvItemUseAdjBoxColliderConfirm");
+		Until(() => YPData.userData.itemData.GetUserItemFromId(12).count == 2);
+		Assert.Equal(stamina + 10, YPData.userData.stamina);
 		Assert.Empty(errors);
 	}
 }
