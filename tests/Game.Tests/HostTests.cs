@@ -185,7 +185,7 @@ public class HostTests : IDisposable
 	}
 
 	// A player registered on this device (the save holds the account) whose app is then closed.
-	private static void Registered(Action played = null)
+	private static void Registered()
 	{
 		new GameObject("LogForDontDestroy").AddComponent<LogForDontDestroy>();
 		YPData.Init();
@@ -196,7 +196,6 @@ public class HostTests : IDisposable
 		for (DateTime end = DateTime.Now.AddSeconds(20); login == null && DateTime.Now < end; Thread.Sleep(5))
 			PlayerLoop.Step(1f / 30f);
 		Assert.NotNull(login);
-		if (played != null) played();
 		// the app is closed: a new start reads the account from the save
 		PlayerLoop.Reset();
 		NewProcess();
@@ -246,6 +245,7 @@ public class HostTests : IDisposable
 		List<string> errors = Exceptions();
 		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "250", "--tap", "100",
 			"--tap", "160:DrawCardButton", "--tap", "190:DrawPanelPrefab(Clone)", "--tap", "220:SmallDialog(Clone)/ConfirmButton" }));
+		// the drawn card's view is closed once the draw's bricks have fallen
 		Until(() => CardView.GetInstance().closeButton.isEnabled);
 		Play("--frames", "420", "--tap", "180:CardView/CloseButton", "--tap", "240:InventoryButton", "--tap", "280:CardButton_0", "--tap", "310:Buttons1",
 			"--tap", "360:CardButton_10", "--tap", "390:ConfirmUpgradeBtn");
@@ -293,10 +293,11 @@ public class HostTests : IDisposable
 	{
 		StartServer();
 		Registered();
+		List<string> errors = Exceptions();
 		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "150", "--tap", "100" }));
+		// the first floor cleared and the second entered on the server (its stamina spent), as run 7 does from the world map
 		SocialRig.ClearFirstFloor(true);
 		int stamina = YPData.userData.stamina;
-		List<string> errors = Exceptions();
 		Play("--frames", "240", "--tap", "0:GuiderButton", "--tap", "90:CommInventoryButton", "--tap", "150:L2DInvSmallItemContainer(Clone)",
 			"--tap", "180:InvItemUseAdjSendButton", "--tap", "210:InvItemUseAdjBoxColliderConfirm");
 		Until(() => YPData.userData.itemData.GetUserItemFromId(12).count == 2);
