@@ -76,8 +76,22 @@ namespace Host
 					panel.SetActive(false);
 				}
 				Wiring.Taps(gui, "stopDragButton:StopDragging");
+				// the team's icons are named by their place in the team (a tap reads it); the information panel waits hidden
+				for (int i = 0; i < gui.charIcon.Length; i++)
+					gui.charIcon[i].name = i.ToString();
+				gui.goCharInformationPanel.SetActive(false);
+				// the stop button waits where its tween starts, out of sight
+				gui.stopDragButtonMoveTween = 0f;
 			};
-			s[typeof(SkillConfirmDialog)] = c => Wiring.Taps(c, "confirmButton:SkillConfirmButtonClick", "CancelButton:SkillCancelButtonClick");
+			// the skill dialog's parts are on its panel, hidden until a skill is asked for
+			s[typeof(SkillConfirmDialog)] = c =>
+			{
+				SkillConfirmDialog dialog = (SkillConfirmDialog)c;
+				Wiring.Taps(c, "confirmButton:SkillConfirmButtonClick", "CancelButton:SkillCancelButtonClick");
+				foreach (Transform t in c.transform)
+					if (t != dialog.goDialog.transform) t.SetParent(dialog.goDialog.transform, false);
+				dialog.goDialog.SetActive(false);
+			};
 			s[typeof(PauseMenuController)] = c => Wiring.Taps(c, "GoPausePanel/ResumeButton:ClosePauseMenu");
 			// the tutorial's hints wait hidden
 			s[typeof(BattleTutorialController)] = c =>

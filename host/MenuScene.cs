@@ -49,8 +49,8 @@ namespace Host
 			// a singleton not in the scene is not a part: the scene's own (or the boot's) is the one
 			wiring.isPart = t => t.GetMethod("GetInstance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) == null;
 			wiring.isAsset = f => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name == "announcementItem";
-			// a grid's own children are its buttons: what its fields point at sits beside it
-			wiring.place = c => c is MHGridView ? c.transform.parent : c.transform;
+			// a grid's own children are its buttons: what its fields point at sits beside it; the assistant's parts are in its content
+			wiring.place = c => c is MHGridView ? c.transform.parent : c is Live2DManager && ((Live2DManager)c).content != null ? ((Live2DManager)c).content.transform : c.transform;
 			foreach (string field in new[] { "Live2DManager.qnAPage", "Live2DManager.qaScript", "Live2DManager.topQuestionLabel", "Live2DManager.backButton", "Live2DManager.qnAButtonPrefab",
 				"Live2DManager.qnAScrollView", "Live2DManager.topTextScript", "L2DQnAQ.parentQ", "L2DQnAQ.follow", "MenuMainController.dialog" })
 				wiring.unset.Add(field);
@@ -170,12 +170,21 @@ namespace Host
 				((MarqueeMessage)c).positionRight.localPosition = new Vector3(300f, 0f, 0f);
 				Wiring.Taps(c, "closeButton:OnCloseButtonClicked");
 			};
-			// the lucky draw's opening animations take two seconds
+			// the lucky draw's opening animations take two seconds and leave the camera before the turntable (the game puts the
+			// camera 1000 to the right of it); a brick is touched by its collider
 			s[typeof(LuckyDraw.LDTurnTable)] = c => ((LuckyDraw.LDTurnTable)c).self.AddComponent<Animation>().clip = new AnimationClip { name = "open", length = 2f };
-			s[typeof(LuckyDraw.LDCamera)] = c => ((LuckyDraw.LDCamera)c).cameraAnimationClip1.length = ((LuckyDraw.LDCamera)c).cameraAnimationClip2.length = 2f;
+			s[typeof(LuckyDraw.LDCamera)] = c =>
+			{
+				LuckyDraw.LDCamera camera = (LuckyDraw.LDCamera)c;
+				camera.cameraAnimationClip1.length = camera.cameraAnimationClip2.length = 2f;
+				camera.cameraInstance.transform.localPosition = new Vector3(-1000f, 3f, -8f);
+			};
+			s[typeof(LuckyDraw.LDBrick)] = c => ((LuckyDraw.LDBrick)c).colliderObject.AddComponent<BoxCollider>().size = new Vector3(1.1f, 0.385f, 1f);
 			s[typeof(L2DQnAQ)] = c => c.gameObject.AddComponent<UIWidget>();
 			s[typeof(BattleResultController)] = c => ((BattleResultController)c).bottomPanel.gameObject.AddComponent<UIScrollView>();
 			s[typeof(Live2DManager)] = c => ShapeLive2D((Live2DManager)c);
+			// the battle button is on the battle's preview
+			s[typeof(WorldMapController)] = c => ((WorldMapController)c).enterBattleBtn.transform.SetParent(((WorldMapController)c).goBattlePreview.transform, false);
 		}
 
 		public static T Get<T>() where T : Component

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -17,6 +18,8 @@ namespace Host
 		public List<KeyValuePair<int, string>> inputs = new List<KeyValuePair<int, string>>();
 		// frame -> the GameObject a finger drags sideways out of the tower, from that frame on
 		public List<KeyValuePair<int, string>> drags = new List<KeyValuePair<int, string>>();
+		// frame -> the GameObject a finger touches (down on that frame, up on the next)
+		public List<KeyValuePair<int, string>> touches = new List<KeyValuePair<int, string>>();
 
 		public static Options Parse(string[] args)
 		{
@@ -33,11 +36,12 @@ namespace Host
 					case "--tap":
 					case "--text":
 					case "--drag":
+					case "--touch":
 						int colon = value.IndexOf(':');
 						string what = colon < 0 ? "" : value.Substring(colon + 1);
 						if (args[i] == "--text" && what.IndexOf('=') < 0) throw new ArgumentException("--text <frame>:<UIInput object>=<text>");
-						if (args[i] == "--drag" && what.Length == 0) throw new ArgumentException("--drag <frame>:<GameObject>");
-						(args[i] == "--drag" ? o.drags : o.inputs).Add(new KeyValuePair<int, string>(int.Parse(colon < 0 ? value : value.Substring(0, colon)), what));
+						if ((args[i] == "--drag" || args[i] == "--touch") && what.Length == 0) throw new ArgumentException(args[i] + " <frame>:<GameObject>");
+						(args[i] == "--drag" ? o.drags : args[i] == "--touch" ? o.touches : o.inputs).Add(new KeyValuePair<int, string>(int.Parse(colon < 0 ? value : value.Substring(0, colon)), what));
 						break;
 					default: throw new ArgumentException("unknown option " + args[i]);
 				}
@@ -55,7 +59,7 @@ namespace Host
 			catch (Exception e)
 			{
 				if (e.Message.Length > 0) Console.Error.WriteLine(e.Message);
-				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]... [--drag <frame>:<GameObject>]...");
+				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]... [--drag <frame>:<GameObject>]... [--touch <frame>:<GameObject>]...");
 				return 2;
 			}
 			Console.WriteLine("[host] server " + APIConfig.serverUrl + ", save folder " + Application.persistentDataPath);
@@ -86,7 +90,9 @@ namespace Host
 				foreach (KeyValuePair<int, string> input in o.inputs)
 					if (input.Key == frame) Give(input.Value);
 				for (int i = 0; i < o.drags.Count; i++)
-					Drag(i, frame - o.drags[i].Key, o.drags[i].Value, fingers);
+					Drag(i, frame - o.drags[i].Key, o.drags[i].Value, fingers, 6);
+				for (int i = 0; i < o.touches.Count; i++)
+					Drag(o.drags.Count + i, frame - o.touches[i].Key, o.touches[i].Value, fingers, 1);
 				PlayerLoop.Step(dt);
 				PrintScreen();
 				int wait = (int)((frame + 1) * dt * 1000f - clock.ElapsedMilliseconds);
@@ -95,19 +101,59 @@ namespace Host
 			return frame;
 		}
 
-		// A finger down on the object's place on the screen (step 0), sideways out of the tower, and up (step 6).
-		static void Drag(int finger, int step, string name, Dictionary<int, Vector2> fingers)
+		// A finger down on the object's place on the screen (step 0), sideways out of the tower, and up (step 6); a touch is down
+		// and up on the spot (steps 0 and 1).
+		static void Drag(int finger, int step, string name, Dictionary<int, Vector2> fingers, int steps)
 		{
 			if (step == 0)
 			{
-				GameObject go = GameObject.Find(name);
+				GameObject go = Find(name);
 				if (go == null) Console.WriteLine("[host] no active GameObject " + name);
-				// a brick is seen by the tower's camera, anything else (the tutorial's hint) by the battle interface's
+				// a brick is seen by the tower's camera, anything else by the camera that sees it or (the tutorial's hint) by the battle interface's
 				else if (go.GetComponent<FSTower.FSTowerBlock>() != null) fingers[finger] = go.GetComponent<FSTower.FSTowerBlock>().GetScreenPoint();
-				else fingers[finger] = Battle2DGui.GetInstance().GetOrthoCamera().WorldToScreenPoint(go.transform.position);
+				else
+				{
+					Camera camera = Seeing(go) ?? (Battle2DGui.GetInstance() != null ? Battle2DGui.GetInstance().GetOrthoCamera() : null);
+					if (camera == null) Console.WriteLine("[host] no camera sees " + name);
+					else fingers[finger] = camera.WorldToScreenPoint(go.transform.position);
+				}
 			}
-			if (step < 0 || step > 6 || !fingers.ContainsKey(finger)) return;
-			Input.SetTouches(new Touch { fingerId = finger + 1, position = fingers[finger] + new Vector2(60f * step, 0f), phase = step == 0 ? TouchPhase.Began : step == 6 ? TouchPhase.Ended : TouchPhase.Moved });
+			if (step < 0 || step > steps || !fingers.ContainsKey(finger)) return;
+			Input.SetTouches(new Touch { fingerId = finger + 1, position = fingers[finger] + new Vector2(steps > 1 ? 60f * step : 0f, 0f), phase = step == 0 ? TouchPhase.Began : step == steps ? TouchPhase.Ended : TouchPhase.Moved });
+		}
+
+		// The camera that sees the object: of the cameras under its nearest parent that holds any, the front one whose culling mask
+		// holds the object's layer.
+		static Camera Seeing(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				Camera seeing = t.GetComponentsInChildren<Camera>().Where(c => (c.cullingMask & 1 << go.layer) != 0).OrderBy(c => c.depth).LastOrDefault();
+				if (seeing != null) return seeing;
+			}
+			return null;
+		}
+
+		// The object of "<name or path>#<n>": the n-th active one of that name or path in hierarchy order (plain: the first).
+		static GameObject Find(string what)
+		{
+			int hash = what.LastIndexOf('#'), n;
+			if (hash < 0 || !int.TryParse(what.Substring(hash + 1), out n)) n = 1;
+			else what = what.Substring(0, hash);
+			List<GameObject> found = new List<GameObject>();
+			foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+				if (root.parent == null) Find(root, what.Split('/'), found);
+			return n >= 1 && n <= found.Count ? found[n - 1] : null;
+		}
+
+		static void Find(Transform t, string[] path, List<GameObject> found)
+		{
+			int i = path.Length - 1;
+			Transform up = t;
+			for (; i >= 0 && up != null && up.name == path[i]; i--) up = up.parent;
+			if (i < 0 || i == 0 && path[0].Length == 0 && up == null) found.Add(t.gameObject);
+			foreach (Transform child in t)
+				if (child.gameObject.activeInHierarchy) Find(child, path, found);
 		}
 
 		static readonly Dictionary<UILabel, string> _shown = new Dictionary<UILabel, string>();
@@ -128,7 +174,7 @@ namespace Host
 		{
 			Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
 			int eq = what.IndexOf('=');
-			GameObject go = what.Length == 0 ? null : GameObject.Find(eq < 0 ? what : what.Substring(0, eq));
+			GameObject go = what.Length == 0 ? null : Find(eq < 0 ? what : what.Substring(0, eq));
 			if (what.Length == 0)
 			{
 				Input.mousePosition = centre;

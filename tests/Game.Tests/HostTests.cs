@@ -223,4 +223,78 @@ public class HostTests : IDisposable
 		Assert.Equal(new[] { "system/config", "user/login", "card/setTopFav", "friend/list", "draw/diamond" }, calls);
 		Assert.Empty(errors);
 	}
+
+	// The exceptions the game logs from now on.
+	private static List<string> Exceptions()
+	{
+		List<string> errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
+		return errors;
+	}
+
+	// README's run 4: past the first floor, the player goes from the world map to the second floor (the battle button is on the
+	// preview, not there before it), drags its bricks by their place in the tower (the bottom one too) to the floor's end, and
+	// comes to the result.
+	[Fact]
+	public void ThePlayerDragsTheSecondFloorsBricksToItsEnd()
+	{
+		StartServer();
+		NewPlayerToTheFirstFloor();
+		Play("--frames", "30", "--drag", "0:GoMask");
+		Until(() => HintOnWave(1));
+		Play("--frames", "30", "--drag", "0:GoMask");
+		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
+			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
+		List<string> errors = Exceptions();
+		Play("--frames", "220", "--tap", "0:QuestButton", "--tap", "20:EnterBattleBtn", "--tap", "40:StageButtonPrefab(Clone)", "--tap", "70:FloorOptionButton2_0",
+			"--tap", "130:HelperOptionButton_0", "--tap", "190:EnterBattleBtn");
+		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
+		Assert.Equal(2, YPData.curFloorData.floorId);
+		FSTower.FSTowerController tower = FSTower.FSTowerController.GetInstance();
+		FSTower.FSTowerBlock bottom = tower.towerBlocks[0];
+		Play("--frames", "10", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#1");
+		Assert.NotSame(bottom, tower.towerBlocks[0]);
+		// the player drags a brick between two of one colour when the tower has one, else the next one up
+		for (int i = 0; i < 1200 && !YPData.floors.completedFloorIdList.Contains(2); i++)
+		{
+			List<BlockType> t = tower != null ? tower.towerBlocks.ConvertAll(b => b.property.type) : new List<BlockType>();
+			int k = Enumerable.Range(1, Math.Max(0, t.Count - 2)).FirstOrDefault(j => t[j - 1] == t[j + 1] && (j > 1 && t[j - 2] == t[j - 1] || j + 2 < t.Count && t[j + 2] == t[j + 1]));
+			Play("--frames", "15", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#" + (k > 0 ? k + 1 : i % 8 + 2));
+		}
+		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
+		Assert.Contains(2, YPData.floors.completedFloorIdList);
+		Assert.Empty(errors);
+	}
+
+	// README's run 5: in the battle the leader's icon, named by its place in the team as the game reads it, is tapped: its charged
+	// skill asks to be confirmed, and the confirm casts it (its cooldown starts over).
+	[Fact]
+	public void TheLeadersIconCastsItsChargedSkillAfterTheConfirm()
+	{
+		StartServer();
+		NewPlayerToTheFirstFloor();
+		List<string> errors = Exceptions();
+		TeammateData leader = TeamController.GetInstance().GetTeammate(0);
+		leader.CurrentSkillCD = leader.LongestSkillCD;
+		Play("--frames", "30", "--tap", "0:Battle2DGui/0");
+		Assert.True(Battle2DGui.GetInstance().skillConfirmDialog.goDialog.activeInHierarchy);
+		Play("--frames", "30", "--tap", "0:GoDialog/ConfirmButton");
+		Assert.Equal(0, leader.CurrentSkillCD);
+		Assert.Empty(errors);
+	}
+
+	// README's run 6: the friend machine's ten draws; a finger touches a brick of the draw's tower, seen by the draw's camera, and
+	// the reveal ends in the result dialog with the ten cards.
+	[Fact]
+	public void ATouchedBrickOfTheLuckyDrawRevealsTheTenCards()
+	{
+		StartServer();
+		Registered();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "300", "--tap", "100", "--tap", "160:DrawCardButton", "--tap", "200:DrawPanelPrefab(Clone)#2",
+			"--tap", "260:ThreeButtonDialog(Clone)/Function2" }));
+		Until(() => LuckyDraw.LuckyDrawManager.GetInstance() != null && LuckyDraw.LuckyDrawManager.GetInstance().brickControl.state == LuckyDraw.LDBrickControllerState.WaitTouch);
+		Play("--frames", "2", "--touch", "0:LDBrick(Clone)#4");
+		Until(() => DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>() != null);
+		Assert.Equal(10, DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
+	}
 }
