@@ -210,11 +210,7 @@ public class SkillBattleTests : IDisposable
 		leader.Card.monster.activeSkillList[0] = MonsterDB.activeSkills[9];
 		leader.CurrentSkillCD = leader.LongestSkillCD;
 		YPData.setting.isSkillConfirm = false;
-		// In the scene the icons are named by team index, the information panel and the confirm dialog start hidden.
 		GameObject icon = Battle2DGui.GetInstance().charIcon[0].gameObject;
-		icon.name = "0";
-		Battle2DGui.GetInstance().goCharInformationPanel.SetActive(false);
-		Battle2DGui.GetInstance().skillConfirmDialog.goDialog.SetActive(false);
 		int hp = EnemiesHp();
 		Battle2DGui.GetInstance().ActivateCharSkill(icon);
 		Assert.True(TestEngine.RunUntil(() => EnemiesHp() < hp, 300));
