@@ -105,10 +105,12 @@ namespace Host
 
 		public static T Get<T>() where T : Component { return (T)wiring.scene.Find(c => c is T); }
 
-		// The prefabs the way to battle and back loads: the door, the tower's resources, the stage scenes.
+		// The prefabs the way to battle and back loads: the door, the tower's resources, the stage scenes, the finger that shows
+		// an enemy's skill.
 		public static void LoadPrefabs()
 		{
 			wiring.Prefab<DoorOperation>("Prefabs/DoorToBattle/DoorToBattle");
+			wiring.Prefab<ShowEnemyInfoFingerScript>("Prefabs/Battle/ShowSkillFinger");
 			wiring.Prefab<TowerResources>("Tower/TowerResources");
 			wiring.Prefab<Scene1015>("Scenes/Scene1015");
 			wiring.Prefab<Scene1016>("Scenes/Scene1016");

@@ -390,7 +390,7 @@ public class HostTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	// README's run 11: in the battle the leader's icon, named by its place in the team as the game reads it, is tapped: its charged
+	// README's run 13: in the battle the leader's icon, named by its place in the team as the game reads it, is tapped: its charged
 	// skill asks to be confirmed, and the confirm casts it (its cooldown starts over).
 	[Fact]
 	public void TheLeadersIconCastsItsChargedSkillAfterTheConfirm()
@@ -407,7 +407,7 @@ public class HostTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	// README's run 12: the friend machine's ten draws; a finger touches a brick of the draw's tower, seen by the draw's camera, and
+	// README's run 8: the friend machine's ten draws; a finger touches a brick of the draw's tower, seen by the draw's camera, and
 	// the reveal ends in the result dialog with the ten cards.
 	[Fact]
 	public void ATouchedBrickOfTheLuckyDrawRevealsTheTenCards()
