@@ -80,6 +80,9 @@ namespace Host
 				for (int i = 0; i < gui.charIcon.Length; i++)
 					gui.charIcon[i].name = i.ToString();
 				gui.goCharInformationPanel.SetActive(false);
+				// the charge of a teammate's attack on all enemies, towards the one that leads its colour, is a particle effect
+				foreach (GameObject effect in gui.goFullAttackChargeEffect)
+					effect.AddComponent<ParticleSystem>();
 				// the stop button waits where its tween starts, out of sight
 				gui.stopDragButtonMoveTween = 0f;
 			};

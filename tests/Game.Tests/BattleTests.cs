@@ -195,6 +195,19 @@ public class BattleTests : IDisposable
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(2, e.currentCd));
 	}
 
+	// Job 11: a merge of five bricks is an attack on every enemy by the teammates of its colour (the leader and the Aqua Knight
+	// here), the weaker one's charge going over to the stronger one first.
+	[Fact]
+	public void AMergeOfFiveAttacksEveryEnemy()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F, N, T);
+		List<BattleEnemy> enemies = BattleRig.Enemies;
+		BattleRig.Tower.blockOpHelper.ChangeBlock(BattleRig.Tower.towerBlocks.GetRange(0, 5).ToArray(), W, false);
+		TestEngine.Frames(30);
+		PlayRound();
+		Assert.All(enemies, e => Assert.True(e.Hp < 400));
+	}
+
 	// Jobs 11 and 21: killing a wave brings the next one; killing the last wave wins: the victory shows.
 	[Fact]
 	public void KillingTheLastWaveWinsTheFloor()
