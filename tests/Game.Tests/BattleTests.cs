@@ -327,8 +327,8 @@ public class BattleTests : IDisposable
 		Assert.True(BattleRig.RunUntil(() => BattleRig.Battle.state == BattleState.WaitDrag));
 		Assert.Equal(stones - 1, YPData.userData.stone);
 		Assert.Equal(TeamController.GetInstance().TeamMaxHp, TeamController.GetInstance().Hp);
-		// the drag left waiting, a finger shows a golem's skill
-		Assert.True(TestEngine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ShowEnemyInfoFingerScript>() != null, 300));
+		// the drag left waiting, a finger shows a golem's skill (every 5 s the game picks one of five places, and may find none)
+		Assert.True(TestEngine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ShowEnemyInfoFingerScript>() != null, 3000));
 	}
 
 	// Job 21: an enemy held shows its information until it is let go.
