@@ -82,7 +82,7 @@ Zyq4qYNGcrNm+aWZJN2gvCcrRReA1Tn2FzX+AaP2Rh74B6Bu2s/O7dnV9Xiu6YDA
 			_game.url = "http://127.0.0.1:" + port + "/";
 			_serverKey.ImportFromPem(SERVER_PRIVATE_KEY);
 			_clientKey.ImportFromPem(CLIENT_PUBLIC_KEY);
-			_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			_listener.Prefixes.Add(_game.url);
 			_listener.Start();
 			Task.Run(Listen);
 		}

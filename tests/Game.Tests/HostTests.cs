@@ -103,6 +103,21 @@ public class HostTests : IDisposable
 		Until(() => Shown("GoMask"));
 	}
 
+	// The tutorial floor played by the bricks its hints show, up to the menu's result and its buttons.
+	private static void FirstFloorToTheResult()
+	{
+		Play("--frames", "30", "--drag", "0:GoMask");
+		Until(() => HintOnWave(1));
+		Play("--frames", "30", "--drag", "0:GoMask");
+		Until(ResultShown);
+	}
+
+	private static bool ResultShown()
+	{
+		return MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
+			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton;
+	}
+
 	// The tutorial's hint shows the brick to drag on that wave.
 	private static bool HintOnWave(int wave)
 	{
@@ -136,11 +151,7 @@ public class HostTests : IDisposable
 		NewPlayerToTheFirstFloor();
 		Assert.Equal("Tester", YPData.userData.displayName);
 		Assert.Equal(1, YPData.curFloorData.floorId);
-		Play("--frames", "30", "--drag", "0:GoMask");
-		Until(() => HintOnWave(1));
-		Play("--frames", "30", "--drag", "0:GoMask");
-		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
-			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
+		FirstFloorToTheResult();
 		Assert.Contains(1, YPData.floors.completedFloorIdList);
 	}
 
@@ -364,11 +375,7 @@ public class HostTests : IDisposable
 	{
 		StartServer();
 		NewPlayerToTheFirstFloor();
-		Play("--frames", "30", "--drag", "0:GoMask");
-		Until(() => HintOnWave(1));
-		Play("--frames", "30", "--drag", "0:GoMask");
-		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController != null
-			&& MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
+		FirstFloorToTheResult();
 		List<string> errors = Exceptions();
 		Play("--frames", "220", "--tap", "0:QuestButton", "--tap", "20:EnterBattleBtn", "--tap", "40:StageButtonPrefab(Clone)", "--tap", "70:FloorOptionButton2_0",
 			"--tap", "130:HelperOptionButton_0", "--tap", "190:EnterBattleBtn");
@@ -385,7 +392,7 @@ public class HostTests : IDisposable
 			int k = Enumerable.Range(1, Math.Max(0, t.Count - 2)).FirstOrDefault(j => t[j - 1] == t[j + 1] && (j > 1 && t[j - 2] == t[j - 1] || j + 2 < t.Count && t[j + 2] == t[j + 1]));
 			Play("--frames", "15", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#" + (k > 0 ? k + 1 : i % 8 + 2));
 		}
-		Until(() => MenuController.GetInstance() != null && MenuController.GetInstance().battleResultController.State == BattleResultState.ShowButton);
+		Until(ResultShown);
 		Assert.Contains(2, YPData.floors.completedFloorIdList);
 		Assert.Empty(errors);
 	}
