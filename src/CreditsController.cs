@@ -30,6 +30,12 @@ public class CreditsController : MonoBehaviour
 		}
 	}
 
+	// the page is set up from the settings menu (Init) or shifted to from the social page
+	void Start()
+	{
+		Init();
+	}
+
 	public void Init()
 	{
 		creditsLabel.text = LM.Text("LABEL_CREDITS_CONTENT", TranslationTable.MCSV);

@@ -125,6 +125,11 @@ public class ShopController : MenuSceneSingleton<ShopController>
 		drawCardMask.gameObject.SetActive(true);
 		LuckyDrawSettings settings = LuckyDrawSettings.CreateTemplate(cards.Length == 1, type);
 		settings.drawCards = cards;
+		// the last draw's manager stays after its end (its card view may still call it): the new draw loads a new one
+		if (LuckyDrawManager.GetInstance() != null)
+		{
+			LuckyDrawManager.DestoryInstance();
+		}
 		LuckyDrawManager.LoadInstance().StartLuckyDraw(settings);
 	}
 

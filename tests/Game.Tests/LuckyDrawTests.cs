@@ -48,17 +48,36 @@ public class LuckyDrawTests : IDisposable
 		Assert.True(CardView.GetInstance().isShowing);
 		Assert.Equal(drawn.monsterId, CardView.GetInstance().id);
 
-		// past the reveal: a white flash at the brick, the draw's end; the card view's close button leads back to the machines
+		// past the reveal: a white flash at the brick, the draw's end; the card view's close button leads back to the machines,
+		// where the stone machine draws again
 		SocialRig.Until(() => bricks.state == LDBrickControllerState.Disable && CardView.GetInstance().closeButton.isEnabled);
 		UICamera.Click(CardView.GetInstance().closeButton.gameObject, Vector2.zero);
 		SocialRig.Until(() => !CardView.GetInstance().isShowing);
 		Assert.Equal(3, SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>().Length);
 		Assert.Null(SocialRig.Current<BaseDialog>());
+		StoneDrawShowsItsCard();
 		SocialRig.NoErrors();
 	}
 
+	// A stone draw in the same visit to the draw page: the last draw's manager has gone, a new one reveals the card.
+	private static void StoneDrawShowsItsCard()
+	{
+		LuckyDrawManager last = LuckyDrawManager.GetInstance();
+		SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>()[0].OnClick();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		MenuRig.Click(SocialRig.Current<SmallDialog>().confirmButton);
+		SocialRig.Until(() => LuckyDrawManager.GetInstance() != null && LuckyDrawManager.GetInstance() != last);
+		Card drawn = LuckyDrawManager.GetInstance().settings.drawCards.Single();
+		LuckyDrawBrickController bricks = LuckyDrawManager.GetInstance().brickControl;
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.WaitTouch);
+		bricks.SelectedBrickIndex(bricks.towerBricks[3]);
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.ShowCard);
+		Assert.Equal(drawn.monsterId, CardView.GetInstance().id);
+	}
+
 	// Job 27: with enough friend points the friend machine offers ten draws; the server's ten cards come for ten prices, the bricks
-	// reveal them and the draw ends in the result dialog, a card for each.
+	// reveal them and the draw ends in the result dialog, a card for each; its back button leads to the machines, where a stone
+	// draw shows its card.
 	[Fact]
 	public void TenFriendPointDrawsEndInTheResultDialogWithTheirCards()
 	{
@@ -80,6 +99,10 @@ public class LuckyDrawTests : IDisposable
 		bricks.SelectedBrickIndex(bricks.towerBricks[3]);
 		SocialRig.Until(() => SocialRig.Current<RewardCardDialog>() != null);
 		Assert.Equal(10, SocialRig.Current<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
+		// the dialog's back button leads to the machines again
+		MenuRig.Click(SocialRig.Child(SocialRig.Current<RewardCardDialog>().gameObject, "BackButton").transform);
+		SocialRig.Until(() => SocialRig.Current<BaseDialog>() == null && SocialRig.Get<MenuController>().currentView == MenuContent.DrawCard1);
+		StoneDrawShowsItsCard();
 		SocialRig.NoErrors();
 	}
 

@@ -307,6 +307,22 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
+	// The social page's developer button opens the credits, whose text scrolls up.
+	[Fact]
+	public void DeveloperButtonShowsTheScrollingCredits()
+	{
+		SocialRig.Menu();
+		SocialRig.Page(MenuContent.Social1);
+		SocialRig.Get<SocialController>().developerBtn.OnClick();
+		SocialRig.Until(() => SocialRig.Get<MenuController>().currentView == MenuContent.Credits);
+		UILabel credits = SocialRig.Get<CreditsController>().creditsLabel;
+		Assert.Equal("LABEL_CREDITS_CONTENT", credits.text);
+		float y = credits.transform.localPosition.y;
+		TestEngine.Frames(10);
+		Assert.True(credits.transform.localPosition.y > y);
+		SocialRig.NoErrors();
+	}
+
 	// The reward page's row of the prize with that name.
 	static NormalOptionButton RewardRow(string name)
 	{
