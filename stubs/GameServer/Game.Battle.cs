@@ -16,7 +16,7 @@ namespace GameServer
 		{
 			JToken npc = _data["npcHelper"];
 			MonsterRow m = _data.monsters[(int)npc["monsterId"]];
-			return new CardState { cardId = (int)npc["cardId"], monsterId = m.id, exp = m.LevelToExp(m.maxLevel), skillLevel = m.skillCap };
+			return new CardState { cardId = (int)npc["cardId"], monsterId = m.id, exp = m.LevelToExp(m.maxLevel), skillLevel = m.skillCap, skillExp = SKILL_EXP[m.skillCap - 1] };
 		}
 
 		// cardId#monsterId#exp#level#skillLevel#awakeLevel#skillExp#atkAP#hpAP#recAP

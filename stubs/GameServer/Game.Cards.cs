@@ -8,6 +8,9 @@ namespace GameServer
 {
 	public partial class Game
 	{
+		// The skill exp each skill level starts at (CardView.activeSkillLvUpTable: level 2 from 1, level 3 from 3, ...).
+		private static readonly int[] SKILL_EXP = { 0, 1, 3, 6, 10, 14, 19, 24, 30, 36, 42, 49, 56, 63, 71 };
+
 		// Materials: the player's cards, not the target, not in a team.
 		private List<CardState> Materials(User u, IEnumerable<int> ids, int targetId)
 		{
@@ -38,7 +41,7 @@ namespace GameServer
 
 		// The game's merge (InventoryController.CalculateMergeExp, GameMaths.MergeCoin): each material gives its merge exp,
 		// half as much again for the target's attribute, for 100 coins times the target's level; a lucky merge gives 1.5 or 2 times.
-		// A material of the same monster raises the skill level.
+		// A material of the same monster gives one skill exp; the skill level is the one that exp reaches, up to the monster's cap.
 		private JObject CardMerge(JObject r, User u)
 		{
 			CardState target = OwnCard(u, I(r, "sourceCardId"));
@@ -56,7 +59,8 @@ namespace GameServer
 			}
 			int roll = _random.Next(100), bonus = roll < 5 ? 3 : roll < 20 ? 2 : 1;
 			target.exp = Math.Min(m.LevelToExp(m.maxLevel), target.exp + exp * (bonus + 1) / 2);
-			target.skillLevel = Math.Min(Math.Max(1, m.skillCap), target.skillLevel + materials.Count(c => c.monsterId == target.monsterId));
+			target.skillExp += materials.Count(c => c.monsterId == target.monsterId);
+			target.skillLevel = Math.Min(Math.Max(1, m.skillCap), SKILL_EXP.Count(e => e <= target.skillExp));
 			u.coin -= cost;
 			RemoveCards(u, materials);
 			return UserBlock(u, new JObject { ["coin"] = cost, ["bonus"] = bonus, ["card"] = CardJson(target) });

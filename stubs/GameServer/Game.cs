@@ -112,6 +112,7 @@ namespace GameServer
 				case "user/preference": StorePreference(r, u); return UserBlock(u);
 				case "user/search": return Search(r, u);
 				case "user/changeLanguage": u.locale = S(r, "change_language"); return UserBlock(u);
+				case "user/changeName": return ChangeName(r, u);
 				case "user/changeCaption": u.caption = S(r, "caption").Replace('|', '/'); return UserBlock(u);
 				case "user/portfolio":
 				case "friend/portfolio": return Portfolio(r, u);
@@ -179,6 +180,16 @@ namespace GameServer
 				u.rewards.Add(new RewardEntry { id = _nextRewardId++, type = int.Parse(gift[0]), value = int.Parse(gift[1]), name = gift[2], created = Now });
 			_users[u.uid] = u;
 			return LoginReply(u, true, r);
+		}
+
+		// A new name, taken as at register: a blank one is refused.
+		private JObject ChangeName(JObject r, User u)
+		{
+			string name = S(r, "name").Replace('|', '/').Trim();
+			if (name.Length == 0)
+				throw Stop("Give a name.");
+			u.name = name;
+			return UserBlock(u);
 		}
 
 		private JObject Login(JObject r, User u)

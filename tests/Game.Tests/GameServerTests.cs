@@ -66,4 +66,23 @@ public class GameServerTests : IDisposable
 		Assert.Equal(new[] { new[] { 9, 4 }, new[] { 6, 3 }, new[] { 3, 2 }, new[] { 12, 1 } }, profile.top5UsedMonster);
 		Assert.Equal(new[] { new[] { 9, 3 }, new[] { 3, 1 } }, profile.top5LeaderMonster);
 	}
+
+	// Issue 41: a material of the card's monster gives it one skill exp, and its skill level is the one that exp reaches by the
+	// game's table (CardView: level 2 from 1, level 3 from 3); the guide lends its card at skill level 5 with 10 exp.
+	[Fact]
+	public void MergesOfTheSameMonsterRaiseTheSkillExpAndLevelByTheTable()
+	{
+		_rig.LoggedIn();
+		// the first Aqua Knight 3 alone in the teams, so the second and those of a friend draw are materials
+		int knight = YPData.userData.teamList[0][0];
+		string team = knight + ",0,0,0,0";
+		Await<ReturnJSONData.UserSyncData>(done => API.Request(APIEntry.apiUserTeamSave, new Dictionary<string, object> { { "teamList", team + "|" + team + "|" + team } }, done));
+		Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 10, done));
+		int[] materials = YPData.userData.cardDic.Values.Where(c => c.monsterId == 3 && c.cardId != knight).Select(c => c.cardId).ToArray();
+		Await<ReturnJSONData.CardMergeData>(done => APICallHelper.UpgradeMerge(knight, materials.Take(2).ToArray(), done));
+		Assert.Equal(new[] { 2, 2 }, new[] { YPData.userData.cardDic[knight].activeSkillExp, YPData.userData.cardDic[knight].activeSkillLevel });
+		Await<ReturnJSONData.CardMergeData>(done => APICallHelper.UpgradeMerge(knight, new[] { materials[2] }, done));
+		Assert.Equal(new[] { 3, 3 }, new[] { YPData.userData.cardDic[knight].activeSkillExp, YPData.userData.cardDic[knight].activeSkillLevel });
+		Assert.Equal(10, Await<FriendData[]>(done => APICallHelper.ChooseHelper(done)).Last().friendCard.activeSkillExp);
+	}
 }

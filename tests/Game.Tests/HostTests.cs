@@ -428,4 +428,21 @@ public class HostTests : IDisposable
 		Until(() => DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>() != null);
 		Assert.Equal(10, DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
 	}
+
+	// README's run 19: the profile's change-name button, a name typed and confirmed: the server keeps it (the profile's data has
+	// it); a blank name is refused with the server's message.
+	[Fact]
+	public void TheProfilesChangeNameButtonChangesThePlayersName()
+	{
+		StartServer();
+		Registered();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "400", "--tap", "100", "--tap", "160:SocialButton", "--tap", "190:ProfolioBtn",
+			"--tap", "250:ChangeNameBtn", "--text", "290:Input=Brick", "--tap", "320:SkillDialogController/ConfirmButton" }));
+		ReturnJSONData.UserPortfolioData profile = null;
+		APICallHelper.GetProfolioData(YPData.userData.uid, r => profile = r);
+		Until(() => profile != null);
+		Assert.Equal("Brick", profile.user.name);
+		Play("--frames", "90", "--tap", "0:ChangeNameBtn", "--text", "30:Input= ", "--tap", "60:SkillDialogController/ConfirmButton");
+		Assert.Equal("Give a name.", DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().messageLabel.text);
+	}
 }
