@@ -194,7 +194,12 @@ namespace Host
 			};
 			s[typeof(LuckyDraw.LDBrick)] = c => ((LuckyDraw.LDBrick)c).colliderObject.AddComponent<BoxCollider>().size = new Vector3(1.1f, 0.385f, 1f);
 			s[typeof(L2DQnAQ)] = c => c.gameObject.AddComponent<UIWidget>();
-			s[typeof(BattleResultController)] = c => ((BattleResultController)c).bottomPanel.gameObject.AddComponent<UIScrollView>();
+			// the result's buttons: the retry (the floor's battle page) and the quit (the floor list); a tap on its background skips the counting
+			s[typeof(BattleResultController)] = c =>
+			{
+				((BattleResultController)c).bottomPanel.gameObject.AddComponent<UIScrollView>();
+				Wiring.Taps(c, "retryButton:Retry", "quitButton:Quit", "goBg:Skip");
+			};
 			// the event world: its entrance on the world map; the mirror's floor list scrolls by its bar; a floor's info and the
 			// leaderboard show their parts in their frame and panel; the battle button is on the battle's preview
 			s[typeof(WorldMapController)] = c =>

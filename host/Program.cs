@@ -59,7 +59,7 @@ namespace Host
 			catch (Exception e)
 			{
 				if (e.Message.Length > 0) Console.Error.WriteLine(e.Message);
-				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]... [--drag <frame>:<GameObject>]... [--touch <frame>:<GameObject>]...");
+				Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--fps F] [--tap <frame>[:<GameObject>]]... [--text <frame>:<UIInput object>=<text>]... [--drag <frame>:<GameObject>[:left]]... [--touch <frame>:<GameObject>]...");
 				return 2;
 			}
 			Console.WriteLine("[host] server " + APIConfig.serverUrl + ", save folder " + Application.persistentDataPath);
@@ -101,10 +101,12 @@ namespace Host
 			return frame;
 		}
 
-		// A finger down on the object's place on the screen (step 0), sideways out of the tower, and up (step 6); a touch is down
-		// and up on the spot (steps 0 and 1).
+		// A finger down on the object's place on the screen (step 0), sideways out of the tower (to the left if the name ends in
+		// ":left"), and up (step 6); a touch is down and up on the spot (steps 0 and 1).
 		static void Drag(int finger, int step, string name, Dictionary<int, Vector2> fingers, int steps)
 		{
+			float side = name.EndsWith(":left") ? -60f : 60f;
+			if (side < 0f) name = name.Substring(0, name.Length - 5);
 			if (step == 0)
 			{
 				GameObject go = Find(name);
@@ -119,7 +121,7 @@ namespace Host
 				}
 			}
 			if (step < 0 || step > steps || !fingers.ContainsKey(finger)) return;
-			Input.SetTouches(new Touch { fingerId = finger + 1, position = fingers[finger] + new Vector2(steps > 1 ? 60f * step : 0f, 0f), phase = step == 0 ? TouchPhase.Began : step == steps ? TouchPhase.Ended : TouchPhase.Moved });
+			Input.SetTouches(new Touch { fingerId = finger + 1, position = fingers[finger] + new Vector2(steps > 1 ? side * step : 0f, 0f), phase = step == 0 ? TouchPhase.Began : step == steps ? TouchPhase.Ended : TouchPhase.Moved });
 		}
 
 		// The camera that sees the object: of the cameras under its nearest parent that holds any, the front one whose culling mask

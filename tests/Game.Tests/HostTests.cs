@@ -428,4 +428,38 @@ public class HostTests : IDisposable
 		Until(() => DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>() != null);
 		Assert.Equal(10, DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
 	}
+
+	// After a won floor the result's quit leads to the floor list, whose next floor is entered in the same run.
+	[Fact]
+	public void TheResultsQuitLeadsToTheFloorListAndTheNextFloorIsEntered()
+	{
+		StartServer();
+		NewPlayerToTheFirstFloor();
+		FirstFloorToTheResult();
+		List<string> errors = Exceptions();
+		Play("--frames", "180", "--tap", "0:QuitButton", "--tap", "60:FloorOptionButton2_0", "--tap", "110:HelperOptionButton_0", "--tap", "170:EnterBattleBtn");
+		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
+		Assert.Equal(2, YPData.curFloorData.floorId);
+		Assert.Empty(errors);
+	}
+
+	// A bronze brick dragged out to the left starts the leader's eliminate skill (the starter's: the tower falls faster), not the
+	// helper's on the right.
+	[Fact]
+	public void ABronzeBrickDraggedOutToTheLeftStartsTheLeadersEliminateSkill()
+	{
+		StartServer();
+		Registered();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "330", "--tap", "100", "--tap", "160:QuestButton", "--tap", "200:StageButtonPrefab(Clone)#3",
+			"--tap", "240:FloorOptionButton2_0", "--tap", "280:HelperOptionButton_0", "--tap", "320:EnterBattleBtn" }));
+		for (int i = 0; i < 600 && (BattleController.GetInstance() == null || BattleController.GetInstance().state != BattleState.PrepareBattle); i++)
+			Play("--frames", "1");
+		// the tower's first brick is a bronze one
+		FSTower.FSTowerController.GetInstance().blockDropHandler.insertDropList.Add(TowerBlockProperty.CreateFromType(BlockType.Bronze));
+		Until(() => BattleController.GetInstance().state == BattleState.WaitDrag);
+		Play("--frames", "10", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#1:left");
+		EliminateSkillManager skills = EliminateSkillManager.GetInstance();
+		Until(() => skills.leftEliminateSkill.isSkillActive);
+		Assert.False(skills.rightEliminateSkill.isSkillActive);
+	}
 }
