@@ -672,5 +672,7 @@ public class MenuController : MenuSceneSingleton<MenuController>
 		goBattleResult.SetActive(false);
 		battleResultController = null;
 		MainContentSetActive(true);
+		// the result's clean-up that calls this stops with the result: the menu's textures come back here
+		ResourcesManager.GetInstance().SwitchTextureReleaseBattle(true);
 	}
 }

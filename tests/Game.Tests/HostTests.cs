@@ -369,7 +369,7 @@ public class HostTests : IDisposable
 
 	// README's run 10: past the first floor, the player goes from the world map to the second floor (the battle button is on the
 	// preview, not there before it), drags its bricks by their place in the tower (the bottom one too) to the floor's end, and
-	// comes to the result.
+	// comes to the result, whose quit leads back to the menu and the world map.
 	[Fact]
 	public void ThePlayerDragsTheSecondFloorsBricksToItsEnd()
 	{
@@ -394,6 +394,12 @@ public class HostTests : IDisposable
 		}
 		Until(ResultShown);
 		Assert.Contains(2, YPData.floors.completedFloorIdList);
+		// the result's quit, then the world map: the third floor (the top one of the stage's list, new buttons of the pool) is entered
+		// in the same run
+		Play("--frames", "300", "--tap", "0:QuitButton", "--tap", "60:QuestButton", "--tap", "110:StageButtonPrefab(Clone)", "--tap", "160:FloorOptionButton2_3",
+			"--tap", "210:HelperOptionButton_0", "--tap", "260:EnterBattleBtn");
+		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
+		Assert.Equal(3, YPData.curFloorData.floorId);
 		Assert.Empty(errors);
 	}
 
@@ -444,20 +450,6 @@ public class HostTests : IDisposable
 		Assert.Equal("Brick", profile.user.name);
 		Play("--frames", "90", "--tap", "0:ChangeNameBtn", "--text", "30:Input= ", "--tap", "60:SkillDialogController/ConfirmButton");
 		Assert.Equal("Give a name.", DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().messageLabel.text);
-	}
-
-	// After a won floor the result's quit leads to the floor list, whose next floor is entered in the same run.
-	[Fact]
-	public void TheResultsQuitLeadsToTheFloorListAndTheNextFloorIsEntered()
-	{
-		StartServer();
-		NewPlayerToTheFirstFloor();
-		FirstFloorToTheResult();
-		List<string> errors = Exceptions();
-		Play("--frames", "180", "--tap", "0:QuitButton", "--tap", "60:FloorOptionButton2_0", "--tap", "110:HelperOptionButton_0", "--tap", "170:EnterBattleBtn");
-		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
-		Assert.Equal(2, YPData.curFloorData.floorId);
-		Assert.Empty(errors);
 	}
 
 	// A bronze brick dragged out to the left starts the leader's eliminate skill (the starter's: the tower falls faster), not the
