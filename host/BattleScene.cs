@@ -48,7 +48,14 @@ namespace Host
 			scripts["multitudeAttackEffects"] = typeof(MultitudeAttackEffectScript);
 			scripts["goEnemySkillSubTitle"] = typeof(UILabel);
 			Dictionary<Type, Action<Component>> s = wiring.shapes;
-			s[typeof(MonsterPrefabData)] = c => c.gameObject.AddComponent<BoxCollider>();
+			// a monster's model: its skeleton (with its renderer) under the monster's first child
+			s[typeof(MonsterPrefabData)] = c =>
+			{
+				c.gameObject.AddComponent<BoxCollider>();
+				GameObject model = Wiring.Child(c.gameObject, "Model");
+				model.transform.SetAsFirstSibling();
+				((MonsterPrefabData)c).skeletonAnimation.transform.SetParent(model.transform, false);
+			};
 			// the tower's prefab: a brick model for each type (Stone looks like a basic brick), the merge effects (the upgraded one
 			// also turns bricks into copper)
 			s[typeof(TowerResources)] = c =>

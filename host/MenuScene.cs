@@ -32,7 +32,7 @@ namespace Host
 			{ "holderArr", 4 }, { "monsterIconHolderArr", 5 }, { "top5LeaderHolderArr", 5 }, { "top5HelperHolderArr", 5 }, { "top5usedLabelArr", 5 },
 			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 }, { "showRing", 8 }, { "stages", 0 },
 			{ "sptMonsterIcons", 6 }, { "sptMonsterIconFrames", 6 }, { "sptEmptyIcons", 6 }, { "evolMaterialHolderList", 5 },
-			{ "mainFireBallArr", 5 }, { "emptyIconArr", 5 }, { "onCardEffectArr", 5 },
+			{ "mainFireBallArr", 5 }, { "emptyIconArr", 5 }, { "onCardEffectArr", 5 }, { "materialCardArr", 5 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).
@@ -139,8 +139,14 @@ namespace Host
 				Wiring.Taps(c, "likeButton:LikeBtnClick");
 			};
 			s[typeof(MailContentController)] = c => Wiring.Taps(c, "sendButton:OnSendButtonClicked", "closeButton:CloseBtnClick", "popup:ClosePopup");
-			s[typeof(CardView)] = c => Wiring.Taps(c, "closeButton:OnCloseButtonClicked", "cardInfoButton:OnSkillInfoButtonClicked", "playAttackButton:OnPlayAttackButtonClicked",
-				"chatBotButton:OnChatBotButtonClicked");
+			// the card view's rarity words, one a rarity (the evolution shows the new card's)
+			s[typeof(CardView)] = c =>
+			{
+				Wiring.Taps(c, "closeButton:OnCloseButtonClicked", "cardInfoButton:OnSkillInfoButtonClicked", "playAttackButton:OnPlayAttackButtonClicked",
+					"chatBotButton:OnChatBotButtonClicked");
+				foreach (string rarity in Enum.GetNames(typeof(RARITY_LEVEL)))
+					Wiring.Child(((CardView)c).goRarityObj, rarity);
+			};
 			s[typeof(L2DMessage)] = c => Wiring.Taps(c, "content:OnClicked");
 			s[typeof(L2DInvSmallItemContainer)] = c => Wiring.Taps(c, ":OnItemClicked");
 			s[typeof(FriendRequestButtons)] = c => Wiring.Taps(c, "groupAccept:OnClickLeft", "groupReject:OnClickRight");

@@ -428,4 +428,28 @@ public class HostTests : IDisposable
 		Until(() => DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>() != null);
 		Assert.Equal(10, DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
 	}
+
+	// README's run 14: the first card at its maximum level with two Slimes (set up on the server: the seeded draws of the friend and
+	// rune machines, merged into it but for two of the four Slimes), its profile's evolve button and the evolve page's: the
+	// animation plays to its end, and the card view's close button brings the page back (the team), the card No.4 at Lv 1.
+	[Fact]
+	public void AnEvolvedCardsAnimationPlaysToItsEndAndThePageComesBack()
+	{
+		StartServer();
+		Registered();
+		List<string> errors = Exceptions();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "150", "--tap", "100" }));
+		SocialRig.Await<Card[]>(done => APICallHelper.FriendPointDraw(2, 0, 10, done));
+		SocialRig.Await<Card[]>(done => APICallHelper.ItemDraw(3, 0, 5, done));
+		SocialRig.Await<ReturnJSONData.CardMergeData>(done => APICallHelper.UpgradeMerge(1, new[] { 9, 12, 18, 19, 7 }, done));
+		SocialRig.Await<ReturnJSONData.CardMergeData>(done => APICallHelper.UpgradeMerge(1, new[] { 8, 11, 13 }, done));
+		Play("--frames", "120", "--tap", "0:InventoryButton", "--tap", "30:CardButton_0", "--tap", "60:Buttons2", "--tap", "110:ConfirmEvolBtn");
+		bool started = false;
+		Until(() => (started |= CardView.GetInstance().isEvolAnimation) && !CardView.GetInstance().isEvolAnimation);
+		Play("--frames", "30", "--tap", "0:CardView/CloseButton");
+		Assert.Equal(MenuContent.Team1, MenuController.GetInstance().currentView);
+		Assert.Equal(4, YPData.userData.cardDic[1].monsterId);
+		Assert.Equal(1, YPData.userData.cardDic[1].level);
+		Assert.Empty(errors);
+	}
 }
