@@ -32,7 +32,7 @@ namespace Host
 			{ "holderArr", 4 }, { "monsterIconHolderArr", 5 }, { "top5LeaderHolderArr", 5 }, { "top5HelperHolderArr", 5 }, { "top5usedLabelArr", 5 },
 			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 }, { "showRing", 8 }, { "stages", 0 },
 			{ "sptMonsterIcons", 6 }, { "sptMonsterIconFrames", 6 }, { "sptEmptyIcons", 6 }, { "evolMaterialHolderList", 5 },
-			{ "mainFireBallArr", 5 }, { "emptyIconArr", 5 }, { "onCardEffectArr", 5 }, { "materialCardArr", 5 },
+			{ "mainFireBallArr", 5 }, { "emptyIconArr", 5 }, { "onCardEffectArr", 5 }, { "materialCardArr", 5 }, { "userRankBoxList", 1 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).
@@ -219,7 +219,9 @@ namespace Host
 			};
 			s[typeof(NewFloorButton)] = c => { c.gameObject.AddComponent<UIDragScrollView>(); ((NewFloorButton)c).btnMask.AddComponent<UISprite>(); };
 			s[typeof(FloorInfoRoot)] = c => Under(c, ((FloorInfoRoot)c).frame);
-			// the leaderboard's scroll view is its panel's; its rows wrap in it
+			// the leaderboard's rows wrap in its scroll view. The wrap content reads the widget of each row, which the game sets up
+			// while the leaderboard's panel is hidden and hides past the ranking's last: one row (the wrap content moves it along the
+			// ranking), the scroll view beside the panel
 			s[typeof(FloorLeaderboard)] = c =>
 			{
 				Func<string, FieldInfo> field = n => typeof(FloorLeaderboard).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance);
@@ -227,7 +229,9 @@ namespace Host
 				Transform rows = ((Component)field("wrapContent").GetValue(c)).transform;
 				field("scrollViewPanel").SetValue(c, view.gameObject.AddComponent<UIPanel>());
 				rows.SetParent(view.transform, false);
+				((List<UserRankBox>)field("userRankBoxList").GetValue(c))[0].transform.SetParent(rows, false);
 				Under(c, (UIPanel)field("panel").GetValue(c));
+				view.transform.SetParent(c.transform, false);
 			};
 			s[typeof(Live2DManager)] = c => ShapeLive2D((Live2DManager)c);
 			// the enhancement's 3D camera: its mask darkens the card

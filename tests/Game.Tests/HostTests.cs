@@ -279,6 +279,7 @@ public class HostTests : IDisposable
 		Play("--frames", "60", "--tap", "0:EventArthur/FloorInfo/Frame/LeaderboardButton");
 		Assert.True(FloorLeaderboard.GetInstance().isShowed);
 		Assert.Equal("Tester", GameObject.Find("SelfDataBox/LblName").GetComponent<UILabel>().text);
+		Assert.Equal("Tester", GameObject.Find("UserRankBoxList0/LblName").GetComponent<UILabel>().text);
 
 		Play("--frames", "150", "--tap", "30:EventArthur/FloorInfo/Frame/EnterButton", "--tap", "90:HelperOptionButton_0", "--tap", "140:EnterBattleBtn");
 		Until(() => BattleController.GetInstance() != null && Shown("TextHp"));
