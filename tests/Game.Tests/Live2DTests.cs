@@ -107,7 +107,8 @@ public class Live2DTests : IDisposable
 	{
 		Live2DManager l2d = Open("QnA");
 		Assert.True(l2d.qnAPage.activeSelf);
-		SocialRig.Until(() => l2d.qnABtnDict.Count > 0);
+		// the questions fade in once the page is in: a question tapped before loses its answer, as the page forgets it then
+		SocialRig.Until(() => l2d.qnABtnDict.Count > 0 && l2d.qnABtnDict.Values.Last().widget.alpha == 1);
 		Assert.False(l2d.qaAPIerror);
 		Assert.Equal(new[] { "How does stamina come back?", "How do bricks merge?", "Where do I find new monsters?" }, l2d.qnABtnDict.Values.Select(b => b.uiLabel.text));
 		foreach (string answer in new[] { "One point comes back every ten minutes, and all of it at a new level.", "Summon them with magic stones, friend points or rune coins." })
