@@ -225,8 +225,8 @@ namespace Host
 			s[typeof(NewFloorButton)] = c => { c.gameObject.AddComponent<UIDragScrollView>(); ((NewFloorButton)c).btnMask.AddComponent<UISprite>(); };
 			s[typeof(FloorInfoRoot)] = c => Under(c, ((FloorInfoRoot)c).frame);
 			// the leaderboard's rows wrap in its scroll view. The wrap content reads the widget of each row, which the game sets up
-			// while the leaderboard's panel is hidden and hides past the ranking's last: one row (the wrap content moves it along the
-			// ranking), the scroll view beside the panel
+			// while the leaderboard's panel is hidden and hides past the ranking's last (MHUIWrapContent.UpdateItem): one row (the
+			// wrap content moves it along the ranking), the scroll view beside the panel, no row culled out of the view
 			s[typeof(FloorLeaderboard)] = c =>
 			{
 				Func<string, FieldInfo> field = n => typeof(FloorLeaderboard).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance);
@@ -234,6 +234,7 @@ namespace Host
 				Transform rows = ((Component)field("wrapContent").GetValue(c)).transform;
 				field("scrollViewPanel").SetValue(c, view.gameObject.AddComponent<UIPanel>());
 				rows.SetParent(view.transform, false);
+				((MHUIWrapContent)field("wrapContent").GetValue(c)).cullContent = false;
 				((List<UserRankBox>)field("userRankBoxList").GetValue(c))[0].transform.SetParent(rows, false);
 				Under(c, (UIPanel)field("panel").GetValue(c));
 				view.transform.SetParent(c.transform, false);

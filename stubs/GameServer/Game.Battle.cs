@@ -139,22 +139,26 @@ namespace GameServer
 			bool levelUp = AddExp(u, f.exp);
 			if (S(r, "isPrefChanged") == "1")
 				StorePreference(r, u);
-			if (f.showRanking == 1)
-				Rank(u, b, S(r, "team"));
-			u.battle = null;
-			return UserBlock(u, new JObject
+			JObject data = new JObject
 			{
 				["isLvUp"] = levelUp, ["isStageClear"] = stageClear, ["cardList"] = cardList, ["cardIds"] = cardIds, ["gainDiamonds"] = diamonds,
 				["gainCoin"] = coin, ["gainExp"] = f.exp, ["gainFdPt"] = friendPoint, ["items"] = items,
-			});
+			};
+			if (f.showRanking == 1)
+				data["rankData"] = Rank(u, b, r);
+			u.battle = null;
+			return UserBlock(u, data);
 		}
 
-		// A clear's score falls with the seconds between floor enter and complete; the best one counts.
-		private void Rank(User u, BattleEntry b, string team)
+		// A clear's score falls with the seconds between floor enter and complete; the best one counts. The clear's rank data:
+		// its stats from the battle's (battleStat "coin|item|exp|turns|…"; battleTurnStat a row a turn, BattleStatLog's fields
+		// joined by "|": combo the 48th, maxChain the 54th, attack the 57th, from 0), the whole score from the time, and its
+		// rank a letter down from S for each 300 points under 3600 (F at most).
+		private JObject Rank(User u, BattleEntry b, JObject r)
 		{
 			long time = Now - b.start;
 			CardState helper = b.helperUid == null ? null : HelperOf(b.helperUid);
-			IEnumerable<CardState> members = Ids(team).Select(id => u.cards.GetValueOrDefault(id)).Append(helper);
+			IEnumerable<CardState> members = Ids(S(r, "team")).Select(id => u.cards.GetValueOrDefault(id)).Append(helper);
 			RankRecord record = new RankRecord
 			{
 				uid = u.uid, score = (int)Math.Max(1, 3600 - time), timeUsed = time, updated = Now,
@@ -166,6 +170,15 @@ namespace GameServer
 			RankRecord best;
 			if (!floor.TryGetValue(u.uid, out best) || best.score < record.score)
 				floor[u.uid] = record;
+			List<string[]> turns = S(r, "battleTurnStat").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split('|')).ToList();
+			Func<int, IEnumerable<int>> stat = i => turns.Select(t => int.Parse(t[i])).DefaultIfEmpty();
+			return new JObject
+			{
+				["avgCC"] = stat(54).Average().ToString("0.0"), ["avgCB"] = stat(48).Average().ToString("0.0"), ["turn"] = int.Parse(S(r, "battleStat").Split('|')[3]),
+				["maxDmg"] = stat(57).Max(), ["totalDmg"] = stat(57).Sum(), ["time_used"] = time, ["maxCombo"] = stat(48).Max(), ["maxComboChain"] = stat(54).Max(),
+				["CScore"] = 0, ["CCScore"] = 0, ["turnScore"] = 0, ["opsTimeScore"] = record.score, ["maxDmgScore"] = 0, ["score"] = record.score,
+				["rank"] = "SABCDEF".Substring(Math.Min(6, (3600 - record.score) / 300), 1),
+			};
 		}
 
 		private JObject FloorRetry(JObject r, User u)

@@ -85,4 +85,17 @@ public class GameServerTests : IDisposable
 		Assert.Equal(new[] { 3, 3 }, new[] { YPData.userData.cardDic[knight].activeSkillExp, YPData.userData.cardDic[knight].activeSkillLevel });
 		Assert.Equal(10, Await<FriendData[]>(done => APICallHelper.ChooseHelper(done)).Last().friendCard.activeSkillExp);
 	}
+
+	// Issue 39: a ranked floor's clear (the event floor 80) answers its rank data, whose score is the clear's on the leaderboard.
+	[Fact]
+	public void ARankedFloorsClearAnswersItsRankDataItsScoreTheLeaderboards()
+	{
+		_rig.LoggedIn();
+		FriendData[] helpers = Await<FriendData[]>(done => APICallHelper.ChooseHelper(done));
+		Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(80, 0, helpers[0], done));
+		ReturnJSONData.FloorEndReturnData end = Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(80, YPData.curFloorData.floorHash, YPData.curTeamData, done));
+		ReturnJSONData.LeaderBoardData board = Await<ReturnJSONData.LeaderBoardData>(done => APICallHelper.GetLeaderBoard(80, done, null));
+		Assert.Equal("S", end.rankData.rank);
+		Assert.Equal(end.rankData.score, board.topUsers[0].score);
+	}
 }
