@@ -436,7 +436,7 @@ public class HostTests : IDisposable
 		Assert.Equal(10, DialogManager.GetInstance().GetCurrentDialog<RewardCardDialog>().cardGrids.Count(b => b.gameObject.activeSelf));
 	}
 
-	// README's run 19: the profile's change-name button, a name typed and confirmed: the server keeps it (the profile's data has
+	// README's run 18: the profile's change-name button, a name typed and confirmed: the server keeps it (the profile's data has
 	// it); a blank name is refused with the server's message.
 	[Fact]
 	public void TheProfilesChangeNameButtonChangesThePlayersName()
