@@ -27,7 +27,6 @@ public static class GameTools
 	public static CoroutineHelper DoAction(Action action, float duration = 0f)
 	{
 		GameObject go = new GameObject("CoroutineHelper");
-		UnityEngine.Object.DontDestroyOnLoad(go);
 		CoroutineHelper helper = go.AddComponent<CoroutineHelper>();
 		helper.AddAction(action, duration);
 		return helper;
