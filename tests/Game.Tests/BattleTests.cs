@@ -290,7 +290,8 @@ public class BattleTests : IDisposable
 	}
 
 	// Job 21: a floor given up from the pause menu, or lost, ends with the server (apiFloorFail): back on the menu the door's loading
-	// dialog closes and the floor's saved battle is gone, so the next start offers no resume.
+	// dialog closes and the floor's saved battle is gone, so the next start offers no resume. An action the battle waits on (the enemy
+	// round's end) when it is given up ends with the battle's scene (issue 45): no exception in the menu (BattleRig.Stop).
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -304,12 +305,17 @@ public class BattleTests : IDisposable
 			PauseMenuController.GetInstance().OpenPauseMenu();
 			PauseMenuController.GetInstance().OpenConfirmQuitDialog("true");
 			DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().OnConfirmButtonClicked();
+			// the enemy round ends in the last half second of the door's two (its end waits 0.5 s more)
+			Assert.True(TestEngine.RunUntil(() => GameUtils.isGateMoving));
+			TestEngine.Frames(50);
+			EnemyAttackController.GetInstance().EndEnemyRound();
 		}
 		else
 			PlayRound();
 		Assert.True(BattleRig.RunUntil(() => MenuController.GetInstance() != null && DialogManager.GetInstance().IsShowingDialog(DialogTypeDetail.LoadingDialog)));
 		Assert.True(BattleRig.RunUntil(() => !DialogManager.GetInstance().isShowing));
 		Assert.False(Restore.GetInstance().haveUnclearedFloor);
+		TestEngine.Frames(30);
 	}
 
 	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
