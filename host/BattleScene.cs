@@ -19,6 +19,7 @@ namespace Host
 			typeof(BattleTutorialController), typeof(UiTimer), typeof(CameraTweenAnimation), typeof(ConversationManager), typeof(PauseMenuController),
 			typeof(NextBlockUiManager), typeof(AttackEffectManager), typeof(DamageEffectManager), typeof(SkillCutInManager), typeof(EnemySkillUiManager),
 			typeof(SkillEffectController), typeof(PlayerBuffUiManager), typeof(QABattle), typeof(FSTower.Tower),
+			typeof(BattleShopController),
 		};
 
 		// Parts are models (a mesh and its renderer), a script's part once in a build; arrays and lists of parts hold ten; the game's own parts are wired three
@@ -102,6 +103,16 @@ namespace Host
 					if (t != dialog.goDialog.transform) t.SetParent(dialog.goDialog.transform, false);
 				dialog.goDialog.SetActive(false);
 			};
+			// the battle's stone shop: its grid, close button (its own, not the button prefab's) and stone label on its panel, hidden
+			// until the shop shows it
+			s[typeof(BattleShopController)] = c =>
+			{
+				BattleShopController shop = (BattleShopController)c;
+				shop.closeButton = (SimpleButton)wiring.Part(shop, "CloseButton", typeof(SimpleButton));
+				foreach (Component part in new Component[] { shop.productGrid, Wiring.Collider(shop.closeButton), shop.stoneLabel })
+					part.transform.SetParent(shop.panel.transform, false);
+				shop.panel.SetActive(false);
+			};
 			s[typeof(PauseMenuController)] = c => Wiring.Taps(c, "GoPausePanel/ResumeButton:ClosePauseMenu");
 			// the tutorial's hints wait hidden
 			s[typeof(BattleTutorialController)] = c =>
@@ -160,6 +171,7 @@ namespace Host
 				objects.Add(go);
 			}
 			Get<Battle2DGui>().transform.parent = root.transform;
+			Get<BattleShopController>().transform.parent = root.transform;
 			foreach (Type t in _scripts)
 				wiring.Wire(wiring.scene.Find(t.IsInstanceOfType));
 			Get<FSTowerController>().towerCamera.transform.localPosition = new Vector3(0f, 2f, -8f);

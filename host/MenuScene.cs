@@ -64,6 +64,9 @@ namespace Host
 			wiring.scripts["cardButtonPrefab"] = typeof(CardButton);
 			wiring.scripts["goBattleResult"] = typeof(BattleResultController);
 			wiring.scripts["pfStage"] = typeof(ArthurStage);
+			// the assistant's merge preview: the item, the other material and the result, each in an item box, as each result of the merge's result box
+			foreach (string box in new[] { "invCombPreviewUpperBox", "invCombPreviewLowerBox", "invCombPreviewMiddleBox", "invRewardItemBoxPrefab" })
+				wiring.scripts[box] = typeof(L2DInvSmallItemContainer);
 			Dictionary<Type, Action<Component>> s = wiring.shapes;
 			// sprites are cut from the menu's atlas; a button is hit by its collider; models have a mesh
 			s[typeof(UISprite)] = c => ((UISprite)c).atlas = Resources.Load<UIAtlas>("(host)/MenuAtlas");
@@ -289,10 +292,15 @@ namespace Host
 				w.gameObject.AddComponent<TweenAlpha>();
 			foreach (Component w in new Component[] { l2d.topDVAnchor, l2d.invItemUseAdjScrollnConfirm, l2d.invCombPreviewScrollnConfirm, l2d.confirmOption })
 				w.gameObject.AddComponent<UIPlayTween>();
-			// the potion's give/confirm panel turns, then takes touches again; the gift flies with the item's icon
+			// the potion's give/confirm panel and the merge's combine/confirm panel turn, then take touches again; the gift flies with the item's icon
 			Wiring.Tween(l2d.invItemUseAdjScrollnConfirm.GetComponent<UIPlayTween>(), l2d, "InvItemUseAdjBoxColliderEnable");
+			Wiring.Tween(l2d.invCombPreviewScrollnConfirm.GetComponent<UIPlayTween>(), l2d, "InvCombPreviewBoxColliderEnable");
 			GameObject gift = Wiring.Child(Wiring.Asset("Live2D/Effect/Live2D_Gift"), "Icon");
 			if (gift.GetComponent<UISprite>() == null) gift.AddComponent<UISprite>();
+			// the merge's effect shows the two materials' icons and the result's
+			GameObject combine = Wiring.Asset("Live2D/Effect/Live2D_CombineItem_animation");
+			for (int i = combine.transform.childCount; i < 3; i++)
+				Wiring.Add<UISprite>(combine, "Icon" + i);
 			foreach (Component w in new Component[] { l2d.invItemUseAdjPlus, l2d.invItemUseAdjMinus, l2d.invCombPreviewPlus, l2d.invCombPreviewMinus })
 				w.gameObject.AddComponent<MHPlaySound>();
 			l2d.invItemUseAdjSendButton.gameObject.AddComponent<UIButton>();
@@ -317,7 +325,8 @@ namespace Host
 			l2d.chatBot.expressionFiles = Enum.GetNames(typeof(L2DExpression)).Select((e, i) => new TextAsset("{\"params\":[{\"id\":\"PARAM_MOUTH_FORM\",\"val\":" + i + ",\"calc\":\"set\"}]}")).ToArray();
 			Wiring.Taps(l2d, "Content/CloseButton:OnCloseButtonClicked", "Content/HelpButton:OnHelpButtonClicked", "soundButtonToggle:OnSoundButtonToggle", "commRewardEn:OnRewardButtonClicked",
 				"getOption:RR_OnGetButtonClicked", "confirmOption:RR_OnConfirmButtonClicked", "invItemUseAdjSendButton:InvOnItemUseAdjSendClicked",
-				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked", "commInventoryButton:OnInventoryButtonClicked", "invItemUseAdjBoxColliderConfirm:InvOnItemUseAdjConfirmClicked");
+				"invLeftArrow:InvOnLeftArrowClicked", "invRightArrow:InvOnRightArrowClicked", "commInventoryButton:OnInventoryButtonClicked", "invItemUseAdjBoxColliderConfirm:InvOnItemUseAdjConfirmClicked",
+				"invCombPreviewCombineButton:InvOnCombPreviewMergeClicked", "invCombPreviewBoxColliderConfirm:InvOnCombPreviewConfirmClicked");
 
 			GameObject qna = Wiring.Asset("Live2D/Live2DQnA");
 			if (qna.GetComponent<L2DQnARoot>() != null) return;

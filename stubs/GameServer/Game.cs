@@ -127,6 +127,8 @@ namespace GameServer
 				case "diamond/restoreStamina": return RestoreStamina(u);
 				case "diamond/extendFriend": return ExtendFriend(u);
 				case "diamond/extendInventory": return ExtendInventory(r, u);
+				// The stone shop's products (DiamondListData): every row of gamedata.json's stoneProducts, itemId|diamonds|productIdentifier|platform.
+				case "diamond/list": return new JObject { ["data"] = _data["stoneProducts"].DeepClone() };
 				case "item/merge": return MergeItem(r, u);
 				case "item/use": return UseItem(r, u);
 				case "floor/chooseHelper": return ChooseHelper(u);
@@ -219,8 +221,10 @@ namespace GameServer
 				["stageBonusEvent"] = new JArray(Current("stageBonusEvent", 0).Select(e => string.Join("|", e))),
 				["urgentStage"] = new JArray(Current("urgentStage", 1).Select(e => string.Join("|", e))),
 			};
-			if (u.rewards.Count > 0)
-				data["rewardMessage"] = "There are " + u.rewards.Count + " gifts in your reward box.";
+			// The announcements' rows: "" where there is nothing to say (the game adds a row for each message that is not "").
+			data["dailyMessage"] = "";
+			data["rewardMessage"] = u.rewards.Count > 0 ? "There are " + u.rewards.Count + " gifts in your reward box." : "";
+			data["friendRequestMessage"] = u.requests.Count > 0 ? "There are " + u.requests.Count + " friend requests waiting." : "";
 			foreach (string[] h in GameData.HASHED)
 			{
 				data[h[0]] = _data.hashes[h[0]];
@@ -405,17 +409,18 @@ namespace GameServer
 			return UserBlock(u);
 		}
 
-		// Merging turns material[0][0] of the item into one result (mergeResult type^values), amount times.
+		// Merging takes each material of the item's recipe (id@qty, the item itself among them) qty times for each of amount
+		// results (mergeResult type^values).
 		private JObject MergeItem(JObject r, User u)
 		{
 			ItemRow item;
 			int amount = I(r, "amount");
 			if (!_data.items.TryGetValue(I(r, "itemId"), out item) || item.material.Length == 0 || amount <= 0)
 				throw Stop("This item cannot be merged.");
-			int need = item.material[0][0] * amount;
-			if (Count(u, item.id) < need)
+			if (item.material.Any(m => Count(u, m[0]) < m[1] * amount))
 				throw Fail(1, "Not enough items to merge.");
-			AddItem(u, item.id, -need);
+			foreach (int[] m in item.material)
+				AddItem(u, m[0], -m[1] * amount);
 			JArray result = new JArray();
 			for (int i = 0; i < amount; i++)
 			{

@@ -331,6 +331,27 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ShowEnemyInfoFingerScript>() != null, 3000));
 	}
 
+	// Issue 48: with no stones left (all spent on inventory slots) the revive's confirm offers the battle's stone shop; the store
+	// sells nothing, so the shop says so, and its OK brings the revive question back.
+	[Fact]
+	public void TheRevivesConfirmWithNoStonesOpensTheBattlesShop()
+	{
+		BattleRig.ToFirstDrag(7, W, F, N, T, W, F, N, T, W, F);
+		Dictionary<string, object> slots = new Dictionary<string, object> { { "qty", YPData.userData.stone } };
+		APIReturnProcessHelper.UserDetailData(BattleRig.Await<ReturnJSONData.UserSyncData>(done => API.Request<ReturnJSONData.UserSyncData>(APIEntry.apiUserDiamondExtendInventory, slots, done)).user);
+		for (int round = 0; round < 5 && BattleRig.Battle.state != BattleState.Gameover; round++)
+			PlayRound();
+		Func<string, SmallDialog> shown = message =>
+		{
+			Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<SmallDialog>() != null && DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().messageLabel.text == message));
+			return DialogManager.GetInstance().GetCurrentDialog<SmallDialog>();
+		};
+		shown("DIALOG_REVIVE_CONTENT").OnConfirmButtonClicked();
+		shown("ERROR_NOT_ENOUGH_MAGICSTONE2").OnConfirmButtonClicked();
+		shown("LABEL_SHOP_UNAVAILABLE").OnConfirmButtonClicked();
+		shown("DIALOG_REVIVE_CONTENT");
+	}
+
 	// Job 21: an enemy held shows its information until it is let go.
 	[Fact]
 	public void HoldingAnEnemyShowsItsInformation()

@@ -368,6 +368,24 @@ public class HostTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	// README's run 23: the assistant's item page, the core item (a new player's), its merge preview's combine and confirm: the
+	// server's item/merge takes both materials by the recipe (two cores and three components) and gives a stamina potion.
+	[Fact]
+	public void TheAssistantsItemPageMergesTheCoreItem()
+	{
+		StartServer();
+		Registered();
+		List<string> errors = Exceptions();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "150", "--tap", "100" }));
+		Play("--frames", "150", "--tap", "0:GuiderButton", "--tap", "90:CommInventoryButton");
+		Until(() => Shown("L2DInvSmallItemContainer(Clone)"));
+		Play("--frames", "60", "--tap", "0:L2DInvSmallItemContainer(Clone)#2", "--tap", "30:InvCombPreviewCombineButton", "--tap", "50:InvCombPreviewBoxColliderConfirm");
+		Until(() => YPData.userData.itemData.GetUserItemFromId(12).count == 4);
+		Assert.Equal(3, YPData.userData.itemData.GetUserItemFromId(14).count);
+		Assert.Equal(4, YPData.userData.itemData.GetUserItemFromId(11).count);
+		Assert.Empty(errors);
+	}
+
 	// README's run 10: past the first floor, the player goes from the world map to the second floor (the battle button is on the
 	// preview, not there before it), drags its bricks by their place in the tower (the bottom one too) to the floor's end, and
 	// comes to the result, whose quit leads back to the menu and the world map.

@@ -168,6 +168,8 @@ public class SocialTests : IDisposable
 		string b = SocialRig.Register("device-2");
 		SocialRig.LogIn(a, "device-1");
 		SocialRig.Menu();
+		// no request waits and there is no daily message: the news panel has neither row (issue 48)
+		Assert.DoesNotContain(News(), i => i.headerLabel.text == "LABEL_ANNOUCEMENT_FRIEND" || i.headerLabel.text == "LABEL_ANNOUCEMENT_INFORMATION");
 		SocialRig.Page(MenuContent.FriendRequest);
 		SmallInputDialog search = SocialRig.Current<SmallInputDialog>();
 		search.input.value = b;
@@ -197,6 +199,8 @@ public class SocialTests : IDisposable
 		SocialRig.Await<ReturnJSONData.UserSyncData>(done => APICallHelper.FriendRequestSend(a, done));
 		SocialRig.LogIn(a, "device-1");
 		SocialRig.Menu();
+		// the news panel tells of the waiting request (issue 48)
+		Assert.Contains(News(), i => i.headerLabel.text == "LABEL_ANNOUCEMENT_FRIEND" && i.title.text == "There are 1 friend requests waiting.");
 		SocialController social = SocialRig.Get<SocialController>();
 		SocialRig.Page(MenuContent.Social9);
 		YPData.userData.friendCapacity = 0;
@@ -205,6 +209,12 @@ public class SocialTests : IDisposable
 		Assert.Equal("LABEL_SEARCH_ID_SLOT_FULL", SocialRig.Current<SmallDialog>().messageLabel.text);
 		Assert.Single(SocialRig.Await<ReturnJSONData.FriendListData>(done => APICallHelper.FriendRequestList(done, null)).friends);
 		SocialRig.NoErrors();
+	}
+
+	// The rows of the home page's news panel.
+	static AnnouncementItem[] News()
+	{
+		return SocialRig.Get<MenuMainController>().dialog.GetComponentsInChildren<AnnouncementItem>(true);
 	}
 
 	// Makes the two players friends (a request of one, accepted by the other); the client plays as the first again.
