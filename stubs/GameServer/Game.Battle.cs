@@ -146,6 +146,8 @@ namespace GameServer
 			};
 			if (f.showRanking == 1)
 				data["rankData"] = Rank(u, b, r);
+			if (_data.stageType[f.stageId] == 1)
+				CycleScore(u, f, r, data);
 			u.battle = null;
 			return UserBlock(u, data);
 		}
@@ -177,8 +179,30 @@ namespace GameServer
 				["avgCC"] = stat(54).Average().ToString("0.0"), ["avgCB"] = stat(48).Average().ToString("0.0"), ["turn"] = int.Parse(S(r, "battleStat").Split('|')[3]),
 				["maxDmg"] = stat(57).Max(), ["totalDmg"] = stat(57).Sum(), ["time_used"] = time, ["maxCombo"] = stat(48).Max(), ["maxComboChain"] = stat(54).Max(),
 				["CScore"] = 0, ["CCScore"] = 0, ["turnScore"] = 0, ["opsTimeScore"] = record.score, ["maxDmgScore"] = 0, ["score"] = record.score,
-				["rank"] = "SABCDEF".Substring(Math.Min(6, (3600 - record.score) / 300), 1),
+				["rank"] = RankLetter(record.score),
 			};
+		}
+
+		private static string RankLetter(int score)
+		{
+			return "SABCDEF".Substring(Math.Min(6, (3600 - score) / 300), 1);
+		}
+
+		// A cycle floor's end, won or lost (the game completes it either way): endWave, the waves beaten as the game sends it, each
+		// worth cycleScore's wave points; its completed points when every wave was beaten, its boss points when the last wave held a
+		// boss (an enemy row's isBoss) and so fell too; eventScore their sum, added to the player's total on the stage (totalEventScore).
+		private void CycleScore(User u, FloorRow f, JObject r, JObject data)
+		{
+			JToken battle = _data["battles"][f.id.ToString()], score = _data["cycleScore"];
+			int waves = battle["waveList"].Count(), endWave = Math.Min(I(r, "endWave"), waves);
+			HashSet<int> last = battle["waveList"].Last().Select(e => (int)e["enemyDataId"]).ToHashSet();
+			bool boss = endWave == waves && battle["enemy"].Select(e => ((string)e).Split('|')).Any(e => last.Contains(int.Parse(e[0])) && e[28] == "1");
+			data["endWave"] = endWave;
+			data["waveScore"] = endWave * (int)score["wave"];
+			data["completedScore"] = endWave == waves ? (int)score["completed"] : 0;
+			data["bossScore"] = boss ? (int)score["boss"] : 0;
+			data["eventScore"] = (int)data["waveScore"] + (int)data["completedScore"] + (int)data["bossScore"];
+			data["totalEventScore"] = u.eventScores[f.stageId] = u.eventScores.GetValueOrDefault(f.stageId) + (int)data["eventScore"];
 		}
 
 		private JObject FloorRetry(JObject r, User u)

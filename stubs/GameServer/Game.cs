@@ -571,6 +571,8 @@ namespace GameServer
 			};
 			if (u.preference != null)
 				userData["preference"] = u.preference.DeepClone();
+			// the player's best clear of each ranked floor: "floorId|score|rank"
+			userData["floorStat"] = new JArray(_ranks.Where(p => p.Value.ContainsKey(u.uid)).Select(p => p.Key + "|" + p.Value[u.uid].score + "|" + RankLetter(p.Value[u.uid].score)));
 			JObject block = new JObject
 			{
 				["user"] = UserJson(u), ["userData"] = userData, ["cards"] = new JArray(u.cards.Values.Select(CardString)),

@@ -62,6 +62,8 @@ namespace GameServer
 		public Dictionary<int, int> stageZone = new Dictionary<int, int>();
 		// The stage that opens each stage once cleared (0: open from the start).
 		public Dictionary<int, int> stagePrevious = new Dictionary<int, int>();
+		// Each stage's type as the row sends it (the game's StageType plus one: 1 a finite cycle).
+		public Dictionary<int, int> stageType = new Dictionary<int, int>();
 		public Dictionary<int, MachineRow> machines = new Dictionary<int, MachineRow>();
 		public Dictionary<int, ItemRow> items = new Dictionary<int, ItemRow>();
 		// The login's hash of each master list (the client keeps them and sends them back).
@@ -112,6 +114,7 @@ namespace GameServer
 			{
 				stageZone[int.Parse(r[0])] = int.Parse(r[1]);
 				stagePrevious[int.Parse(r[0])] = int.Parse(r[5]);
+				stageType[int.Parse(r[0])] = int.Parse(r[11]);
 			}
 			foreach (string[] r in Rows("floors"))
 			{

@@ -60,5 +60,7 @@ namespace GameServer
 		public BattleEntry battle;
 		// How often each monster went into a floor in the team, and as its leader: monster id -> floor enters.
 		public Dictionary<int, int> used = new Dictionary<int, int>(), leaders = new Dictionary<int, int>();
+		// The player's event score on each cycle stage, all its plays together: stage id -> score.
+		public Dictionary<int, int> eventScores = new Dictionary<int, int>();
 	}
 }

@@ -257,9 +257,9 @@ public class HostTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	// The event world: on the world map the event entrance opens the mirror (page 56), its floor's button the floor's info; the
-	// info's leaderboard button shows the floor's ranking (the player's own clear of it, played on the server beforehand), its
-	// enter button leads through the helper choice and the battle preview into the floor's battle.
+	// The event world: on the world map the event entrance opens the mirror (page 56), its floor's button (the player's best rank of
+	// it) the floor's info; the info's leaderboard button shows the floor's ranking (the player's own clear of it, played on the server
+	// beforehand), its enter button leads through the helper choice and the battle preview into the floor's battle.
 	[Fact]
 	public void TheEventEntranceOpensTheMirrorsFloorItsLeaderboardAndItsBattle()
 	{
@@ -272,6 +272,7 @@ public class HostTests : IDisposable
 		Until(() => cleared != null);
 
 		Play("--frames", "60", "--tap", "0:ArthurEntrance", "--tap", "40:NewFloorBtnPrefab(Clone)");
+		Assert.Equal("Rank: S", GameObject.Find("NewFloorBtnPrefab(Clone)").GetComponent<NewFloorButton>().rankLabel.text);
 		FloorInfoRoot info = MenuSceneSingleton<WorldMapController>.GetInstance().eventArthur.floorInfo;
 		Assert.True(info.isShow);
 		Assert.Equal("Knight in the Mirror", info.floorNameLabel.text);
@@ -386,13 +387,8 @@ public class HostTests : IDisposable
 		FSTower.FSTowerBlock bottom = tower.towerBlocks[0];
 		Play("--frames", "10", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#1");
 		Assert.NotSame(bottom, tower.towerBlocks[0]);
-		// the player drags a brick between two of one colour when the tower has one, else the next one up
 		for (int i = 0; i < 1200 && !YPData.floors.completedFloorIdList.Contains(2); i++)
-		{
-			List<BlockType> t = tower != null ? tower.towerBlocks.ConvertAll(b => b.property.type) : new List<BlockType>();
-			int k = Enumerable.Range(1, Math.Max(0, t.Count - 2)).FirstOrDefault(j => t[j - 1] == t[j + 1] && (j > 1 && t[j - 2] == t[j - 1] || j + 2 < t.Count && t[j + 2] == t[j + 1]));
-			Play("--frames", "15", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#" + (k > 0 ? k + 1 : i % 8 + 2));
-		}
+			DragTowardsAMerge(i);
 		Until(ResultShown);
 		Assert.Contains(2, YPData.floors.completedFloorIdList);
 		// the result's quit, then the world map: the third floor (the top one of the stage's list, new buttons of the pool) is entered
@@ -401,6 +397,40 @@ public class HostTests : IDisposable
 			"--tap", "210:HelperOptionButton_0", "--tap", "260:EnterBattleBtn");
 		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
 		Assert.Equal(3, YPData.curFloorData.floorId);
+		Assert.Empty(errors);
+	}
+
+	// The player drags a brick between two of one colour when the tower has one, else the next one up.
+	private static void DragTowardsAMerge(int i)
+	{
+		FSTower.FSTowerController tower = FSTower.FSTowerController.GetInstance();
+		List<BlockType> t = tower != null ? tower.towerBlocks.ConvertAll(b => b.property.type) : new List<BlockType>();
+		int k = Enumerable.Range(1, Math.Max(0, t.Count - 2)).FirstOrDefault(j => t[j - 1] == t[j + 1] && (j > 1 && t[j - 2] == t[j - 1] || j + 2 < t.Count && t[j + 2] == t[j + 1]));
+		Play("--frames", "15", "--drag", "0:GoBlockHolder/BlockPrefab(Clone)#" + (k > 0 ? k + 1 : i % 8 + 2));
+	}
+
+	// README's run 20: the cycle stage's floor (the world map's fourth stage) played until its golems beat the team: no revive but the
+	// cycle's game-over dialog, whose OK completes the floor; the result counts the reply's cycle score (one wave beaten).
+	[Fact]
+	public void TheCycleFloorsFallenTeamEndsInTheResultsCycleScore()
+	{
+		StartServer();
+		Registered();
+		List<string> errors = Exceptions();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "330", "--tap", "100", "--tap", "160:QuestButton", "--tap", "200:StageButtonPrefab(Clone)#4",
+			"--tap", "240:FloorOptionButton2_0", "--tap", "280:HelperOptionButton_0", "--tap", "320:EnterBattleBtn" }));
+		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
+		Assert.Equal(8, YPData.curFloorData.floorId);
+		for (int i = 0; i < 1200 && DialogManager.GetInstance().GetCurrentDialog<SmallDialog>() == null; i++)
+			DragTowardsAMerge(i);
+		Assert.Equal("DIALOG_CYCLE_GAMEOVER_TITLE", DialogManager.GetInstance().GetCurrentDialog<SmallDialog>().titleLabel.text);
+		Play("--frames", "10", "--tap", "0:SmallDialog(Clone)/ConfirmButton");
+		Until(() =>
+		{
+			Play("--frames", "1", "--tap", "0:StageCompleteDialog(Clone)/CancelButton");
+			return ResultShown();
+		});
+		Assert.Equal("100", MenuController.GetInstance().battleResultController.finiteCycleScore.text);
 		Assert.Empty(errors);
 	}
 
