@@ -102,6 +102,8 @@ namespace Host
 					if (t != dialog.goDialog.transform) t.SetParent(dialog.goDialog.transform, false);
 				dialog.goDialog.SetActive(false);
 			};
+			// the conversation's box is its manager's own object: hidden until a conversation starts, a tap on it goes on to the next line
+			s[typeof(ConversationManager)] = c => ((ConversationManager)c).goRoot = c.gameObject;
 			s[typeof(PauseMenuController)] = c => Wiring.Taps(c, "GoPausePanel/ResumeButton:ClosePauseMenu");
 			// the tutorial's hints wait hidden
 			s[typeof(BattleTutorialController)] = c =>

@@ -47,7 +47,10 @@ public class StoryManager : MonoBehaviour
 
 	IEnumerator _ShowStory(string storyId, int showOrder, int showPosition, float showTime, int bgm, SimpleCallback callback, SimpleCallback callback2)
 	{
-		storyTexture.mainTexture = Resources.Load<Texture2D>("Story/" + storyId);
+		// the story's picture is the server's
+		WWW www = new WWW(APIConfig.serverUrl + "/story/" + storyId + ".png");
+		yield return www;
+		storyTexture.mainTexture = www.texture;
 		float y = showPosition == 1 ? storyFrame.height / 4f : (showPosition == 2 ? -storyFrame.height / 4f : 0f);
 		storyTexture.transform.localPosition = new Vector3(0f, y, 0f);
 		if (bgm > 0)

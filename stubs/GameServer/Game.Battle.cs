@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -83,6 +84,10 @@ namespace GameServer
 				["stamina"] = f.stamina, ["floorExp"] = f.exp, ["floorCoin"] = f.coin, ["isFever"] = f.isFever, ["feverMode"] = f.feverMode, ["feverBonus"] = f.feverBonus, ["isRank"] = 0,
 				["script"] = "", ["wavePositionList"] = battle["wavePositionList"].DeepClone(), ["bgmName"] = "50", ["bossBgmName"] = "51", ["brickType"] = 0, ["floorHash"] = u.battle.hash,
 			};
+			// the floor's conversations, as the JSON text ConversationManager reads: [{ wave, timing (0 the wave's start, 1 its end), lines:
+			// [{ name, text, choices (none: a tap goes on) }] }]
+			if (battle["script"] != null)
+				floor["script"] = battle["script"].ToString(Formatting.None);
 			return UserBlock(u, new JObject
 			{
 				["floor"] = floor,
@@ -137,6 +142,9 @@ namespace GameServer
 			u.diamond += diamonds;
 			u.friendPoint += friendPoint;
 			bool levelUp = AddExp(u, f.exp);
+			// the choices made in the floor's conversations ("wave#timing#line#choice", comma-separated) are logged
+			if (S(r, "ConversationChoice").Length > 0)
+				Console.WriteLine("[server] floor/complete from " + u.uid + ": floor " + f.id + ", conversation choices " + S(r, "ConversationChoice"));
 			if (S(r, "isPrefChanged") == "1")
 				StorePreference(r, u);
 			JObject data = new JObject

@@ -219,6 +219,9 @@ namespace GameServer
 				["stageBonusEvent"] = new JArray(Current("stageBonusEvent", 0).Select(e => string.Join("|", e))),
 				["urgentStage"] = new JArray(Current("urgentStage", 1).Select(e => string.Join("|", e))),
 			};
+			// the floors' stories, at each login: floorId|storyId|showOrder (0 before the battle, 1 after the result)|showPosition|showTime
+			// (seconds); the game fetches a story's picture from <url>/story/<storyId>.png
+			data["floorStory"] = _data["floorStory"].DeepClone();
 			if (u.rewards.Count > 0)
 				data["rewardMessage"] = "There are " + u.rewards.Count + " gifts in your reward box.";
 			foreach (string[] h in GameData.HASHED)

@@ -496,4 +496,55 @@ public class HostTests : IDisposable
 		Assert.Equal(1, YPData.userData.cardDic[1].level);
 		Assert.Empty(errors);
 	}
+
+	// README's run 22 (issue 47): the mirror's floor has a story and a conversation on the server. The story's picture, fetched from the
+	// server, shows before the battle and a tap goes on to the door; the first wave's lines go on by taps, and the choice at its end
+	// goes on to the next wave and with the clear to the server, which logs it; the result's quit shows the second story.
+	[Fact]
+	public void TheMirrorsFloorTellsItsStoryAndItsConversationsChoiceGoesWithTheClear()
+	{
+		StartServer();
+		Registered();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "430", "--tap", "100", "--tap", "160:QuestButton", "--tap", "200:ArthurEntrance", "--tap", "260:NewFloorBtnPrefab(Clone)",
+			"--tap", "300:EventArthur/FloorInfo/Frame/EnterButton", "--tap", "360:HelperOptionButton_0", "--tap", "420:EnterBattleBtn" }));
+		// the story's picture (the menu scene's, a new one after the battle)
+		Func<Texture> picture = () => StoryManager.GetInstance().storyTexture.mainTexture;
+		Until(() => picture() != null);
+		Assert.Equal(320, picture().width);
+		Play("--frames", "1", "--tap", "0");
+		Until(() => Shown("ConversationManager"));
+		Assert.Equal("A knight steps out of the mirror!", ConversationManager.GetInstance().textLabel.text);
+		Play("--frames", "2", "--tap", "0:ConversationManager", "--tap", "1:ConversationManager");
+		StringWriter server = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(server);
+		try
+		{
+			// each wave's enemies at their last hp, a merge of the three lowest bricks and a drag; the first wave's end asks the choice
+			foreach (string choice in new[] { "ChoiceLabels1", null })
+			{
+				Until(() => BattleController.GetInstance().state == BattleState.WaitDrag);
+				BattleRig.Enemies.ForEach(e => e.Hp = 1);
+				BattleRig.Tower.blockOpHelper.ChangeBlock(BattleRig.Tower.towerBlocks.GetRange(0, 3).ToArray(), BlockType.Water, false);
+				Play("--frames", "30");
+				BattleRig.DragOut(BattleRig.Tower.towerBlocks[BattleRig.Tower.towerBlocks.Count - 1]);
+				if (choice != null)
+				{
+					Until(() => Shown(choice));
+					Play("--frames", "1", "--tap", "0:" + choice);
+				}
+			}
+			// the cleared stage's dialog: its OK answers 2 s after it shows
+			Until(() => DialogManager.GetInstance().GetCurrentDialog<StageCompleteDialog>() != null);
+			Play("--frames", "90", "--tap", "89:StageCompleteDialog(Clone)/CancelButton");
+			Until(ResultShown);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Contains("floor 80, conversation choices 0#1#0#1", server.ToString());
+		Play("--frames", "1", "--tap", "0:QuitButton");
+		Until(() => picture() != null && picture().width == 480);
+	}
 }
