@@ -103,6 +103,8 @@ namespace Host
 					if (t != dialog.goDialog.transform) t.SetParent(dialog.goDialog.transform, false);
 				dialog.goDialog.SetActive(false);
 			};
+			// the conversation's box is its manager's own object: hidden until a conversation starts, a tap on it goes on to the next line
+			s[typeof(ConversationManager)] = c => ((ConversationManager)c).goRoot = c.gameObject;
 			// the battle's stone shop: its grid, close button (its own, not the button prefab's) and stone label on its panel, hidden
 			// until the shop shows it
 			s[typeof(BattleShopController)] = c =>

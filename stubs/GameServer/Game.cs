@@ -221,6 +221,9 @@ namespace GameServer
 				["stageBonusEvent"] = new JArray(Current("stageBonusEvent", 0).Select(e => string.Join("|", e))),
 				["urgentStage"] = new JArray(Current("urgentStage", 1).Select(e => string.Join("|", e))),
 			};
+			// the floors' stories, at each login: floorId|storyId|showOrder (0 before the battle, 1 after the result)|showPosition|showTime
+			// (seconds); the game fetches a story's picture from <url>/story/<storyId>.png
+			data["floorStory"] = _data["floorStory"].DeepClone();
 			// The announcements' rows: "" where there is nothing to say (the game adds a row for each message that is not "").
 			data["dailyMessage"] = "";
 			data["rewardMessage"] = u.rewards.Count > 0 ? "There are " + u.rewards.Count + " gifts in your reward box." : "";
