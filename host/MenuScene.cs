@@ -33,6 +33,7 @@ namespace Host
 			{ "top5LeaderLabelArr", 5 }, { "top5HelperLabelArr", 5 }, { "cardGrids", 11 }, { "showRing", 8 }, { "stages", 0 },
 			{ "sptMonsterIcons", 6 }, { "sptMonsterIconFrames", 6 }, { "sptEmptyIcons", 6 }, { "evolMaterialHolderList", 5 },
 			{ "mainFireBallArr", 5 }, { "emptyIconArr", 5 }, { "onCardEffectArr", 5 }, { "materialCardArr", 5 }, { "userRankBoxList", 1 },
+			{ "charIcons", 5 }, { "charBkIcons", 5 }, { "charLvLabels", 5 }, { "charExpLabels", 5 }, { "expBars", 5 },
 		};
 
 		// The pages the bottom menu's buttons open (MenuController.ShiftMiddleContent, bound by the scene).

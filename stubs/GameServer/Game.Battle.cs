@@ -60,6 +60,9 @@ namespace GameServer
 			int previous = _data.StageFloors(f.stageId).Select(s => s.id).Where(id => id < floorId).DefaultIfEmpty(0).Max(), stage = _data.stagePrevious[f.stageId];
 			if (previous != 0 ? !u.completedFloors.Contains(previous) : stage != 0 && !u.completedStages.Contains(stage))
 				throw Fail(2, "Clear the floor before this one first.");
+			// a stage of type LOCKED_ONEOFF, LOCKED_WEEKLY or UNLOCK_BY_CONDITION (the row's 15, 16, 20) opens once a clear unlocks it
+			if (new[] { 15, 16, 20 }.Contains(_data.stageType[f.stageId]) && !u.unlockedStages.Contains(f.stageId))
+				throw Fail(2, "This stage is locked.");
 			Regen(u);
 			// a stage bonus event of half stamina (type 1) halves it, rounded up, as the game shows it
 			int stamina = Current("stageBonusEvent", 0).Any(e => e[2] == f.stageId.ToString() && e[3] == "1") ? (f.stamina + 1) / 2 : f.stamina;
@@ -104,7 +107,8 @@ namespace GameServer
 			return u.battle;
 		}
 
-		// A won floor: the floor's exp and coins, every drop of its waves, the first clear's stone, friend points for the helper.
+		// A won floor: the floor's exp to the player and to each card of the team (up to its maximum level), its coins, every
+		// drop of its waves, the first clear's stone, its mission's message and the stage it unlocks, friend points for the helper.
 		private JObject FloorComplete(JObject r, User u)
 		{
 			BattleEntry b = CheckBattle(r, u);
@@ -129,6 +133,7 @@ namespace GameServer
 				}
 			}
 			bool stageClear = false;
+			JArray missionMessages = new JArray(), unlocked = new JArray();
 			if (!u.completedFloors.Contains(f.id))
 			{
 				u.completedFloors.Add(f.id);
@@ -136,6 +141,23 @@ namespace GameServer
 				stageClear = _data.StageFloors(f.stageId).All(s => u.completedFloors.Contains(s.id));
 				if (stageClear)
 					u.completedStages.Add(f.stageId);
+				// the missions this clear completes ("id|name") and the stages it unlocks
+				foreach (string[] m in Missions.Where(m => int.Parse(m[3]) == f.id))
+					missionMessages.Add(m[0] + "|" + m[1]);
+				if (f.unlockStage != 0 && !u.unlockedStages.Contains(f.unlockStage))
+				{
+					u.unlockedStages.Add(f.unlockStage);
+					unlocked.Add(f.unlockStage);
+				}
+			}
+			JArray levelUpCards = new JArray();
+			foreach (CardState c in Ids(S(r, "team")).Where(u.cards.ContainsKey).Select(id => u.cards[id]))
+			{
+				MonsterRow m = _data.monsters[c.monsterId];
+				int level = CardLevel(c);
+				c.exp = Math.Min(c.exp + f.exp, m.LevelToExp(m.maxLevel));
+				if (CardLevel(c) > level)
+					levelUpCards.Add(c.cardId);
 			}
 			int friendPoint = b.helperUid == null ? 0 : (int)_data["helperFriendPoint"][b.helperIsFriend ? "friend" : "adventurer"];
 			u.coin += coin;
@@ -150,14 +172,19 @@ namespace GameServer
 			JObject data = new JObject
 			{
 				["isLvUp"] = levelUp, ["isStageClear"] = stageClear, ["cardList"] = cardList, ["cardIds"] = cardIds, ["gainDiamonds"] = diamonds,
-				["gainCoin"] = coin, ["gainExp"] = f.exp, ["gainFdPt"] = friendPoint, ["items"] = items,
+				["gainCoin"] = coin, ["gainExp"] = f.exp, ["gainFdPt"] = friendPoint, ["items"] = items, ["cardLevelUpExp"] = f.exp, ["levelUpCard"] = levelUpCards,
 			};
 			if (f.showRanking == 1)
 				data["rankData"] = Rank(u, b, r);
 			if (_data.stageType[f.stageId] == 1)
 				CycleScore(u, f, r, data);
 			u.battle = null;
-			return UserBlock(u, data);
+			JObject reply = UserBlock(u, data);
+			if (unlocked.Count > 0)
+				reply["userData"]["unlockedStageIds"] = unlocked;
+			if (missionMessages.Count > 0)
+				reply["missionMessages"] = missionMessages;
+			return reply;
 		}
 
 		// A clear's score falls with the seconds between floor enter and complete; the best one counts. The clear's rank data:

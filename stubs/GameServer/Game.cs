@@ -236,6 +236,8 @@ namespace GameServer
 						data[key] = _data[key].DeepClone();
 			}
 			JObject reply = UserBlock(u, data);
+			// the stages the player's clears have unlocked (a clear that unlocks one sends that one)
+			reply["userData"]["unlockedStageIds"] = new JArray(u.unlockedStages);
 			reply["settings"] = _data["settings"].DeepClone();
 			reply["dropdownMessages"] = new JArray(Current("dropdownMessages", 1).Select(e => string.Join("|", e)));
 			return reply;

@@ -38,7 +38,7 @@ namespace GameServer
 
 	public class FloorRow
 	{
-		public int id, stageId, stamina, exp, coin, showRanking, isFever, feverMode, feverBonus;
+		public int id, stageId, stamina, exp, coin, showRanking, isFever, feverMode, feverBonus, unlockStage;
 		public string title, floorLimit;
 	}
 
@@ -119,7 +119,9 @@ namespace GameServer
 			foreach (string[] r in Rows("floors"))
 			{
 				int[] v = Ints(r, 0, 1, 9, 10, 11, 12, 14, 15, 16);
-				floors[v[0]] = new FloorRow { id = v[0], stageId = v[1], stamina = v[2], exp = v[3], coin = v[4], showRanking = v[5], isFever = v[6], feverMode = v[7], feverBonus = v[8], title = r[4], floorLimit = r[17] };
+				// the stage the floor's clear unlocks: field 20, stageId@score (0: none)
+				floors[v[0]] = new FloorRow { id = v[0], stageId = v[1], stamina = v[2], exp = v[3], coin = v[4], showRanking = v[5], isFever = v[6], feverMode = v[7], feverBonus = v[8], title = r[4], floorLimit = r[17],
+					unlockStage = r.Length > 20 && r[20].Length > 0 ? int.Parse(r[20].Split('@')[0]) : 0 };
 			}
 			foreach (string[] r in Rows("luckydrawEvent"))
 			{

@@ -62,5 +62,7 @@ namespace GameServer
 		public Dictionary<int, int> used = new Dictionary<int, int>(), leaders = new Dictionary<int, int>();
 		// The player's event score on each cycle stage, all its plays together: stage id -> score.
 		public Dictionary<int, int> eventScores = new Dictionary<int, int>();
+		// The stages the player's clears have unlocked (a floor row's stage to unlock).
+		public List<int> unlockedStages = new List<int>();
 	}
 }

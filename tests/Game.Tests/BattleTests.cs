@@ -224,7 +224,8 @@ public class BattleTests : IDisposable
 	}
 
 	// Job 23: the won battle ends through the door to the menu (on the result's page), which reports the floor to the server and
-	// plays the result; the slime card that floor 2's last wave drops comes in the result's new card display.
+	// plays the result: the player's new level, the slime card that floor 2's last wave drops in the result's new card display, the
+	// stage that the clear unlocks.
 	[Fact]
 	public void AWonFloorIsReportedAndTheResultPlays()
 	{
@@ -232,7 +233,12 @@ public class BattleTests : IDisposable
 		int exp = YPData.userData.exp;
 		KillTheWave();
 		KillTheWave();
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<CharacterLevelUpDialog>() != null));
+		TestEngine.Frames(70);
+		DialogManager.GetInstance().GetCurrentDialog<CharacterLevelUpDialog>().OnCancelButtonClicked();
 		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<NewCardDialog>() != null));
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<StageUnlockDialog>() != null));
+		DialogManager.GetInstance().GetCurrentDialog<StageUnlockDialog>().OnConfirmButtonClicked();
 		BattleResultController result = MenuController.GetInstance().battleResultController;
 		Assert.True(BattleRig.RunUntil(() => result.State == BattleResultState.ShowButton));
 		Assert.Equal(1, result.cardButton[0].buttonData.card.monsterId);

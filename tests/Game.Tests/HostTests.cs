@@ -143,7 +143,7 @@ public class HostTests : IDisposable
 	}
 
 	// The README's new player registers, plays the tutorial floor by dragging the bricks its hints show, and comes to the result
-	// on the menu.
+	// on the menu. The clear completes the mission "First steps", whose message waits past the day's first login for the next start.
 	[Fact]
 	public void ANewPlayerRegistersAndPlaysTheFirstFloorToTheMenu()
 	{
@@ -153,6 +153,12 @@ public class HostTests : IDisposable
 		Assert.Equal(1, YPData.curFloorData.floorId);
 		FirstFloorToTheResult();
 		Assert.Contains(1, YPData.floors.completedFloorIdList);
+		Assert.Null(DialogManager.GetInstance().GetCurrentDialog<MissionCompleteDialog>());
+		End();
+		NewProcess();
+		Host.Program.Run(Host.Options.Parse(new[] { "--frames", "100", "--tap", "90" }));
+		Until(() => DialogManager.GetInstance().GetCurrentDialog<MissionCompleteDialog>() != null);
+		Assert.Equal("First steps", DialogManager.GetInstance().GetCurrentDialog<MissionCompleteDialog>().messageLabel.text);
 	}
 
 	// A run killed in the middle of the floor: the next run on its save offers to resume, the dialog's confirm button brings the
@@ -389,7 +395,9 @@ public class HostTests : IDisposable
 
 	// README's run 10: past the first floor, the player goes from the world map to the second floor (the battle button is on the
 	// preview, not there before it), drags its bricks by their place in the tower (the bottom one too) to the floor's end, and
-	// comes to the result, whose quit leads back to the menu and the world map.
+	// comes to the result, whose quit leads back to the menu and the world map. The clear gives the team's cards its exp, which the
+	// result shows with their new levels (and the player's new level's dialog), and unlocks the fifth stage, whose button did nothing
+	// before: the result's unlock dialog.
 	[Fact]
 	public void ThePlayerDragsTheSecondFloorsBricksToItsEnd()
 	{
@@ -397,8 +405,9 @@ public class HostTests : IDisposable
 		NewPlayerToTheFirstFloor();
 		FirstFloorToTheResult();
 		List<string> errors = Exceptions();
-		Play("--frames", "220", "--tap", "0:QuestButton", "--tap", "20:EnterBattleBtn", "--tap", "40:StageButtonPrefab(Clone)", "--tap", "70:FloorOptionButton2_0",
-			"--tap", "130:HelperOptionButton_0", "--tap", "190:EnterBattleBtn");
+		Play("--frames", "40", "--tap", "0:QuestButton", "--tap", "20:EnterBattleBtn", "--tap", "30:StageButtonPrefab(Clone)#5");
+		Assert.NotEqual(5, MenuSceneSingleton<WorldMapController>.GetInstance().currentStageId);
+		Play("--frames", "180", "--tap", "0:StageButtonPrefab(Clone)", "--tap", "30:FloorOptionButton2_0", "--tap", "90:HelperOptionButton_0", "--tap", "150:EnterBattleBtn");
 		Until(() => BattleController.GetInstance() != null && BattleController.GetInstance().state == BattleState.WaitDrag);
 		Assert.Equal(2, YPData.curFloorData.floorId);
 		FSTower.FSTowerController tower = FSTower.FSTowerController.GetInstance();
@@ -407,8 +416,20 @@ public class HostTests : IDisposable
 		Assert.NotSame(bottom, tower.towerBlocks[0]);
 		for (int i = 0; i < 1200 && !YPData.floors.completedFloorIdList.Contains(2); i++)
 			DragTowardsAMerge(i);
-		Until(ResultShown);
+		string unlock = null;
+		Until(() =>
+		{
+			StageUnlockDialog dialog = DialogManager.GetInstance().GetCurrentDialog<StageUnlockDialog>();
+			if (dialog != null)
+				unlock = dialog.titleLabel.text;
+			Play("--frames", "5", "--tap", "0:CharacterLevelUpDialog(Clone)/CancelButton", "--tap", "1:StageUnlockDialog(Clone)/ConfirmButton");
+			return ResultShown();
+		});
 		Assert.Contains(2, YPData.floors.completedFloorIdList);
+		Assert.Equal("LABEL_UNLOCK_STAGE_TITLE", unlock);
+		Assert.False(YPData.floors.zoneLevelDic[5].isLocked);
+		int up = Enumerable.Range(0, 5).First(i => YPData.userData.cardDic[YPData.curTeamData[i].Card.cardId].level > YPData.curTeamData[i].Card.level);
+		Assert.Equal("Lv. " + YPData.userData.cardDic[YPData.curTeamData[up].Card.cardId].level, MenuController.GetInstance().battleResultController.charLvLabels[up].text);
 		// the result's quit, then the world map: the third floor (the top one of the stage's list, new buttons of the pool) is entered
 		// in the same run
 		Play("--frames", "300", "--tap", "0:QuitButton", "--tap", "60:QuestButton", "--tap", "110:StageButtonPrefab(Clone)", "--tap", "160:FloorOptionButton2_3",

@@ -236,7 +236,7 @@ public class MenuTests : IDisposable
 		menu.ShiftMiddleContent(MenuContent.Quest2);
 		_rig.WaitPage(MenuContent.Quest2);
 		StageButton[] stages = map.stageGrid.GetComponentsInChildren<StageButton>();
-		Assert.Equal(new[] { "Green Forest", "Old Ruins", "Golem Raid", "Tower of Trials" }, stages.Select(b => b.stageTypeLabel.text));
+		Assert.Equal(new[] { "Green Forest", "Old Ruins", "Golem Raid", "Tower of Trials", "Hidden Grove" }, stages.Select(b => b.stageTypeLabel.text));
 		stages[0].OnClick();
 		_rig.WaitPage(MenuContent.Quest3);
 		FloorOptionButton2[] floors = VerticalGridController.GetInstance().gridView.GetComponentsInChildren<FloorOptionButton2>();
