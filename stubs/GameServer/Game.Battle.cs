@@ -153,9 +153,8 @@ namespace GameServer
 			JArray levelUpCards = new JArray();
 			foreach (CardState c in Ids(S(r, "team")).Where(u.cards.ContainsKey).Select(id => u.cards[id]))
 			{
-				MonsterRow m = _data.monsters[c.monsterId];
 				int level = CardLevel(c);
-				c.exp = Math.Min(c.exp + f.exp, m.LevelToExp(m.maxLevel));
+				AddCardExp(c, f.exp);
 				if (CardLevel(c) > level)
 					levelUpCards.Add(c.cardId);
 			}

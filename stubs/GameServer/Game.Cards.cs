@@ -58,7 +58,7 @@ namespace GameServer
 				exp += cm.attribute == m.attribute ? (int)(e * 1.5f) : e;
 			}
 			int roll = _random.Next(100), bonus = roll < 5 ? 3 : roll < 20 ? 2 : 1;
-			target.exp = Math.Min(m.LevelToExp(m.maxLevel), target.exp + exp * (bonus + 1) / 2);
+			AddCardExp(target, exp * (bonus + 1) / 2);
 			target.skillExp += materials.Count(c => c.monsterId == target.monsterId);
 			target.skillLevel = Math.Min(Math.Max(1, m.skillCap), SKILL_EXP.Count(e => e <= target.skillExp));
 			u.coin -= cost;

@@ -519,6 +519,13 @@ namespace GameServer
 			return _data.monsters[c.monsterId].ExpToLevel(c.exp);
 		}
 
+		// Exp for a card, up to its monster's maximum level.
+		private void AddCardExp(CardState c, int exp)
+		{
+			MonsterRow m = _data.monsters[c.monsterId];
+			c.exp = Math.Min(m.LevelToExp(m.maxLevel), c.exp + exp);
+		}
+
 		private static List<int> TeamCards(User u)
 		{
 			return u.teamList.Split('|', ',').Where(s => s.Length > 0).Select(int.Parse).Where(id => id != 0).ToList();
