@@ -43,6 +43,8 @@ public class GameServerTests : IDisposable
 		Assert.Equal(1, YPData.curFloorData.floorId);
 		Assert.Equal(2, YPData.curFloorData.battleData.WaveDataList.Count);
 
+		// the clear completes the mission "First steps": its message goes to the menu's MissionMessageManager
+		new UnityEngine.GameObject("MissionMessageManager").AddComponent<MissionMessageManager>();
 		ReturnJSONData.FloorEndReturnData end = Await<ReturnJSONData.FloorEndReturnData>(done => APICallHelper.FloorComplete(1, YPData.curFloorData.floorHash, YPData.curTeamData, done));
 		Assert.Equal(20, end.gainExp);
 		Assert.Equal(20, YPData.userData.exp);

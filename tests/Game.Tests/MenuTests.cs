@@ -25,6 +25,8 @@ public class MenuRig : IDisposable
 		Host.Scenes.LoadBootPrefabs();
 		Host.Scenes.LoadDialogLayer(_boot = new GameObject("UI Root"));
 		new GameObject("GameManager").AddComponent<GameManager>();
+		// a floor cleared before the menu is built sends its mission's message to the menu's manager
+		new GameObject("MissionMessageManager").AddComponent<MissionMessageManager>();
 		YPData.Init();
 		YPData.gameState = GameState.Started;
 		YPData.curFloorData = null;
