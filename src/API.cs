@@ -928,29 +928,29 @@ public partial class API : MonoBehaviour
                 response = www.text;
             }
 
-            if (String.Compare("{\n\"respond\":\"2", 0, response, 0, 15) == 0)
+            if (String.Compare("{\n\"respond\":\"2", 0, response, 0, 14) == 0)
             {
                 LogManager.Log(LogChannel.Report, "[API] RESPONSE01: ");    
                 
                 StartCoroutine(showMaintanceDialog<T>(response, apiCall));
             }
-            else if (String.Compare("{\n\"respond\":\"3", 0, response, 0, 15) == 0)
+            else if (String.Compare("{\n\"respond\":\"3", 0, response, 0, 14) == 0)
             {
                 StartCoroutine(showMessageDialog<T>(LM.Text("LABEL_RELOGIN_TITLE"), LM.Text("LABEL_RELOGIN"), 0, LM.Text("LABEL_RELOGIN_BUTTON"), apiCall, null, false, APIErrorDialogFollowUpMode.RELOGIN, false));
             }
-            else if (String.Compare("{\n\"respond\":\"5", 0, response, 0, 15) == 0)
+            else if (String.Compare("{\n\"respond\":\"5", 0, response, 0, 14) == 0)
             {
 				StartCoroutine(showMessageDialog<T>(LM.Text("LABEL_APP_UPDATE_TITLE"), LM.Text("LABEL_APP_ANDROID_UPDATE"), 0, LM.Text("LABEL_APP_UPDATE_BUTTON"), apiCall, "https://play.google.com/store/apps/details?id=com.zentatix.tos.en&hl=en", false, APIErrorDialogFollowUpMode.DEADLOOP));
             }
-            else if (String.Compare("{\n\"respond\":\"6", 0, response, 0, 15) == 0)
+            else if (String.Compare("{\n\"respond\":\"6", 0, response, 0, 14) == 0)
             {
                 StartCoroutine(showMessageDialog<T>(LM.Text("LABEL_BANNED_TITLE"), LM.Text("LABEL_BANNED"), 0, LM.Text("LABEL_BANNED_BUTTON"), null, null, false, APIErrorDialogFollowUpMode.QUIT));
             }
-            else if (String.Compare("{\n\"respond\":\"7", 0, response, 0, 15) == 0)
+            else if (String.Compare("{\n\"respond\":\"7", 0, response, 0, 14) == 0)
             {
                 StartCoroutine(showMessageDialog<T>(LM.Text("LABEL_BANNED_TITLE"), LM.Text("LABEL_BANNED"), 0, LM.Text("LABEL_BANNED_BUTTON"), null, null, true, APIErrorDialogFollowUpMode.QUIT));
             }
-            else if (String.Compare("{\n\"respond\":\"8", 0, response, 0, 15) == 0)
+            else if (String.Compare("{\n\"respond\":\"8", 0, response, 0, 14) == 0)
             {
                 StartCoroutine(showMessageDialog<T>("Notification", "System Maintance", 0, null, null, null, false, APIErrorDialogFollowUpMode.CLOSE));
             }
