@@ -91,8 +91,16 @@ public class APIReturnProcessHelper
         {
             YPData.LoadFloorData();
         }
-        if (loginData.floorStory != null)
+        if (loginData.floorStory != null && (loginData.stages == null || loginData.floors == null))
         {
+            foreach (FloorData floor in YPData.floors.floorDic.Values)
+            {
+                floor.Story.Clear();
+                floor.StoryShowOrder.Clear();
+                floor.StoryShowPosition.Clear();
+                floor.StoryShowTime.Clear();
+                floor.StoryBgm.Clear();
+            }
             loginData.floorStory.ForEach(delegate(ReturnJSONData.LoginData.FloorStory floor)
             {
                 if (YPData.floors.floorDic.ContainsKey(floor.floorId))
@@ -525,6 +533,7 @@ public class APIReturnProcessHelper
                         floorData.StoryShowOrder.Add(floorStory[i].showOrder);
                         floorData.StoryShowPosition.Add(floorStory[i].showPosition);
                         floorData.StoryShowTime.Add(floorStory[i].showTime);
+                        floorData.StoryBgm.Add(floorStory[i].bgm);
                     }
                 }
                 floorData.DisplayOrder = floor.displayOrder;
