@@ -36,7 +36,7 @@ public class AS_ElimiateStop : AS_TimeBonus
 			_timer -= Time.deltaTime;
             UiTimer.GetInstance().SetTimerBar(_timer / (int)_duration);
             UiTimer.GetInstance().UpdateDragTimer(_timer);
-			yield return new WaitForSeconds(Time.deltaTime);
+			yield return null;
 		}
         
         SkillEffectController.GetInstance().HideEliminateStopEffect();
