@@ -22,7 +22,7 @@ public class AS_ReduceCd : BaseActiveSkill
     protected override void OnSuccess()
     {
         BaseSingleton<TeamController>.GetInstance().ReduceTeammateCd(owner, _numOfTeammate, _reduceAmount);
-        if (Rand.Range(0f, 100f, Rand.SKILL) > _rand)
+        if (Rand.Range(0f, 100f, Rand.SKILL) < _rand)
         {
             GameTools.DoAction(() => { BaseSingleton<TeamController>.GetInstance().ReduceTeammateCd(owner, _reduceAmountForRand); }, 1.5f);
         }
