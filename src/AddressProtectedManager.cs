@@ -58,9 +58,9 @@ public class AddressProtectedManager : MonoBehaviour
 	}
 
 	void OnDestroy(){
-		if(_instance != null){
+		if(_instance == this){
 			Destroy(_instance);
+			_instance = null;
 		}
-		_instance = null;
 	}
 }
