@@ -162,7 +162,7 @@ public class AnnouncementItem : MonoBehaviour
 		int bodyHeight = 0;
 		List<string> parts = new List<string>();
 		string input = itemData.content;
-		string[] segments = Regex.Split(input, "(\\[img\\].*\\[\\/img\\])");
+		string[] segments = Regex.Split(input, "(\\[img\\].*?\\[\\/img\\])");
 		foreach (string segment in segments)
 		{
 			input = segment.Trim();
@@ -513,7 +513,7 @@ public class AnnouncementItem : MonoBehaviour
 		{
 			ShareManager.GetInstance().ShareAnnouncement(itemData.likeUrl.ToString(), ShareLocation.FacebookSDK);
 		}
-		else if (itemData.viewId != 0 || itemData.type == ReturnJSONData.LoginData.LoginAdsType.Urgent)
+		else if (itemData.viewId != 0 || itemData.stageId != 0 || itemData.type == ReturnJSONData.LoginData.LoginAdsType.Urgent)
 		{
 			MenuSceneSingleton<MenuMainController>.GetInstance().DialogReset(false);
 			if (itemData.stageId != 0)
