@@ -963,17 +963,31 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </summary>
 		private static byte[] GetDecryptedBytes (string input)
 		{
-			byte[] _encrypted = Convert.FromBase64String(input);
+			byte[] _encrypted;
+			try
+			{
+				_encrypted = Convert.FromBase64String(input);
+			}
+			catch (FormatException)
+			{
+				return null;
+			}
 			
 			int allBytesLength = _encrypted.Length;
+			if (allBytesLength < 2)
+				return null;
 			SecurityType securityType = (SecurityType)_encrypted[allBytesLength - 1];
 			int hashLength = _encrypted[allBytesLength - 2];
 			
 			int originalBytesLength;
 			if (securityType != SecurityType.ExternalOnly)
 			{
+				if (allBytesLength < 3)
+					return null;
 				var deviceLength = _encrypted[allBytesLength - 3];
 				originalBytesLength = allBytesLength - deviceLength - hashLength - 3; //[original ....... orig | hash ...... hash | device ...... device | devLen | hasLen | secType]
+				if (originalBytesLength < 0)
+					return null;
 				byte[] deviceIDBytes = new byte[deviceLength];
 				for (int i=0; i<deviceLength; i++)
 				{
@@ -991,6 +1005,8 @@ namespace AntiCheatTools.ProtectedTypes
 			else
 			{
 				originalBytesLength = allBytesLength - hashLength - 2; //[original ....... orig | hash ...... hash | hasLen | secType]
+				if (originalBytesLength < 0)
+					return null;
 			}
 			byte[] decryptedBytes = new byte[originalBytesLength];
 			var keyLength = KEYS.Length;
