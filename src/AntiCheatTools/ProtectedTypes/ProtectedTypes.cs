@@ -249,7 +249,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </exception>
 		public int CompareTo(doubleProtected obj)
 		{
-			return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+			return Unprotected.CompareTo(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -275,7 +275,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The <see cref="doubleProtected"/> object to compare with the current object.</param>
 		public bool Equals(doubleProtected obj)
 		{
-			return mValue == obj.mValue;
+			return Unprotected.Equals(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -284,7 +284,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The object to compare.</param>
 		public override bool Equals(object obj)
 		{
-			return obj is doubleProtected ? mValue == ((doubleProtected)obj).mValue : false;
+			return obj is doubleProtected ? Unprotected.Equals(((doubleProtected)obj).Unprotected) : false;
 		}
 
 		/// <summary>
@@ -677,7 +677,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </exception>
 		public int CompareTo(floatProtected obj)
 		{
-			return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+			return Unprotected.CompareTo(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -703,7 +703,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The <see cref="floatProtected"/> object to compare with the current object.</param>
 		public bool Equals(floatProtected obj)
 		{
-			return mValue == obj.mValue;
+			return Unprotected.Equals(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -712,7 +712,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The object to compare.</param>
 		public override bool Equals(object obj)
 		{
-			return obj is floatProtected ? mValue == ((floatProtected)obj).mValue : false;
+			return obj is floatProtected ? Unprotected.Equals(((floatProtected)obj).Unprotected) : false;
 		}
 
 		/// <summary>
@@ -1089,7 +1089,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </exception>
 		public int CompareTo(intProtected obj)
 		{
-			return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+			return Unprotected.CompareTo(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -1115,7 +1115,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The <see cref="intProtected"/> object to compare with the current object.</param>
 		public bool Equals(intProtected obj)
 		{
-			return mValue == obj.mValue;
+			return Unprotected == obj.Unprotected;
 		}
 
 		/// <summary>
@@ -1124,7 +1124,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The object to compare.</param>
 		public override bool Equals(object obj)
 		{
-			return obj is intProtected ? mValue == ((intProtected)obj).mValue : false;
+			return obj is intProtected ? Unprotected == ((intProtected)obj).Unprotected : false;
 		}
 
 		/// <summary>
@@ -1458,7 +1458,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </exception>
 		public int CompareTo(longProtected obj)
 		{
-			return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+			return Unprotected.CompareTo(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -1484,7 +1484,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The <see cref="longProtected"/> object to compare with the current object.</param>
 		public bool Equals(longProtected obj)
 		{
-			return mValue == obj.mValue;
+			return Unprotected == obj.Unprotected;
 		}
 
 		/// <summary>
@@ -1493,7 +1493,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The object to compare.</param>
 		public override bool Equals(object obj)
 		{
-			return obj is longProtected ? mValue == ((longProtected) obj).mValue : false;
+			return obj is longProtected ? Unprotected == ((longProtected) obj).Unprotected : false;
 		}
 
 		/// <summary>
@@ -1827,7 +1827,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </exception>
 		public int CompareTo(sbyteProtected obj)
 		{
-			return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+			return Unprotected.CompareTo(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -1853,7 +1853,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The <see cref="sbyteProtected"/> object to compare with the current object.</param>
 		public bool Equals(sbyteProtected obj)
 		{
-			return mValue == obj.mValue;
+			return Unprotected == obj.Unprotected;
 		}
 
 		/// <summary>
@@ -1862,7 +1862,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The object to compare.</param>
 		public override bool Equals(object obj)
 		{
-			return obj is sbyteProtected ? mValue == ((sbyteProtected) obj).mValue : false;
+			return obj is sbyteProtected ? Unprotected == ((sbyteProtected) obj).Unprotected : false;
 		}
 
 		/// <summary>
@@ -2189,7 +2189,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// </exception>
 		public int CompareTo(shortProtected obj)
 		{
-			return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+			return Unprotected.CompareTo(obj.Unprotected);
 		}
 
 		/// <summary>
@@ -2215,7 +2215,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The <see cref="shortProtected"/> object to compare with the current object.</param>
 		public bool Equals(shortProtected obj)
 		{
-			return mValue == obj.mValue;
+			return Unprotected == obj.Unprotected;
 		}
 
 		/// <summary>
@@ -2224,7 +2224,7 @@ namespace AntiCheatTools.ProtectedTypes
 		/// <param name="obj">The object to compare.</param>
 		public override bool Equals(object obj)
 		{
-			return obj is shortProtected ? mValue == ((shortProtected) obj).mValue : false;
+			return obj is shortProtected ? Unprotected == ((shortProtected) obj).Unprotected : false;
 		}
 
 		/// <summary>
