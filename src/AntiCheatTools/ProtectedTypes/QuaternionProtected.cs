@@ -256,22 +256,22 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 CheckFakeChange(this.GetKey());
-                return new Quaternion(CalcFloat(CalcFloat(this.mX, GetKey()), this.Keys[0]),
-                    CalcFloat(CalcFloat(this.mY, GetKey()), this.Keys[0]),
-                    CalcFloat(CalcFloat(this.mZ, GetKey()), this.Keys[0]),
-                    CalcFloat(CalcFloat(this.mW, GetKey()), this.Keys[0]));
+                return new Quaternion(CalcFloat(this.mX, GetKey()),
+                    CalcFloat(this.mY, GetKey()),
+                    CalcFloat(this.mZ, GetKey()),
+                    CalcFloat(this.mW, GetKey()));
             }
             set
             {
                 this.mIndex = 0;
-                this.mFake.x = CalcFloat(value.x, this.Keys[0]);
-                this.mFake.y = CalcFloat(value.y, this.Keys[0]);
-                this.mFake.z = CalcFloat(value.z, this.Keys[0]);
-                this.mFake.w = CalcFloat(value.w, this.Keys[0]);
-                this.mX = value.x;
-                this.mY = value.y;
-                this.mZ = value.z;
-                this.mW = value.w;
+                this.mFake.x = value.x;
+                this.mFake.y = value.y;
+                this.mFake.z = value.z;
+                this.mFake.w = value.w;
+                this.mX = CalcFloat(value.x, this.Keys[0]);
+                this.mY = CalcFloat(value.y, this.Keys[0]);
+                this.mZ = CalcFloat(value.z, this.Keys[0]);
+                this.mW = CalcFloat(value.w, this.Keys[0]);
             }
         }
 
