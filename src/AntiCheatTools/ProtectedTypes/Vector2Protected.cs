@@ -235,16 +235,16 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 CheckFakeChange(GetKey());
-                return new Vector2(CalcFloat(CalcFloat(this.mX, GetKey()), this.Keys[0]),
-                    CalcFloat(CalcFloat(this.mY, GetKey()), this.Keys[0]));
+                return new Vector2(CalcFloat(this.mX, GetKey()),
+                    CalcFloat(this.mY, GetKey()));
             }
             set
             {
                 this.mIndex = 0;
-                this.mFake.x = CalcFloat(value.x, this.Keys[0]);
-                this.mFake.y = CalcFloat(value.y, this.Keys[0]);
-                this.mX = value.x;
-                this.mY = value.y;
+                this.mFake.x = value.x;
+                this.mFake.y = value.y;
+                this.mX = CalcFloat(value.x, this.Keys[0]);
+                this.mY = CalcFloat(value.y, this.Keys[0]);
             }
         }
 
