@@ -112,6 +112,11 @@ namespace AntiCheatTools.ProtectedTypes
 
         private float[] Keys => sAllowRuntimeKeysUpdate ? mKeys : KEYS;
         
+        private bool IsDefault()
+        {
+            return mX == 0f && mY == 0f && mZ == 0f && mFake.x == 0f && mFake.y == 0f && mFake.z == 0f;
+        }
+
         private void CheckFakeChange(float key)
         {
             // Check if the memory was modified
@@ -133,7 +138,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         private UnityEngine.Vector3 Unprotected
         {
-            get { CheckFakeChange(GetKey()); return new UnityEngine.Vector3(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey())); }
+            get { if (IsDefault()) return UnityEngine.Vector3.zero; CheckFakeChange(GetKey()); return new UnityEngine.Vector3(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey())); }
             set
             {
                 // Save the faked value
@@ -151,23 +156,24 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 // Check and get actual value
+                if (IsDefault()) return UnityEngine.Vector3.zero;
                 CheckFakeChange(GetKey());
-                return new UnityEngine.Vector3(CalcFloat(CalcFloat(mX, GetKey()), Keys[0]), CalcFloat(CalcFloat(mY, GetKey()), Keys[0]),
-                    CalcFloat(CalcFloat(mZ, GetKey()), Keys[0]));
+                return new UnityEngine.Vector3(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()),
+                    CalcFloat(mZ, GetKey()));
             }
             set
             {
                 mIndex = 0;
                 
                 // Set fake value
-                mFake.x = CalcFloat(value.x, Keys[0]);
-                mFake.y = CalcFloat(value.y, Keys[0]);
-                mFake.z = CalcFloat(value.z, Keys[0]);
+                mFake.x = value.x;
+                mFake.y = value.y;
+                mFake.z = value.z;
 
                 // Set real value
-                mX = value.x;
-                mY = value.y;
-                mZ = value.z;
+                mX = CalcFloat(value.x, Keys[0]);
+                mY = CalcFloat(value.y, Keys[0]);
+                mZ = CalcFloat(value.z, Keys[0]);
             }
         }
 
