@@ -177,24 +177,24 @@ namespace AntiCheatTools.ProtectedTypes
             {
                 // Check and get actual value
                 CheckFakeChange(GetKey());
-                return new UnityEngine.Vector4(CalcFloat(CalcFloat(mX, GetKey()), Keys[0]), CalcFloat(CalcFloat(mY, GetKey()), Keys[0]),
-                    CalcFloat(CalcFloat(mZ, GetKey()), Keys[0]), CalcFloat(CalcFloat(mW, GetKey()), Keys[0]));
+                return new UnityEngine.Vector4(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()),
+                    CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey()));
             }
             set
             {
                 mIndex = 0;
                 
                 // Set fake value
-                mFake.x = CalcFloat(value.x, Keys[0]);
-                mFake.y = CalcFloat(value.y, Keys[0]);
-                mFake.z = CalcFloat(value.z, Keys[0]);
-                mFake.w = CalcFloat(value.w, Keys[0]);
+                mFake.x = value.x;
+                mFake.y = value.y;
+                mFake.z = value.z;
+                mFake.w = value.w;
 
                 // Set real value
-                mX = value.x;
-                mY = value.y;
-                mZ = value.z;
-                mW = value.w;
+                mX = CalcFloat(value.x, Keys[0]);
+                mY = CalcFloat(value.y, Keys[0]);
+                mZ = CalcFloat(value.z, Keys[0]);
+                mW = CalcFloat(value.w, Keys[0]);
             }
         }
 
