@@ -18,7 +18,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 		byteProtected(byte value)
 		{
-			mIndex = ++sIndex % KEYS.Length;
+			mIndex = ++sIndex % (KEYS.Length - 1) + 1;
 			mFake = value;
 			mValue = (byte)(value ^ KEYS[mIndex]);
 		}
@@ -26,6 +26,7 @@ namespace AntiCheatTools.ProtectedTypes
 		static byteProtected()
 		{
 			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(KEYS);
+			KEYS[0] = 0;
 		}
 
 		private void CheckFakeChange(byte key)
@@ -40,7 +41,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			if (onSet)
 			{
-				mIndex = (mIndex + 1) % KEYS.Length;
+				mIndex = mIndex % (KEYS.Length - 1) + 1;
 			}
 			return KEYS[mIndex];
 		}
