@@ -188,8 +188,8 @@ namespace AntiCheatTools.ProtectedTypes
 
 		public string Value
 		{
-			get{CheckFakeChange(GetKey());return CalcString(CalcString(mValue,GetKey()),Keys[0]);}//this doesn't update the temp value(not needed here)
-			set{mIndex=0;mFake=CalcString(value,Keys[0]);mValue=value;}//set index to zero
+			get{CheckFakeChange(GetKey());return CalcString(mValue,GetKey());}//this doesn't update the temp value(not needed here)
+			set{mIndex=0;mFake=value;mValue=CalcString(value,Keys[0]);}//set index to zero
 		}
 		
 		//simple Xor on each character
@@ -302,7 +302,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{return String.Intern(str.Unprotected);}//can't be modified. if you absolutely need this, just create a copy
 		
 		public static stringProtected IsInterned(stringProtected str)
-		{return String.IsInterned(str.Unprotected);}//can't be modified. if you absolutely need this, just create a copy
+		{string s=String.IsInterned(str.Unprotected);return s==null ? null : new stringProtected(s);}//can't be modified. if you absolutely need this, just create a copy
 		
 		public static bool IsNullOrEmpty(stringProtected value)
 		{return String.IsNullOrEmpty(value.Unprotected);}
@@ -325,10 +325,10 @@ namespace AntiCheatTools.ProtectedTypes
 //Static members end----
 
 		public object Clone()
-		{return Unprotected.Clone();}
+		{return new stringProtected(Unprotected);}
 		
 		public int CompareTo(object value)
-		{return Unprotected.CompareTo(value);}
+		{return value is stringProtected ? Unprotected.CompareTo(((stringProtected)value).Unprotected) : Unprotected.CompareTo(value);}
 		
 		public int CompareTo(stringProtected strB)
 		{return Unprotected.CompareTo(strB.Unprotected);}
@@ -582,7 +582,7 @@ namespace AntiCheatTools.ProtectedTypes
 		public char this[int index]{get{return Unprotected[index];}}
 		
 		public override bool Equals(object obj)
-		{return Unprotected.Equals(obj);}
+		{return obj is stringProtected ? Unprotected.Equals(((stringProtected)obj).Unprotected) : Unprotected.Equals(obj);}
 		
 		public bool Equals(stringProtected value)
 		{return Unprotected.Equals(value.Unprotected);}
