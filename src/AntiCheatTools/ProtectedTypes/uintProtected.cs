@@ -113,8 +113,8 @@ namespace AntiCheatTools.ProtectedTypes
 		//This one *Should* be used any time you want to set the value without incrementing the key
         public uint Value
 		{
-			get{CheckFakeChange(GetKey());return (mValue ^ GetKey()) ^ Keys[0];}//this doesn't update the temp value(not needed here)
-			set{mIndex=0;mFake=value ^ Keys[0];mValue=value;}//set index to zero
+			get{CheckFakeChange(GetKey());return mValue ^ GetKey();}//this doesn't update the temp value(not needed here)
+			set{mIndex=0;mFake=value;mValue=value ^ Keys[0];}//set index to zero
 		}
         
 //--------------------------------
@@ -123,7 +123,7 @@ namespace AntiCheatTools.ProtectedTypes
 
 		public int CompareTo(uintProtected obj)
 		{
-			return mValue>obj.mValue ? 1 : mValue<obj.mValue ? -1 : 0;
+			return Unprotected>obj.Unprotected ? 1 : Unprotected<obj.Unprotected ? -1 : 0;
 		}
 
 		public int CompareTo(object obj)
@@ -135,12 +135,12 @@ namespace AntiCheatTools.ProtectedTypes
 
 		public bool Equals(uintProtected obj)
 		{
-			return mValue==obj.mValue;
+			return Unprotected==obj.Unprotected;
 		}
 
 		public override bool Equals(object obj)
 		{
-			return obj is uintProtected ? mValue==((uintProtected)obj).mValue : false;
+			return obj is uintProtected ? Unprotected==((uintProtected)obj).Unprotected : false;
 		}
 
 		public override int GetHashCode()
