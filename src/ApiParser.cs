@@ -214,12 +214,14 @@ public static class ObjectParser
 		else if (typeof(T) == typeof(ReturnJSONData.MonstersData))
 		{
 			ReturnJSONData.MonstersData newitem = new ReturnJSONData.MonstersData();
+			newitem.ParseJson(data);
 			item = newitem;
 
 		}
 		else if (typeof(T) == typeof(ReturnJSONData.FloorsData))
 		{
 			ReturnJSONData.FloorsData newitem = new ReturnJSONData.FloorsData();
+			newitem.ParseJson(data);
 			item = newitem;
 		}
 		else if (typeof(T) == typeof(ReturnJSONData.GuidanceDailyUpdateData))
@@ -315,7 +317,7 @@ public static class ObjectParser
 		float[] array = new float[parentJSON.Count];
 		for (int i = 0; i < parentJSON.Count; i++)
 		{
-			array[i] = (float)((long)parentJSON[i]);
+			array[i] = parentJSON[i].IsDouble ? (float)((double)parentJSON[i]) : (float)((long)parentJSON[i]);
 		}
 
 		return array;
