@@ -44,11 +44,17 @@ public class AssetsBundleDownloader : MonoBehaviour
 			{
 				string folder = Path.GetDirectoryName(bundle.fileName);
 				Directory.CreateDirectory(folder);
+				string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
 				using (ZipArchive zip = new ZipArchive(new MemoryStream(www.bytes)))
 				{
 					foreach (ZipArchiveEntry entry in zip.Entries)
 					{
-						string path = Path.Combine(folder, entry.FullName);
+						string path = Path.GetFullPath(Path.Combine(folder, entry.FullName));
+						if (!path.StartsWith(root, StringComparison.Ordinal))
+						{
+							Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": entry outside bundle folder: " + entry.FullName);
+							continue;
+						}
 						Directory.CreateDirectory(Path.GetDirectoryName(path));
 						if (entry.Name.Length > 0)
 							entry.ExtractToFile(path, true);
@@ -62,6 +68,10 @@ public class AssetsBundleDownloader : MonoBehaviour
 				}
 			}
 			catch (InvalidDataException e)
+			{
+				Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": " + e.Message);
+			}
+			catch (IOException e)
 			{
 				Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": " + e.Message);
 			}
