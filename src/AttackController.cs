@@ -741,7 +741,7 @@ public class AttackController : BaseStageController<AttackController>
 			}
 		}
 		
-		if (_blockDict.ContainsKey (BlockType.Universal)) {
+		if (_blockDict.ContainsKey (BlockType.Universal) && mainBlockType != BlockType.Universal) {
 			_blockDict [mainBlockType] = _blockDict [mainBlockType] + _blockDict [BlockType.Universal];
 		}
 		
@@ -1063,10 +1063,10 @@ public class AttackController : BaseStageController<AttackController>
 		damageIndex = AttackOrder(out numOfAttack);
 		
 		damageIndex = AdjustAttackDamageDisplay(damageIndex);
-		int[] attackCount = new int[5];
-		for(int i=0; i<attackCount.Length; i++)
+		Dictionary<int, int> attackCount = new Dictionary<int, int>();
+		foreach (int key in enemies.Keys)
 		{
-			attackCount[i] = 0;
+			attackCount[key] = 0;
 		}
 		
 		for (int i = 0; i < damageIndex.Count; i++)
@@ -1276,7 +1276,7 @@ public class AttackController : BaseStageController<AttackController>
 				{
 					if ((int)damageIndex[attackIndex][j].charDamage >= enemies[damageIndex[attackIndex][j].index].MaxHp * 0.3f)
 					{
-						robDic.Add(_activeSkillDataList[index].teamIndex, kvp.Value);
+						robDic.Add(kvp.Key, kvp.Value);
 						break;
 					}
 				}
@@ -1284,7 +1284,7 @@ public class AttackController : BaseStageController<AttackController>
 				{
 					if ((int)damageIndex[attackIndex][j].charDamage >= enemies[damageIndex[attackIndex][j].index].MaxHp * 2f)
 					{
-						robDic.Add(_activeSkillDataList[index].teamIndex, kvp.Value);
+						robDic.Add(kvp.Key, kvp.Value);
 						break;
 					}
 				}
