@@ -126,6 +126,8 @@ where T : MonoBehaviour
             else
             {
                 UpdateBuff(idx, buff);
+                if (!_currentBuff[idx].Contains(buff))
+                    _currentBuff[idx].Add(buff);
                 buff.OnEnter();
             }
         }
