@@ -71,7 +71,7 @@ public class BattleEnemyController : BaseStageController<BattleEnemyController> 
 
         // use to preload prefab
         for (int i = 0; i < _enemyPerfabCount; ++i){
-            if (!waveEnemyDicKeyList.Contains(waveData.enemyDataList[i].Id)){
+            if (!_monsterPrefabsDic.ContainsKey(listPrefab[i])){
                 yield return StartCoroutine(ResourcesManager.GetInstance().LoadMonsterPrefabToDic(listPrefab[i], _monsterPrefabsDic));
             }
         }
@@ -161,7 +161,7 @@ public class BattleEnemyController : BaseStageController<BattleEnemyController> 
     private bool _needPreloadMonster = false;
 
     public void SpawnWaveEnemy(BattleData.WaveData waveData, List<List<int>> restoreEnemyInfo, SimpleCallback callback = null, bool preloadMonster = false){
-        StartCoroutine(StartSpawnWavaEnemy(waveData, restoreEnemyInfo, callback));
+        StartCoroutine(StartSpawnWavaEnemy(waveData, restoreEnemyInfo, callback, preloadMonster));
     }
 
     public IEnumerator StartSpawnWavaEnemy(BattleData.WaveData waveData, List<List<int>> restoreEnemyInfo, SimpleCallback callback = null, bool preloadMonster = false) {
