@@ -47,19 +47,19 @@ public class BattleMonsterIconManager:MonoBehaviour
     {
     }
 
-    void Destroy()
+    void OnDestroy()
     {
-        if (_instance != null)
+        if (_instance == this)
         {
             _instance = null;
-            //还原材质.
-            monsterIconMaterial.SetTexture("_MainTex", iconMainTexture);
-            monsterIconMaterial.SetTexture("_AlphaTex", iconAlphaTexture);
-
-            //还原图片.
-            Destroy(copyMainTexture);
-            Destroy(copyAlphaTexture);
         }
+        //还原材质.
+        monsterIconMaterial.SetTexture("_MainTex", iconMainTexture);
+        monsterIconMaterial.SetTexture("_AlphaTex", iconAlphaTexture);
+
+        //还原图片.
+        Destroy(copyMainTexture);
+        Destroy(copyAlphaTexture);
     }
 
     public void InitIcon()
