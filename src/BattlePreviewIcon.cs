@@ -77,7 +77,10 @@ public class BattlePreviewIcon : MonoBehaviour
 		this._isSelected = true;
 		this.goMask.SetActive(false);
 		this.sptIconFrame.gameObject.SetActive(true);
-		this.lblAppear.gameObject.SetActive(true);
+		if (this.lblAppear != null)
+		{
+			this.lblAppear.gameObject.SetActive(true);
+		}
 		this.OnSelect();
 	}
 
