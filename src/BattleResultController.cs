@@ -1743,6 +1743,10 @@ public class BattleResultController : MonoBehaviour
                         YPData.curFloorData.StoryBgm[inx],
                         callback, null);
             }
+            else
+            {
+                callback.SendCallback();
+            }
         }
         else
         {            
