@@ -30,7 +30,10 @@ public class BaseSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
 	protected virtual void OnDestroy()
 	{
-		_instance = null;
+		if (_instance == this as T)
+		{
+			_instance = null;
+		}
 	}
 
 	protected void ClearInstance()
