@@ -475,6 +475,7 @@ public class BootLoader : MonoBehaviour
                 _isReplied = 2;
                 _isReplied = 2;
             });
+            _isReplied = 2;
         }
         else
             _isReplied = 2;
