@@ -55,6 +55,7 @@ public class BottomMenuController : MonoBehaviour {
 				else
 				{
 					deco.alpha = 0;
+					bottomDeco.SetActive(false);
 				}
 			}
 		}
