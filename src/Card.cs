@@ -503,6 +503,7 @@ public class Card
 		_hp = -1;
 		_atk = -1;
 		_rec = -1;
+		_ratio = -1;
 	}
 
 	#endregion
@@ -885,6 +886,7 @@ public class Card
 			isTop = bool.Parse (YPData.userData.isTopCardCache [_idx]);
 
 			_issetReadyForEvolution = bool.Parse(YPData.userData.issetReadyForEvolutionCardCache[_idx]);
+			_readyForEvolution = _issetReadyForEvolution;
 
 			activeSkillLevel = int.Parse (YPData.userData.activeSkillLevelCardCache [_idx]);
 			activeSkillExp = int.Parse (YPData.userData.activeSkillExpCardCache [_idx]);
@@ -902,6 +904,7 @@ public class Card
 			isTop = bool.Parse (YPData.userData.isTopTeamCache [_idx]);
 
 			_issetReadyForEvolution = bool.Parse(YPData.userData.issetReadyForEvolutionTeamCache[_idx]);
+			_readyForEvolution = _issetReadyForEvolution;
 
 			activeSkillLevel = int.Parse (YPData.userData.activeSkillLevelTeamCache [_idx]);
 
