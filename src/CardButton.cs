@@ -1753,10 +1753,17 @@ public class CardButton : MonoBehaviour
 
 	public void OnEnable()
 	{
+		if (_isShowSkillCD)
+		{
+			AnimationHelper.globalAlphaDelegate -= ChangeSkillInfoText;
+			AnimationHelper.globalAlphaDelegate += ChangeSkillInfoText;
+			ChangeSkillInfoText();
+		}
 	}
 
 	public void OnDisable()
 	{
 		AnimationHelper.globalAlphaDelegate -= ChangeExpIcon;
+		AnimationHelper.globalAlphaDelegate -= ChangeSkillInfoText;
 	}
 }
