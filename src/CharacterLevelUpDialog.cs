@@ -65,10 +65,13 @@ public class CharacterLevelUpDialog : BaseDialog
 
 	public void OnCancelButtonClicked()
 	{
-		if (Time.timeSinceLevelLoad - this._animationTimer >= 2f && this._data != null && this._data.cancelCallback != null)
+		if (Time.timeSinceLevelLoad - this._animationTimer >= 2f && this._data != null)
 		{
 			DialogManager.GetInstance().CloseDialog();
-			this._data.cancelCallback.SendCallback();
+			if (this._data.cancelCallback != null)
+			{
+				this._data.cancelCallback.SendCallback();
+			}
 			this._data = null;
 		}
 	}
