@@ -67,7 +67,10 @@ public class CharacterMaxDialog : BaseDialog
 		if (this._data != null)
 		{
 			ShareManager.GetInstance().ShareCard(this._data.targetCard, ShareLocation.FacebookSDK);
-			this._data.confirmCallback.SendCallback();
+			if (this._data.confirmCallback != null)
+			{
+				this._data.confirmCallback.SendCallback();
+			}
 			this._data = null;
 		}
 	}
