@@ -1192,6 +1192,7 @@ public class DialogManager : MonoBehaviour
 				}, null);
 			}
 		});
+		data.cancelCallback = cancelCallback;
 		if (rewardData.isCompleted == false && rewardData.category == RewardCategory.MissionReward) {
 			data.title = "[FF0000FF]" + LM.Text("LABEL_NOT_COMPLETE", TranslationTable.MCSV) + "[-]";
 			data.confirmCallback = data.cancelCallback;
