@@ -48,6 +48,7 @@ public class ES_AttributeAttackAmountShield : BaseEnemySkill
     public override void OnStartRound()
     {
         isHit = false;
+        _attributeType.Clear();
 
         base.OnStartRound();
     }
