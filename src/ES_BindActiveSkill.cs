@@ -60,7 +60,7 @@ public class ES_BindActiveSkill : BaseEnemySkill
                     TeammateData teammate = BaseSingleton<TeamController>.GetInstance().GetTeammate(_teamIDs[i]);
                     if (teammate != null)
                     {
-                        if (_race == null || (_race.Contains(teammate.Race)))
+                        if (_race != null && _race.Contains(teammate.Race))
                         {
                             if (!avaliableTeammate.Contains(teammate))
                             {
