@@ -32,7 +32,7 @@ namespace FSTower
 					Block block = _freeList[i];
 					if (block != null)
 					{
-						UnityEngine.Object.Destroy(block);
+						UnityEngine.Object.Destroy(block.gameObject);
 					}
 				}
 			}
@@ -44,7 +44,7 @@ namespace FSTower
 					Block block = _activeList[i];
 					if (block != null)
 					{
-						UnityEngine.Object.Destroy(block);
+						UnityEngine.Object.Destroy(block.gameObject);
 					}
 				}
 			}
