@@ -254,6 +254,7 @@ namespace FSTower.Blocks
         {
             if (_markedTween == null) return;
             _markedTween.destroy();
+            _markedTween = null;
             mark = 0f;
         }
 
