@@ -96,15 +96,22 @@ namespace FSTower.Blocks
         }
 
         internal static BlockModelStatus globalStatus = null;
+        private static int _aliveCount = 0;
 
         void Awake()
         {
+            _aliveCount++;
             if (globalStatus == null) globalStatus = new BlockModelStatus();
         }
 
         void OnDestroy()
         {
-            if (globalStatus != null) globalStatus = null;
+            _aliveCount--;
+            if (_aliveCount <= 0)
+            {
+                _aliveCount = 0;
+                globalStatus = null;
+            }
             modelMeshRenderer = null;
             modelMeshFilter = null;
             colorsList = null;
