@@ -46,7 +46,7 @@ namespace FSTower.Blocks
                     shine = 1f + -1f * value * 2f;
                 }
                 _tweenShineReverseProgress += Time.deltaTime / _tweenShineReverseDuration;
-                if (tweenAlphaProgress >= 1f)
+                if (_tweenShineReverseProgress >= 1f)
                 {
                     _tweenShineReverseProgress--;
                 }
