@@ -351,7 +351,7 @@ namespace FSTower
             if (rad > 1.5707695f && rad <= 3.141539f)
                 rad = 3.141539f - rad;
             else if (rad > Mathf.PI && rad <= 4.712309f)
-                rad = 4.712309f - rad;
+                rad = rad - Mathf.PI;
             else if (rad > 4.712309f)
                 rad = 6.283078f - rad;
 
