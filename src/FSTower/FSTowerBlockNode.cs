@@ -61,8 +61,10 @@ namespace FSTower {
             curCheckList.Add(node);
         }
         public void SubmitLastList() {
-            checkList.Add(curCheckList);
-            isCheckListConnectable.Add(false);
+            if (curCheckList != null && !checkList.Contains(curCheckList)) {
+                checkList.Add(curCheckList);
+                isCheckListConnectable.Add(false);
+            }
             curCheckList = null;
         }
         public void AddPostList(BlockNode node) {
