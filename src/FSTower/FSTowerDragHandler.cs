@@ -162,7 +162,7 @@ namespace FSTower
 				case TouchPhase.Moved:
 				case TouchPhase.Stationary:
 					if (!_dragObjects.ContainsKey (fingerId_new)) {
-						return;
+						continue;
 					}
 					if (skip) {
 						point.x = 0.4f;
@@ -192,7 +192,7 @@ namespace FSTower
 					break;
 				case TouchPhase.Ended:
 					if (!_dragObjects.ContainsKey (fingerId_new)) {
-						return;
+						continue;
 					}
 					dragObj = _dragObjects [fingerId_new];
 					if (skip) {
