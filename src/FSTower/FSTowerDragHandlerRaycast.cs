@@ -155,6 +155,9 @@ namespace FSTower
 					currentDragObject = _dragObjectsObj [i];
 				}
 			}
+			if (currentDragObject == null) {
+				return;
+			}
 			FSTowerBlock touchBlock = currentDragObject.onDragBlock;
 			if (block.IsDetechable ()) {
 				currentDragObject.addTouch (_point - currentDragObject.lastPos, Time.deltaTime);
