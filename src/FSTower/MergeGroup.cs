@@ -547,6 +547,7 @@ namespace FSTower {
             }
             for (i = 0; i < _OnEndMergeHealBrickHealList.Count; i++) {
                 list = _OnEndMergeHealBrickHealList[i];
+                upgradeData = null;
                 if (list.Count <= 1) {
                     continue;
                 }
