@@ -648,8 +648,6 @@ namespace FSTower {
 
 			objSR = null;
 			objSL = null;
-
-			FadeOut(callback);
 			
 			yield return null;	
 		}
@@ -687,12 +685,17 @@ namespace FSTower {
 			{
 				StopCoroutine(_mergeDiamonAnimation1);
 				_mergeDiamonAnimation1 = null;
+				Time.timeScale = 1.0f;
+				Phy.StartPhysics();
+				BaseSingleton<FSTowerController>.GetInstance().blockDragHandler.isDragEnable = true;
 			}
 
 			if (_mergeDiamonAnimation2 != null)
 			{
 				StopCoroutine(_mergeDiamonAnimation2);
 				_mergeDiamonAnimation2 = null;
+				mergeDiamondBackLight.Alpha = 0.0f;
+				mergeDiamondBackLight.gameObject.SetActive(false);
 			}
 		}
 
@@ -725,6 +728,7 @@ namespace FSTower {
 			
 			Phy.StartPhysics();
 			BaseSingleton<FSTowerController>.GetInstance().blockDragHandler.isDragEnable = true;
+			_mergeDiamonAnimation1 = null;
 		}
 
 		float mergeDiamondAnimation_duration;
@@ -767,6 +771,7 @@ namespace FSTower {
 			
 			mergeDiamondBackLight.Alpha = 0.0f;
 			mergeDiamondBackLight.gameObject.SetActive(false);
+			_mergeDiamonAnimation2 = null;
 		}
 		float mergeDiamondLightScaleEndProgress = 0.08333333333f; 
 		float mergeDiamondLightTargetOffsetY = 1;
