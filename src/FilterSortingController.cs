@@ -625,13 +625,13 @@ public class FilterSortingController : MenuSceneSingleton<FilterSortingControlle
 		case MenuContent.Team3:
 			if (leaderCards.Count > 0)
 			{
-				gridCardList.Insert(0, leaderCards[0]);
+				list.Insert(0, leaderCards[0]);
 			}
 			break;
 		case MenuContent.Inventory1:
 			if (this._filterNumberList.Count == 0)
 			{
-				gridCardList.AddRange(leaderCards);
+				list.AddRange(leaderCards);
 			}
 			break;
 		}
