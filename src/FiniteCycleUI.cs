@@ -53,8 +53,8 @@ public class FiniteCycleUI : MonoBehaviour
 		stageNameLabel.text = data.zoneLevelName;
 		floorNameLabel.text = data.floorList[0].floorName;
 		remainTimeLabel.text = ServerTime.TimeStampToRemainTime(data.endDate);
-		Item itemFromId = YPData.itemData.GetItemFromId(data.floorList[0].floorItemRequest.itemId);
-		string text3 = string.Format(LM.Text("LABEL_FINITEWHEEL_ITEM", TranslationTable.MCSV), data.floorList[0].floorItemRequest.itemQty, itemFromId.name);
+		Item itemFromId = (data.floorList[0].floorItemRequest != null) ? YPData.itemData.GetItemFromId(data.floorList[0].floorItemRequest.itemId) : null;
+		string text3 = (itemFromId != null) ? string.Format(LM.Text("LABEL_FINITEWHEEL_ITEM", TranslationTable.MCSV), data.floorList[0].floorItemRequest.itemQty, itemFromId.name) : string.Empty;
 		string text4 = string.Empty;
 		if (data.floorList[0].floorLimitArr != null)
 		{
@@ -98,7 +98,7 @@ public class FiniteCycleUI : MonoBehaviour
 			num2 = YPData.userData.eventStageDic[data.zoneLevelId];
 		}
 		totalPointLabel.text = LM.Text("LABEL_FINITECYCLE_SCORE2", TranslationTable.MCSV) + ": " + string.Format("{0:n0}", num2);
-		itemLabel.text = itemFromId.name + ": " + PublicString.ToCommaString(num);
+		itemLabel.text = ((itemFromId != null) ? itemFromId.name : string.Empty) + ": " + PublicString.ToCommaString(num);
 		bool flag2 = data.floorList.Count > 0 && YPData.floors.unlockedFloorIdList.Contains(data.zoneLevelId);
 		if (flag2)
 		{
