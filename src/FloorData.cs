@@ -627,7 +627,7 @@ public class FloorData
 		instance.AddData("Parse5", key + "eae#", this.floorName, false);
 		instance.AddData("Parse5", key + "av#", this.floorHash, false);
 		instance.AddData("Parse5", key + "eo#", this.bonusType, false);
-		instance.AddData("Parse5", key + "ep#", this.stamina, false);
+		instance.AddData("Parse5", key + "ep#", this._stamina, false);
 		instance.AddData("Parse5", key + "eq#", this.noOfWaves, false);
 		instance.AddData("Parse5", key + "er#", this.monsterIconId, false);
 		instance.AddData("Parse5", key + "es#", this.limitation, false);
@@ -644,7 +644,7 @@ public class FloorData
 		instance.AddData("Parse5", key + "eah#", string.Join(new string(Restore.LIST_SEPARATOR), this.Story.ConvertAll<string>((int x) => x.ToString()).ToArray()), false);
 		instance.AddData("Parse5", key + "eai#", string.Join(new string(Restore.LIST_SEPARATOR), this.StoryShowOrder.ConvertAll<string>((int x) => x.ToString()).ToArray()), false);
 		instance.AddData("Parse5", key + "eaj#", string.Join(new string(Restore.LIST_SEPARATOR), this.StoryShowPosition.ConvertAll<string>((int x) => x.ToString()).ToArray()), false);
-		instance.AddData("Parse5", key + "eas#", string.Join(new string(Restore.LIST_SEPARATOR), this.StoryShowTime.ConvertAll<string>((float x) => x.ToString()).ToArray()), false);
+		instance.AddData("Parse5", key + "eak#", string.Join(new string(Restore.LIST_SEPARATOR), this.StoryShowTime.ConvertAll<string>((float x) => x.ToString()).ToArray()), false);
 		instance.AddData("Parse5", key + "eas#", string.Join(new string(Restore.LIST_SEPARATOR), this.StoryBgm.ConvertAll<string>((int x) => x.ToString()).ToArray()), false);
 		instance.AddData("Parse5", key + "ean#", this.IsRank, false);
 		instance.AddData("Parse5", key + "eao#", this.floorStatSave, false);
@@ -695,6 +695,16 @@ public class FloorData
 		if (listText != string.Empty)
 		{
 			this._storyShowPosition = listText.Split(Restore.LIST_SEPARATOR).ToList<string>().ConvertAll<int>((string x) => int.Parse(x));
+		}
+		listText = instance.LoadData<string>("Parse5", key + "eak#", null);
+		if (!string.IsNullOrEmpty(listText))
+		{
+			this._storyShowTime = listText.Split(Restore.LIST_SEPARATOR).ToList<string>().ConvertAll<float>((string x) => float.Parse(x));
+		}
+		listText = instance.LoadData<string>("Parse5", key + "eas#", null);
+		if (!string.IsNullOrEmpty(listText))
+		{
+			this._storyBgm = listText.Split(Restore.LIST_SEPARATOR).ToList<string>().ConvertAll<int>((string x) => int.Parse(x));
 		}
 		this._isRank = instance.LoadData<bool>("Parse5", key + "ean#", null);
 		string savedText = instance.LoadData<string>("Parse5", key + "eao#", null);
