@@ -333,6 +333,8 @@ public class GameManager : MonoBehaviour {
 				Restore.GetInstance().AddData("Parse6", "dh#", true);
 				Restore.GetInstance().SaveData("Parse6");
 				StartCoroutine(_StoryInit(idx, callback, callback2));
+			} else {
+				ShowDoor(callback, callback2);
 			}
 		} else {
 			ShowDoor(callback, callback2);
