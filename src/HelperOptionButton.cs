@@ -158,7 +158,7 @@ public class HelperOptionButton : MonoBehaviour
 		if (string.IsNullOrEmpty((!isMailData) ? buttonData.friendData.statusMessage : buttonData.mailData.message))
 		{
 			helperNameLabel.alpha = 1f;
-			helperNameLabel.text = buttonData.friendData.friendName;
+			helperNameLabel.text = ((!isMailData) ? buttonData.friendData.friendName : buttonData.mailData.name);
 		}
 		else if (!isMailData)
 		{
@@ -451,12 +451,25 @@ public class HelperOptionButton : MonoBehaviour
 		BaseSingleton<AudioManager>.GetInstance().PlaySfx(SFXUI.Click);
 	}
 
+	private void OnEnable()
+	{
+		if (buttonData != null && !_isAddedDelegate && MenuSceneSingleton<MenuController>.GetInstance() != null && MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent.Quest4)
+		{
+			_isAddedDelegate = true;
+			AnimationHelper.globalAlphaDelegate += ChangeLvOnlineLabel;
+		}
+	}
+
 	public void OnDisable()
 	{
-		if (!(MenuSceneSingleton<MenuController>.GetInstance() == null) && MenuSceneSingleton<MenuController>.GetInstance().currentMCO != null && MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent.Quest4 && _isAddedDelegate)
+		bool wasAdded = _isAddedDelegate;
+		if (_isAddedDelegate)
 		{
 			_isAddedDelegate = false;
 			AnimationHelper.globalAlphaDelegate -= ChangeLvOnlineLabel;
+		}
+		if (!(MenuSceneSingleton<MenuController>.GetInstance() == null) && MenuSceneSingleton<MenuController>.GetInstance().currentMCO != null && MenuSceneSingleton<MenuController>.GetInstance().currentView == MenuContent.Quest4 && wasAdded)
+		{
 			ReturnFBPicture();
 		}
 	}
