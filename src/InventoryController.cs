@@ -680,7 +680,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
     }
     public void AmplifyReset(List<int> _list)
     {
-        if(amplifyCardIdList != null && amplifyCardIdList.Count > 0 )
+        if(_list != null && _list.Count > 0 )
         {
             amplifyCardIdList = new List<int>(_list);
         }
@@ -1499,7 +1499,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
             }
         }
 
-        float f = (float)selfMaterialList.Count / (float)evoRequireDict[selectedCard.monsterId];
+        float f = evoRequireDict.ContainsKey(selectedCard.monsterId) ? (float)selfMaterialList.Count / (float)evoRequireDict[selectedCard.monsterId] : 0f;
         Debug.Log("f == " + f);
 
         //先塞依次第一個的卡片數，因為沒有全選進最多可以進化幾張估算，A,B都足夠作為第一張的素材，假設算出最多進化次數是2，會錯誤的取前兩張AB素材
@@ -1553,7 +1553,7 @@ public class InventoryController : MenuSceneSingleton<InventoryController>
         int A = 1;
         while (A < finalCount)
         {
-            if ((A * selectedCard.evolCoin) <= YPData.userData.gold)
+            if (((A + 1) * selectedCard.evolCoin) <= YPData.userData.gold)
             {
                 A++;
             }
