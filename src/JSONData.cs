@@ -217,10 +217,14 @@ public class JSONData
 					helperCardObj.exp 			= int.Parse(helperCardArray[3]);
 					helperCardObj.awakeSkillLV 	= int.Parse(helperCardArray[4]);
 					helperCardObj.skillLevel 	= int.Parse(helperCardArray[5]);
-					helperCardObj.skillExp 		= int.Parse(helperCardArray[6]);
-					helperCardObj.atkAP 		= int.Parse(helperCardArray[7]);
-					helperCardObj.hpAP 			= int.Parse(helperCardArray[8]);
-					helperCardObj.recAP 		= int.Parse(helperCardArray[9]);
+					if(helperCardArray.Length > 6)
+						helperCardObj.skillExp 		= int.Parse(helperCardArray[6]);
+					if(helperCardArray.Length > 9)
+					{
+						helperCardObj.atkAP 		= int.Parse(helperCardArray[7]);
+						helperCardObj.hpAP 			= int.Parse(helperCardArray[8]);
+						helperCardObj.recAP 		= int.Parse(helperCardArray[9]);
+					}
 				}
 				loginType = array[11];
 			}
@@ -305,9 +309,12 @@ public class JSONData
 			helperCardObj.awakeSkillLV 	= ObjectParser.IntParse((JsonData)helperCardArray[5]);
 			if(6 < helperCardArray.Length)
 				helperCardObj.skillExp 	= ObjectParser.IntParse((JsonData)helperCardArray[6]);
-			helperCardObj.atkAP 		= ObjectParser.IntParse((JsonData)helperCardArray[7]);
-			helperCardObj.hpAP 			= ObjectParser.IntParse((JsonData)helperCardArray[8]);
-			helperCardObj.recAP 		= ObjectParser.IntParse((JsonData)helperCardArray[9]);
+			if(9 < helperCardArray.Length)
+			{
+				helperCardObj.atkAP 		= ObjectParser.IntParse((JsonData)helperCardArray[7]);
+				helperCardObj.hpAP 			= ObjectParser.IntParse((JsonData)helperCardArray[8]);
+				helperCardObj.recAP 		= ObjectParser.IntParse((JsonData)helperCardArray[9]);
+			}
 		}
 	}
 	
