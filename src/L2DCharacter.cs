@@ -147,7 +147,6 @@ public class L2DCharacter {
 	}
 	public void Speak() {
 		if(_audioPlayer != null) {
-			_audioPlayer.PlayOneShot(null);
 			_isLibSyncing = true;
 		}
 	}
