@@ -213,6 +213,7 @@ public class L2DInvSmallItemContainer : MonoBehaviour {
 			_itemType = value;
 			if (smallItemTimeUpText != null) {
 				if (_itemExpireTimeStamp != 0) {
+					_isExpired = false;
 					InvokeRepeating("_InvokeTimeUpCountDown", 0f, 0.5f);
 				}
 				else {
