@@ -24,7 +24,7 @@ public class L2DQnAQuota : MonoBehaviour
 			this.sprite = GetComponent<UISprite>();
 			var from = (this.isOpened) ? 0 : -90;
 			var to = (this.isOpened) ? -90 : 0;
-			var cur = this.sprite.transform.localRotation.eulerAngles.z;
+			var cur = Mathf.DeltaAngle(0f, this.sprite.transform.localRotation.eulerAngles.z);
 			var per = Mathf.InverseLerp(from, to, cur);
 			var vFrom = new Vector3(0f, 0f, from);
 			var vTo = new Vector3(0f, 0f, to);
