@@ -279,6 +279,7 @@ public class L2DQnARoot : MonoBehaviour {
 		
 		SetAnswerImage((Texture2D)null);
 		ShowFBShare(false);
+		downloading = false;
 	}
 	
 	public void questionRePosition (float lastPos) {
@@ -300,6 +301,7 @@ public class L2DQnARoot : MonoBehaviour {
 		svp.UpdateAnchors();
 		
 		StopAllCoroutines();
+		downloading = false;
 		
 		CurrentQ = null;
 
