@@ -40,11 +40,11 @@ public class LS_BoostByRecoverReduction : BaseLeaderSkill
             {
                 if (teamMemberType == TeamMemberType.FullPlayerLeader)
                 {
-                    if (attributeType.Contains(tm.Attribute)) GlobalStatus.BaseCharAttackRatioFactorFromLeader[i] = _attackFactor;
+                    if (attributeType == null || attributeType.Contains(tm.Attribute)) GlobalStatus.BaseCharAttackRatioFactorFromLeader[i] = _attackFactor;
                 }
                 else if (teamMemberType == TeamMemberType.Ally)
                 {
-                    if (attributeType.Contains(tm.Attribute)) GlobalStatus.BaseCharAttackRatioFactorFromPartner[i] = _attackFactor;
+                    if (attributeType == null || attributeType.Contains(tm.Attribute)) GlobalStatus.BaseCharAttackRatioFactorFromPartner[i] = _attackFactor;
                 }
             }
         }
