@@ -40,7 +40,7 @@ public class LS_DamageReduction : BaseLeaderSkill
             else if (!_isAbove && TeamController.GetInstance().Hp / (float)TeamController.GetInstance().TeamMaxHp >= _hpCondition) return;
 
             if (_isDynamic)
-                damageReduce = 1 - _factor * Mathf.Pow(TeamController.GetInstance().Hp / (float)TeamController.GetInstance().TeamMaxHp, 3);
+                damageReduce = 1 - (1 - _factor) * Mathf.Pow(TeamController.GetInstance().Hp / (float)TeamController.GetInstance().TeamMaxHp, 3);
             else
                 damageReduce = _factor;
 
