@@ -217,7 +217,7 @@ public class LeaderSkillManager : BaseSkillManager<LeaderSkillManager>
                         leaderSkill.param[0][0],
                         leaderSkill.param[1][0],
                         GetBlockTypeList(leaderSkill.param[2]),
-                        (int)leaderSkill.param[4][0]);
+                        (int)leaderSkill.param[3][0]);
                 else if(leaderSkill.param.Length >= 3)
                     skill = new LS_DoubleUpgrade(
                         leaderSkill.param[0][0],
