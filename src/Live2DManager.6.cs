@@ -38,12 +38,14 @@ public partial class Live2DManager : MonoBehaviour {
         invCombPreviewTitleText.gameObject.SetActive(true);
         _isInvCombinePreviewResultCountShow = true;
 
+        int partnerId = (invSelectedItem.item.mergeMaterial[1][0] == invSelectedItem.id) ?
+            invSelectedItem.item.mergeMaterial[0][0] : invSelectedItem.item.mergeMaterial[1][0];
         switch (invSelectedItem.type) {
             case ItemType.FRAGMENT_CORE:
-                if (YPData.userData.itemData.GetUserItemFromId(invSelectedItem.item.mergeMaterial[1][0]) == null) {
-                    tempItem2.id = invSelectedItem.item.mergeMaterial[1][0];
+                if (YPData.userData.itemData.GetUserItemFromId(partnerId) == null) {
+                    tempItem2.id = partnerId;
                 } else {
-                    tempItem2 = YPData.userData.itemData.GetUserItemFromId(invSelectedItem.item.mergeMaterial[1][0]).Clone();
+                    tempItem2 = YPData.userData.itemData.GetUserItemFromId(partnerId).Clone();
                 }
                 amountUpper = tempItem2.count;
                 capUpper = amountUpper/_invCombPreviewLowerFactor;
@@ -205,10 +207,10 @@ public partial class Live2DManager : MonoBehaviour {
                     invCombPreviewUpperBoxItemCount.color = Color.white;
                 }
 
-                if (YPData.userData.itemData.GetUserItemFromId(invSelectedItem.item.mergeMaterial[1][0]) == null) {
-                    tempItem2.id = invSelectedItem.item.mergeMaterial[1][0];
+                if (YPData.userData.itemData.GetUserItemFromId(partnerId) == null) {
+                    tempItem2.id = partnerId;
                 } else {
-                    tempItem2 = YPData.userData.itemData.GetUserItemFromId(invSelectedItem.item.mergeMaterial[1][0]).Clone();
+                    tempItem2 = YPData.userData.itemData.GetUserItemFromId(partnerId).Clone();
                 }
                 amountUpper = tempItem2.count;
                 capUpper = amountUpper/_invCombPreviewLowerFactor;
