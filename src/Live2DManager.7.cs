@@ -647,7 +647,7 @@ public partial class Live2DManager : MonoBehaviour {
         if(!_isPlayingAni) {
             if(expressionName != null) {
                 Spine.Animation expressionAni = angelIcon.skeleton.Data.FindAnimation(expressionName);
-                _isPlayingAni = true;
+                _isPlayingAni = expressionAni != null;
                 Color color = new Color(1, 1, 1);
                 switch(colorType) {
                     case L2DExpressionColor.Original:
