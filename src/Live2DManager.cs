@@ -438,7 +438,11 @@ public partial class Live2DManager : MonoBehaviour {
 
       if (System.DateTime.Now.Hour >= 1 && System.DateTime.Now.Hour < 6)
       {
-        angelIcon.state.AddAnimation(0, "tired", true, 0f);
+        var currentTrack = angelIcon.state.GetCurrent(0);
+        if (!_isPlayingAni && (currentTrack == null || currentTrack.Animation.Name != "tired"))
+        {
+          angelIcon.state.SetAnimation(0, "tired", true);
+        }
       }
       else if (idleTimeCount >= 4f)
       {

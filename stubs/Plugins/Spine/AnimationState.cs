@@ -10,7 +10,7 @@ namespace Spine
 
         public AnimationState(SkeletonData data) { _data = data; }
 
-        internal TrackEntry GetCurrent(int trackIndex)
+        public TrackEntry GetCurrent(int trackIndex)
         {
             return trackIndex < _tracks.Count ? _tracks[trackIndex] : null;
         }
