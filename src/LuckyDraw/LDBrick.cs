@@ -315,6 +315,7 @@ namespace LuckyDraw
             if (_waveShineCoroutine != null)
             {
                 StopCoroutine(_waveShineCoroutine);
+                _waveShineCoroutine = null;
             }
         }
 
@@ -336,6 +337,7 @@ namespace LuckyDraw
             if (_waveShineCoroutine != null)
             {
                 StopCoroutine(_waveShineCoroutine);
+                _waveShineCoroutine = null;
             }
         }
 
@@ -501,7 +503,7 @@ namespace LuckyDraw
 
             shineLevel = 0f;
 
-            while (progress < duration)
+            while (progress < 1f)
             {
                 shineLevel = GameMaths.Linear(0f, 1f, progress);
                 yield return 1;
@@ -514,7 +516,7 @@ namespace LuckyDraw
 
             progress = 0f;
 
-            while (progress < duration)
+            while (progress < 1f)
             {
                 shineLevel = GameMaths.Linear(1f, 0f, progress);
                 yield return 1;
@@ -522,6 +524,7 @@ namespace LuckyDraw
             }
 
             shineLevel = 0f;
+            _waveShineCoroutine = null;
         }
 
         public void GoShine(float target, float duration)
@@ -539,7 +542,7 @@ namespace LuckyDraw
             float progress = 0f;
             var startShine = shineLevel;
 
-            while (progress < duration)
+            while (progress < 1f)
             {
                 shineLevel = GameMaths.Linear(startShine, target, progress);
                 yield return 1;
@@ -547,6 +550,7 @@ namespace LuckyDraw
             }
 
             shineLevel = target;
+            _waveShineCoroutine = null;
         }
         #endregion
 
