@@ -52,7 +52,7 @@ namespace LuckyDraw
 
                 if (value > 0)
                 {
-                    cameraMask.gameObject.SetActive(false);
+                    cameraMask.gameObject.SetActive(true);
                 }
                 if (_cameraMaskMesh == null)
                 {
