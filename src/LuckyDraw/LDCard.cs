@@ -24,7 +24,8 @@ namespace LuckyDraw
             set
             {
                 value = Mathf.Clamp01(value);
-                _colors = new Color32[_mesh.vertexCount];
+                if (_colors == null)
+                    _colors = new Color32[_mesh.vertexCount];
                 for (int i = 0; i < _colors.Length; i++)
                 {
                     _colors[i].a = (byte)(255 * value);
@@ -42,7 +43,8 @@ namespace LuckyDraw
             }
             set
             {
-                _colors = new Color32[_mesh.vertexCount];
+                if (_colors == null)
+                    _colors = new Color32[_mesh.vertexCount];
                 for (int i = 0; i < _colors.Length; i++)
                 {
                     _colors[i].r = value.r;
@@ -97,7 +99,15 @@ namespace LuckyDraw
                     m = cardMeshes[0];
                     break;
             }
-            _mesh = m;
+            if (_mesh != null)
+                Destroy(_mesh);
+            _mesh = Instantiate(m);
+        }
+
+        void OnDestroy()
+        {
+            if (_mesh != null)
+                Destroy(_mesh);
         }
     }
 }
