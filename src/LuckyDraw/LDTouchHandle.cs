@@ -102,6 +102,12 @@ namespace LuckyDraw
                     case TouchPhase.Ended:
                         OnTouchUp(id, pos);
                         break;
+                    case TouchPhase.Canceled:
+                        if (_touchId != id) break;
+                        _touchId = -1;
+                        if (_touchingBrick != null) _touchingBrick.OnTouchOverEnd();
+                        _touchingBrick = null;
+                        break;
                 }
             }
         }
