@@ -364,8 +364,11 @@ public class MailContentDialog : MonoBehaviour
             }
             this.loadPercent.fillAmount = this.downPercent = 1f;
 
-            this.AssignImage(www.textureNonReadable);
-            this.downImage = true;
+            if (string.IsNullOrEmpty(www.error))
+            {
+                this.AssignImage(www.textureNonReadable);
+                this.downImage = true;
+            }
 
             yield return null;
         }
