@@ -158,7 +158,7 @@ public class MarqueeMessage : BaseSingleton<MarqueeMessage> {
                 currentTime < message.endTimestamp) {
                currentMessageList.Add(message);
             }
-            else {
+            else if (currentTime >= message.endTimestamp) {
                message.isRead = true;
             }
          }
