@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System;
+using System.Globalization;
 
 public class MirrorArthur : MonoBehaviour {
     [Header("Components")]
@@ -80,11 +81,11 @@ public class MirrorArthur : MonoBehaviour {
         float x = 0;
         float y = 0;
         float z = 0;
-        if (st.Length <= 0 || !float.TryParse(st[0], out x))
+        if (st.Length <= 0 || !float.TryParse(st[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
             x = 0;
-        if (st.Length <= 1 || !float.TryParse(st[1], out y))
+        if (st.Length <= 1 || !float.TryParse(st[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
             y = 0;
-        if (st.Length <= 2 || !float.TryParse(st[2], out z))
+        if (st.Length <= 2 || !float.TryParse(st[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
             z = 0;
         return new Vector3(x, y, z);
     }
@@ -444,10 +445,10 @@ public class MirrorArthur : MonoBehaviour {
     }
     public void SelectStage(ArthurStage stage) {
         if (!isChangeStage && stage != null && stage.data.zoneLevelId != stageID) {
-            isChangeStage = true;
-            stageID = stage.data.zoneLevelId;
             var floor = FindFristFloor(stage.data.floorList);
             if (floor != null) {
+                isChangeStage = true;
+                stageID = stage.data.zoneLevelId;
                 StopAllCoroutines();
                 StartCoroutine(coSelectStage(stage));
                 StartCoroutine(coReloadMonster(floor));
