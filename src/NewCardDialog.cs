@@ -32,6 +32,7 @@ public class NewCardDialog : BaseDialog {
     private bool _isLuckyDraw;
     private bool _isPlayingAttackAnimation = false;
     private bool _isSkipping;
+    private Coroutine _rewardCardRoutine;
     private GameObject _getCardEffectPrefab;
     private GameObject _getCardEffectObj;
     private GameObject _newCardEffectPrefab;
@@ -77,7 +78,7 @@ public class NewCardDialog : BaseDialog {
         _confirmCb = _data.confirmCallback;
 
         GameTools.DoAction(()=>{
-            StartCoroutine(_ShowRewardCardAnimation());
+            _rewardCardRoutine = StartCoroutine(_ShowRewardCardAnimation());
         }, .7f);
     }
 
@@ -278,7 +279,7 @@ public class NewCardDialog : BaseDialog {
             }
             if (_monsterObj != null)
                 Destroy(_monsterObj);
-            StartCoroutine(_ShowRewardCardAnimation());
+            _rewardCardRoutine = StartCoroutine(_ShowRewardCardAnimation());
         });
     }
 
@@ -360,7 +361,7 @@ public class NewCardDialog : BaseDialog {
 
     public void OnMoveOnButtonClicked()
     {
-        StartCoroutine(_ShowRewardCardAnimation());
+        _rewardCardRoutine = StartCoroutine(_ShowRewardCardAnimation());
     }
 
     public void OnDetailButtonClicked()
@@ -393,7 +394,8 @@ public class NewCardDialog : BaseDialog {
 
         Debug.Log("SKIPPING PRESSED");
 
-        StopCoroutine(_ShowRewardCardAnimation());
+        if (_rewardCardRoutine != null)
+            StopCoroutine(_rewardCardRoutine);
 
         CardButtonData cardBtnData = new CardButtonData();
 
