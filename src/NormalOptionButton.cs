@@ -490,6 +490,10 @@ public class NormalOptionButton : MonoBehaviour
         }
     }
 
+    public void OnDestroy() {
+        AnimationHelper.globalAlphaDelegate -= ChangeNameLabel;
+    }
+
     public void DisableTouch()
     {
         _isClickable = false;
