@@ -112,7 +112,7 @@ public class ObjectPool : MonoBehaviour {
 			}
 		}
 
-		if (newbie != null && _Init && initNotifyTarget != null && !string.IsNullOrEmpty(initNotifyMethod))
+		if (newbie != null && !_Init && initNotifyTarget != null && !string.IsNullOrEmpty(initNotifyMethod))
 		{
 			initNotifyTarget.SendMessage(initNotifyMethod, newbie, SendMessageOptions.DontRequireReceiver);
 		}
