@@ -25,7 +25,8 @@ public class PlayerBuffUiManager : MonoBehaviour
 			if (i >= buff.Count)
 			{
 				this.buffUiScript[num].DisableBuff();
-				this.goBuffUi[i].SetActive(false);
+				this.goBuffUi[num].SetActive(false);
+				num++;
 			}
 			else
 			{
@@ -67,6 +68,11 @@ public class PlayerBuffUiManager : MonoBehaviour
 					num++;
 				}
 			}
+		}
+		for (; num < this.goBuffUi.Length; num++)
+		{
+			this.buffUiScript[num].DisableBuff();
+			this.goBuffUi[num].SetActive(false);
 		}
 	}
 
