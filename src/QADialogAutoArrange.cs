@@ -33,8 +33,8 @@ public class QADialogAutoArrange : QADialog {
 
 		//清空舊有資料
 		qaContentDataList.Clear();
-		//傳遞進來的資料(此僅為位址傳遞)
-		qaContentDataList = _dataList;
+		//傳遞進來的資料(複製一份)
+		qaContentDataList = new List<QAContentData>(_dataList);
 
 		//開始設置
 		StartCoroutine (SetupContent ());
@@ -61,6 +61,14 @@ public class QADialogAutoArrange : QADialog {
 
 	//設置主參數
 	protected IEnumerator SetupContent () {
+		//移除舊有元素
+		for(int _j = 0; _j < qaContentList.Count; _j++) {
+			if(qaContentList[_j] != null) {
+				Destroy(qaContentList[_j].gameObject);
+			}
+		}
+		qaContentList.Clear();
+
 		//依序疊代資料
 		for(int _i = 0; _i < qaContentDataList.Count; _i++) {
 			//該資料存在
