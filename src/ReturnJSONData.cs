@@ -2695,6 +2695,9 @@ public class ReturnJSONData : JSONData
         {
             base.ParseJSON(data);
 
+            this.card = new Card();
+            this.card.ParseJSON(data["data"]["card"]);
+
             MonsterDeltaCheck(new int[]{card.monsterId});
         }
 }
