@@ -776,12 +776,12 @@ public class RewardCardDialog : BaseDialog
 
 		CardButtonData cardBtnData = new CardButtonData();
 
-		for (int i = _currentMonIndex; i < _data.rewardCardList.Count; i ++)
+		for (int i = Math.Max(_currentMonIndex - 1, 0); i < _data.rewardCardList.Count; i ++)
         {
             cardBtnData.card = _data.rewardCardList[i];
             cardBtnData.type = CardButtonType.Monster;
 
-			if (_currentMonIndex > 0)
+			if (cardBtnData.card != null)
             {
                 cardGrids[i].mainWidget.alpha = 1f;
                 cardGrids[i].transform.localScale = Vector3.one;
@@ -807,7 +807,16 @@ public class RewardCardDialog : BaseDialog
 
         BaseSingleton<AudioManager>.GetInstance().PlaySfx(SFXUI.FlipHeroSound);
 
-		MoveOutButtons();
+		if (!_isLuckyDraw)
+		{
+			TweenPosition.Begin(grid.gameObject, 0.2f, GameTools.V3(grid.transform.localPosition.x, 5, grid.transform.localPosition.z));
+			TweenAlpha.Begin(confirmBtn.gameObject, 0.25f, 1f);
+			confirmBtn.enabled = true;
+		}
+		else if (_data.drawType == LuckyDrawType.Diamond)
+			MoveOutButtons2();
+		else
+			MoveOutButtons();
         if (_getCardEffectObj != null)
         {
             Destroy(_getCardEffectObj);
