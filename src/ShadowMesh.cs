@@ -25,9 +25,15 @@ public class ShadowMesh : MonoBehaviour {
 		MeshFilter mf = p.gameObject.GetComponent<MeshFilter>();
 		if(mf!=null){
 			int _cnt = 0;
-			Vector3[] vif = new Vector3[3000];
-			Vector2[] uvf = new Vector2[3000];
-			int[] tsp = new int[3000];
+			int _cap = 0;
+			for(int sc = 0; sc<mf.mesh.subMeshCount; sc++){
+				if(mf.mesh.GetTopology(sc) == MeshTopology.Triangles){
+					_cap += mf.mesh.GetTriangles(sc).Length*3;
+				}
+			}
+			Vector3[] vif = new Vector3[_cap];
+			Vector2[] uvf = new Vector2[_cap];
+			int[] tsp = new int[_cap];
 			int ui;
 			int up;
 			for(ui = 0; ui<mf.mesh.subMeshCount; ui++){
@@ -45,8 +51,8 @@ public class ShadowMesh : MonoBehaviour {
 					v1 = p.transform.TransformPoint(mf.mesh.vertices[tsi[up*3+1]]);
 					v2 = p.transform.TransformPoint(mf.mesh.vertices[tsi[up*3+2]]);
 					
-					Vector3 vTemp0 = new Vector3(Mathf.Min(v0.x, Mathf.Min(v1.x, v2.x)), 0, Mathf.Min(v0.z, Mathf.Min(v1.z, v2.z)));
-					Vector3 vTemp1 = new Vector3(Mathf.Max(v0.x, Mathf.Max(v1.x, v2.x)), 0, Mathf.Max(v0.z, Mathf.Max(v1.z, v2.z)));
+					Vector3 vTemp0 = new Vector3(Mathf.Min(v0.x, Mathf.Min(v1.x, v2.x)), Mathf.Min(v0.y, Mathf.Min(v1.y, v2.y)), Mathf.Min(v0.z, Mathf.Min(v1.z, v2.z)));
+					Vector3 vTemp1 = new Vector3(Mathf.Max(v0.x, Mathf.Max(v1.x, v2.x)), Mathf.Max(v0.y, Mathf.Max(v1.y, v2.y)), Mathf.Max(v0.z, Mathf.Max(v1.z, v2.z)));
 						
 					if(checkFromTop==true){
 						if(areaMin2.x > vTemp1.x || areaMin2.z > vTemp1.z || areaMax2.x < vTemp0.x || areaMax2.z < vTemp0.z){
@@ -170,7 +176,7 @@ public class ShadowMesh : MonoBehaviour {
 		if(go==null){
 			go = GameObject.Find("BackgroundHolder");
 			if(go!=null){
-				Vector3 areaSize = new Vector3(shadowRadiu, 0, shadowRadiu);
+				Vector3 areaSize = new Vector3(shadowRadiu, shadowRadiu, shadowRadiu);
 				Vector3 areaMin = gameObject.transform.localPosition - areaSize/2;
 				Vector3 areaMax = gameObject.transform.localPosition + areaSize/2;
 				Vector3 areaMin2 = gameObject.transform.localPosition - areaSize;
