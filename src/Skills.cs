@@ -405,6 +405,6 @@ public class FS_ReduceCd : BaseFeverSkill
 	public override void OnEndFever()
 	{
 		base.OnEndFever();
-		BaseSingleton<TeamController>.GetInstance().ReduceTeammateCd(null, 6, (int)(buffDuration / 10f));
+		BaseSingleton<TeamController>.GetInstance().ReduceTeammateCd(null, 6, (int)buffDuration);
 	}
 }
