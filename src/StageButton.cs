@@ -103,12 +103,12 @@ public class StageButton : SimpleButton {
             }
             else
             {
-                bonusSprite.gameObject.SetActive(false);
+                bonusSprite.gameObject.SetActive(data.zoneLevelData.isLocked);
             }
         }
         else
         {
-            bonusSprite.gameObject.SetActive(false);
+            bonusSprite.gameObject.SetActive(data.zoneLevelData.isLocked);
         }
 
 		bonusSprite2.gameObject.SetActive(false);
