@@ -228,7 +228,7 @@ public class TeamEditController : MenuSceneSingleton<TeamEditController>
 		{
 			YPData.userData.currentTeamIndex = 0;
 		}
-		if (YPData.userData.teamList[YPData.userData.teamList.Count - 1].Count != 0 && YPData.userData.teamList.Count < 10)
+		if (YPData.userData.teamList.Count == 0 || (YPData.userData.teamList[YPData.userData.teamList.Count - 1].Count != 0 && YPData.userData.teamList.Count < 10))
 		{
 			YPData.userData.teamList.Add(new Dictionary<int, int>());
 		}
@@ -719,10 +719,10 @@ public class TeamEditController : MenuSceneSingleton<TeamEditController>
 		flag |= limitNoWind;
 		if (flag)
 		{
-			foreach (KeyValuePair<int, int> current in YPData.userData.currentTeam)
+			foreach (KeyValuePair<int, int> current in tempTeamDic)
 			{
 				Dictionary<int, Card> dictionary = new Dictionary<int, Card>();
-				foreach (KeyValuePair<int, int> current2 in YPData.userData.currentTeam)
+				foreach (KeyValuePair<int, int> current2 in tempTeamDic)
 				{
 					if (current2.Key != current.Key)
 					{
