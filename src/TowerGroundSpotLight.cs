@@ -86,7 +86,7 @@ public class TowerGroundSpotLight : MonoBehaviour
             localScale.y = value;
             _transform.localScale = localScale;
 
-            if (value < 0.1f && value >= 0)
+            if (value >= 0 && (value < 0.1f || Alpha < 1f))
             {
                 Alpha = GameMaths.Linear(0, 1f, value / 0.1f);
             }
