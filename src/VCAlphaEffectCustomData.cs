@@ -28,7 +28,7 @@ public class VCAlphaEffectCustomData : MonoBehaviour
 	private void Awake()
 	{
 
-		table = new ColorTimeTable[46][];
+		table = new ColorTimeTable[47][];
 
 		table[0] = new ColorTimeTable[4];
 		table[0][0].SetTime(0.0f, 255, 153, 166, 0);
@@ -282,11 +282,11 @@ public class VCAlphaEffectCustomData : MonoBehaviour
 		table[45][1].SetTime(0.02f, 255, 220, 50, 255);
 		table[45][2].SetTime(0.07f, 255, 220, 50, 255);
 		table[45][3].SetTime(0.32f, 255, 220, 50, 0);
-		table[45] = new ColorTimeTable[4];
-		table[45][0].SetTime(0.00f, 255, 255, 255, 0);
-		table[45][1].SetTime(0.05f, 255, 255, 255, 0);
-		table[45][2].SetTime(0.10f, 255, 255, 255, 128);
-		table[45][3].SetTime(0.35f, 255, 255, 255, 0);
+		table[46] = new ColorTimeTable[4];
+		table[46][0].SetTime(0.00f, 255, 255, 255, 0);
+		table[46][1].SetTime(0.05f, 255, 255, 255, 0);
+		table[46][2].SetTime(0.10f, 255, 255, 255, 128);
+		table[46][3].SetTime(0.35f, 255, 255, 255, 0);
 	}
 	
 	/// <summary>
@@ -334,7 +334,7 @@ public class VCAlphaEffectCustomData : MonoBehaviour
 
 	public static ColorTimeTable[] GetTableEliminateSkill(int color)
 	{
-		return table[45];
+		return table[46];
 	}
 
 	// Update is called once per frame
