@@ -13,7 +13,7 @@ public class VCAlphaParticleEffect : MonoBehaviour {
 	void Awake(){
 		_r = gameObject.GetComponent<ParticleSystemRenderer>();
 		_s = gameObject.GetComponent<ParticleSystem>();
-		if(_r != null )
+		if(_r != null && _r.mesh != null)
 		{
 			_color = new Color32[_r.mesh.vertexCount];
 		}
@@ -32,7 +32,7 @@ public class VCAlphaParticleEffect : MonoBehaviour {
 	
 		if(_isUpdate)
 		{
-			if(_r !=null)
+			if(_r !=null && _color != null)
 			{
 				for(int i=0; i< _color.Length; i++)
 				{
