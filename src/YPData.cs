@@ -850,6 +850,10 @@ public class YPData
 
         if (data == null || floors == null)
         {
+            if (floors == null)
+            {
+                floors = YPData.FloorInfo.LoadOrNew();
+            }
             hashStageFloor = string.Empty;
             AddFloorData();
             Restore.GetInstance().SaveData("Parse0");
