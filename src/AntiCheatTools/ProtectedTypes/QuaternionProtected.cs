@@ -165,6 +165,11 @@ namespace AntiCheatTools.ProtectedTypes
             }
         }
 
+        private bool IsDefault()
+        {
+            return this.mX == 0f && this.mY == 0f && this.mZ == 0f && this.mW == 0f && this.mFake.x == 0f && this.mFake.y == 0f && this.mFake.z == 0f && this.mFake.w == 0f;
+        }
+
         /// <summary>
         /// Check our fake value, to see if memory modification was found.
         /// </summary>
@@ -202,7 +207,7 @@ namespace AntiCheatTools.ProtectedTypes
         /// <value>The value unprotected.</value>
         private Quaternion Unprotected
         {
-            get { CheckFakeChange(GetKey()); return new Quaternion(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey())); }
+            get { if (IsDefault()) return new Quaternion(0f, 0f, 0f, 0f); CheckFakeChange(GetKey()); return new Quaternion(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey())); }
             set
             {
                 this.mFake = value;
@@ -255,6 +260,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             get
             {
+                if (IsDefault()) return new Quaternion(0f, 0f, 0f, 0f);
                 CheckFakeChange(this.GetKey());
                 return new Quaternion(CalcFloat(this.mX, GetKey()),
                     CalcFloat(this.mY, GetKey()),

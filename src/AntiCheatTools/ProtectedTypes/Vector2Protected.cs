@@ -149,6 +149,11 @@ namespace AntiCheatTools.ProtectedTypes
             }
         }
 
+        private bool IsDefault()
+        {
+            return this.mX == 0f && this.mY == 0f && this.mFake.x == 0f && this.mFake.y == 0f;
+        }
+
         /// <summary>
         /// Check our fake value, to see if memory modification was found.
         /// </summary>
@@ -183,7 +188,7 @@ namespace AntiCheatTools.ProtectedTypes
         /// <value>The value unprotected.</value>
         private Vector2 Unprotected
         {
-            get { CheckFakeChange(GetKey()); return new Vector2(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey())); }
+            get { if (IsDefault()) return Vector2.zero; CheckFakeChange(GetKey()); return new Vector2(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey())); }
             set
             {
                 this.mFake = value;
@@ -234,6 +239,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             get
             {
+                if (IsDefault()) return Vector2.zero;
                 CheckFakeChange(GetKey());
                 return new Vector2(CalcFloat(this.mX, GetKey()),
                     CalcFloat(this.mY, GetKey()));

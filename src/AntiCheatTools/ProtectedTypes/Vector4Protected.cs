@@ -135,6 +135,11 @@ namespace AntiCheatTools.ProtectedTypes
         }
         
         private float[] Keys => sAllowRuntimeKeysUpdate ? mKeys : KEYS;
+        
+        private bool IsDefault()
+        {
+            return mX == 0f && mY == 0f && mZ == 0f && mW == 0f && mFake.x == 0f && mFake.y == 0f && mFake.z == 0f && mFake.w == 0f;
+        }
 
         private void CheckFakeChange(float key)
         {
@@ -157,7 +162,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         private UnityEngine.Vector4 Unprotected
         {
-            get { CheckFakeChange(GetKey()); return new UnityEngine.Vector4(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey())); }
+            get { if (IsDefault()) return UnityEngine.Vector4.zero; CheckFakeChange(GetKey()); return new UnityEngine.Vector4(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()), CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey())); }
             set
             {
                 // Save the faked value
@@ -176,6 +181,7 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 // Check and get actual value
+                if (IsDefault()) return UnityEngine.Vector4.zero;
                 CheckFakeChange(GetKey());
                 return new UnityEngine.Vector4(CalcFloat(mX, GetKey()), CalcFloat(mY, GetKey()),
                     CalcFloat(mZ, GetKey()), CalcFloat(mW, GetKey()));

@@ -51,6 +51,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			get
 			{
+				if (mValue == 0 && mFake == 0) return (char)0;
 				CheckFakeChange(GetKey());
 				return (char)(mValue ^ GetKey());
 			}

@@ -56,6 +56,7 @@ namespace AntiCheatTools.ProtectedTypes
 		{
 			get
 			{
+				if (mValue == 0 && mFake == 0) return 0;
 				CheckFakeChange(GetKey());
 				return CalcDecimal(mValue, GetKey());
 			}

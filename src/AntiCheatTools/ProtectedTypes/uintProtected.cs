@@ -103,7 +103,7 @@ namespace AntiCheatTools.ProtectedTypes
 		//Encodes/Decodes the native uint
 		uint Unprotected
 		{
-			get{CheckFakeChange(GetKey());return mValue ^ GetKey();}
+			get{if(mValue==0 && mFake==0) return 0;CheckFakeChange(GetKey());return mValue ^ GetKey();}
 			set{mFake=value;mValue=value ^ GetKey(true);}
 		}
 		
@@ -113,7 +113,7 @@ namespace AntiCheatTools.ProtectedTypes
 		//This one *Should* be used any time you want to set the value without incrementing the key
         public uint Value
 		{
-			get{CheckFakeChange(GetKey());return mValue ^ GetKey();}//this doesn't update the temp value(not needed here)
+			get{if(mValue==0 && mFake==0) return 0;CheckFakeChange(GetKey());return mValue ^ GetKey();}//this doesn't update the temp value(not needed here)
 			set{mIndex=0;mFake=value;mValue=value ^ Keys[0];}//set index to zero
 		}
         
