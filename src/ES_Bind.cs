@@ -46,7 +46,7 @@ public class ES_Bind : BaseEnemySkill
                     TeammateData teammate = BaseSingleton<TeamController>.GetInstance().GetTeammate(i);
                     if (teammate != null)
                     {
-                        if ((_race == null || _race.Contains(teammate.Race)) && !avaliableTeammate.Contains(teammate))
+                        if ((_race != null && _race.Contains(teammate.Race)) && !avaliableTeammate.Contains(teammate))
                         {
                             avaliableTeammate.Add(teammate);
                         }
