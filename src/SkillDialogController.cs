@@ -66,6 +66,10 @@ public class SkillDialogController : MenuSceneSingleton<SkillDialogController>
 		{
 			text = LM.Text("LABEL_FINITEWHEEL_LOCKED", TranslationTable.MCSV);
 		}
+		else if (data.floorList[0].floorItemRequest == null)
+		{
+			text = ServerTime.TimeStampToRemainTime(data.endDate);
+		}
 		else
 		{
 			FloorData.FloorItemRequest request = data.floorList[0].floorItemRequest;
