@@ -90,10 +90,13 @@ public class MissionCompleteDialog : BaseDialog
     {
         if (Time.timeSinceLevelLoad - _animationTimer >= 2f) 
         {
-            if(this._data != null && this._data.cancelCallback != null)
+            if(this._data != null)
             {
                 DialogManager.GetInstance().CloseDialog();
-                this._data.cancelCallback.SendCallback();
+                if (this._data.cancelCallback != null)
+                {
+                    this._data.cancelCallback.SendCallback();
+                }
                 this._data = null;
             }
         }
