@@ -249,6 +249,26 @@ public class BattleTests : IDisposable
 		Assert.Equal(MenuContent.Result2, MenuController.GetInstance().currentView);
 	}
 
+	// The result's quit goes on to the floors when the floor's story after the result has no picture (story 0).
+	[Fact]
+	public void TheResultsQuitLeavesWhenTheFloorsEndStoryIsNone()
+	{
+		BattleRig.ToFirstDrag(2, W, F, N, T, W, F, N, T, W, F);
+		KillTheWave();
+		KillTheWave();
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<CharacterLevelUpDialog>() != null));
+		TestEngine.Frames(70);
+		DialogManager.GetInstance().GetCurrentDialog<CharacterLevelUpDialog>().OnCancelButtonClicked();
+		Assert.True(BattleRig.RunUntil(() => DialogManager.GetInstance().GetCurrentDialog<StageUnlockDialog>() != null));
+		DialogManager.GetInstance().GetCurrentDialog<StageUnlockDialog>().OnConfirmButtonClicked();
+		BattleResultController result = MenuController.GetInstance().battleResultController;
+		Assert.True(BattleRig.RunUntil(() => result.State == BattleResultState.ShowButton));
+		FloorData floor = YPData.curFloorData;
+		floor.Story.Add(0); floor.StoryShowOrder.Add(1); floor.StoryShowPosition.Add(0); floor.StoryShowTime.Add(0f); floor.StoryBgm.Add(0);
+		result.Quit();
+		Assert.True(BattleRig.RunUntil(() => YPData.curFloorData == null));
+	}
+
 	// A floor's buffs (the server's floor data: category#type#percent#parameter) reach only the cards of their category: on floor 5 the
 	// cards of series 6 have double hp and the card of monster 6 half as much attack again (a series buff is no monster id).
 	[Fact]
@@ -394,6 +414,30 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle != null && BattleRig.Battle.state == BattleState.WaitDrag && BattleRig.Tower.state == FSTower.TowerState.WaitDrag));
 		Assert.Equal(before, Describe());
 		Assert.Equal(drawn, DragOutAndDraw());
+	}
+
+	// A battle resumed on the event floor keeps its floor's stories whole, their show times and music with them (the
+	// result's story reads them).
+	[Fact]
+	public void AResumedBattleKeepsItsFloorsStories()
+	{
+		YPData.curFriendData = BattleRig.Await<FriendData[]>(done => APICallHelper.ChooseHelper(done))[0];
+		BattleRig.Await<ReturnJSONData.FloorEnterReturnData>(done => APICallHelper.FloorEnter(80, YPData.userData.currentTeamIndex, YPData.curFriendData, done));
+		YPData.gameState = GameState.Battling;
+		GameManager.GetInstance().StartGoToBattleTransition(GameTools.CreateCallback(() => GameManager.LoadScene("LoadingScene")));
+		Func<string> stories = () => string.Join(",", YPData.curFloorData.Story) + " " + string.Join(",", YPData.curFloorData.StoryShowTime) + " " + string.Join(",", YPData.curFloorData.StoryBgm);
+		Func<bool> toDrag = () =>
+		{
+			if (ConversationManager.GetInstance() != null && ConversationManager.GetInstance().goRoot.activeSelf)
+				ConversationManager.GetInstance().SendMessage("OnClick");
+			return BattleRig.Battle != null && BattleRig.Battle.state == BattleState.WaitDrag && BattleRig.Tower.state == FSTower.TowerState.WaitDrag;
+		};
+		Assert.True(TestEngine.RunUntil(toDrag));
+		PlayRound();
+		Assert.Equal("1,2 5,5 0,0", stories());
+		BattleRig.Restart();
+		Assert.True(TestEngine.RunUntil(toDrag));
+		Assert.Equal("1,2 5,5 0,0", stories());
 	}
 
 	static string Describe()

@@ -106,6 +106,24 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
+	// The filter on the page that changes a team member keeps the page's "remove" button first.
+	[Fact]
+	public void TeamMemberFilterKeepsTheRemoveButton()
+	{
+		_rig.BuildMenu().WaitPage(MenuContent.Quest1);
+		_rig.Get<MenuController>().ShiftMiddleContent(MenuContent.Team1);
+		_rig.WaitPage(MenuContent.Team1);
+		_rig.Get<TeamEditController>().SelectMemberInPage1(1);
+		_rig.WaitPage(MenuContent.Team3);
+		FilterSortingController panel = _rig.Get<FilterSortingController>();
+		panel.Show(0);
+		panel.filterBtnList[(int)AttributeType.Water].OnClick();
+		List<CardButtonData> shown = CardGridController.GetInstance().gridView.gridCardList;
+		Assert.Equal(CardButtonType.Remove, shown[0].type);
+		Assert.All(shown.Skip(1), d => Assert.Equal(AttributeType.Water, d.card.attribute));
+		_rig.NoErrors();
+	}
+
 	// Job 25: the sell page offers only the cards outside the team; the chosen ones are sold on the server for their coins.
 	[Fact]
 	public void SellOffersSpareCardsAndSellsThemForCoins()

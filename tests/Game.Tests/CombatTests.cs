@@ -122,13 +122,13 @@ public static class CombatRig
 	}
 
 	// An enemy of the wave as BattleEnemyController._SpawnEnemy sets it up on its monster prefab: its data, then its skill.
-	public static BattleEnemy Enemy(int position, AttributeType attribute, int hp, int atk, int def, int cd = 3, int skillId = 0)
+	public static BattleEnemy Enemy(int position, AttributeType attribute, int hp, int atk, int def, int cd = 3, int skillId = 0, int subIndex = -1)
 	{
 		GameObject monster = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Monsters/1"));
 		monster.SetActive(false);
 		MonsterPrefabData prefab = monster.GetComponent<MonsterPrefabData>();
 		BattleEnemy enemy = monster.AddComponent<BattleEnemy>();
-		enemy.InitWithData(new EnemyData(1, 1, 0, hp, atk, def, (int)attribute, cd, cd, skillId, position, 1, false, -1, false), prefab);
+		enemy.InitWithData(new EnemyData(1, 1, 0, hp, atk, def, (int)attribute, cd, cd, skillId, position, 1, false, subIndex, false), prefab);
 		enemy = EnemySkillManager.GetInstance().UpdateEnemyData(enemy);
 		monster.SetActive(true);
 		BattleEnemyController.GetInstance().waveEnemyDicKeyList.Add(enemy.PositionIndex);
@@ -209,6 +209,19 @@ public class CombatTests : IDisposable
 		Dictionary<int, int> dealt = Damage();
 		Assert.Equal(enemiesHit, dealt.Count);
 		Assert.All(dealt.Values, d => Assert.Equal(damage, d));
+	}
+
+	// A merge on a boss of parts (its main part's place is 1000 * (place + 1) + place): the merge's attack goes through to its hit.
+	[Fact]
+	public void TheMergeAttackHitsABossOfParts()
+	{
+		Team();
+		BattleEnemy boss = CombatRig.Enemy(2, AttributeType.Fire, 5000, 100, 10, subIndex: 0);
+		CombatRig.Merge(BlockType.Water, 3);
+		AttackController.GetInstance().StartAttackProccess();
+		TestEngine.Frames(300);
+		Assert.Equal(3002, boss.PositionIndex);
+		Assert.Equal(5000 - (100 * 2 - 10), boss.Hp);
 	}
 
 	// A single attack hits the enemy it hurts most, unless the player has locked another one with a tap.

@@ -106,6 +106,34 @@ public class LuckyDrawTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
+	// A touch on the bricks that the system cancels (a call comes in) leaves them to the next touch, which reveals the card to the
+	// draw's end.
+	[Fact]
+	public void ACancelledTouchLeavesTheBricksToTheNextTouch()
+	{
+		SocialRig.Menu();
+		SocialRig.LuckyDraw();
+		SocialRig.Page(MenuContent.DrawCard1);
+		SocialRig.Get<ShopController>().panelGrid.GetComponentsInChildren<SimpleButton>()[0].OnClick();
+		SocialRig.Until(() => SocialRig.Current<SmallDialog>() != null);
+		MenuRig.Click(SocialRig.Current<SmallDialog>().confirmButton);
+		SocialRig.Until(() => LuckyDrawManager.GetInstance() != null);
+		LuckyDrawBrickController bricks = LuckyDrawManager.GetInstance().brickControl;
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.WaitTouch);
+		Vector2 at = UnityEngine.Object.FindObjectOfType<LDCamera>().cameraInstance.WorldToScreenPoint(bricks.towerBricks[3].transform.position);
+		// the first finger's touch is cancelled; a second finger touches the brick
+		foreach (Touch touch in new[] { new Touch { fingerId = 1, phase = TouchPhase.Began }, new Touch { fingerId = 1, phase = TouchPhase.Canceled },
+			new Touch { fingerId = 2, phase = TouchPhase.Began }, new Touch { fingerId = 2, phase = TouchPhase.Ended } })
+		{
+			Input.SetTouches(new Touch { fingerId = touch.fingerId, position = at, phase = touch.phase });
+			PlayerLoop.Step(0.02f);
+		}
+		Input.SetTouches();
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.ShowCard);
+		SocialRig.Until(() => bricks.state == LDBrickControllerState.Disable && CardView.GetInstance().closeButton.isEnabled);
+		SocialRig.NoErrors();
+	}
+
 	// A machine's button with too little of its currency says so and draws nothing (the client's check, before the server).
 	[Theory]
 	[InlineData(0, "ERROR_NOT_ENOUGH_MAGICSTONE2")]

@@ -355,6 +355,7 @@ public class MenuTests : IDisposable
 		Assert.True(marquee.isShow);
 		Assert.True(MenuRig.Run(() => marquee.messageLabel.text == "Server maintenance at noon"));
 		Assert.True(MenuRig.Run(() => !marquee.isShow, 3000));
+		Assert.Equal(new List<int> { 1 }, MarqueeMessage.GetReadIdList());
 		MarqueeMessage.QueueMessages(new[] { new MarqueeMessageData { id = 1, startTimestamp = now - 60, endTimestamp = now + 3600, message = "Server maintenance at noon" } });
 		marquee.ShowMessage();
 		Assert.False(marquee.isShow);

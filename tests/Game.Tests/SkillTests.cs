@@ -123,6 +123,17 @@ public class SkillTests : IDisposable
 		Assert.Equal(damage, WaterMergeDamage());
 	}
 
+	// On a floor with an attack buff, a skill's attack enhance is kept beside the floor's, and both count.
+	[Fact]
+	public void AnAttackEnhanceCountsBesideAFloorsAttackBuff()
+	{
+		Team("14|0#0#null#2#1#0");
+		PlayerBuffManager.GetInstance().AddFloorBuff(50, FloorBufferCat.Attribute, FloorBufferType.Attack, new System.Collections.Generic.List<object>());
+		CombatRig.Enemy(2, AttributeType.Water, 5000, 100, 0);
+		TeamController.GetInstance().UseTeammateSkill(0, 0);
+		Assert.Equal(300, WaterMergeDamage());
+	}
+
 	// Job 20, bonus time: the buff lengthens the drag time of the rounds it lasts.
 	[Fact]
 	public void ABonusTimeBuffLengthensTheDragTimeForItsRounds()
@@ -142,6 +153,8 @@ public class SkillTests : IDisposable
 	[InlineData("1|1#2#3#1", 3000, 300)]
 	[InlineData("1|2#2#3#1", 3000, 100)]
 	[InlineData("2|1#0.5", 2000, 150)]
+	[InlineData("23|2#0.5", 2000, 200)]
+	[InlineData("24|0#2#0#2", 2000, 200)]
 	public void TheLeaderSkillBoostsTheTeam(string skill, int maxHp, int damage)
 	{
 		Team(null, skill);
