@@ -337,7 +337,7 @@ public class ApiTests : IDisposable
 		Assert.All(counts, n => Assert.True(n > 0));
 	}
 
-	// Bundles (job 4): with the stand-in's empty list the update finishes and a full download calls back at once.
+	// Bundles: with the stand-in's empty list the update finishes and a full download calls back at once.
 	[Fact]
 	public void BundleUpdateWithNothingListedFinishesAndCallsBack()
 	{
@@ -394,7 +394,7 @@ public class ApiTests : IDisposable
 	}
 }
 
-// Logging (job 37): what the game logs reaches the server's watchdog.
+// Logging: what the game logs reaches the server's watchdog.
 [Collection("GameServer")]
 public class LogTests : IDisposable
 {

@@ -166,7 +166,7 @@ public class BattleTests : IDisposable
 		BattleRig.Stop();
 	}
 
-	// Job 10: from the floor's server data through the door, the loading scene and the battle scenes to the first drag: the first
+	// From the floor's server data through the door, the loading scene and the battle scenes to the first drag: the first
 	// wave's enemies stand at their places with the server's hp, and the tower is built.
 	[Fact]
 	public void EnteringAFloorLoadsTheBattleUpToTheFirstDrag()
@@ -179,7 +179,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(FSTower.TowerState.WaitDrag, BattleRig.Tower.state);
 	}
 
-	// Job 11: a round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team (floor 2's
+	// A round runs from the drag through the attacks back to the next drag; the enemies count down and attack the team (floor 2's
 	// two slimes, 50 each).
 	[Fact]
 	public void ARoundEndsWithTheEnemiesCountingDownThenAttacking()
@@ -195,7 +195,7 @@ public class BattleTests : IDisposable
 		Assert.All(BattleRig.Enemies, e => Assert.Equal(2, e.currentCd));
 	}
 
-	// Job 11: a merge of five bricks is an attack on every enemy by the teammates of its colour (the leader and the Aqua Knight
+	// A merge of five bricks is an attack on every enemy by the teammates of its colour (the leader and the Aqua Knight
 	// here), the weaker one's charge going over to the stronger one first.
 	[Fact]
 	public void AMergeOfFiveAttacksEveryEnemy()
@@ -208,7 +208,7 @@ public class BattleTests : IDisposable
 		Assert.All(enemies, e => Assert.True(e.Hp < 400));
 	}
 
-	// Jobs 11 and 21: killing a wave brings the next one; killing the last wave wins: the victory shows.
+	// Killing a wave brings the next one; killing the last wave wins: the victory shows.
 	[Fact]
 	public void KillingTheLastWaveWinsTheFloor()
 	{
@@ -223,7 +223,7 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Scene<Battle2DGui>().goVictory.activeSelf, 90));
 	}
 
-	// Job 23: the won battle ends through the door to the menu (on the result's page), which reports the floor to the server and
+	// The won battle ends through the door to the menu (on the result's page), which reports the floor to the server and
 	// plays the result: the player's new level, the slime card that floor 2's last wave drops in the result's new card display, the
 	// stage that the clear unlocks.
 	[Fact]
@@ -293,7 +293,7 @@ public class BattleTests : IDisposable
 		PlayRound();
 	}
 
-	// Job 11: a floor's limits end the battle: turns, time, revives.
+	// A floor's limits end the battle: turns, time, revives.
 	[Theory]
 	[InlineData("turns")]
 	[InlineData("time")]
@@ -315,9 +315,9 @@ public class BattleTests : IDisposable
 		Assert.False(DialogManager.GetInstance().isShowing);
 	}
 
-	// Job 21: a floor given up from the pause menu, or lost, ends with the server (apiFloorFail): back on the menu the door's loading
+	// A floor given up from the pause menu, or lost, ends with the server (apiFloorFail): back on the menu the door's loading
 	// dialog closes and the floor's saved battle is gone, so the next start offers no resume. An action the battle waits on (the enemy
-	// round's end) when it is given up ends with the battle's scene (issue 45): no exception in the menu (BattleRig.Stop).
+	// round's end) when it is given up ends with the battle's scene: no exception in the menu (BattleRig.Stop).
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -344,8 +344,8 @@ public class BattleTests : IDisposable
 		TestEngine.Frames(30);
 	}
 
-	// Job 21: the team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
-	// with the team's hp full. Floor 7's three golems beat the new player's team in a few rounds (issue 34).
+	// The team down, the game over offers a revive; the player pays the server's price in magic stones and the round starts again
+	// with the team's hp full. Floor 7's three golems beat the new player's team in a few rounds.
 	[Fact]
 	public void AFallenTeamRevivesForMagicStones()
 	{
@@ -363,7 +363,7 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ShowEnemyInfoFingerScript>() != null, 3000));
 	}
 
-	// Issue 48: with no stones left (all spent on inventory slots) the revive's confirm offers the battle's stone shop; the store
+	// With no stones left (all spent on inventory slots) the revive's confirm offers the battle's stone shop; the store
 	// sells nothing, so the shop says so, and its OK brings the revive question back.
 	[Fact]
 	public void TheRevivesConfirmWithNoStonesOpensTheBattlesShop()
@@ -384,7 +384,7 @@ public class BattleTests : IDisposable
 		shown("DIALOG_REVIVE_CONTENT");
 	}
 
-	// Job 21: an enemy held shows its information until it is let go.
+	// An enemy held shows its information until it is let go.
 	[Fact]
 	public void HoldingAnEnemyShowsItsInformation()
 	{
@@ -396,7 +396,7 @@ public class BattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => !panel.activeSelf, 30));
 	}
 
-	// Job 22: a battle left at the drag resumes after a restart as it was (the wave, the enemies' hp and countdowns, the tower, the
+	// A battle left at the drag resumes after a restart as it was (the wave, the enemies' hp and countdowns, the tower, the
 	// bricks to come), and it draws the same new bricks as the interrupted one did.
 	[Fact]
 	public void AnInterruptedBattleResumesAsItWas()

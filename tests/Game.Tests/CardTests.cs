@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The card jobs: the inventory (24), enhancement (25) and the grids' filter and sort (26), through the menu scene of MenuRig.
+// The cards: the inventory, enhancement and the grids' filter and sort, through the menu scene of MenuRig.
 public class CardTests : IDisposable
 {
 	private readonly MenuRig _rig = new MenuRig();
@@ -14,7 +14,7 @@ public class CardTests : IDisposable
 		_rig.Dispose();
 	}
 
-	// Job 24: the inventory lists the player's cards; a card's profile marks it favourite and top; leaving the inventory
+	// The inventory lists the player's cards; a card's profile marks it favourite and top; leaving the inventory
 	// sends the marks to the server.
 	[Fact]
 	public void InventoryProfileMarksFavouriteAndTopOnTheServer()
@@ -35,7 +35,7 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 25: from a card's profile, "strengthen" opens the enhancement page; the chosen materials preview their exp, and
+	// From a card's profile, "strengthen" opens the enhancement page; the chosen materials preview their exp, and
 	// "OK" merges them into the card on the server (the materials gone, the card's exp up, the coins paid).
 	[Fact]
 	public void EnhanceMergesTheChosenMaterialsIntoTheCard()
@@ -59,7 +59,7 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 25: the amplify screen (opened on the card as the amplify button of its profile opens it) takes a material that
+	// The amplify screen (opened on the card as the amplify button of its profile opens it) takes a material that
 	// its monster's server lists name from the amplify page (a card of a listed series gives 1 AP, a listed monster 5);
 	// confirmed for attack, the server adds those points to the card's attack and takes the material.
 	[Fact]
@@ -87,7 +87,7 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 26: the filter panel of the inventory: the water and wind filters leave those cards, the attack sort orders them.
+	// The filter panel of the inventory: the water and wind filters leave those cards, the attack sort orders them.
 	[Fact]
 	public void InventoryFilterAndSortShowTheChosenCardsInOrder()
 	{
@@ -124,7 +124,7 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 25: the sell page offers only the cards outside the team; the chosen ones are sold on the server for their coins.
+	// The sell page offers only the cards outside the team; the chosen ones are sold on the server for their coins.
 	[Fact]
 	public void SellOffersSpareCardsAndSellsThemForCoins()
 	{
@@ -151,7 +151,7 @@ public class CardTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 26 rule: the sorts order the cards by their key, the stats highest first, ties by monster number; the helper card is
+	// The sorts order the cards by their key, the stats highest first, ties by monster number; the helper card is
 	// left out here (it is always first). The starting cards, given out of order: monsters 3, 6, 9, 12 of attack 100, 110, 120,
 	// 130, life 400, 380, 350, 330, recovery 50, 45, 50, 55 and the elements water, fire, wind, thunder.
 	[Theory]
@@ -167,7 +167,7 @@ public class CardTests : IDisposable
 		Assert.Equal(monsters, sorted.Select(d => d.card.monsterId));
 	}
 
-	// Job 26 rule: the filter keeps the cards of any chosen element (0-4) and any chosen race (5 on: Human, ...), both when
+	// The filter keeps the cards of any chosen element (0-4) and any chosen race (5 on: Human, ...), both when
 	// both kinds are chosen.
 	[Theory]
 	[InlineData(new[] { 0 }, new[] { 3, 3 })]

@@ -177,7 +177,7 @@ public class CombatTests : IDisposable
 		CombatRig.Stop();
 	}
 
-	// Job 15: a merge charges the teammates of the bricks' attribute (the icon shows the multiplier) and their attack hits the enemy.
+	// A merge charges the teammates of the bricks' attribute (the icon shows the multiplier) and their attack hits the enemy.
 	[Fact]
 	public void MergingThreeWaterBricksChargesTheWaterTeammateAndHitsTheEnemy()
 	{
@@ -261,7 +261,7 @@ public class CombatTests : IDisposable
 		Assert.Equal(damage, Damage()[2]);
 	}
 
-	// Job 15, heal: the round's heal (here an eliminate skill's, from the team's recovery) restores hp at the end of the attack, up to the team's maximum.
+	// Heal: the round's heal (here an eliminate skill's, from the team's recovery) restores hp at the end of the attack, up to the team's maximum.
 	[Theory]
 	[InlineData(1000, 1100)]
 	[InlineData(1950, 2000)]
@@ -275,7 +275,7 @@ public class CombatTests : IDisposable
 		Assert.Equal(restored, TeamController.GetInstance().Hp);
 	}
 
-	// Job 16: in the enemy round an enemy whose cooldown runs out hits the team for its attack (a multi-hit enemy, skill category 45,
+	// In the enemy round an enemy whose cooldown runs out hits the team for its attack (a multi-hit enemy, skill category 45,
 	// as often as its skill says) and starts its cooldown again; the others count down.
 	[Theory]
 	[InlineData("7|1|1|0|0", 300)]
@@ -292,7 +292,7 @@ public class CombatTests : IDisposable
 		Assert.Equal(2, waiting.currentCd);
 	}
 
-	// Job 16, enemy skills: the server's enemy skill data (id|icon|type|category|params) gives the enemy its skill: shields against
+	// Enemy skills: the server's enemy skill data (id|icon|type|category|params) gives the enemy its skill: shields against
 	// the water attack, a percentage shield of its hp, or a weakening of the team from the round's start.
 	[Theory]
 	[InlineData("7|1|1|0|0", 100)]

@@ -51,7 +51,7 @@ public class GameServerTests : IDisposable
 		Assert.Contains(1, YPData.floors.completedFloorIdList);
 	}
 
-	// Issue 34: the profile's top fives count the monsters of the team at each floor enter (the leaders apart), the most used
+	// The profile's top fives count the monsters of the team at each floor enter (the leaders apart), the most used
 	// first, each as its monster id and the times.
 	[Fact]
 	public void TheProfilesTopFivesCountTheTeamsOfTheFloorsEntered()
@@ -69,7 +69,7 @@ public class GameServerTests : IDisposable
 		Assert.Equal(new[] { new[] { 9, 3 }, new[] { 3, 1 } }, profile.top5LeaderMonster);
 	}
 
-	// Issue 41: a material of the card's monster gives it one skill exp, and its skill level is the one that exp reaches by the
+	// A material of the card's monster gives it one skill exp, and its skill level is the one that exp reaches by the
 	// game's table (CardView: level 2 from 1, level 3 from 3); the guide lends its card at skill level 5 with 10 exp.
 	[Fact]
 	public void MergesOfTheSameMonsterRaiseTheSkillExpAndLevelByTheTable()
@@ -88,7 +88,7 @@ public class GameServerTests : IDisposable
 		Assert.Equal(10, Await<FriendData[]>(done => APICallHelper.ChooseHelper(done)).Last().friendCard.activeSkillExp);
 	}
 
-	// Issue 39: a ranked floor's clear (the event floor 80) answers its rank data, whose score is the clear's on the leaderboard.
+	// A ranked floor's clear (the event floor 80) answers its rank data, whose score is the clear's on the leaderboard.
 	[Fact]
 	public void ARankedFloorsClearAnswersItsRankDataItsScoreTheLeaderboards()
 	{

@@ -566,7 +566,7 @@ public class HostTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	// README's run 22 (issue 47): the mirror's floor has a story and a conversation on the server. The story's picture, fetched from the
+	// README's run 22: the mirror's floor has a story and a conversation on the server. The story's picture, fetched from the
 	// server, shows before the battle and a tap goes on to the door; the first wave's lines go on by taps, and the choice at its end
 	// goes on to the next wave and with the clear to the server, which logs it; the result's quit shows the second story.
 	[Fact]

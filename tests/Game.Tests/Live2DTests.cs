@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 31-33: the Live2D assistant, its Q&A page, its item inventory and regular reward.
+// The Live2D assistant, its Q&A page, its item inventory and regular reward.
 [Collection("GameServer")]
 public class Live2DTests : IDisposable
 {
@@ -28,7 +28,7 @@ public class Live2DTests : IDisposable
 		return l2d;
 	}
 
-	// Job 31: the angel opens over the menu (which she blocks meanwhile) on her page with her face and motion; closing
+	// The angel opens over the menu (which she blocks meanwhile) on her page with her face and motion; closing
 	// gives the menu back.
 	[Fact]
 	public void AssistantOpensOverTheMenuAndClosesBackToIt()
@@ -47,7 +47,7 @@ public class Live2DTests : IDisposable
 		Assert.True(menu.goBottomHolder.activeSelf);
 	}
 
-	// Job 31: on the day's first login (a player who has drawn with stones) the news come down over the home page at its first
+	// On the day's first login (a player who has drawn with stones) the news come down over the home page at its first
 	// showing, with the angel's daily voice: she opens with the server's message of the day.
 	[Fact]
 	public void DailyFirstLoginOpensTheAngelWithTheDaysMessage()
@@ -64,7 +64,7 @@ public class Live2DTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 33: the regular reward page's button claims the timed reward from the server: the player gets it and the page
+	// The regular reward page's button claims the timed reward from the server: the player gets it and the page
 	// names it.
 	[Fact]
 	public void RegularRewardIsClaimedFromTheServer()
@@ -80,7 +80,7 @@ public class Live2DTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 33: a stamina potion picked in the item inventory and given to the angel restores stamina on the server and
+	// A stamina potion picked in the item inventory and given to the angel restores stamina on the server and
 	// leaves one potion less.
 	[Fact]
 	public void StaminaPotionGivenToTheAngelRestoresStamina()
@@ -100,7 +100,7 @@ public class Live2DTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 32: the Q&A page asks the server for the questions of the screen under it (the home page) and lists them; a question
+	// The Q&A page asks the server for the questions of the screen under it (the home page) and lists them; a question
 	// tapped shows its answer on the text board, and so does the next one.
 	[Fact]
 	public void QnAListsTheServersQuestionsOfTheScreenAndAnswersThemInARow()
@@ -119,7 +119,7 @@ public class Live2DTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 32: without the server the page lists no question and the angel says on her text board that the network failed.
+	// Without the server the page lists no question and the angel says on her text board that the network failed.
 	[Fact]
 	public void QnAWithoutTheServerSaysTheNetworkFailed()
 	{

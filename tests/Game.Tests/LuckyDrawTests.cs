@@ -4,7 +4,7 @@ using LuckyDraw;
 using UnityEngine;
 using Xunit;
 
-// Job 27: the lucky draw machines, their confirm dialogs, the server's cards and the brick reveal.
+// The lucky draw machines, their confirm dialogs, the server's cards and the brick reveal.
 [Collection("GameServer")]
 public class LuckyDrawTests : IDisposable
 {
@@ -16,7 +16,7 @@ public class LuckyDrawTests : IDisposable
 		PlayerLoop.Reset();
 	}
 
-	// Job 27: on the draw page a machine's button asks to confirm; the draw's card, decided by the server, joins the
+	// On the draw page a machine's button asks to confirm; the draw's card, decided by the server, joins the
 	// player's cards for the machine's price (the first stone draw is free) and the lucky draw reveals it.
 	[Theory]
 	[InlineData(0)]
@@ -75,7 +75,7 @@ public class LuckyDrawTests : IDisposable
 		Assert.Equal(drawn.monsterId, CardView.GetInstance().id);
 	}
 
-	// Job 27: with enough friend points the friend machine offers ten draws; the server's ten cards come for ten prices, the bricks
+	// With enough friend points the friend machine offers ten draws; the server's ten cards come for ten prices, the bricks
 	// reveal them and the draw ends in the result dialog, a card for each; its back button leads to the machines, where a stone
 	// draw shows its card.
 	[Fact]

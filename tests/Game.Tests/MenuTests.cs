@@ -160,7 +160,7 @@ public class MenuTests : IDisposable
 		_rig.Dispose();
 	}
 
-	// Job 5: back home after entering a floor, the top panel shows the player's coins, stones, level and exp, the stamina
+	// Back home after entering a floor, the top panel shows the player's coins, stones, level and exp, the stamina
 	// left with the time to the next point (counting down), and the helper card.
 	[Fact]
 	public void HomeScreenShowsCurrenciesStaminaTimerAndHelper()
@@ -186,7 +186,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 5: the helper card of the home page opens the player's profile; "change" lists the cards, and the one picked and
+	// The helper card of the home page opens the player's profile; "change" lists the cards, and the one picked and
 	// selected there becomes the helper on the server and on the home page.
 	[Fact]
 	public void ChangeHelperFromTheCardGridIsSavedOnTheServer()
@@ -209,7 +209,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 9: a member taken out on the team page and confirmed is saved to the server when the player leaves the team pages.
+	// A member taken out on the team page and confirmed is saved to the server when the player leaves the team pages.
 	[Fact]
 	public void TeamEditSavesTheChangedTeamToTheServer()
 	{
@@ -227,7 +227,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 7: the world map shows the zone's stages; a stage shows the floors open to the player (a new player: the first
+	// The world map shows the zone's stages; a stage shows the floors open to the player (a new player: the first
 	// only); a floor goes on to the helper choice for it.
 	[Fact]
 	public void WorldMapLeadsFromStageToFloorToHelperChoice()
@@ -249,8 +249,8 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 8: a helper picked from the offered list goes with the team to the battle preview (back from it leads to the list
-	// again, issue 26); "battle" enters the floor on the server with that helper and opens the door to the battle.
+	// A helper picked from the offered list goes with the team to the battle preview (back from it leads to the list
+	// again); "battle" enters the floor on the server with that helper and opens the door to the battle.
 	[Fact]
 	public void HelperChoiceAndPreviewEnterTheFloorWithTheHelper()
 	{
@@ -272,7 +272,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 6: the news panel of the home screen lists the login's daily message and the events running now (not those over).
+	// The news panel of the home screen lists the login's daily message and the events running now (not those over).
 	[Fact]
 	public void NewsPanelListsTheDailyMessageAndTheRunningEvents()
 	{
@@ -293,7 +293,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Issue 26: entering the menu, the home page shows the banners of the login's main-menu events running now.
+	// Entering the menu, the home page shows the banners of the login's main-menu events running now.
 	[Fact]
 	public void HomePageShowsTheRunningEventBanners()
 	{
@@ -311,7 +311,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Issue 34: the login's events of gamedata.json whose time holds now show on the home page: the banner with the server's
+	// The login's events of gamedata.json whose time holds now show on the home page: the banner with the server's
 	// picture, and the news line's message.
 	[Fact]
 	public void HomePageShowsTheServersBannerAndNewsLine()
@@ -326,7 +326,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 6: a mission completed (told in a server reply) is shown on the home page in the mission dialog, once.
+	// A mission completed (told in a server reply) is shown on the home page in the mission dialog, once.
 	[Fact]
 	public void MissionCompleteIsToldOnTheHomePage()
 	{
@@ -341,7 +341,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 6: the news line runs the server's messages over the home page; one read is not run again when a later reply
+	// The news line runs the server's messages over the home page; one read is not run again when a later reply
 	// lists it (the read list is kept), one out of its time is not run.
 	[Fact]
 	public void MarqueeRunsEachMessageOnce()
@@ -363,7 +363,7 @@ public class MenuTests : IDisposable
 		_rig.NoErrors();
 	}
 
-	// Job 9 rule: a team without its leader is not taken: confirming asks for a leader, the page and the team stay.
+	// A team without its leader is not taken: confirming asks for a leader, the page and the team stay.
 	[Fact]
 	public void TeamWithoutLeaderIsNotConfirmed()
 	{
@@ -376,7 +376,7 @@ public class MenuTests : IDisposable
 		Assert.Equal(leader, YPData.userData.currentTeam[0]);
 	}
 
-	// Job 7 rule (issue 26): a floor chosen from the list is entered only with the stamina it takes and the stage's daily count
+	// A floor chosen from the list is entered only with the stamina it takes and the stage's daily count
 	// not used up: otherwise the preview's "battle" offers the stamina refill or says the count is used up, and nothing is entered.
 	[Theory]
 	[InlineData(2, false, "RestoreStaminaDialog")]

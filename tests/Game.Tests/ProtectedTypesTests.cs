@@ -134,7 +134,7 @@ public class ProtectedTypesTests
 	}
 }
 
-// PlayerPrefsProtected (job 41): a later run on the same device reads back what was saved; a value changed in the file
+// PlayerPrefsProtected: a later run on the same device reads back what was saved; a value changed in the file
 // reads as the default and is reported as forged, and a file from another device reads as the default.
 [Collection("CheatDetector")]
 public class PlayerPrefsProtectedTests : IDisposable

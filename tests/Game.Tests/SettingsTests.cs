@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4, 34-36, 38, 42: bundles fetched from the settings page, settings and language, the dialog service, purchases and
+// Bundles fetched from the settings page, settings and language, the dialog service, purchases and
 // diamond uses, sharing, the debug data builders.
 [Collection("GameServer")]
 public class SettingsTests : IDisposable
@@ -20,7 +20,7 @@ public class SettingsTests : IDisposable
 		PlayerLoop.Reset();
 	}
 
-	// Job 34: the volumes the player sets go to the server as the settings are sent, and its answer sets the sound: the
+	// The volumes the player sets go to the server as the settings are sent, and its answer sets the sound: the
 	// music and effect channels carry them, the assistant's voice lowers the music, a pause pauses it, a stop fades it out.
 	[Fact]
 	public void VolumeSettingsReachTheSoundChannels()
@@ -53,7 +53,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 4: "download all" on the settings page fetches again a bundle whose file differs from the bundle list's hash (a
+	// "Download all" on the settings page fetches again a bundle whose file differs from the bundle list's hash (a
 	// bundle the list has changed since the file was fetched).
 	[Fact]
 	public void DownloadAllFetchesABundleWhoseHashChanged()
@@ -73,7 +73,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 6 rule: between the server's replies its clock runs with the game's own clock, not the device's: when the device's
+	// Between the server's replies its clock runs with the game's own clock, not the device's: when the device's
 	// clock moves on (a second of it with no frame of the game, as a changed date moves it) a news line about to end still
 	// runs.
 	[Fact]
@@ -89,7 +89,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 35: dialogs queue and show one at a time; a button calls its callback and the next dialog follows.
+	// Dialogs queue and show one at a time; a button calls its callback and the next dialog follows.
 	[Fact]
 	public void DialogQueueShowsOneAtATimeAndButtonsCallBack()
 	{
@@ -106,7 +106,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 35: the back key (or a tap beside a message) answers it as its own buttons would: a one-button message confirms,
+	// The back key (or a tap beside a message) answers it as its own buttons would: a one-button message confirms,
 	// a two-button one cancels; a message that must be answered stays.
 	[Theory]
 	[InlineData(DialogButtonType.OneButton, true, "confirm")]
@@ -126,7 +126,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 36: the store answers unpaid: it offers no products, so the diamond page (where "not enough stones" sends the
+	// The store answers unpaid: it offers no products, so the diamond page (where "not enough stones" sends the
 	// player) has nothing to buy.
 	[Fact]
 	public void StoreOffersNothingToBuy()
@@ -140,7 +140,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 36: a stamina refill costs the server's price in stones and fills the stamina.
+	// A stamina refill costs the server's price in stones and fills the stamina.
 	[Fact]
 	public void StaminaRefillSpendsAStoneOnTheServer()
 	{
@@ -156,7 +156,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 36: each diamond use goes to the server; when the player has no stones there (whatever the client believed), the
+	// Each diamond use goes to the server; when the player has no stones there (whatever the client believed), the
 	// server refuses and the "not enough stones" dialog shows, and nothing changes.
 	[Theory]
 	[InlineData("friend slots")]
@@ -187,7 +187,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 34: on the language page the Hong Kong Chinese option switches the game's texts at once (labels with a text key
+	// On the language page the Hong Kong Chinese option switches the game's texts at once (labels with a text key
 	// read their table again) and the server's answer keeps the choice.
 	[Fact]
 	public void LanguageOptionSwitchesTheTextsAndKeepsTheChoice()
@@ -219,7 +219,7 @@ public class SettingsTests : IDisposable
 		}
 	}
 
-	// Job 38: the team page's share button shares the full team (only a full team): there is no Facebook here, so the
+	// The team page's share button shares the full team (only a full team): there is no Facebook here, so the
 	// share is logged and nothing is posted.
 	[Theory]
 	[InlineData(true)]
@@ -235,7 +235,7 @@ public class SettingsTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 42: the debug harness's test stage 998 is one wave of four of its monster (a monster smaller than 4x4 fills the
+	// The debug harness's test stage 998 is one wave of four of its monster (a monster smaller than 4x4 fills the
 	// four places), and its dummy team is a leader, four members and an ally.
 	[Fact]
 	public void DebugHarnessBuildsTheTestStageAndTeam()

@@ -45,7 +45,7 @@ public class SkillTests : IDisposable
 		CombatRig.Stop();
 	}
 
-	// Job 17, the cooldown: the skill is ready once the team has merged in as many rounds as its cooldown; casting it heals and
+	// The cooldown: the skill is ready once the team has merged in as many rounds as its cooldown; casting it heals and
 	// starts the cooldown over.
 	[Fact]
 	public void AHealIsReadyAfterItsCooldownAndHealsTheTeam()
@@ -78,7 +78,7 @@ public class SkillTests : IDisposable
 		Assert.Equal(healed, TeamController.GetInstance().Hp);
 	}
 
-	// Job 20: a defence buff (an active skill's) halves the enemies' hits while it lasts and is gone once its rounds have ended.
+	// A defence buff (an active skill's) halves the enemies' hits while it lasts and is gone once its rounds have ended.
 	[Fact]
 	public void ADefenceBuffHalvesTheEnemysHitsUntilItsRoundsEnd()
 	{
@@ -92,7 +92,7 @@ public class SkillTests : IDisposable
 		Assert.Equal(2000 - 150 - 300, TeamController.GetInstance().Hp);
 	}
 
-	// Job 20, a resurrection buff: a hit that would end the team leaves it 1 hp, if its hp was at least the buff's share of the maximum.
+	// A resurrection buff: a hit that would end the team leaves it 1 hp, if its hp was at least the buff's share of the maximum.
 	[Theory]
 	[InlineData(2000, 1)]
 	[InlineData(900, 0)]
@@ -106,7 +106,7 @@ public class SkillTests : IDisposable
 		Assert.Equal(left, TeamController.GetInstance().Hp);
 	}
 
-	// Job 20, buffs in the damage model: an attack enhance for the team's attribute (or its race), a caster's self enhance, a guard
+	// Buffs in the damage model: an attack enhance for the team's attribute (or its race), a caster's self enhance, a guard
 	// break halving the enemies' defence (with a fixed self boost of the caster's attack); an enhance for another attribute does nothing.
 	[Theory]
 	[InlineData("14|0#0#null#2#1#0", 0, 200)]
@@ -134,7 +134,7 @@ public class SkillTests : IDisposable
 		Assert.Equal(300, WaterMergeDamage());
 	}
 
-	// Job 20, bonus time: the buff lengthens the drag time of the rounds it lasts.
+	// Bonus time: the buff lengthens the drag time of the rounds it lasts.
 	[Fact]
 	public void ABonusTimeBuffLengthensTheDragTimeForItsRounds()
 	{
@@ -146,7 +146,7 @@ public class SkillTests : IDisposable
 		Assert.Equal(basic, RoundTimeController.GetInstance().CurrentDragTime);
 	}
 
-	// Job 19: the leader skill's category (server data) picks its boost: hp at once, attack from the first drag; a card without one changes nothing.
+	// The leader skill's category (server data) picks its boost: hp at once, attack from the first drag; a card without one changes nothing.
 	[Theory]
 	[InlineData("0|0", 2000, 100)]
 	[InlineData("3|0#1.5#2#1", 2500, 200)]
@@ -170,7 +170,7 @@ public class SkillTests : IDisposable
 		return GameServer.GameData.Load()[key].Select(t => (string)t).ToArray();
 	}
 
-	// Jobs 17 and 19 on the server stand-in's data: the aqua knight leads (its leader skill doubles the water members' attack)
+	// On the server stand-in's data, the aqua knight leads (its leader skill doubles the water members' attack)
 	// and the guardian angel helps (her heal gives the team half her recovery).
 	[Fact]
 	public void TheServersSkillDataGiveWorkingSkills()
@@ -209,7 +209,7 @@ public class SkillBattleTests : IDisposable
 		return hp;
 	}
 
-	// Job 17: a tap on a ready teammate casts its skill (the player skips the confirm dialog): the leader's skill, here a fixed
+	// A tap on a ready teammate casts its skill (the player skips the confirm dialog): the leader's skill, here a fixed
 	// 150 water strike (server data as login stores it), takes 1.5 x 150 from a nihility slime; the cooldown starts over and the
 	// battle waits for the drag again.
 	[Fact]
@@ -232,7 +232,7 @@ public class SkillBattleTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => BattleRig.Battle.state == BattleState.WaitDrag && BattleRig.Tower.state == TowerState.WaitDrag, 600));
 	}
 
-	// Job 18: a bronze brick dragged out to the right starts the helper's eliminate skill (server data: a heal of 20% of the team's
+	// A bronze brick dragged out to the right starts the helper's eliminate skill (server data: a heal of 20% of the team's
 	// recovery for every merge while it lasts); the bricks that fall together merge, and the team heals by
 	// as many shares at the end of the attack.
 	[Fact]

@@ -147,7 +147,7 @@ public static class SocialRig
 	}
 }
 
-// Jobs 28-30: friends and requests, mail, help and contact.
+// Friends and requests, mail, help and contact.
 [Collection("GameServer")]
 public class SocialTests : IDisposable
 {
@@ -159,7 +159,7 @@ public class SocialTests : IDisposable
 		PlayerLoop.Reset();
 	}
 
-	// Job 28: a player found by id gets a friend request; that player accepts it on the request page and each is in the
+	// A player found by id gets a friend request; that player accepts it on the request page and each is in the
 	// other's friend list.
 	[Fact]
 	public void FriendRequestSentBySearchIsAcceptedAndBothAreFriends()
@@ -168,7 +168,7 @@ public class SocialTests : IDisposable
 		string b = SocialRig.Register("device-2");
 		SocialRig.LogIn(a, "device-1");
 		SocialRig.Menu();
-		// no request waits and there is no daily message: the news panel has neither row (issue 48)
+		// no request waits and there is no daily message: the news panel has neither row
 		Assert.DoesNotContain(News(), i => i.headerLabel.text == "LABEL_ANNOUCEMENT_FRIEND" || i.headerLabel.text == "LABEL_ANNOUCEMENT_INFORMATION");
 		SocialRig.Page(MenuContent.FriendRequest);
 		SmallInputDialog search = SocialRig.Current<SmallInputDialog>();
@@ -190,7 +190,7 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 28: with the friend list full, accepting a request says so and the request waits on the server.
+	// With the friend list full, accepting a request says so and the request waits on the server.
 	[Fact]
 	public void AcceptWithAFullFriendListKeepsTheRequest()
 	{
@@ -199,7 +199,7 @@ public class SocialTests : IDisposable
 		SocialRig.Await<ReturnJSONData.UserSyncData>(done => APICallHelper.FriendRequestSend(a, done));
 		SocialRig.LogIn(a, "device-1");
 		SocialRig.Menu();
-		// the news panel tells of the waiting request (issue 48)
+		// the news panel tells of the waiting request
 		Assert.Contains(News(), i => i.headerLabel.text == "LABEL_ANNOUCEMENT_FRIEND" && i.title.text == "There are 1 friend requests waiting.");
 		SocialController social = SocialRig.Get<SocialController>();
 		SocialRig.Page(MenuContent.Social9);
@@ -226,7 +226,7 @@ public class SocialTests : IDisposable
 		SocialRig.Await<ReturnJSONData.UserSyncData>(done => APICallHelper.FriendRequestAccept(b, done, null));
 	}
 
-	// Job 29: a message written in the thread with a friend reaches the friend's mailbox as unread; opening the thread
+	// A message written in the thread with a friend reaches the friend's mailbox as unread; opening the thread
 	// shows it and marks it read.
 	[Fact]
 	public void MailSentToAFriendIsInTheirMailboxUntilRead()
@@ -255,7 +255,7 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Issue 26: a mail tapped in the mailbox opens its thread, and the loading dialog goes (Back and later dialogs are free).
+	// A mail tapped in the mailbox opens its thread, and the loading dialog goes (Back and later dialogs are free).
 	[Fact]
 	public void MailTappedInTheMailboxOpensItsThreadAndTheLoadingDialogGoes()
 	{
@@ -282,7 +282,7 @@ public class SocialTests : IDisposable
 		SocialRig.Until(() => SocialRig.Get<MenuController>().currentView == next && !SocialRig.Get<MenuController>().moveViewBlock.gameObject.activeSelf);
 	}
 
-	// Job 30: contact us: a question of the stone topic opens the form; sent with an email and a message, the report goes
+	// Contact us: a question of the stone topic opens the form; sent with an email and a message, the report goes
 	// to the server and the player is told it was sent.
 	[Fact]
 	public void ContactFormReportIsSentToTheServer()
@@ -302,7 +302,7 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Job 30: the game guide: a topic lists its entries; an entry opens its article in place of the list (the list goes out).
+	// The game guide: a topic lists its entries; an entry opens its article in place of the list (the list goes out).
 	[Fact]
 	public void GameGuideEntryOpensItsArticleInPlaceOfTheList()
 	{
@@ -339,7 +339,7 @@ public class SocialTests : IDisposable
 		return VerticalGridController.GetInstance().gridView.GetComponentsInChildren<NormalOptionButton>().First(o => o.gameObject.activeSelf && o.optionData.rewardData.rewardName == name);
 	}
 
-	// Job 6: the news panel tells of the reward box and leads to the reward page; the completed mission's row, tapped and
+	// The news panel tells of the reward box and leads to the reward page; the completed mission's row, tapped and
 	// confirmed in the reward dialog, is claimed on the server (the player has its stones) and shows as obtained.
 	[Fact]
 	public void MissionRewardConfirmedInTheRewardDialogIsClaimedOnTheServer()
@@ -360,7 +360,7 @@ public class SocialTests : IDisposable
 		SocialRig.NoErrors();
 	}
 
-	// Issue 26: the social page's reward button opens the reward page with the reward box's gifts (to obtain) and the missions
+	// The social page's reward button opens the reward page with the reward box's gifts (to obtain) and the missions
 	// (one not done yet); a gift tapped and confirmed is claimed on the server (the player has its coins) and leaves the page.
 	[Fact]
 	public void RewardPageListsTheGiftsAndMissionsAndClaimsAGift()

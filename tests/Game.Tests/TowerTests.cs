@@ -4,7 +4,7 @@ using FSTower;
 using UnityEngine;
 using Xunit;
 
-// The tower of the battle (jobs 12, 13, 14) in the battle the game runs, played with touches; the bricks from the bottom up, then
+// The tower of the battle in the battle the game runs, played with touches; the bricks from the bottom up, then
 // the ones that drop in.
 [Collection("GameServer")]
 public class TowerTests : IDisposable
@@ -26,7 +26,7 @@ public class TowerTests : IDisposable
 		return BattleRig.Tower.towerBlocks[index];
 	}
 
-	// Job 12: a brick dragged out of the tower leaves it, the round's drag starts, the bricks above fall and a new one drops in.
+	// A brick dragged out of the tower leaves it, the round's drag starts, the bricks above fall and a new one drops in.
 	[Fact]
 	public void ABrickDraggedOutLeavesTheTowerAndANewOneDropsIn()
 	{
@@ -39,7 +39,7 @@ public class TowerTests : IDisposable
 		Assert.True(TestEngine.RunUntil(() => Brick(1).Position2D.y < 2f * FSTowerSettings.BLOCK_HEIGHT, 60));
 	}
 
-	// Job 13: three bricks of one colour that come to touch merge: they leave the tower as one upgraded brick and the combo counts.
+	// Three bricks of one colour that come to touch merge: they leave the tower as one upgraded brick and the combo counts.
 	[Fact]
 	public void ThreeTouchingBricksOfOneColourMergeIntoAnUpgradedBrick()
 	{
@@ -50,7 +50,7 @@ public class TowerTests : IDisposable
 		Assert.Equal(1, BattleRig.Tower.stat.comboCount);
 	}
 
-	// Job 13: which bricks merge with which, and how many make a merge.
+	// Which bricks merge with which, and how many make a merge.
 	[Theory]
 	[InlineData(BlockType.Water, BlockType.Water, true, true)]
 	[InlineData(BlockType.Water, BlockType.Fire, false, false)]
@@ -77,7 +77,7 @@ public class TowerTests : IDisposable
 		Assert.Equal(count, MergeRule.MergeNumberOf(type));
 	}
 
-	// Job 12: a bomb brick counts down while the player drags and then explodes: it leaves the tower and costs the team 2000 hp.
+	// A bomb brick counts down while the player drags and then explodes: it leaves the tower and costs the team 2000 hp.
 	[Fact]
 	public void ABombExplodesWhileThePlayerDragsAndHurtsTheTeam()
 	{
@@ -88,7 +88,7 @@ public class TowerTests : IDisposable
 		Assert.Equal(hp - 2000, TeamController.GetInstance().Hp);
 	}
 
-	// Job 12: two heal bricks that touch merge, once they have settled, into one heal brick with their energy; dragged out, it
+	// Two heal bricks that touch merge, once they have settled, into one heal brick with their energy; dragged out, it
 	// gives the team its recovery back once (the team's 850) at the end of the round.
 	[Fact]
 	public void TwoTouchingHealBricksMergeIntoOneThatHealsTheTeam()
@@ -105,7 +105,7 @@ public class TowerTests : IDisposable
 		Assert.Equal(hp + 850, TeamController.GetInstance().Hp);
 	}
 
-	// Job 14: the first diamond merge of a wave starts the fever round; when it is over the drag goes on, the wave has had its fever and
+	// The first diamond merge of a wave starts the fever round; when it is over the drag goes on, the wave has had its fever and
 	// the floor's fever skill acts (floor 3's skill 1 boosts the team by half: its hp and its maximum).
 	[Fact]
 	public void ADiamondMergeStartsTheFeverRound()
