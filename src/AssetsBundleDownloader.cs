@@ -67,11 +67,7 @@ public class AssetsBundleDownloader : MonoBehaviour
 					File.Delete(bundle.fileName);
 				}
 			}
-			catch (InvalidDataException e)
-			{
-				Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": " + e.Message);
-			}
-			catch (IOException e)
+			catch (Exception e) when (e is InvalidDataException || e is IOException)
 			{
 				Debug.LogWarning("AssetsBundleDownloader: " + bundle.zipFileName + ": " + e.Message);
 			}
