@@ -58,11 +58,11 @@ public class AS_SelfBoost : BaseActiveSkill
             {
                 if (_skillMagnitudeType == 2)
                 {
-                    BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(owner.TeamIndex, iconId, BuffState.ParameterEnhance, BuffType.SelfParameterEnhance, (float)_boostRatio, (int)_duration, BuffTime.Round, description);
+                    BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(owner.TeamIndex, iconId, BuffState.ParameterEnhance, BuffType.SelfFixedParameterEnhance, (float)_boostRatio, (int)_duration, BuffTime.Round, description);
                 }                
                 else if(_skillMagnitudeType == 0)
                 {
-                    BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(owner.TeamIndex, iconId, BuffState.ParameterEnhance, BuffType.SelfFixedParameterEnhance, (float)_boostRatio, (int)_duration, BuffTime.Round, description);
+                    BaseSingleton<PlayerBuffManager>.GetInstance().AddActiveSkillBuff(owner.TeamIndex, iconId, BuffState.ParameterEnhance, BuffType.SelfParameterEnhance, (float)_boostRatio, (int)_duration, BuffTime.Round, description);
                 }                
                 BaseSingleton<TeamController>.GetInstance().UpdateMaxHp();
             }

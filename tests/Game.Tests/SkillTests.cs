@@ -123,6 +123,17 @@ public class SkillTests : IDisposable
 		Assert.Equal(damage, WaterMergeDamage());
 	}
 
+	// A self boost of the caster's parameters (boost type 4) raises its hp: a fixed one by its amount, a ratio one by its factor.
+	[Theory]
+	[InlineData("18|0#0.5#1#0#-1#0#1#4#500#2", 2500)]
+	[InlineData("18|0#0.5#1#0#-1#0#1#4#2#0", 3000)]
+	public void AParameterSelfBoostRaisesTheCastersHp(string skill, int maxHp)
+	{
+		Team(skill);
+		TeamController.GetInstance().UseTeammateSkill(0, 0);
+		Assert.Equal(maxHp, TeamController.GetInstance().TeamMaxHp);
+	}
+
 	// On a floor with an attack buff, a skill's attack enhance is kept beside the floor's, and both count.
 	[Fact]
 	public void AnAttackEnhanceCountsBesideAFloorsAttackBuff()
