@@ -194,8 +194,8 @@ public class ArthurZone : MonoBehaviour
                         this.SetRing((num + 3) % 8, this.stages[(num2 + 3) % num3]);
                         this.SetRing((num + 4) % 8, this.stages[(num2 + 4) % num3]);
                         this.SetRing((num + 5) % 8, this.stages[(num3 + num2 - 3) % num3]);
-                        stage.Select(true);
                     }
+                    stage.Select(true);
                 })
                 .Call();
             this.isRotate = true;
