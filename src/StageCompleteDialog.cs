@@ -93,13 +93,13 @@ public class StageCompleteDialog : BaseDialog
 		
 		if (_data != null)
 		{
+			DialogManager.GetInstance().CloseDialog();
+			
 			if (_data.cancelCallback != null)
 			{
-				DialogManager.GetInstance().CloseDialog();
-				
 				_data.cancelCallback.SendCallback();
-				_data = null;
 			}
+			_data = null;
 		}
 	}
 }
