@@ -79,7 +79,7 @@ public class ScrollingSnap : MonoBehaviour {
             if (_currentScene < _positions.Count - 1) {
                 _currentScene += 1;
                 if (isCardView) {
-                    CardView.GetInstance().leaderSkillName.text = "ES: " + CardView.GetInstance().eliminateSkillName;
+                    CardView.GetInstance().leaderSkillName.text = "ES: " + CardView.GetInstance().eliminateSkillName.text;
                 }
                 _target = _positions[_currentScene];
                 content.localPosition = Vector3.Lerp(content.localPosition, _target, _snapSpd * Time.deltaTime);
