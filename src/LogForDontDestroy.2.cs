@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class LogForDontDestroy : MonoBehaviour {
+public partial class LogForDontDestroy : MonoBehaviour {
     private static LogForDontDestroy _instance;
 
     private List<Object> _killObjBeforeReset;

@@ -1,5 +1,5 @@
 using UnityEngine;
 
-public class LogForDontDestroy : BaseSingleton<LogForDontDestroy> {
+public partial class LogForDontDestroy : MonoBehaviour {
 	
 }
