@@ -4,7 +4,7 @@ public static class APIConfig
 {
 	public static readonly string serverUrl = GetServerUrl();
 
-	public const string proxySecret = "f2ad119d5a3252cc0458d83b9821b9d2";
+	public static readonly string proxySecret = Environment.GetEnvironmentVariable("GAME_PROXY_SECRET");
 
 	public enum Category
 	{
